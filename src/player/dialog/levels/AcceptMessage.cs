@@ -1,0 +1,94 @@
+using Extensions;
+using System.Linq;
+using ProjectTower.player.mgr;
+using ProjectTower.character;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using ProjectTower.DialogEdit;
+
+namespace ProjectTower.player.dialog.levels
+{
+    /// <summary>
+    /// Confirms sending the written message shown by the menu at level 9.
+    /// </summary>
+    public class AcceptMessage : DialogMenuLevel
+    {
+        const int YES = 0;
+        const int NO = 1;
+
+        public AcceptMessage() : base()
+        {
+            item = new DialogMenuItem[2];
+			item[0] = new DialogMenuItem(YES, LocStrings.GetLocStr(208));
+			item[1] = new DialogMenuItem(NO, LocStrings.GetLocStr(209));
+
+            hijackDraw = true;
+            horizontalButtons = true;
+			// showParent is 9: the message-writing menu stays visible behind this dialog.
+			title = LocStrings.GetLocString(248);
+
+            showParent = 9;
+        }
+        public override void SelectedDraw(float scale, float alpha, int xOffset, Player p)
+        {
+			int width = (int)(260*scale);
+			int height = (int)(108*scale);
+            Rectangle rect = new Rectangle((int)MapEdit.ScrollManager.screenSize.X / 2 - (width) / 2, (int)MapEdit.ScrollManager.screenSize.Y / 2 - (height) / 2, width, height);
+            rect = CoopAdjustRect(rect, p, 0);
+            hud.InterfaceRender.DrawRect(rect, alpha);
+
+            // The title wraps at 250 * scale so it fits inside the 260 * scale box.
+            hud.Text.DrawText(title, new Vector2(rect.Center.X, rect.Y + 30 * scale), new Color(1, 1, 1, alpha), 0.55f * scale, 1, 250 * scale);
+
+            for (int i = 0; i < item.Length; ++i)
+            {
+                // Buttons sit at 1/3 and 2/3 of the width, 72 * scale below the top of the box.
+                Vector2 pos = new Vector2(rect.X + rect.Width * ((1 + i) / (float)(item.Length + 1)), rect.Y + 72 * scale);
+                hud.Text.DrawText(item[i].str[0], pos, new Color(1, 1, 1, alpha * (0.5f + item[i].sel * 0.5f)), 0.55f * scale, 1);
+
+                Rectangle rect2 = new Rectangle((int)(pos.X - (40 * scale)), (int)(pos.Y - (18 * scale)), (int)(80 * scale), (int)(38 * scale));
+
+                if (hud.MouseMgr.IsMouseInRect(p, rect2))
+                {
+                    this.selected = i;
+
+                    if (hud.MouseMgr.isClick)
+						p.keyQueueAccept = true;
+				}
+
+                if (item[i].sel > 0)
+			        hud.InterfaceRender.DrawRect(rect2, alpha * item[i].sel * 0.85f, 1);
+            }
+        }
+
+        public override void Select(Player p)
+        {
+            switch (selected)
+			{
+				// Plays the bottle animation, using the icon chosen in the writing menu as the
+				// consumable drawn, before the special transition closes the menu.
+				case YES:
+					Character aChar = CharMgr.GetPlayerCharacter(p);
+					if (aChar != null)
+					{
+						aChar.anim.SetAnimation("bottle");
+						aChar.draw.consumableIdx = ((WriteMessage)p.dialog.menuMgr.menuLevel[9]).icon;
+					}
+					p.dialog.menuMgr.DoSpecialTrans(0);
+					break;
+				case NO:
+					// NO and Cancel both go back to the writing menu at level 9, so the text stays
+					// available for editing.
+					p.dialog.menuMgr.DoLevelTrans(9);
+					break;
+			}
+    		base.Select(p);
+        }
+
+        public override void Cancel(Player p)
+        {
+            p.dialog.menuMgr.DoLevelTrans(9);
+			base.Cancel (p);
+        }
+    }
+}
