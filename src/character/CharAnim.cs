@@ -1,5 +1,4 @@
 using CharlieWin.chars.script;
-using CharlieWin.map;
 using Common.gamestate;
 using MonsterEdit.monsters;
 using ProjectTower.character;

@@ -1,4 +1,3 @@
-using ProjectTower.animation.anims;
 using LootEdit;
 
 namespace ProjectTower.character {

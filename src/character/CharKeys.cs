@@ -3,14 +3,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ProjectTower.effects.particles;
-using MapEdit.display;
 using ProjectTower.gamestate;
-using ProjectTower.logic.map;
-using ProjectTower.logic.textbox;
-using ProjectTower.ui.cursor;
-using ProjectTower.logic.platform;
-using MapEdit.actor;
 
 namespace ProjectTower.character
 {

@@ -5,27 +5,14 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MapEdit.display;
 using Microsoft.Xna.Framework.Media;
 using ProjectTower.character;
 using ProjectTower.gamestate;
 using MapEdit.map;
-using ProjectTower.logic.inventory;
-using ProjectTower.effects.particles;
-using ProjectTower.ui.menu;
-using ProjectTower.logic.platform;
 using ProjectTower.storage;
-using ProjectTower.logic.doors;
-using MapEdit.display.animation;
-using ProjectTower.effects.environment;
 using ProjectTower.character.draw;
 using System.Security.Cryptography;
 using ProjectTower.gameservices.charSequence;
-using ProjectTower.logic.caves;
-using ProjectTower.logic.actions;
-using ProjectTower.logic.textbox;
-using ProjectTower.logic.dialog;
-using ProjectTower.ui.cursor;
 using MonsterEdit.monsters;
 
 namespace ProjectTower.character

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using ProjectTower.map.entities;
 using ProjectTower.map;
-using ProjectTower.character.brain;
 using ProjectTower.particles;
 using ProjectTower.player;
 using ProjectTower.player.dialog;
@@ -12,7 +11,6 @@ using ProjectTower.gamestate;
 using ProjectTower.steam;
 using ProjectTower.gameservices;
 using ProjectTower.gameservices.messages;
-using ProjectTower.input;
 
 namespace ProjectTower.character
 {

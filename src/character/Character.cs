@@ -6,7 +6,6 @@ using ProjectTower.hud;
 using ProjectTower.particles;
 using ProjectTower.player;
 using ProjectTower.texturesheet;
-using Trigs;
 using LootEdit;
 using LootEdit.loot;
 using MonsterEdit.monsters;

@@ -16,7 +16,6 @@ using ProjectTower.particles;
 
 using SkillTreeEdit.skilltree;
 
-using ProjectTower.map.ent;
 using MapEdit;
 
 using LootEdit.loot;

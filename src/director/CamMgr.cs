@@ -3,21 +3,11 @@ using Microsoft.Xna.Framework;
 using ProjectTower.map;
 using MapEdit;
 using ProjectTower.debug;
-using ProjectTower.verify;
 using ProjectTower.character;
 using ProjectTower.player;
-using ProjectTower.frontend;
-using ProjectTower.gui;
-using ProjectTower.tool;
-using ProjectTower.tool.state;
 using DialogEdit.dialog;
 using ProjectTower.gamestate;
-using ProjectTower.sound;
-using MonsterEdit.sprite;
 using MonsterEdit.monsters;
-using ProjectTower.particles.env;
-using ProjectTower.tool.projectile;
-using ProjectTower.tool.rand;
 
 namespace ProjectTower.director
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using ProjectTower.map.tile;
 using ProjectTower.map;
 
 

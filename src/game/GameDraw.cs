@@ -5,24 +5,13 @@ using ProjectTower.gamestate;
 using ProjectTower.player.dialog.levels;
 using ProjectTower.map;
 using System;
-using ProjectTower.map.layer;
-using ProjectTower.map.pair;
 using ProjectTower.texturesheet;
 using ProjectTower.character;
-using ProjectTower.director.creaturechoice.hud;
 using ProjectTower.debug;
 using ProjectTower.hud;
 using ProjectTower.player;
-using ProjectTower.creature.main;
-using ProjectTower.creature;
 using Microsoft.Xna.Framework;
 using ProjectTower.gameservices;
-using Artwork.sprite;
-using ProjectTower.gameservices.characters;
-using ProjectTower.map.creature;
-using ProjectTower.map.entity.main;
-using ProjectTower.creature.dialog;
-using ProjectTower.director.bloom;
 
 namespace ProjectTower.game
 {

@@ -2,14 +2,11 @@ using System;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
 
 using ProjectTower;
-using ProjectTower.monsterinterfaces;
 using ProjectTower.gameservices;
-using ProjectTower.mapinterfaces;
 using ProjectTower.texturesheet;
 using ProjectTower.gamestate;
 using ProjectTower.hud;

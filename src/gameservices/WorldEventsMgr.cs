@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MapEdit;
 using ProjectTower.map;
 using ProjectTower.player;
-using MapEdit.input;
-using ProjectTower.map.changes;
 using ProjectTower.character;
 using ProjectTower.character.def;
 using MonsterEdit.monsters;

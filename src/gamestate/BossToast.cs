@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Input;
 using ProjectTower.director;
 using ProjectTower.game;
 using ProjectTower.hud;
-using ProjectTower.monsterinterfaces;
-using ProjectTower.tools;
 using MapEdit;
 
 namespace ProjectTower.gamestate {

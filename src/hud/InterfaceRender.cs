@@ -3,21 +3,15 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using ProjectTower.world;
 using ProjectTower.map;
 using ProjectTower.particles;
 using ProjectTower.texturesheet;
-using ProjectTower.MapEdit;
-using ProjectTower.LootEdit;
-using ProjectTower.LootEdit.loot;
 using ProjectTower.character;
 using ProjectTower.player;
-using ProjectTower.character.stat;
 
 namespace ProjectTower.hud
 {

@@ -1,36 +1,11 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using ProjectTower.Particles;
-using ProjectTower.mapContent;
 
-using ProjectTower.logic.bullets;
-using ProjectTower.logic.mobs;
-using ProjectTower.logic.vehicles;
-using ProjectTower.logic.loot;
-using ProjectTower.gui;
-using ProjectTower.weapons;
-using ProjectTower.creation;
-using ProjectTower.items.equipables;
-using ProjectTower.items.consumables;
 using ProjectTower.debug;
-using ProjectTower.helper;
 using ProjectTower.map;
 using ProjectTower;
 
-using ProjectTower.dialog;
-using ProjectTower.effects;
-using ProjectTower.contentManagers;
-using ProjectTower.sessionData;
-using ProjectTower.UserInput;
-using ProjectTower.logic;
-using ProjectTower.menus.MissionMenu;
-using ProjectTower.logic.itembox;
-using ProjectTower.menus.systems;
-using ProjectTower.calc.pathfinding;
-using ProjectTower.menus;
-using ProjectTower.connecting;
-using SteamWorksWrapper;
 using MapEdit;
 using MapEdit.map;
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using SpriteTools;
 using MapEdit;
 
 using ProjectTower.character;
@@ -19,15 +18,11 @@ using ProjectTower.storage;
 using ProjectTower.texturesheet;
 
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.GamerServices;
 
 using DialogEdit;
-using ProjectTower.world;
 using ProjectTower.particles;
 
 using Steamworks;
-using ProjectTower.others;
 using ProjectTower.debug;
 using ProjectTower.menu.levels.options;
 using ProjectTower.settings;

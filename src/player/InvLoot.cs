@@ -7,14 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using ProjectTower.tilemap.encounter;
-using ProjectTower.helper;
-using ProjectTower.drawing.shapes;
-using ProjectTower.tilemap;
 using ProjectTower.gamestate;
-using ProjectTower.entity;
-using ProjectTower.tilemap.couple;
-using ProjectTower.tilemap.fog;
 
 namespace ProjectTower.player
 {

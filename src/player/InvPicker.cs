@@ -11,8 +11,6 @@ using ProjectTower.hud;
 using ProjectTower.map;
 using ProjectTower.config;
 using ProjectTower.audio;
-using ProjectTower.effects;
-using ProjectTower.sprites;
 using ProjectTower.gamestate;
 
 using DialogEdit;
@@ -23,7 +21,6 @@ using LootEdit.loot;
 using MonsterEdit.monsters;
 
 using MapEdit;
-using MapAttrData;
 
 namespace ProjectTower.player
 {

@@ -19,7 +19,6 @@ namespace ProjectTower.player
 	using ProjectTower.particles;
 	using ProjectTower.player.challenges;
 	using ProjectTower.player.debug;
-	using ProjectTower.player.info;
 	using ProjectTower.player.randomizer;
 	using ProjectTower.sanctuary;
 	using ProjectTower.settings;

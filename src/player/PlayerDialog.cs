@@ -6,11 +6,9 @@ using MapEdit;
 using ProjectTower.hud;
 using ProjectTower.character;
 using ProjectTower.map;
-using ProjectTower.scene;
 using ProjectTower.particles;
 using ProjectTower.texturesheet;
 using ProjectTower.gamestate;
-using ProjectTower.scene.inventory;
 using DialogEdit.dialog;
 
 namespace ProjectTower.player

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using ProjectTower.config;
 using ProjectTower.map;
 using ProjectTower.character;
-using ProjectTower.buff;
 using ProjectTower.particles;
 using ProjectTower.texturesheet;
 using ProjectTower.debug;

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using ProjectTower.render;
 
 namespace ProjectTower.player {
     public class PlayerQuake {

@@ -5,7 +5,6 @@ using DialogEdit;
 using ProjectTower;
 using ProjectTower.gamestate;
 using ProjectTower.hud;
-using ProjectTower.item;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

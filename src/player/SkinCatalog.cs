@@ -2,7 +2,6 @@ using System.Text;
 
 using ProjectTower;
 using DialogEdit;
-using EntityEdit;
 using ProjectTower.texturesheet;
 
 using Microsoft.Xna.Framework;

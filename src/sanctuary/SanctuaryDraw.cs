@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectTower.character.draw;
 using ProjectTower.hud;
-using ProjectTower.input;
 using ProjectTower.map;
 using ProjectTower.particles;
 using ProjectTower.sanctuary;

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using ProjectTower.scene;
 using ProjectTower.character;
 using ProjectTower.gamestate;
 using ProjectTower.player;

@@ -1,13 +1,8 @@
 using LootEdit;
 using ProjectTower;
 using ProjectTower.config;
-using ProjectTower.effects;
-using ProjectTower.gameobj;
-using ProjectTower.gameobj.mob;
 using ProjectTower.gamestate;
-using ProjectTower.getter;
 using ProjectTower.player;
-using ProjectTower.shop;
 
 using System.IO;
 

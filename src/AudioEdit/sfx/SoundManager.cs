@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using System.IO;
 using ProjectTower.config;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework.Input;
 using ProjectTower.gamestate;
 using Microsoft.Xna.Framework.Audio;

@@ -1,4 +1,3 @@
-using ProjectTower.io;
 
 namespace SmashEdit.smashables
 {

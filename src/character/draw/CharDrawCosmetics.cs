@@ -9,7 +9,6 @@ using ProjectTower.map;
 using ProjectTower.particles;
 using ProjectTower.player;
 using ProjectTower.texturesheet;
-using ProjectTower.weapon;
 using SheetEdit.TextureSheet;
 using System;
 using static ProjectTower.player.SkinCatalog;

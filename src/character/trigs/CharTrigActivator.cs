@@ -1,5 +1,4 @@
 using MonsterEdit.monsters;
-using ProjectTower.outlands;
 using Microsoft.Xna.Framework;
 using xCharEdit.Character;
 

@@ -1,11 +1,7 @@
 using System;
 using MonsterEdit.monsters;
 using Microsoft.Xna.Framework;
-using ProjectTower.HUD.Dialogue;
 using ProjectTower.gamestate;
-using ProjectTower.HUD.KeyDisplay;
-using ProjectTower.core;
-using ProjectTower.tools;
 using ProjectTower.audio;
 using ProjectTower.character.trigs.activators;
 using xCharEdit.Character;

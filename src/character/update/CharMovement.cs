@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using ProjectTower.map;
 using ProjectTower.gamestate;
 using ProjectTower.audio;
-using ProjectTower.map.trigger;
 using ProjectTower.particles;
 using ProjectTower.player;
 using ProjectTower.player.dialog;

@@ -18,10 +18,6 @@ using ProjectTower.config;
 using ProjectTower.gameservices.charSequence;
 using ProjectTower.sanctuary;
 
-using Common.content;
-using Common.misc;
-using Common.script;
-using Common.system.service;
 using Common.gamestate;
 
 namespace ProjectTower.character.update

@@ -10,11 +10,7 @@ using ProjectTower.character;
 using ProjectTower.sanctuary;
 using ProjectTower.map;
 using ProjectTower.gamestate;
-using ProjectTower.sfe;
-using ProjectTower.player.npc;
 using ProjectTower.particles;
-using ProjectTower.input;
-using ProjectTower.characterstats;
 #endregion
 
 namespace ProjectTower.character.update

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using ProjectTower.map;
 using ProjectTower.map.entities;
 using MonsterEdit.monsters;
-using ProjectTower.tools;
 
 namespace ProjectTower.character.update
 {

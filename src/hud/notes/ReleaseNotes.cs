@@ -2,7 +2,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Text;
 
-using ProjectTower.graphics;
 
 namespace ProjectTower.hud.notes
 {

@@ -6,7 +6,6 @@ namespace ProjectTower.map.entities
     using Microsoft.Xna.Framework.Graphics;
     using ProjectTower.character;
     using ProjectTower.texturesheet;
-    using ProjectTower.iface;
     using MapEdit.map;
 
     public class MapEntityMgr

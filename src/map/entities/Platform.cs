@@ -1,7 +1,5 @@
 namespace ProjectTower.map.entities
 {
-    using character;
-    using map;
     using Microsoft.Xna.Framework;
     using ProjectTower.texturesheet;
     using SheetEdit;

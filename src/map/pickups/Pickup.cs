@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common.input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -8,15 +7,9 @@ using Microsoft.Xna.Framework.Input;
 using ProjectTower.character;
 using ProjectTower.gamestate;
 using ProjectTower.settings;
-using ProjectTower.scenemap;
-using ProjectTower.gamestate.events;
-using ProjectTower.input;
 using ProjectTower.player;
 using ProjectTower.particles;
 using ProjectTower.gameservices;
-using ProjectTower.save;
-using ProjectTower.xmlscene;
-using SaveEdit.savegame;
 using LootEdit;
 using LootEdit.loot;
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 
 using ProjectTower.character;
 using ProjectTower.gamestate;
-using ProjectTower.loading;
 using ProjectTower.particles;
 using ProjectTower.player;
 

@@ -2,7 +2,6 @@ using System;
 
 using Microsoft.Xna.Framework;
 
-using ProjectTower.loading;
 using ProjectTower.player;
 
 namespace ProjectTower.map.triggers

@@ -4,25 +4,15 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using ProjectTower.hud;
-using ProjectTower.hud.creditscreen;
-using ProjectTower.hud.cutscenes;
-using ProjectTower.hud.dialog;
 using ProjectTower.player;
 using ProjectTower.menu.levels;
-using ProjectTower.gameobject;
 using ProjectTower.gamestate;
-using ProjectTower.hud.dialog.choices;
-using ProjectTower.hud.journal;
 using ProjectTower.hud.notes;
-using ProjectTower.logic;
 using ProjectTower.map;
-using ProjectTower.mapblock;
 using ProjectTower.config;
 using ProjectTower.audio;
 using ProjectTower.storage;
-using ProjectTower.background;
 
 namespace ProjectTower.menu.levels
 {

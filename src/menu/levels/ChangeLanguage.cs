@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using ProjectTower.config;
-using ProjectTower.dialog;
 using ProjectTower.hud;
 using ProjectTower.map;
 using ProjectTower.player;

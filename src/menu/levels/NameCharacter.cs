@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using ProjectTower.hud;
 using ProjectTower.gamestate;
 using ProjectTower.audio;
-using ProjectTower.scrollmanager;
-using ProjectTower.spritetools;
 namespace ProjectTower.menu.levels
 {
 	public class NameCharacter : MenuLevel

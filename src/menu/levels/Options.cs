@@ -3,8 +3,6 @@ using ProjectTower.hud;
 using ProjectTower.config;
 using ProjectTower.gamestate;
 using ProjectTower.audio;
-using ProjectTower.scrollmanager;
-using ProjectTower.spritetools;
 
 namespace ProjectTower.menu.levels
 {

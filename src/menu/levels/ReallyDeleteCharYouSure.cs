@@ -1,19 +1,11 @@
 using ProjectTower.hud;
 using ProjectTower.map;
-using ProjectTower.mapblock;
 using ProjectTower.player;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ProjectTower.gameobject;
 using ProjectTower.gamestate;
-using ProjectTower.logic;
-using ProjectTower.hud.dialog;
-using ProjectTower.hud.dialog.choices;
-using ProjectTower.hud.cutscenes;
-using ProjectTower.hud.journal;
 using ProjectTower.hud.notes;
-using ProjectTower.hud.creditscreen;
 using ProjectTower.storage;
 using System.Threading;
 

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using ProjectTower.hud;
 using ProjectTower.gamestate;
-using ProjectTower.spritetools;
-using ProjectTower.scrollmanager;
 using ProjectTower.texturesheet;
 
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ProjectTower.audio;
-using ProjectTower.dialog;
 using ProjectTower.hud;
 using ProjectTower.map;
 using ProjectTower.player;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using ProjectTower.audio;
 using ProjectTower.hud;
 using ProjectTower.player;
-using SpriteTools;
 
 namespace ProjectTower.menu.levels
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpriteTools;
 using ProjectTower.character;
 using ProjectTower.config;
 using ProjectTower.hud;

@@ -1,6 +1,5 @@
 using System.Text;
 using ProjectTower.character;
-using ProjectTower.effects;
 namespace ProjectTower.player.debug {
     /// <summary>
     /// Debug page that spawns the selected monster type next to the player. Each label is passed as

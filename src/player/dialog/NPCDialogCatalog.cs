@@ -10,7 +10,6 @@ using ProjectTower.map;
 using ProjectTower.player;
 using ProjectTower.player.dialog.levels;
 using ProjectTower.sanctuary;
-using ProjectTower.sound;
 using DialogEdit.dialog;
 
 namespace ProjectTower.player.dialog

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common.gamestate;
-using Dunkelheit.Common;
 using LootEdit;
 using LootEdit.loot;
 using Microsoft.Xna.Framework;

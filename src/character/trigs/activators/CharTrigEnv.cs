@@ -2,7 +2,6 @@ using MonsterEdit.monsters;
 using Microsoft.Xna.Framework;
 using xCharEdit.Character;
 using ProjectTower.particles;
-using ProjectTower.tools;
 using ProjectTower.audio;
 using ProjectTower.gamestate;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MonsterEdit.monsters;
 using ProjectTower.audio;
-using ProjectTower.map.zones;
 using ProjectTower.particles;
 using ProjectTower.player;
 using ProjectTower.player.dialog.levels;

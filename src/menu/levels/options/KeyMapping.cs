@@ -1,12 +1,10 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using ProjectTower.Content;
 using ProjectTower.audio;
 using ProjectTower.config;
 using ProjectTower.gamestate;
 using ProjectTower.hud;
 using ProjectTower.player;
-using ProjectTower.dialog;
 using DialogEdit;
 
 namespace ProjectTower.menu.levels.options {

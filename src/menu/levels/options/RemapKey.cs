@@ -2,13 +2,11 @@ using System;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using ProjectTower.Content;
 using ProjectTower.audio;
 using ProjectTower.config;
 using ProjectTower.gamestate;
 using ProjectTower.hud;
 using ProjectTower.player;
-using ProjectTower.dialog;
 using DialogEdit;
 
 namespace ProjectTower.menu.levels.options {

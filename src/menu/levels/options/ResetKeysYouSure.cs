@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -7,15 +6,10 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 
 using MapEdit;
-using ProjectTower.logic;
 using ProjectTower.hud;
-using ProjectTower.hud.blank;
 using ProjectTower.config;
 using ProjectTower.player;
 using ProjectTower.gamestate;
-using ProjectTower.tiles;
-using ProjectTower.particle;
-using ProjectTower.particle.swirls;
 
 namespace ProjectTower.menu.levels.options
 {

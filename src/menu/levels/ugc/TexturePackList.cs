@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Windows.Forms;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -10,14 +9,10 @@ using Microsoft.Xna.Framework.Audio;
 using Steamworks;
 
 using MapEdit;
-using ProjectTower.logic;
 using ProjectTower.hud;
-using ProjectTower.hud.blank;
 using ProjectTower.config;
 using ProjectTower.player;
 using ProjectTower.gamestate;
-using ProjectTower.tiles;
-using ProjectTower.particle;
 using ProjectTower.steam;
 using ProjectTower.steam.ugc;
 

@@ -1,7 +1,3 @@
-using ProjectTower.particles.particles.misc;
-using ProjectTower.particles.particles.standard;
-using ProjectTower.tools.Rendering;
-using ProjectTower.tools.Math;
 using Microsoft.Xna.Framework;
 
 namespace ProjectTower.particles.particles.debris

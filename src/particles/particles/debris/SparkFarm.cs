@@ -1,8 +1,4 @@
-using ProjectTower.particles.particles.misc;
-using ProjectTower.particles.particles.standard;
 using Microsoft.Xna.Framework;
-using ProjectTower.tools.Rendering;
-using ProjectTower.tools.Math;
 
 namespace ProjectTower.particles.particles.debris
 {

@@ -1,6 +1,3 @@
-using ProjectTower.particles.particles.misc;
-using ProjectTower.particles.particles.standard;
-using ProjectTower.tools.Rendering;
 
 namespace ProjectTower.particles.particles.debris
 {

@@ -1,13 +1,11 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using MonsterEdit.monsters;
 using ProjectTower.character;
-using ProjectTower.particles.particles.blood;
 using ProjectTower.debug;
 using ProjectTower.gamestate;
 using ProjectTower.hud;

@@ -1,15 +1,7 @@
 namespace ProjectTower.particles.particles.magic
 {
-    using audio;
-    using character;
-    using gamestate;
-    using map;
     using MapEdit;
     using Microsoft.Xna.Framework;
-    using player;
-    using texturesheet;
-    using config;
-    using util;
     internal class HealAura : BaseParticle
     {
         public const int AUX_NORMAL = 0;

@@ -1,13 +1,8 @@
 using Microsoft.Xna.Framework;
 using ProjectTower.character;
 using ProjectTower.config;
-using ProjectTower.engine;
 using ProjectTower.gamestate;
-using ProjectTower.mapedit;
-using ProjectTower.particles.particles.projectile;
 using ProjectTower.player;
-using ProjectTower.rect;
-using ProjectTower.textures;
 
 namespace ProjectTower.particles.particles.magic
 {

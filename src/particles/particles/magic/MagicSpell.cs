@@ -1,5 +1,3 @@
-using MonsterEdit.particles.particles.blood;
-using MonsterEdit.particles.particles.steam;
 using Microsoft.Xna.Framework;
 using System;
 using ProjectTower.particles;

@@ -1,16 +1,11 @@
 using System;
 using Microsoft.Xna.Framework;
 using MapEdit;
-using Lidgren.Network;
 using ProjectTower.map;
-using ProjectTower.Players;
 using ProjectTower.character;
 using ProjectTower.config;
 using ProjectTower.audio;
 using ProjectTower.hit;
-using ProjectTower.character.hero;
-using ProjectTower.map.graphics;
-using ProjectTower.leveleditor;
 using ProjectTower.texturesheet;
 
 namespace ProjectTower.particles.particles.magic

@@ -5,7 +5,6 @@ using MapEdit;
 using ProjectTower.hit;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MELTEDOR;
 
 namespace ProjectTower.particles.particles.magic
 {

@@ -4,8 +4,6 @@ using ProjectTower.character;
 using ProjectTower.hit;
 using ProjectTower.texturesheet;
 using MapEdit;
-using MELTEDOR;
-using MonsterEdit.attacks;
 using MonsterEdit.monsters;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

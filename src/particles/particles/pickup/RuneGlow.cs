@@ -6,7 +6,6 @@ using MapEdit;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectTower.character;
 
-using ProjectTower.particles.particles.thewall;
 
 using ProjectTower.gamestate;
 #endregion

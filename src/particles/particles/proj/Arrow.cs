@@ -3,13 +3,11 @@
 using ProjectTower.character;
 using ProjectTower.hit;
 using ProjectTower.audio;
-using MapEditing.map.tiles;
 
 using Microsoft.Xna.Framework;
 using MapEdit;
 using Microsoft.Xna.Framework.Graphics;
 
-using ProjectTower.items;
 #endregion
 
 namespace ProjectTower.particles.particles.proj

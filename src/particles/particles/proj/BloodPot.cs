@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using ProjectTower.audio;
 using ProjectTower.character;
 using ProjectTower.hit;
-using ProjectTower.qdscmanager;
 namespace ProjectTower.particles.particles.proj
 {
     /// <summary>

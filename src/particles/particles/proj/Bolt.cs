@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using ProjectTower.character;
 using ProjectTower.hit;
-using ProjectTower.qdscmanager;
 namespace ProjectTower.particles.particles.proj
 {
     /// <summary>

@@ -4,7 +4,6 @@ using System;
 using Microsoft.Xna.Framework;
 using ProjectTower.character;
 using ProjectTower.hit;
-using MapEditing.map.tiles;
 #endregion
 
 namespace ProjectTower.particles.particles.proj

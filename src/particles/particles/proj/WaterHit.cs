@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectTower.audio;
-using ProjectTower.generic;
 using ProjectTower.texturesheet;
 using MapEdit;
 using ProjectTower.character;

@@ -1,7 +1,6 @@
 using System;
 using ProjectTower.character;
 using Microsoft.Xna.Framework;
-using ProjectTower.character.monster;
 using ProjectTower.hit;
 using MapEdit;
 using ProjectTower.audio;

@@ -1,6 +1,5 @@
 using ProjectTower.player.dialog.menus;
 using ProjectTower.hud;
-using ProjectTower.dialog;
 using ProjectTower.gamestate;
 using Microsoft.Xna.Framework;
 using System.Text;

@@ -1,16 +1,8 @@
-using Extensions;
 using System.Linq;
 using System.Text;
 using ProjectTower.character;
-using ProjectTower.player.mgr;
-using ProjectTower.SkillTreeEdit.skilltree;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using ProjectTower.MapEdit;
-using ProjectTower.LootEdit.loot;
-using ProjectTower.DialogEdit;
-using ProjectTower.SkillTreeEdit;
-using ProjectTower.hud.mouse;
 
 namespace ProjectTower.player.dialog.levels
 {

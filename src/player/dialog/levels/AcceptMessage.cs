@@ -1,10 +1,7 @@
-using Extensions;
 using System.Linq;
-using ProjectTower.player.mgr;
 using ProjectTower.character;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectTower.DialogEdit;
 
 namespace ProjectTower.player.dialog.levels
 {

@@ -1,9 +1,6 @@
-using Extensions;
 using System.Linq;
-using ProjectTower.player.mgr;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectTower.DialogEdit;
 
 namespace ProjectTower.player.dialog.levels
 {

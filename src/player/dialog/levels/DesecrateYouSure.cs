@@ -1,11 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Text;
-using SpriteTools;
 using ProjectTower.character;
 using ProjectTower.sanctuary;
-using ProjectTower.tool;
-using ProjectTower.visualfx;
 using ProjectTower.map;
 using DialogEdit;
 using ProjectTower.hud;

@@ -1,5 +1,4 @@
 using ProjectTower.player.dialog.menus;
-using ProjectTower.dialog;
 using ProjectTower.character;
 using ProjectTower.hud;
 using Microsoft.Xna.Framework;

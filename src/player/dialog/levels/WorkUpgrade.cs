@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using SpriteTools;
 using ProjectTower.audio;
 using ProjectTower.character;
 using ProjectTower.sanctuary;

@@ -8,10 +8,8 @@ using ProjectTower.hud;
 using ProjectTower.gameservices.messages;
 using Microsoft.Xna.Framework.Input;
 using ProjectTower.config;
-using ProjectTower.scripting;
 using ProjectTower.audio;
 using ProjectTower.gameservices;
-using SteamLib;
 namespace ProjectTower.player.dialog.levels
 {
     /// <summary>
