@@ -190,7 +190,7 @@ namespace ProjectTower.character {
                 DrawBits(c, xTex, bit1Idx, bit2Idx, bit3Idx, gore, tint);
             }
 
-            MonsterDef cDef = Game1.monsterCatalog.catalog[c.monsterIdx];
+            MonsterDef cDef = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
             // A gore value of -1 or lower means no gore effect. Otherwise gore takes precedence
             // over the hit tint.
             if (gore > -1) {

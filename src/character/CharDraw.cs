@@ -102,7 +102,7 @@ namespace ProjectTower.character
         /// </summary>
         public void DrawSaltTint(Vector2 loc, float scale) {
                 CharEffects.StartSaltTint(1, 1, 1, 1, 0.01f);
-                CharDef cDef = CharDefMgr.charDefList[Game1.monsterCatalog.catalog[c.monsterIdx].defIdx];
+                CharDef cDef = CharDefMgr.charDefList[MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].defIdx];
                 int frameIdx = 0;
                 Animation animation = cDef.animation[c.anim.anim];
                 if(animation == null) { return; }
@@ -133,7 +133,7 @@ namespace ProjectTower.character
                 SpriteTools.BeginAlpha();
         }
         public void Draw(Vector2 loc, float scale, float gore, bool dyingBossMode) {
-            MonsterDef m = Game1.monsterCatalog.catalog[c.monsterIdx];
+            MonsterDef m = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
             // With ai 32 the dying boss effect is turned off and the character draws normally.
             if(dyingBossMode) {
@@ -158,7 +158,7 @@ namespace ProjectTower.character
                     && c.loc.Y > ScrollManager.tL.Y + mid
                     && c.loc.Y < ScrollManager.bR.Y - mid
                     && c.team == 1) {
-                    int type = Game1.monsterCatalog.catalog[c.monsterIdx].type;
+                    int type = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].type;
                     if(type == 1 || type == 8) {
                         CharMgr.areEnemies = true;
                     }
@@ -208,7 +208,7 @@ namespace ProjectTower.character
             // Only a boss in dying mode passes its dyingFrame to the effect. Every other character
             // passes -1.
             charDraweffects.RestartEffectNoEnd((c.boss && dyingBossMode) ? c.dyingFrame : -1, gore, m);
-            CharDef cDef = CharDefMgr.charDefList[Game1.monsterCatalog.catalog[c.monsterIdx].defIdx];
+            CharDef cDef = CharDefMgr.charDefList[MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].defIdx];
             int frameIdx = 0;
             Animation animation = cDef.animation[c.anim.anim];
             if(animation == null) { return; }
@@ -255,7 +255,7 @@ namespace ProjectTower.character
             float percent = cFrame / delta;
             if(percent > 1) { percent = 1; }
 
-            MonsterDef m = Game1.monsterCatalog.catalog[c.monsterIdx];
+            MonsterDef m = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
             if(m.type != 5 && c.anim.animName != "slided" && c.anim.animName != "slidedstart") {
                 // Snaps the blend to whole frames, giving a stepped look. With duration 6 and
                 // cFrame 2.5, percent becomes 2/6. Keys longer than 8 snap again to half as many
@@ -404,8 +404,8 @@ namespace ProjectTower.character
                     bodyAngleVal = -c.trigs.torsoAngle;
                 }
                 else if(c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx >= 128
-                         && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length
-                         && Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == HEAD_IDX
+                         && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length
+                         && LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == HEAD_IDX
                          && !c.anim.GetAttackingAnim()
                          ) {
                     switch(c.anim.animName) {
@@ -534,10 +534,10 @@ namespace ProjectTower.character
                 c.equipment.beardColor = (int)Rand.GetRandomInt(-100, 1000);
             }
 
-            if(DebugMgr.showCol && Game1.monsterCatalog.catalog[c.monsterIdx].giant) { c.rects.Draw(); }
+            if(DebugMgr.showCol && MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].giant) { c.rects.Draw(); }
 
         //function vars
-            MonsterDef m = Game1.monsterCatalog.catalog[c.monsterIdx];
+            MonsterDef m = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
             Vector2 bossGlowLocMins = loc;
             Vector2 bossGlowLocMaxs = loc;
@@ -639,8 +639,8 @@ namespace ProjectTower.character
                     treatHelmAsChild = true;
                 }
                 else if(c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx >= 128
-                         && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length
-                         && Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == HEAD_IDX
+                         && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length
+                         && LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == HEAD_IDX
                          ) {
                     for(int i = 0; i < frame.GetPartArray().Length; i++) {
                         if(frame.part[i].idx >= 384 && frame.part[i].idx < 512) {
@@ -715,11 +715,11 @@ namespace ProjectTower.character
                 texId = SkinCatalog.skin[c.equipment.skinIdx].skinTextureIdx[c.equipment.skinClass];
 
                 if(c.equipment.armor.catalogIdx > -1
-                    && c.equipment.armor.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                    && c.equipment.armor.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                     ) {
                     // Armour flags choose cloth modes. Flags 1 and 16 are robes. Flags 5 to 15 add
                     // a cape hung from a head part, with upper and/or full variants.
-                    switch(Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags) {
+                    switch(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags) {
                         case 01: case 16:
                             hasRobe = true;
                             break;
@@ -742,9 +742,9 @@ namespace ProjectTower.character
                     }
                 }
                 if(c.equipment.boots.catalogIdx > -1
-                    && c.equipment.boots.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                    && c.equipment.boots.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                     ) {
-                    switch(Game1.lootCatalog.category[2].loot[c.equipment.boots.catalogIdx].flags) {
+                    switch(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.boots.catalogIdx].flags) {
                         case 01: case 16: hasRobe = true; break;
                     }
                 }
@@ -774,8 +774,8 @@ namespace ProjectTower.character
                 if(c.equipment.active) {
                     if(c.equipment.twoHanded[c.equipment.loadoutIdx]) { dirtyDraw = true; }
                     if(c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1
-                        && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < Game1.lootCatalog.category[0].loot.Length) {
-                        if(Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].type == 10) { dirtyDraw = true; }
+                        && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[0].loot.Length) {
+                        if(LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].type == 10) { dirtyDraw = true; }
                     }
                     // Loadout slot 1 values of 128 and up refer to category 0 items at index minus
                     // 128. Values below 128 refer to category 1.
@@ -783,9 +783,9 @@ namespace ProjectTower.character
                     if(c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128
                         && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > -1
                         && c.equipment.loadout[c.equipment.loadoutIdx, 1].category == 1
-                        && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < Game1.lootCatalog.category[1].loot.Length
+                        && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < LootEdit.loot.LootCatalog.category[1].loot.Length
                         ) {
-                        if(Game1.lootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4) { dirtyDraw = true; }
+                        if(LootEdit.loot.LootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4) { dirtyDraw = true; }
                     }
                     if(c.update.offhandTorchCatalogIdx > -1) { dirtyDraw = true; }
 
@@ -829,8 +829,8 @@ namespace ProjectTower.character
                 }
                 if(oneHandedWeaponDrawn == true && lastForeArm == -1
                     && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx >= 128
-                    && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length
-                    && Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == HEAD_IDX
+                    && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length
+                    && LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == HEAD_IDX
                     ) {
                     for(int i = 0; i < frame.GetPartArray().Length; i++) {
                         Part p = frame.GetPart(i);
@@ -1216,7 +1216,7 @@ namespace ProjectTower.character
                             // The grab is honoured only if the grabber still points back at this
                             // character. Otherwise the link is dropped.
                             if(c2.grabbing == c.ID) {
-                                MonsterDef m2 = Game1.monsterCatalog.catalog[c2.monsterIdx];
+                                MonsterDef m2 = MonsterEdit.monsters.MonsterCatalog.catalog[c2.monsterIdx];
                                 CharDef cDef2 = CharDefMgr.charDefList[m2.defIdx];
 
                                 // The grabbed character's world position and last grounded spot
@@ -1254,16 +1254,16 @@ namespace ProjectTower.character
                         // (15) and type 16 items get their own angle and origin offsets for each
                         // hand part.
                         if(f == lastForeArm && !lastTorso && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx >= 128
-                            && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length) {
+                            && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length) {
 
-                            TextureSheet.XTexture tex = Textures.tex[Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].texIdx];
+                            TextureSheet.XTexture tex = Textures.tex[LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].texIdx];
                             if(tex.IsLoaded() == true) {
                                 Texture2D texture = tex.texture;
                                 int spriteIdx = 0;
                                 float rotation0 = rotation;
 
                                 float flipM = (face == 1) ? 1.0f : -1.0f;
-                                switch(Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type) {
+                                switch(LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type) {
                                     case 15: break;
                                     case 16: break;
                                     default: if(p.idx == 25) { spriteIdx = 3; }
@@ -1276,7 +1276,7 @@ namespace ProjectTower.character
                                 o.Y -= r.Y;
 
                                 bool staff = false;
-                                switch(Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type) {
+                                switch(LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type) {
                                     case 15:
                                         staff = true;
                                         switch(p.idx) {
@@ -1556,53 +1556,53 @@ namespace ProjectTower.character
                                     int j = i;
                                     if(j == 3 || j == 4) {
                                         if(c.equipment.helm.catalogIdx > -1
-                                            && c.equipment.helm.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                                            && c.equipment.helm.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                                             ) {
-                                            if(Game1.lootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags == 2) { j = 7 - j; }
+                                            if(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags == 2) { j = 7 - j; }
                                         }
                                     }
                                     TextureSheet.XTexture texture = null;
                                     switch(j) {
                                         case 0:
                                             if(c.equipment.boots.catalogIdx > -1
-                                                && c.equipment.boots.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                                                && c.equipment.boots.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                                                 ) {
-                                                texture = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.boots.catalogIdx].texIdx];
-                                                if(Game1.lootCatalog.category[2].loot[c.equipment.boots.catalogIdx].flags == 3
+                                                texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.boots.catalogIdx].texIdx];
+                                                if(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.boots.catalogIdx].flags == 3
                                                     && c.equipment.skinClass == 1
-                                                    ) { texture = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.boots.catalogIdx].texIdx2]; }
+                                                    ) { texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.boots.catalogIdx].texIdx2]; }
                                             }
                                             else {
-                                                texture = Textures.tex[Game1.lootCatalog.category[2].loot[Game1.lootCatalog.smallclothesBootsIdx].texIdx];
+                                                texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[LootEdit.loot.LootCatalog.smallclothesBootsIdx].texIdx];
                                             }
                                             break;
                                         case 1:
                                             if(c.equipment.armor.catalogIdx > -1
-                                                && c.equipment.armor.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                                                && c.equipment.armor.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                                                 ) {
-                                                texture = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].texIdx];
+                                                texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].texIdx];
                                                 if(
-                                                        ((Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 3)
-                                                        || (Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 6)
-                                                        || (Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 8)
-                                                        || (Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 10)
-                                                        || (Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 16)
-                                                        || (Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 13)
-                                                        || (Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 15)
-                                                        ) && c.equipment.skinClass == 1) { texture = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].texIdx2]; }
+                                                        ((LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 3)
+                                                        || (LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 6)
+                                                        || (LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 8)
+                                                        || (LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 10)
+                                                        || (LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 16)
+                                                        || (LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 13)
+                                                        || (LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].flags == 15)
+                                                        ) && c.equipment.skinClass == 1) { texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].texIdx2]; }
                                             }
                                             else if(c.equipment.skinClass == 1) {
-                                                texture = Textures.tex[Game1.lootCatalog.category[2].loot[Game1.lootCatalog.smallclothesArmorIdx].texIdx];
+                                                texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[LootEdit.loot.LootCatalog.smallclothesArmorIdx].texIdx];
                                             }
                                             break;
                                         case 2:
                                             if(c.equipment.gloves.catalogIdx > -1
-                                                && c.equipment.gloves.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                                                && c.equipment.gloves.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                                                 ) {
-                                                texture = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.gloves.catalogIdx].texIdx];
-                                                if(Game1.lootCatalog.category[2].loot[c.equipment.gloves.catalogIdx].flags == 3
+                                                texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.gloves.catalogIdx].texIdx];
+                                                if(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.gloves.catalogIdx].flags == 3
                                                     && c.equipment.skinClass == 1
-                                                    ) { texture = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.gloves.catalogIdx].texIdx2]; }
+                                                    ) { texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.gloves.catalogIdx].texIdx2]; }
                                             }
                                             break;
                                         case 3:
@@ -1614,11 +1614,11 @@ namespace ProjectTower.character
                                                 texture = Textures.tex[BeardCatalog.beardType[c.equipment.beard].textureIdx];
                                                 if(specialCosmeticMode >= SPECIAL_COSMETIC_MODE_HELM_BEARD) { texture = Textures.tex[BeardCatalog.beardType[c.equipment.beard].baseTextureIdx]; }
                                                 else if(c.equipment.helm.catalogIdx > -1
-                                                       && c.equipment.helm.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                                                       && c.equipment.helm.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                                                        && specialCosmeticMode == SPECIAL_COSMETIC_MODE_NONE
                                                        ) {
-                                                    if(Game1.lootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags == 2) { texture = null; }
-                                                    if(Game1.lootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags == 4) { texture = Textures.tex[BeardCatalog.beardType[c.equipment.beard].baseTextureIdx]; }
+                                                    if(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags == 2) { texture = null; }
+                                                    if(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags == 4) { texture = Textures.tex[BeardCatalog.beardType[c.equipment.beard].baseTextureIdx]; }
                                                 }
 
                                                 if(texture != null && texture.IsLoaded()) {
@@ -1685,10 +1685,10 @@ namespace ProjectTower.character
                                                     }
                                                 }
                                                 else if(c.equipment.helm.catalogIdx > -1
-                                                    && c.equipment.helm.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                                                    && c.equipment.helm.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                                                     && specialCosmeticMode == SPECIAL_COSMETIC_MODE_NONE
                                                         ) {
-                                                    switch(Game1.lootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags) {
+                                                    switch(LootEdit.loot.LootCatalog.category[2].loot[c.equipment.helm.catalogIdx].flags) {
                                                         case 2:
                                                             break;
                                                         case 11:
@@ -1713,10 +1713,10 @@ namespace ProjectTower.character
                                             //helm
                                             if(specialCosmeticMode < SPECIAL_COSMETIC_MODE_HIDE_HELM) {
                                                 if(c.equipment.helm.catalogIdx > -1
-                                                    && c.equipment.helm.catalogIdx < Game1.lootCatalog.category[2].loot.Length
+                                                    && c.equipment.helm.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
                                                     ) {
 
-                                                    texture = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.helm.catalogIdx].texIdx];
+                                                    texture = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.helm.catalogIdx].texIdx];
                                                 }
                                             }
                                             break;
@@ -1839,10 +1839,10 @@ namespace ProjectTower.character
                                 switch(p.idx - 256) {
                                     case 32: case 33: case 34: case 35:
                                         if(c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1 
-                                            && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < Game1.lootCatalog.category[0].loot.Length
+                                            && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[0].loot.Length
                                             ) {
 
-                                            LootDef l = Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
+                                            LootDef l = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
                                             float spread = -1;
                                             for(int j = 0; j < 3; j++) {
                                                 // Each of three swoosh layers uses five values
@@ -1879,9 +1879,9 @@ namespace ProjectTower.character
                                         TextureSheet.XTexture extHandR = null;
                                         //normal hand
                                         if(c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1
-                                            && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < Game1.lootCatalog.category[0].loot.Length
+                                            && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[0].loot.Length
                                             ) {
-                                            extHandR = Textures.tex[Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].texIdx];
+                                            extHandR = Textures.tex[LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].texIdx];
                                         }
                                         int idxHandR = (p.idx - 256);
 
@@ -1909,7 +1909,7 @@ namespace ProjectTower.character
 
                                         if(!partFlip) { o.X = r.Width - o.X; }
 
-                                        int weaponType = (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < Game1.lootCatalog.category[0].loot.Length) ? Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].type : -1;
+                                        int weaponType = (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[0].loot.Length) ? LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].type : -1;
 
 
                                     //draw gore
@@ -1938,8 +1938,8 @@ namespace ProjectTower.character
                                         }
                                     //draw charm
                                         if(consumableIdx <= -1 && c.playerIdx > -1) {
-                                            int special = (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1) ? Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].special : 0;
-                                            int flags = (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1) ? Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].flags : 0;
+                                            int special = (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1) ? LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].special : 0;
+                                            int flags = (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1) ? LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].flags : 0;
                                             charDrawCosmetics.CheckWeaponCharm(weaponType, idxHandR, special, flags, scale, rotation, pos, partFlip, alpha, p.scaling, false);
                                          }
                                         break;
@@ -1953,9 +1953,9 @@ namespace ProjectTower.character
                             && c.equipment.HasSwordShieldLoadout()
                             && ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > -1
                                 && ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128
-                                    && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < Game1.lootCatalog.category[1].loot.Length
+                                    && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < LootEdit.loot.LootCatalog.category[1].loot.Length
                                     ) || (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx >= 128
-                                    && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length
+                                    && (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length
                                     ))
                                 && lastForeArm == -1
                                 && !c.equipment.twoHanded[c.equipment.loadoutIdx])
@@ -1968,18 +1968,18 @@ namespace ProjectTower.character
                                                  : (c.equipment.loadout[c.equipment.loadoutIdx, 1].category == 4)
                                                     ? null
                                                     : (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128)
-                                                        ? (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < Game1.lootCatalog.category[1].loot.Length)
-                                                            ? Textures.tex[Game1.lootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].texIdx]
+                                                        ? (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < LootEdit.loot.LootCatalog.category[1].loot.Length)
+                                                            ? Textures.tex[LootEdit.loot.LootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].texIdx]
                                                             : null
-                                                        :  (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length
-                                                            ? Textures.tex[Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].texIdx]
+                                                        :  (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length
+                                                            ? Textures.tex[LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].texIdx]
                                                             : null
                                                          ;
                             // Category 1 items of type 4 are not drawn in the second hand.
                             if(c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128
-                                && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < Game1.lootCatalog.category[1].loot.Length
+                                && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < LootEdit.loot.LootCatalog.category[1].loot.Length
                                 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > -1
-                                && Game1.lootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4) { extHandL = null; }
+                                && LootEdit.loot.LootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4) { extHandL = null; }
 
                             int idxHandL = (p.idx - 384);
                             if(consumableIdx > -1) {

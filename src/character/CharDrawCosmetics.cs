@@ -195,7 +195,7 @@ namespace ProjectTower.character
         {
             int topPart = -1, botPart = -1, surcoatPart = -1;
             int foreTop = -1, foreMidTop = -1, foreMidBot = -1;
-            XTexture t = Textures.tex[Game1.lootCatalog.category[2].loot[c.equipment.armor.catalogIdx].texIdx];
+            XTexture t = Textures.tex[LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].texIdx];
             if (t.IsLoaded())
             {
                 for (int s = t.GetCellCount(), i = 0; i < s; i++)
@@ -254,7 +254,7 @@ namespace ProjectTower.character
                     weaponCatIdx = p.playerInv.inventory[c.update.offhandTorchCatalogIdx].catalogIdx;
             }
             // A bow in slot 1 of the current loadout cancels any shield found before it.
-            if (weaponCatIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < Game1.lootCatalog.category[1].loot.Length && Game1.lootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4)
+            if (weaponCatIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < LootEdit.loot.LootCatalog.category[1].loot.Length && LootEdit.loot.LootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4)
                 weaponCatIdx = -1;
             // 1 - loadoutIdx is the other of the two loadouts, so loadoutIdx must be 0 or 1.
             if(weaponCatIdx == -1 && c.equipment.HasSwordShieldLoadout((1-c.equipment.loadoutIdx))&& c.equipment.loadout[(1 - c.equipment.loadoutIdx), 1].catalogIdx > -1 && c.equipment.loadout[(1 - c.equipment.loadoutIdx), 1].catalogIdx < 128 && c.equipment.loadout[(1 - c.equipment.loadoutIdx), 1].category != 4)
@@ -263,11 +263,11 @@ namespace ProjectTower.character
             {
                 if (c.equipment.twoHanded[c.equipment.loadoutIdx] || needsFrontShield)
                 {
-                    if (weaponCatIdx < Game1.lootCatalog.category[1].loot.Length)
+                    if (weaponCatIdx < LootEdit.loot.LootCatalog.category[1].loot.Length)
                     {
-                        if (Game1.lootCatalog.category[1].loot[weaponCatIdx].type == 4) //bow
+                        if (LootEdit.loot.LootCatalog.category[1].loot[weaponCatIdx].type == 4) //bow
                             return;
-                        XTexture t = Textures.tex[Game1.lootCatalog.category[1].loot[weaponCatIdx].texIdx];
+                        XTexture t = Textures.tex[LootEdit.loot.LootCatalog.category[1].loot[weaponCatIdx].texIdx];
                         if (t.IsLoaded())
                         {
                             Rectangle r = t.GetSpriteRect(1);
@@ -302,7 +302,7 @@ namespace ProjectTower.character
         /// </summary>
         internal void DrawConsumable(int partIdx, int consumableIdx, bool flip, Vector2 location, Vector2 scaling, float rotation, float b, float alpha)
         {
-            if (partIdx >= 12 && partIdx < 18 && consumableIdx < 0 && c.equipment.selectedUseRow == 0 && c.equipment.consumable[c.equipment.selConsumable].catalogIdx > -1 && c.equipment.consumable[c.equipment.selConsumable].catalogIdx < Game1.lootCatalog.category[4].loot.Length)
+            if (partIdx >= 12 && partIdx < 18 && consumableIdx < 0 && c.equipment.selectedUseRow == 0 && c.equipment.consumable[c.equipment.selConsumable].catalogIdx > -1 && c.equipment.consumable[c.equipment.selConsumable].catalogIdx < LootEdit.loot.LootCatalog.category[4].loot.Length)
             {
                 float locadjust = 0;
                 switch (partIdx)
@@ -329,7 +329,7 @@ namespace ProjectTower.character
                 Vector2 drawLoc = location
                                 + new Vector2((float)Math.Cos(rotation), (float)Math.Sin(rotation)) * (locadjust) * scaling.X;
 
-                LootEdit.LootDef l = Game1.lootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx];
+                LootEdit.LootDef l = LootEdit.loot.LootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx];
                 int img = l.img;
                 // The item atlas packs 512 icons per 2048 px wide block, in a grid of 16 columns
                 // of 128 px cells. For example, img 530 lands at x 2 * 128 + 1 * 2048 = 2304 and y
@@ -341,9 +341,9 @@ namespace ProjectTower.character
         internal void DrawBackWeap(float rotation, bool flip, int partIdx, Vector2 location, Vector2 scaling, float weaponGore, float weaponElem, 
                         bool dyingBossMode, float gore, MonsterDef mDef, Vector2 loc, Color color, int weaponElemType, float scale)
         {
-            if (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < Game1.lootCatalog.category[0].loot.Length)
+            if (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[0].loot.Length)
             {
-                int type = Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].type;
+                int type = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].type;
                 switch (type)
                 {
                     case 4://spear
@@ -354,7 +354,7 @@ namespace ProjectTower.character
                     case 12://bows
                     case 13://crossbow
                     case 17://warscythe
-                        XTexture t = Textures.tex[Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].texIdx];
+                        XTexture t = Textures.tex[LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].texIdx];
                         if (t.IsLoaded())
                         {
                             Rectangle r = t.GetSpriteRect(1);
@@ -486,8 +486,8 @@ namespace ProjectTower.character
                                 wCenter += new Vector2((float)Math.Cos(wRotation), (float)Math.Sin(wRotation)) * diffCenter.X * ((!flip) ? -1 : 1)
                                            + new Vector2((float)Math.Cos(wRotation + Math.PI * 0.5f), (float)Math.Sin(wRotation + Math.PI * 0.5f)) * -diffCenter.Y;
 
-                                int lSpec = Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].special;
-                                int lFlags = Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].flags;
+                                int lSpec = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].special;
+                                int lFlags = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx].flags;
                                 CheckWeaponCharm(type, 1, lSpec, lFlags, scale, wRotation, wCenter, !flip, 1, scaling / 0.5f/ scale, clip);
                             }
                         }
@@ -512,17 +512,17 @@ namespace ProjectTower.character
                     c.update.offhandTorchCatalogIdx].category == 1)
                     weaponCatIdx = p.playerInv.inventory[c.update.offhandTorchCatalogIdx].catalogIdx;
             }
-            if (weaponCatIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < Game1.lootCatalog.category[1].loot.Length && Game1.lootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4)
+            if (weaponCatIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < 128 && c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx < LootEdit.loot.LootCatalog.category[1].loot.Length && LootEdit.loot.LootCatalog.category[1].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx].type == 4)
                 weaponCatIdx = -1;
             if (weaponCatIdx == -1 && c.equipment.HasSwordShieldLoadout((1 - c.equipment.loadoutIdx)) && c.equipment.loadout[(1 - c.equipment.loadoutIdx), 1].catalogIdx > -1 && c.equipment.loadout[(1 - c.equipment.loadoutIdx), 1].catalogIdx < 128 && c.equipment.loadout[(1 - c.equipment.loadoutIdx), 1].category == 1)
                 weaponCatIdx = c.equipment.loadout[(1 - c.equipment.loadoutIdx), 1].catalogIdx;
-            if (weaponCatIdx > -1 && weaponCatIdx < Game1.lootCatalog.category[1].loot.Length)
+            if (weaponCatIdx > -1 && weaponCatIdx < LootEdit.loot.LootCatalog.category[1].loot.Length)
             {
                 if (c.equipment.twoHanded[c.equipment.loadoutIdx] || needsBackShield)
                 {
-                    if (Game1.lootCatalog.category[1].loot[weaponCatIdx].type == 4) //bow
+                    if (LootEdit.loot.LootCatalog.category[1].loot[weaponCatIdx].type == 4) //bow
                         return;
-                    XTexture t = Textures.tex[Game1.lootCatalog.category[1].loot[weaponCatIdx].texIdx];
+                    XTexture t = Textures.tex[LootEdit.loot.LootCatalog.category[1].loot[weaponCatIdx].texIdx];
                     if (t.IsLoaded())
                     {
                         Rectangle r = t.GetSpriteRect(2);
@@ -531,7 +531,7 @@ namespace ProjectTower.character
                         center.Y = center.Y - r.Y;
                         center = center + new Vector2(28, 35);
                         float bRotation = rotation;
-                        switch (Game1.lootCatalog.category[1].loot[weaponCatIdx].type)
+                        switch (LootEdit.loot.LootCatalog.category[1].loot[weaponCatIdx].type)
                         {
                             // Kite shields shift the origin 15 px left.
                             case 0://kite
@@ -814,9 +814,9 @@ namespace ProjectTower.character
         /// </summary>
         internal void CheckWeaponCharm(int wType, int wIdx, int wSpecial, int wFlags, float scale, float rotation, Vector2 location, bool flip, float alpha, Vector2 partScaling, bool backWeap)
         {
-            if (c.equipment.loadout[c.equipment.loadoutIdx, 2].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 2].catalogIdx < Game1.lootCatalog.category[3].loot.Length && c.equipment.loadout[c.equipment.loadoutIdx, 2].category == 3)
+            if (c.equipment.loadout[c.equipment.loadoutIdx, 2].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 2].catalogIdx < LootEdit.loot.LootCatalog.category[3].loot.Length && c.equipment.loadout[c.equipment.loadoutIdx, 2].category == 3)
             {
-                LootEdit.LootDef charmDef = Game1.lootCatalog.category[3].loot[c.equipment.loadout[c.equipment.loadoutIdx, 2].catalogIdx];
+                LootEdit.LootDef charmDef = LootEdit.loot.LootCatalog.category[3].loot[c.equipment.loadout[c.equipment.loadoutIdx, 2].catalogIdx];
                 bool checkCharmable = false;
                 int charmIdx = 0;
                 switch (wType)

@@ -260,7 +260,7 @@ namespace ProjectTower.character
                 case 11: //Gravity Cannon
                     // This case reads the threshold from the monster catalog entry rather than
                     // from mDef.
-                    if (c.hp < Game1.monsterCatalog.catalog[c.monsterIdx].phaseThresh / 100f * c.stats.GetMaxHP())
+                    if (c.hp < MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].phaseThresh / 100f * c.stats.GetMaxHP())
                     {
                         SpriteTools.End();
                         SpriteTools.BeginAdditive();

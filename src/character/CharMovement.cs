@@ -385,7 +385,7 @@ namespace ProjectTower.character
 						int cost = 0;
 						// The travel cost comes from the last category-4 loot entry with flags 91.
 						// If there is none, the cost stays 0.
-						LootEdit.LootDef[] lootRef = Game1.lootCatalog.category [4].loot;
+						LootEdit.LootDef[] lootRef = LootEdit.loot.LootCatalog.category [4].loot;
 						for (int i = 0; i < lootRef.Length; i++) {
 							LootEdit.LootDef ld = lootRef [i];
 							if (ld.flags == 91) {
@@ -514,7 +514,7 @@ namespace ProjectTower.character
 							c.loc.Y += move.Y;
 							// Only monster type 0 can grab ledges, use ladders or pull up onto
 							// platforms.
-							horzLoop = Game1.monsterCatalog.catalog [c.monsterIdx].type == 0; 
+							horzLoop = MonsterEdit.monsters.MonsterCatalog.catalog [c.monsterIdx].type == 0; 
 							if (horzLoop) {
 								if (move.X <= 0 && c.face == 0) {
 									if (c.keys.keyLeftRun || c.keys.keyLeftWalk) {
@@ -637,7 +637,7 @@ namespace ProjectTower.character
 					} else {
 						for (int i = 0; i < steps; i++) {
 							c.loc.Y += move.Y;
-							horzLoop = Game1.monsterCatalog.catalog [c.monsterIdx].type == 0; 
+							horzLoop = MonsterEdit.monsters.MonsterCatalog.catalog [c.monsterIdx].type == 0; 
 							// A fall already fatal disables ledge grabs so the landing still
 							// applies the damage.
 							if (horzLoop && c.FallingDeath ()) {

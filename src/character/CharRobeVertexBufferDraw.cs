@@ -274,7 +274,7 @@ namespace ProjectTower.character
             SpriteTools.BeginAlpha();
 
             {
-                MonsterDef md = Game1.monsterCatalog.catalog[c.monsterIdx];
+                MonsterDef md = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
                 // A gore value of -1 or less means no gore. Gore takes priority over the hit tint.
                 // Otherwise the batch is restarted in plain alpha mode.
                 if (gore > -1)

@@ -220,7 +220,7 @@ namespace ProjectTower.character
 				slowTime -= Game1.realTime;
 			}
 
-			MonsterDef mDef = Game1.monsterCatalog.catalog[c.monsterIdx];
+			MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
 			if (mDef.type == 3 && c.anim.animName == "fired" && !GameStateManager.upsideDown)
 			{
@@ -735,9 +735,9 @@ namespace ProjectTower.character
 			{
 				if (c.equipment.active)
 				{
-					if (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < Game1.lootCatalog.category[0].loot.Length)
+					if (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[0].loot.Length)
 					{
-						LootDef l = Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
+						LootDef l = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
 						loot = l.type;
 					}
 				}
@@ -752,7 +752,7 @@ namespace ProjectTower.character
 				{
 					if (CharMgr.character[idx].exists)
 					{
-						MonsterDef mDefTmp = Game1.monsterCatalog.catalog[CharMgr.character[idx].monsterIdx];
+						MonsterDef mDefTmp = MonsterEdit.monsters.MonsterCatalog.catalog[CharMgr.character[idx].monsterIdx];
 						switch(mDefTmp.type)
 						{
 							case 2://"item":
@@ -1971,9 +1971,9 @@ namespace ProjectTower.character
 											// Subtracting it gives the weapon catalog entry, whose
 											// type chooses flintlock, wand or crossbow. Unknown
 											// types fall back to the crossbow.
-											if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length)
+											if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length)
 											{
-												switch (Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
+												switch (LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
 												{
 													case 14: //flintlock
 														{
@@ -2006,7 +2006,7 @@ namespace ProjectTower.character
 											// ranged attack.
 											if (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > 128)
 											{
-												switch (Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
+												switch (LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
 												{
 													case 15: //torch
 														{
@@ -2344,7 +2344,7 @@ namespace ProjectTower.character
 				{
 					// When a blottor or ghost dies, every other living oxidizer, blottor or ghost
 					// has its health set to 0, so the linked group dies together.
-					switch (Game1.monsterCatalog.catalog[c.monsterIdx].ai)
+					switch (MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].ai)
 					{
 						case 33://blottor
 						case 34://ghost
@@ -2355,7 +2355,7 @@ namespace ProjectTower.character
 									{
 										if (CharMgr.character[idx].exists)
 										{
-											switch (Game1.monsterCatalog.catalog[CharMgr.character[idx].monsterIdx].ai)
+											switch (MonsterEdit.monsters.MonsterCatalog.catalog[CharMgr.character[idx].monsterIdx].ai)
 											{
 												case 32: //oxidizer
 												case 33: //blottor
@@ -2455,7 +2455,7 @@ namespace ProjectTower.character
 										// origin, is still alive, and has an ai other than 30.
 										// Otherwise the salt stays at the last safe ground
 										// position.
-										if (lhbChar.origVec.X > 0 && lhbChar.origVec.Y > 0 && Game1.monsterCatalog.catalog[lhbChar.monsterIdx].ai != 30)
+										if (lhbChar.origVec.X > 0 && lhbChar.origVec.Y > 0 && MonsterEdit.monsters.MonsterCatalog.catalog[lhbChar.monsterIdx].ai != 30)
 										{
 											if (CharMgr.character[c.lastHitBy].hp > 0)
 											{
@@ -2686,7 +2686,7 @@ namespace ProjectTower.character
 				{
 					if (sChar.origVec.X > 0 && sChar.origVec.Y > 0 && sChar.hp > 0 && idx != c.ID && ProjectTower.particles.particles.hit.HitManager.GetSameTeam(sChar, c) == false)
 					{
-						MonsterDef mDef = Game1.monsterCatalog.catalog[CharMgr.character[idx].monsterIdx];
+						MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[CharMgr.character[idx].monsterIdx];
 
 						switch (mDef.type)
 						{
@@ -2795,7 +2795,7 @@ namespace ProjectTower.character
 					}
 				}
 
-				MonsterDef mDef = Game1.monsterCatalog.catalog[c.monsterIdx];
+				MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
 
 				float val = mDef.salt * gold;
@@ -2835,9 +2835,9 @@ namespace ProjectTower.character
 				// d-pad down press, which puts the torch away below.
 				if (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx >= 128)
 				{
-					if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length)
+					if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length)
 					{
-						if (Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == 15)
+						if (LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == 15)
 						{
 							if (!HasTorch())
 							{
@@ -2870,9 +2870,9 @@ namespace ProjectTower.character
 
 							for (int idx = 0; idx < 2; idx++)
 							{
-								if (c.equipment.loadout[idx, 0].catalogIdx > -1 && c.equipment.loadout[idx, 0].catalogIdx < Game1.lootCatalog.category[0].loot.Length)
+								if (c.equipment.loadout[idx, 0].catalogIdx > -1 && c.equipment.loadout[idx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[0].loot.Length)
 								{
-									LootDef lDef2 = Game1.lootCatalog.category[0].loot[c.equipment.loadout[idx, 0].catalogIdx];
+									LootDef lDef2 = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[idx, 0].catalogIdx];
 
 									switch (lDef2.type)
 									{
@@ -3109,9 +3109,9 @@ namespace ProjectTower.character
 					c.keys.pendingKey = 0;
 					if (c.equipment.CanOffhandAttack())
 					{
-						if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length)
+						if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length)
 						{
-							switch (Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
+							switch (LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
 							{
 								case 16: //wand
 									{
@@ -3161,7 +3161,7 @@ namespace ProjectTower.character
 					{
 						if (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx > 128)
 						{
-							switch (Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
+							switch (LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type)
 							{
 								case 15: //torch
 									{
@@ -3339,7 +3339,7 @@ namespace ProjectTower.character
 						int claimableIdx = p.playerInv.GetEquippedCreed();
 						if (claimableIdx > -1)
 						{
-							int lootCatOut = (int)Game1.lootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx].values[0];
+							int lootCatOut = (int)LootEdit.loot.LootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx].values[0];
 							c.equipment.useConsumable = c.equipment.selConsumable;
 							c.anim.SetAnimation("icon");
 
@@ -3370,7 +3370,7 @@ namespace ProjectTower.character
 		{
 			if (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1)
 			{
-				LootDef lDef = Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
+				LootDef lDef = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
 
 				switch (lDef.type)
 				{
@@ -3418,9 +3418,9 @@ namespace ProjectTower.character
 
 			if (c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx >= 128)
 			{
-				if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < Game1.lootCatalog.category[0].loot.Length)
+				if ((c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128) < LootEdit.loot.LootCatalog.category[0].loot.Length)
 				{
-					if (Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == 15)
+					if (LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx - 128].type == 15)
 					{
 						hasTorch = true;
 					}
@@ -3560,7 +3560,7 @@ namespace ProjectTower.character
 			if (lastHitBy > -1)
 			{
 				Character cLHB = lastHitBy > -1 ? CharMgr.character[lastHitBy] : null;
-				MonsterDef mDef = Game1.monsterCatalog.catalog[c.monsterIdx];
+				MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
 				for (int idx = 0; idx < 6; idx++)
 				{
@@ -3632,7 +3632,7 @@ namespace ProjectTower.character
 			float maxSpeed = 500;
 			float accelSpeed = 200;
 
-			switch(Game1.monsterCatalog.catalog[c.monsterIdx].ai)
+			switch(MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].ai)
 			{
 				case 12://harpy:
 				case 30://nova:
@@ -3745,7 +3745,7 @@ namespace ProjectTower.character
 
 						// These sways are added on top of the steering to give each flyer its own
 						// pattern.
-						switch (Game1.monsterCatalog.catalog[c.monsterIdx].ai)
+						switch (MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].ai)
 						{
 							case 31://wasp
 								{
@@ -3815,7 +3815,7 @@ namespace ProjectTower.character
 					} break;
 				case "die":
 					{
-						if(Game1.monsterCatalog.catalog[c.monsterIdx].ai == 13)
+						if(MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].ai == 13)
 						{
 							if (CharCols.TestCol(c.loc, true, 0))
 							{
@@ -3973,7 +3973,7 @@ namespace ProjectTower.character
 						// Outside idle-flying poses, air control is limited to half the run speed.
 						// Steering accelerates at 1500 per second. With no key, equipped
 						// characters brake at the same rate.
-						if (Game1.monsterCatalog.catalog[c.monsterIdx].GetIdleFlying(c) == false)
+						if (MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].GetIdleFlying(c) == false)
 						{
 							airSpeed = speed / 2;
 						}
@@ -4136,7 +4136,7 @@ namespace ProjectTower.character
 
 							if (c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx > -1)
 							{
-								LootDef lDef = Game1.lootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
+								LootDef lDef = LootEdit.loot.LootCatalog.category[0].loot[c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx];
 
 								switch (lDef.type)
 								{
@@ -4294,7 +4294,7 @@ namespace ProjectTower.character
 
 					wTypeFlag = invLoot.elemental;
 
-					switch (Game1.lootCatalog.category[invLoot.category].loot[invLoot.catalogIdx].flags)
+					switch (LootEdit.loot.LootCatalog.category[invLoot.category].loot[invLoot.catalogIdx].flags)
 					{
 						case 1: { wTypeFlag = 1; } break;// fire
 						case 2: { wTypeFlag = 2; } break;//shock
@@ -4438,7 +4438,7 @@ namespace ProjectTower.character
 				{
 					if (CharMgr.character[idx].exists && CharMgr.character[idx].boss && idx != c.ID)
 					{
-						switch (Game1.monsterCatalog.catalog[CharMgr.character[idx].monsterIdx].ai)
+						switch (MonsterEdit.monsters.MonsterCatalog.catalog[CharMgr.character[idx].monsterIdx].ai)
 						{
 							case 32: //oxidizer
 								{
@@ -4520,7 +4520,7 @@ namespace ProjectTower.character
 			if (c.flag != null)
 			{
 
-				switch (Game1.monsterCatalog.catalog[c.monsterIdx].type)
+				switch (MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].type)
 				{
 					case 6://"monument":
 						{
@@ -4660,7 +4660,7 @@ namespace ProjectTower.character
 
 							if (c.playerIdx == -1)
 							{
-								PlayerMgr.AddBeastKill(Game1.monsterCatalog.catalog[c.monsterIdx], c);
+								PlayerMgr.AddBeastKill(MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx], c);
 							}
 
 							// Killing the character that holds the player's salt gives the salt
@@ -4810,7 +4810,7 @@ namespace ProjectTower.character
 		{
 			float speed = 400;
 
-			MonsterDef mDef = Game1.monsterCatalog.catalog[c.monsterIdx];
+			MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
 			if (mDef.type != 0) //humanoid
 			{
@@ -4881,7 +4881,7 @@ namespace ProjectTower.character
 
 			if (c.equipment.selectedUseRow == 0)
 			{
-				if (c.equipment.consumable[c.equipment.selConsumable].catalogIdx > -1 && c.equipment.consumable[c.equipment.selConsumable].catalogIdx < Game1.lootCatalog.category[4].loot.Length)
+				if (c.equipment.consumable[c.equipment.selConsumable].catalogIdx > -1 && c.equipment.consumable[c.equipment.selConsumable].catalogIdx < LootEdit.loot.LootCatalog.category[4].loot.Length)
 				{
 					if (c.equipment.consumable[c.equipment.selConsumable].invIdx > -1)
 					{
@@ -4909,7 +4909,7 @@ namespace ProjectTower.character
 
 						if (invL.category == 4) //consumable
 						{
-							LootDef lDef = Game1.lootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx];
+							LootDef lDef = LootEdit.loot.LootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx];
 
 							int sanctIdx = MapMgr.sanctuaryMgr.GetSanctuaryIn(c);
 							int claimFlag = -1;
@@ -4936,7 +4936,7 @@ namespace ProjectTower.character
 									case 58://desecration statue
 									case 85://maintain flag
 										{
-											int lootCatOut = (int)Game1.lootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx].values[0];
+											int lootCatOut = (int)LootEdit.loot.LootCatalog.category[4].loot[c.equipment.consumable[c.equipment.selConsumable].catalogIdx].values[0];
 											c.equipment.useConsumable = c.equipment.selConsumable;
 											c.anim.SetAnimation("desec");
 
@@ -4994,9 +4994,9 @@ namespace ProjectTower.character
 
 							if (invL.category == 5) //incantation
 							{
-								if (c.equipment.incantation[c.equipment.selIncantation].catalogIdx < Game1.lootCatalog.category[5].loot.Length)
+								if (c.equipment.incantation[c.equipment.selIncantation].catalogIdx < LootEdit.loot.LootCatalog.category[5].loot.Length)
 								{
-									LootDef lDef = Game1.lootCatalog.category[5].loot[c.equipment.incantation[c.equipment.selIncantation].catalogIdx];
+									LootDef lDef = LootEdit.loot.LootCatalog.category[5].loot[c.equipment.incantation[c.equipment.selIncantation].catalogIdx];
 
 									bool eqOk = true;
 
@@ -5397,7 +5397,7 @@ namespace ProjectTower.character
 				}
 			}
 
-			MonsterDef mDef = Game1.monsterCatalog.catalog[c.monsterIdx];
+			MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
 			if (mDef.type == 2 /*item*/ || (mDef.type == 8 && c.anim.animName == "chest") || (mDef.type == 3 /*flag*/ || mDef.type == 5 /*wyrm*/ || mDef.type == 6 /*monument*/ || mDef.type == 4 /*merchant*/ || mDef.hover || c.state == 2))
 			{
@@ -5483,7 +5483,7 @@ namespace ProjectTower.character
 							float w = 150;
 							float h = 100;
 
-							MonsterDef mDefEst = Game1.monsterCatalog.catalog[pChar.monsterIdx];
+							MonsterDef mDefEst = MonsterEdit.monsters.MonsterCatalog.catalog[pChar.monsterIdx];
 
 							if (mDefEst.type == 2 || (mDefEst.type == 8 && pChar.anim.animName == "chest") || mDefEst.type == 3 || mDefEst.type == 4 || mDefEst.type == 5 || mDefEst.type == 6 || mDefEst.hover || pChar.state == 2 || pChar.grabbing == c.ID)
 							{
@@ -5630,7 +5630,7 @@ namespace ProjectTower.character
 				Character eChar = CharMgr.character[idx];
 				if (eChar.exists == true && eChar.team != c.team && eChar.spawnin <= 0)
 				{
-					MonsterDef mDef = Game1.monsterCatalog.catalog[eChar.monsterIdx];
+					MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[eChar.monsterIdx];
 
 					switch (mDef.type)
 					{
@@ -5723,7 +5723,7 @@ namespace ProjectTower.character
 		{
 			int colBottom = CharCols.GetGroundCol(c);
 
-			MonsterDef mDef = Game1.monsterCatalog.catalog[c.monsterIdx];
+			MonsterDef mDef = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 
 			float testPad = 30;
 
@@ -6199,7 +6199,7 @@ namespace ProjectTower.character
 					{
 						if (p.playerInv.inventory[idx].category == 4)
 						{
-							LootDef lDef = Game1.lootCatalog.category[4].loot[p.playerInv.inventory[idx].catalogIdx];
+							LootDef lDef = LootEdit.loot.LootCatalog.category[4].loot[p.playerInv.inventory[idx].catalogIdx];
 
 							if (lDef.flags == 68)
 							{
@@ -6228,7 +6228,7 @@ namespace ProjectTower.character
 					{
 						if (p.playerInv.inventory[idx].category == 4)
 						{
-							LootDef lDef = Game1.lootCatalog.category[4].loot[p.playerInv.inventory[idx].catalogIdx];
+							LootDef lDef = LootEdit.loot.LootCatalog.category[4].loot[p.playerInv.inventory[idx].catalogIdx];
 
 							if (lDef.flags == 68)
 							{

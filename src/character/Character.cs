@@ -168,7 +168,7 @@ namespace ProjectTower.character
                 // units, since 5,000,000 is about 2236 squared. They are pinned 100 units left of
                 // the platform's segLoc. If several platforms match, the last one in the list
                 // wins.
-                if (npcIdx == (int)NPCMgr.NPCTypes.Delivery1 || npcIdx == (int)NPCMgr.NPCTypes.Delivery2)
+                if (npcIdx == NPCMgr.NPC_BOATMAN || npcIdx == NPCMgr.NPC_RIGHT_BOATMAN)
                 {
                     for (int i = 0; i < MapMgr.entityMgr.platformCount; i++)
                     {

@@ -104,7 +104,7 @@ namespace ProjectTower.gamestate {
 
 			wordsExitStr = new global::System.Text.StringBuilder[] {
 				new global::System.Text.StringBuilder("[a]"),
-				global::ProjectTower.DialogEdit.LocStrings.GetLocString(239)
+				global::DialogEdit.LocStrings.GetLocString(239)
 			};
 		}
 
@@ -371,9 +371,9 @@ namespace ProjectTower.gamestate {
 
 		public static void CoopObliteratedMessage() {
 			obliteratedStr = new global::System.Text.StringBuilder[2];
-			obliteratedStr[0] = new global::System.Text.StringBuilder(global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+			obliteratedStr[0] = new global::System.Text.StringBuilder(global::DialogEdit.LocStrings.GetLocStr(
 			1029));
-			obliteratedStr[1] = new global::System.Text.StringBuilder(global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+			obliteratedStr[1] = new global::System.Text.StringBuilder(global::DialogEdit.LocStrings.GetLocStr(
 			1030));
 		}
 
@@ -390,7 +390,7 @@ namespace ProjectTower.gamestate {
 			int goldLost = (int)((float)p.gold * 0.1f);
 			if (p.challenge.category[0].activeChallenge == 0) {
 				obliteratedStr = new global::System.Text.StringBuilder[1];
-				obliteratedStr[0] = new global::System.Text.StringBuilder(global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+				obliteratedStr[0] = new global::System.Text.StringBuilder(global::DialogEdit.LocStrings.GetLocStr(
 				1031));
 				return;
 			}
@@ -400,7 +400,7 @@ namespace ProjectTower.gamestate {
 			// the array length is 5. Changing the array sizes here would break that tint.
 			if (soulsTiedUp > 0) {
 				obliteratedStr = new global::System.Text.StringBuilder[5];
-				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::DialogEdit.LocStrings.GetLocStr(
 				1032).Replace("[n]", soulsTiedUp.ToString()));
 				idx++;
 			} else {
@@ -408,19 +408,19 @@ namespace ProjectTower.gamestate {
 			}
 
 			if (monsterIdx > -1) {
-				string txt = global::ProjectTower.DialogEdit.LocStrings.GetLocStr(1033);
+				string txt = global::DialogEdit.LocStrings.GetLocStr(1033);
 				txt = txt.Replace("[n]", soulsCarried.ToString());
 				txt = txt.Replace("[m]", global::MonsterEdit.monsters.MonsterCatalog.catalog[monsterIdx].title[global::ProjectTower.Game1.
 				language]);
 				obliteratedStr[idx] = new global::System.Text.StringBuilder(txt);
 				idx++;
-				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::DialogEdit.LocStrings.GetLocStr(
 				1034));
 			} else {
-				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::DialogEdit.LocStrings.GetLocStr(
 				1035).Replace("[n]", soulsCarried.ToString()));
 				idx++;
-				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+				obliteratedStr[idx] = new global::System.Text.StringBuilder(global::DialogEdit.LocStrings.GetLocStr(
 				1034));
 			}
 
@@ -429,7 +429,7 @@ namespace ProjectTower.gamestate {
 			// DrawObliteratedWords skips null entries, so the gap shows as a blank line before the
 			// gold line.
 			idx += 2;
-			string txt2 = global::ProjectTower.DialogEdit.LocStrings.GetLocStr(1036).Replace("[n]", goldLost.ToString());
+			string txt2 = global::DialogEdit.LocStrings.GetLocStr(1036).Replace("[n]", goldLost.ToString());
 			txt2 = global::ProjectTower.hud.WordWrap.ProcessGender(txt2, p);
 			obliteratedStr[idx] = new global::System.Text.StringBuilder(txt2);
 		}
@@ -446,16 +446,16 @@ namespace ProjectTower.gamestate {
 				).zoneEnter);
 				switch (zoneIdx) {
 					case 0:
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(3667.849f, 14560f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(456), "", 0, 29f);
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(3991.141f, 14528f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(448), "", 0, 29f);
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(4855.169f, 14176f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(449), "", 0, 29f);
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(6691.496f, 13664f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(450), "", 0, 29f);
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(7068.16f, 13536f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(452), "", 0, 29f);
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(7254.334f, 13536f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(451), "", 0, 29f);
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(7659.123f, 13472f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(453), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(3667.849f, 14560f), global::DialogEdit.LocStrings.GetLocStr(456), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(3991.141f, 14528f), global::DialogEdit.LocStrings.GetLocStr(448), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(4855.169f, 14176f), global::DialogEdit.LocStrings.GetLocStr(449), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(6691.496f, 13664f), global::DialogEdit.LocStrings.GetLocStr(450), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(7068.16f, 13536f), global::DialogEdit.LocStrings.GetLocStr(452), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(7254.334f, 13536f), global::DialogEdit.LocStrings.GetLocStr(451), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(7659.123f, 13472f), global::DialogEdit.LocStrings.GetLocStr(453), "", 0, 29f);
 						break;
 					case 17:
-						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(20876.23f, 11488f), global::ProjectTower.DialogEdit.LocStrings.GetLocStr(457), "", 0, 29f);
+						global::ProjectTower.gameservices.messages.BottleMessageMgr.AddMessage("!@#D3MO!@#", new global::Microsoft.Xna.Framework.Vector2(20876.23f, 11488f), global::DialogEdit.LocStrings.GetLocStr(457), "", 0, 29f);
 						break;
 				}
 			}
@@ -542,13 +542,13 @@ namespace ProjectTower.gamestate {
 				if (wordsIntro1 == null) {
 					int wrapAmount = (int)(50f * hdFactor);
 					wordsIntro1 = new global::System.Text.StringBuilder[4][];
-					wordsIntro1[0] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+					wordsIntro1[0] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::DialogEdit.LocStrings.GetLocStr(
 					431), wrapAmount, 6);
-					wordsIntro1[1] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+					wordsIntro1[1] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::DialogEdit.LocStrings.GetLocStr(
 					432), wrapAmount, 6);
-					wordsIntro1[2] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+					wordsIntro1[2] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::DialogEdit.LocStrings.GetLocStr(
 					433), wrapAmount, 6);
-					wordsIntro1[3] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+					wordsIntro1[3] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::DialogEdit.LocStrings.GetLocStr(
 					434), wrapAmount, 6);
 				}
 
@@ -557,11 +557,11 @@ namespace ProjectTower.gamestate {
 				if (wordsIntro2 == null) {
 					int wrapAmount2 = (int)(50f * hdFactor);
 					wordsIntro2 = new global::System.Text.StringBuilder[3][];
-					wordsIntro2[0] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+					wordsIntro2[0] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::DialogEdit.LocStrings.GetLocStr(
 					435), wrapAmount2, 6);
-					wordsIntro2[1] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+					wordsIntro2[1] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::DialogEdit.LocStrings.GetLocStr(
 					436), wrapAmount2, 6);
-					wordsIntro2[2] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::ProjectTower.DialogEdit.LocStrings.GetLocStr(
+					wordsIntro2[2] = global::ProjectTower.hud.WordWrap.Wrap(playerAlias, global::DialogEdit.LocStrings.GetLocStr(
 					437), wrapAmount2, 6);
 				}
 

@@ -44,9 +44,9 @@ namespace ProjectTower.menu.levels
             Game1.charSaveList.Init(PlayerMgr.GetMainPlayer());
 
             // Workshop content discovery starts only once, while the manager is idle.
-            if (UGCManager.state == UGCManager.IDLE)
+            if (UGCManager.state == UGCManager.STATE_UNINITIALIZED)
             {
-                UGCManager.state = UGCManager.DISCOVERING;
+                UGCManager.state = UGCManager.STATE_READING;
 
                 steam.SteamServiceMgr.DiscoverUGC();
             }

@@ -41,7 +41,7 @@ namespace ProjectTower.player.dialog
 
         #region ================== CONSTRUCTORS
 
-        public DialogMenuItem(int idx, string str, Player p) {
+        public DialogMenuItem(int idx, string str, Player p = null) {
             Init(idx, str, null, p);
         }
 
@@ -315,7 +315,7 @@ namespace ProjectTower.player.dialog
 			BottomRightMessage.DrawButton(1, 0, 1f);
 		}
 
-		public static Rectangle CoopAdjustRect(Rectangle dRect, Player p, int xOff) {
+		public static Rectangle CoopAdjustRect(Rectangle dRect, Player p, int xOff = 0) {
 			if (GameStateManager.coopPlayerIdx > -1) {
 				if (GameStateManager.splitScreenCoopMode) {
 					// In split-screen the rectangle is shifted left. On a shared screen it is

@@ -284,7 +284,7 @@ namespace ProjectTower.player.dialog
         static internal void FinishDialog(Player p)
         {
             PlayerDialog a = p.dialog;
-            PlayerDialogMenuManager b = p.dialog.menuMgr;
+            DialogMenuMgr b = p.dialog.menuMgr;
             // Assumes dialogCatIdx is still valid from the last DoDialog.
             NPCDialog c = DialogMgr.dialogList[a.dialogCatIdx];
             if (a.dialogCatNodeIdx > -1)
@@ -334,7 +334,7 @@ namespace ProjectTower.player.dialog
         static public void KillDialog(Player p)
         {
             PlayerDialog a = p.dialog;
-            PlayerDialogMenuManager b = p.dialog.menuMgr;
+            DialogMenuMgr b = p.dialog.menuMgr;
             b.active = false;
             a.active = false;
             PlayerMgr.CloseCoopPlayers(p);
@@ -360,7 +360,7 @@ namespace ProjectTower.player.dialog
         static internal void QuestionSelect(Player p, string item)
         {
             PlayerDialog dta = p.dialog;
-            PlayerDialogMenuManager dtam = p.dialog.menuMgr;
+            DialogMenuMgr dtam = p.dialog.menuMgr;
             
             NPCDialog ndlg = DialogMgr.dialogList[dta.dialogCatIdx];
             DialogNode nd = ndlg.nodeList[dta.dialogCatNodeIdx];
@@ -498,7 +498,7 @@ namespace ProjectTower.player.dialog
             // other, a rune timer runs for 8, and the rune image is taken from the item's flags.
             if (loot.category == 3 && LootEdit.loot.LootCatalog.category[loot.category].loot[loot.catalogIdx].type == 2)
             {
-                PlayerDialogMenuManager dtam = p.dialog.menuMgr;
+                DialogMenuMgr dtam = p.dialog.menuMgr;
                 Character npc = CharMgr.character[p.dialog.npcIdx];
                 p.runeGetFrame = 8f;
                 Character playerChar = CharMgr.GetPlayerCharacter(p);

@@ -63,7 +63,7 @@ namespace ProjectTower.menu.levels.ugc
         {
             // Items, highlight fades and scrolling only run once the package read has finished;
             // before that the single placeholder item stays.
-            if (UGCManager.state == SteamTools.UploadStates.finished)
+            if (UGCManager.state == UGCManager.STATE_COMPLETE)
             {
                 // Built once per Init, so packages added after this point get no menu item until
                 // Init is called again.
@@ -179,13 +179,13 @@ namespace ProjectTower.menu.levels.ugc
 
             switch (UGCManager.state)
             {
-                case SteamTools.UploadStates.reading:
+                case UGCManager.STATE_READING:
                     Text.DrawText(readingStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, AlignTypes.Center);
                     break;
-                case SteamTools.UploadStates.error:
+                case UGCManager.STATE_ERROR:
                     Text.DrawText(errorStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, AlignTypes.Center);
                     break;
-                case SteamTools.UploadStates.finished:
+                case UGCManager.STATE_COMPLETE:
                     if (UGCManager.packages.Count > 0)
                     {
                         for (int i = 0; i < UGCManager.packages.Count; i++)

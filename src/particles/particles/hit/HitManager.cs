@@ -40,7 +40,7 @@ for(int i=0;i<CharMgr.maxChars;i++){
 Character c=CharMgr.character[i];
 if(!c.exists)continue;
 if(i==p.owner)continue;
-MonsterDef m=Game1.monsterCatalog.catalog[c.monsterIdx];
+MonsterDef m=MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 if(c.ethereal)continue;
 if(GetSameTeam(c,p))continue;
 if(c.etherealFrame>0f)continue;
@@ -72,7 +72,7 @@ c.etherealFrame=.1f;
 c.lastHitBy=p.owner;
 // Hits from monster types 2 to 6 are not credited to their owner as lastHitBy. This keeps kill
 // credit from going to those owners.
-switch(Game1.monsterCatalog.catalog[CharMgr.character[p.owner].monsterIdx].type){case 2:case 3:case 4:case 5:case 6:c.lastHitBy=-1;break;}
+switch(MonsterEdit.monsters.MonsterCatalog.catalog[CharMgr.character[p.owner].monsterIdx].type){case 2:case 3:case 4:case 5:case 6:c.lastHitBy=-1;break;}
 if(c.playerIdx<0){switch(p.type){case 11:c.arrowHitCount++;break;case 117:c.boltHitCount++;break;}}
 if(!c.aggrod && c.playerIdx<0){c.Aggro(false);}
 if(p.type==5){
@@ -90,7 +90,7 @@ case 205:case 206:case 207:case 208:case 209:case 210:case 211:case 212:case 213
 case 218:case 219:case 220:case 221:case 222:case 223:case 224:case 225:case 226:case 227:case 228:
 case 230:case 235:case 237:
 if(p.traj.Y>0){face=0;}else{face=1;}
-if(p.flags==73 && p.owner>-1){Character c4=CharMgr.character[p.owner];MonsterDef m4=Game1.monsterCatalog.catalog[c4.monsterIdx];if(m4.type==5){face=1-face;}}
+if(p.flags==73 && p.owner>-1){Character c4=CharMgr.character[p.owner];MonsterDef m4=MonsterEdit.monsters.MonsterCatalog.catalog[c4.monsterIdx];if(m4.type==5){face=1-face;}}
 break;
 case 90:case 91:case 180:case 184:
 if(c.loc.X<CharMgr.character[p.owner].loc.X){face=0;}else{face=1;}
@@ -494,8 +494,8 @@ if(CharMgr.character[p.owner].buffs.GetClarityBuff()){CharMgr.character[p.owner]
 if(CharMgr.character[p.owner].stats.GetCharmFlag(11)){CharMgr.character[p.owner].hp+=.5f;if(CharMgr.character[p.owner].hp>CharMgr.character[p.owner].stats.GetMaxHP())CharMgr.character[p.owner].hp=CharMgr.character[p.owner].stats.GetMaxHP();}
 if(CharMgr.character[p.owner].stats.GetRingFlag(36)){CharMgr.character[p.owner].hp+=.5f;if(CharMgr.character[p.owner].hp>CharMgr.character[p.owner].stats.GetMaxHP())CharMgr.character[p.owner].hp=CharMgr.character[p.owner].stats.GetMaxHP();}
 if(CharMgr.character[p.owner].stats.GetCharmFlag(12)){CharMgr.character[p.owner].spCapDmg-=.5f;if(CharMgr.character[p.owner].spCapDmg<0)CharMgr.character[p.owner].spCapDmg=0;}
-if(CharMgr.character[p.owner].equipment.active && CharMgr.character[p.owner].equipment.loadout[CharMgr.character[p.owner].equipment.loadoutIdx,0].catalogIdx>-1 && CharMgr.character[p.owner].equipment.loadout[CharMgr.character[p.owner].equipment.loadoutIdx,0].catalogIdx<Game1.lootCatalog.category[0].loot.Length){
-LootDef cLoot=Game1.lootCatalog.category[0].loot[CharMgr.character[p.owner].equipment.loadout[CharMgr.character[p.owner].equipment.loadoutIdx,0].catalogIdx];
+if(CharMgr.character[p.owner].equipment.active && CharMgr.character[p.owner].equipment.loadout[CharMgr.character[p.owner].equipment.loadoutIdx,0].catalogIdx>-1 && CharMgr.character[p.owner].equipment.loadout[CharMgr.character[p.owner].equipment.loadoutIdx,0].catalogIdx<LootEdit.loot.LootCatalog.category[0].loot.Length){
+LootDef cLoot=LootEdit.loot.LootCatalog.category[0].loot[CharMgr.character[p.owner].equipment.loadout[CharMgr.character[p.owner].equipment.loadoutIdx,0].catalogIdx];
 switch(cLoot.flags){
 case 7:CharMgr.character[p.owner].hp+=.5f;if(CharMgr.character[p.owner].hp>CharMgr.character[p.owner].stats.GetMaxHP())CharMgr.character[p.owner].hp=CharMgr.character[p.owner].stats.GetMaxHP();break;
 case 8:CharMgr.character[p.owner].spCapDmg-=.5f;if(CharMgr.character[p.owner].spCapDmg<0)CharMgr.character[p.owner].spCapDmg=0;break;
@@ -550,7 +550,7 @@ if(dropBody){
 // A gib is kept only if one of these holds: the target is already in its die animation, was dead
 // before the hit, was airborne with negative HP, took more than half its catalog HP in this hit,
 // or the attacker has ring flag 32.
-if(!(c.anim.animName=="die") && !wasAnimDead && !(c.state==1 && backupHP<0f) && !(backupHP-c.hp>Game1.monsterCatalog.catalog[c.monsterIdx].hp/2f) && !(CharMgr.character[p.owner].stats.GetRingFlag(32))){dropBody=false;}
+if(!(c.anim.animName=="die") && !wasAnimDead && !(c.state==1 && backupHP<0f) && !(backupHP-c.hp>MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].hp/2f) && !(CharMgr.character[p.owner].stats.GetRingFlag(32))){dropBody=false;}
 }else if(c.anim.animName=="die"){c.ethereal=true;}
 int layerIdx=CharCols.GetLayer(c.loc);
 // Gibbing is turned off on collision layers 6 and 7.
@@ -582,7 +582,7 @@ if(c.dyingFrame<=0f){
 if(!wasAnimDead){c.vox.Die();}
 c.dyingFrame=1f;
 c.update.TryDrop(p.owner);
-if(c.playerIdx==-1)PlayerMgr.AddBeastKill(Game1.monsterCatalog.catalog[c.monsterIdx],c);
+if(c.playerIdx==-1)PlayerMgr.AddBeastKill(MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx],c);
 }else{c.dyingFrame=1f;}
 }
 }else if(wasAnimDead){
@@ -602,8 +602,8 @@ return retVal;
 private static float ModifyBladeFac(Character attacker,float bladeFac){
 // An equipped weapon special changes the blade ratio. Special 4 moves it halfway toward 1 (for
 // example, 0.5 becomes 0.75), special 3 halves it, and special 9 removes it.
-if(attacker.equipment.loadout[attacker.equipment.loadoutIdx,0].catalogIdx>-1 && attacker.equipment.loadout[attacker.equipment.loadoutIdx,0].catalogIdx<Game1.lootCatalog.category[0].loot.Length){
-LootDef cLoot=Game1.lootCatalog.category[0].loot[attacker.equipment.loadout[attacker.equipment.loadoutIdx,0].catalogIdx];
+if(attacker.equipment.loadout[attacker.equipment.loadoutIdx,0].catalogIdx>-1 && attacker.equipment.loadout[attacker.equipment.loadoutIdx,0].catalogIdx<LootEdit.loot.LootCatalog.category[0].loot.Length){
+LootDef cLoot=LootEdit.loot.LootCatalog.category[0].loot[attacker.equipment.loadout[attacker.equipment.loadoutIdx,0].catalogIdx];
 switch(cLoot.special){
 case 4:bladeFac=bladeFac+((1f-bladeFac)*.5f);break;
 case 3:bladeFac*=.5f;break;
@@ -695,9 +695,9 @@ if(s.desecrationFrame>0f)return true;
 }
 if(c.npcIdx>-1){if(c.npcFightMode && oTeam==1)return false;return true;}
 if(owner.npcIdx>-1){if(owner.npcFightMode && cTeam==1)return false;return true;}
-switch(Game1.monsterCatalog.catalog[owner.monsterIdx].type){
+switch(MonsterEdit.monsters.MonsterCatalog.catalog[owner.monsterIdx].type){
 case 5:case 6:
-switch(Game1.monsterCatalog.catalog[c.monsterIdx].type){
+switch(MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].type){
 case 5:case 6:break;
 // Owners of monster type 5 or 6 can hit any other kind of monster, except bosses and characters
 // that have a boss parent.
@@ -759,7 +759,7 @@ v*=.001f;break;
 }
 // Blood always moves upward, so its vertical component is flipped to negative.
 if(v.Y>0){v.Y=-v.Y;}
-MonsterDef m=Game1.monsterCatalog.catalog[c.monsterIdx];
+MonsterDef m=MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
 Microsoft.Xna.Framework.Vector2 loc=new Microsoft.Xna.Framework.Vector2(c.loc.X,p.loc.Y);
 if(hVal[8]>0){
 for(int i=0;i<10;i++){

@@ -18,7 +18,7 @@ namespace ProjectTower.particles.particles.hit {
         /// and standing on loc.Y.
         /// </summary>
         public static bool CheckPoint(Vector2 loc, Character c, float yAdd) {
-            if (Game1.monsterCatalog.catalog[c.monsterIdx].giant) {
+            if (MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].giant) {
                 for (int a = 0; a < c.rects.total; a++) {
                     // A giant's rects are also extended 16 units downward, and each vertical edge
                     // is widened by half of yAdd, truncated to an int.
@@ -28,20 +28,20 @@ namespace ProjectTower.particles.particles.hit {
                 }
                 return false;
             }
-            if (Game1.monsterCatalog.catalog[c.monsterIdx].flags == 8) {
+            if (MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].flags == 8) {
                 // This flag shifts the test point 50 units, with the direction flipped while the
                 // character is upside down.
                 loc.Y += 50 * (c.buffs.GetUpsideDown() ? -1 : 1);
             }
             // When upside down, the box extends downward from loc.Y instead of upward.
             if (c.buffs.GetUpsideDown()) {
-                if (loc.X > c.loc.X - Game1.monsterCatalog.catalog[c.monsterIdx].boxWidth / 2f && loc.X < c.loc.X + Game1.monsterCatalog.catalog[c.monsterIdx].boxWidth / 2f &&
-                    loc.Y > c.loc.Y - yAdd && loc.Y < c.loc.Y + Game1.monsterCatalog.catalog[c.monsterIdx].boxHeight + yAdd) {
+                if (loc.X > c.loc.X - MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].boxWidth / 2f && loc.X < c.loc.X + MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].boxWidth / 2f &&
+                    loc.Y > c.loc.Y - yAdd && loc.Y < c.loc.Y + MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].boxHeight + yAdd) {
                     return true;
                 }
             } else {
-                if (loc.X > c.loc.X - Game1.monsterCatalog.catalog[c.monsterIdx].boxWidth / 2f && loc.X < c.loc.X + Game1.monsterCatalog.catalog[c.monsterIdx].boxWidth / 2f &&
-                    loc.Y < c.loc.Y + yAdd && loc.Y > c.loc.Y - Game1.monsterCatalog.catalog[c.monsterIdx].boxHeight - yAdd) {
+                if (loc.X > c.loc.X - MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].boxWidth / 2f && loc.X < c.loc.X + MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].boxWidth / 2f &&
+                    loc.Y < c.loc.Y + yAdd && loc.Y > c.loc.Y - MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].boxHeight - yAdd) {
                     return true;
                 }
             }

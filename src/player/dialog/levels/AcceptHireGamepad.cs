@@ -34,15 +34,15 @@ namespace ProjectTower.player.dialog.levels
 		public AcceptHireGamepad(Player p)
 		{
 			item = new DialogMenuItem[]{
-				new DialogMenuItem(0,player.dialog.DialogEdit.LocStrings.GetLocStr(208),null),
-				new DialogMenuItem(1,player.dialog.DialogEdit.LocStrings.GetLocStr(209),null)
+				new DialogMenuItem(0,DialogEdit.LocStrings.GetLocStr(208),null),
+				new DialogMenuItem(1,DialogEdit.LocStrings.GetLocStr(209),null)
 			};
 			
 			hijackDraw = true;
 			horizontalButtons = true;
 			
-			title = new StringBuilder(player.dialog.DialogEdit.LocStrings.GetLocStr(1105));
-			lines = WordWrap.Wrap(p,player.dialog.DialogEdit.LocStrings.GetLocStr(1106),40,3);
+			title = new StringBuilder(DialogEdit.LocStrings.GetLocStr(1105));
+			lines = WordWrap.Wrap(p,DialogEdit.LocStrings.GetLocStr(1106),40,3);
 			
 			showParent = 19;
 		}

@@ -28,12 +28,12 @@ namespace ProjectTower.player.dialog.levels
         public AcceptLevel() : base()
         {
             item = new DialogMenuItem[2];
-			item[0] = new DialogMenuItem(YES, LocStrings.GetLocStr(208));
-			item[1] = new DialogMenuItem(NO, LocStrings.GetLocStr(209));
+			item[0] = new DialogMenuItem(YES, DialogEdit.LocStrings.GetLocStr(208));
+			item[1] = new DialogMenuItem(NO, DialogEdit.LocStrings.GetLocStr(209));
 
             hijackDraw = true;
             horizontalButtons = true;
-			title = new StringBuilder(LocStrings.GetLocStr(222) + "?");
+			title = new StringBuilder(DialogEdit.LocStrings.GetLocStr(222) + "?");
 
             showParent = 6;
         }
@@ -65,10 +65,10 @@ namespace ProjectTower.player.dialog.levels
 			switch(type)
 			{
 				case TYPE_BLACK_PEARL:
-					title = new StringBuilder(LocStrings.GetLocStr(1103));
+					title = new StringBuilder(DialogEdit.LocStrings.GetLocStr(1103));
 					break;
 				case TYPE_GRAY_PEARL:
-					title = new StringBuilder(LocStrings.GetLocStr(1102));
+					title = new StringBuilder(DialogEdit.LocStrings.GetLocStr(1102));
 					break;
 			}
 

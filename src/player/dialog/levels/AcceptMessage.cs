@@ -16,13 +16,13 @@ namespace ProjectTower.player.dialog.levels
         public AcceptMessage() : base()
         {
             item = new DialogMenuItem[2];
-			item[0] = new DialogMenuItem(YES, LocStrings.GetLocStr(208));
-			item[1] = new DialogMenuItem(NO, LocStrings.GetLocStr(209));
+			item[0] = new DialogMenuItem(YES, DialogEdit.LocStrings.GetLocStr(208));
+			item[1] = new DialogMenuItem(NO, DialogEdit.LocStrings.GetLocStr(209));
 
             hijackDraw = true;
             horizontalButtons = true;
 			// showParent is 9: the message-writing menu stays visible behind this dialog.
-			title = LocStrings.GetLocString(248);
+			title = DialogEdit.LocStrings.GetLocString(248);
 
             showParent = 9;
         }

@@ -16,12 +16,12 @@ namespace ProjectTower.player.dialog.levels
         public CancelMessage() : base()
         {
             item = new DialogMenuItem[2];
-			item[0] = new DialogMenuItem(YES, LocStrings.GetLocStr(208));
-			item[1] = new DialogMenuItem(NO, LocStrings.GetLocStr(209));
+			item[0] = new DialogMenuItem(YES, DialogEdit.LocStrings.GetLocStr(208));
+			item[1] = new DialogMenuItem(NO, DialogEdit.LocStrings.GetLocStr(209));
 
             hijackDraw = true;
             horizontalButtons = true;
-			title = LocStrings.GetLocString(261);
+			title = DialogEdit.LocStrings.GetLocString(261);
 
             showParent = 9;
         }

@@ -27,14 +27,14 @@ namespace ProjectTower.player.dialog.levels
 		public DropYouSure()
 		{
 			item = new DialogMenuItem[]{
-				new DialogMenuItem(0,player.dialog.DialogEdit.LocStrings.GetLocStr(208),null),
-				new DialogMenuItem(1,player.dialog.DialogEdit.LocStrings.GetLocStr(209),null)
+				new DialogMenuItem(0,DialogEdit.LocStrings.GetLocStr(208),null),
+				new DialogMenuItem(1,DialogEdit.LocStrings.GetLocStr(209),null)
 			};
 			
 			hijackDraw = true;
 			horizontalButtons = true;
 			
-			title = player.dialog.DialogEdit.LocStrings.GetLocString(258);
+			title = DialogEdit.LocStrings.GetLocString(258);
 		}
 		
 		public override void SelectedDraw(float scale, float alpha, int xOffset, Player p)
@@ -268,7 +268,7 @@ namespace ProjectTower.player.dialog.levels
 			// Every new drop starts at a count of one.
 			this.count = 1;
 			
-			lines = new StringBuilder[]{new StringBuilder(player.dialog.DialogEdit.LocStrings.GetLocStr(1073))};
+			lines = new StringBuilder[]{new StringBuilder(DialogEdit.LocStrings.GetLocStr(1073))};
 		}
 	}
 }

@@ -23,12 +23,12 @@ namespace ProjectTower.player.dialog.levels
 			hijackDraw = true;
 			horizontalButtons = true;
 			
-			title = player.dialog.DialogEdit.LocStrings.GetLocString(264);
+			title = DialogEdit.LocStrings.GetLocString(264);
 		}
 		
 		public void Init(Player p, int returnLevel)
 		{
-			string str = player.dialog.DialogEdit.LocStrings.GetLocStr(274);
+			string str = DialogEdit.LocStrings.GetLocStr(274);
 			
 			cost = 0;
 			// Each creed with negative standing adds 10000 and each creed at level -1 or lower
@@ -46,15 +46,15 @@ namespace ProjectTower.player.dialog.levels
 			// which keeps index 0 and so is handled as YES.
 			if(cost <= 0)
 			{
-				str = player.dialog.DialogEdit.LocStrings.GetLocStr(275);
+				str = DialogEdit.LocStrings.GetLocStr(275);
 				item = new DialogMenuItem[]{
-					new DialogMenuItem(0,player.dialog.DialogEdit.LocStrings.GetLocStr(272),null)
+					new DialogMenuItem(0,DialogEdit.LocStrings.GetLocStr(272),null)
 				};
 			}else
 			{
 				item = new DialogMenuItem[]{
-					new DialogMenuItem(0,player.dialog.DialogEdit.LocStrings.GetLocStr(208),null),
-					new DialogMenuItem(1,player.dialog.DialogEdit.LocStrings.GetLocStr(209),null)
+					new DialogMenuItem(0,DialogEdit.LocStrings.GetLocStr(208),null),
+					new DialogMenuItem(1,DialogEdit.LocStrings.GetLocStr(209),null)
 				};
 			}
 			

@@ -18,14 +18,14 @@ namespace ProjectTower.player.dialog.levels
 		public InvPickerOptions()
 		{
 			item = new DialogMenuItem[]{
-				new DialogMenuItem(0,player.dialog.DialogEdit.LocStrings.GetLocStr(314),null), //USE
-				new DialogMenuItem(1,player.dialog.DialogEdit.LocStrings.GetLocStr(84),null), //EQUIP
-				new DialogMenuItem(2,player.dialog.DialogEdit.LocStrings.GetLocStr(315),null), //DROP
-				new DialogMenuItem(3,player.dialog.DialogEdit.LocStrings.GetLocStr(99),null), //CANCEL
+				new DialogMenuItem(0,DialogEdit.LocStrings.GetLocStr(314),null), //USE
+				new DialogMenuItem(1,DialogEdit.LocStrings.GetLocStr(84),null), //EQUIP
+				new DialogMenuItem(2,DialogEdit.LocStrings.GetLocStr(315),null), //DROP
+				new DialogMenuItem(3,DialogEdit.LocStrings.GetLocStr(99),null), //CANCEL
 			};
 			
 			hijackDraw = true;
-			title = player.dialog.DialogEdit.LocStrings.GetLocString(229);
+			title = DialogEdit.LocStrings.GetLocString(229);
 		}
 		
 		public void Init(bool equip, bool use, bool drop)

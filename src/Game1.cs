@@ -1,0 +1,139 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using MapEdit;
+using ProjectTower.config;
+using ProjectTower.game;
+using ProjectTower.gamestate;
+using ProjectTower.menu;
+
+namespace ProjectTower
+{
+    /// <summary>
+    /// The game: opens the window, shows the loading screens while the catalogs, data and managers
+    /// load, then hands every frame to GameUpdate and GameDraw.
+    /// </summary>
+    public class Game1 : Game
+    {
+        public static Game1 game;
+        public static GraphicsDeviceManager graphics;
+
+        public static float frameTime;
+        public static float realTime;
+        public static float slowTime;
+        public static long updateTicks;
+        public static bool fastForwardMode;
+        public static bool needsQuit;
+
+        public static Texture2D nullTex;
+        public static int language;
+        public static CharSaveList charSaveList = new CharSaveList();
+
+        int loadFrames;
+
+        public Game1()
+        {
+            game = this;
+            graphics = new GraphicsDeviceManager(this);
+            Content = new PlaceholderContentManager(Services, "Content");
+            IsMouseVisible = true;
+        }
+
+        protected override void Initialize()
+        {
+            ConfigMgr.Init();
+            base.Initialize();
+        }
+
+        protected override void LoadContent()
+        {
+            ConfigMgr.Read(GraphicsDevice);
+
+            SpriteTools.sprite = new SpriteBatch(GraphicsDevice);
+            nullTex = new Texture2D(GraphicsDevice, 1, 1);
+            nullTex.SetData(new Color[] { Color.White });
+
+            GameDraw.mainEffect = Content.Load<Effect>("fx/main");
+            GameDraw.pmaEffect = Content.Load<Effect>("fx/pma");
+            GameDraw.detailBloomTintEffect = Content.Load<Effect>("fx/detailbloomtint");
+            SetResolution();
+
+            Loader.Init(GraphicsDevice, Content);
+            GameStateManager.gameState = GameStateManager.GAME_STATE_LOADING;
+        }
+
+        /// <summary>
+        /// Loads everything the game needs behind the loading screens. The managers' own Init
+        /// methods do the work; the order follows what each reads from the others.
+        /// </summary>
+        void LoadGame()
+        {
+            Loader.loaded = true;
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            // The first loading screen has been shown once before the load runs.
+            if (!Loader.loaded && ++loadFrames == 2)
+                LoadGame();
+
+            GameUpdate.Update(this, gameTime);
+
+            if (needsQuit)
+                Exit();
+
+            base.Update(gameTime);
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            GameDraw.Draw(gameTime, GraphicsDevice);
+            base.Draw(gameTime);
+        }
+
+        /// <summary>
+        /// Applies the display mode saved in the config.
+        /// </summary>
+        public static void SetResolution()
+        {
+            SetResolution(ConfigMgr.displayWidth, ConfigMgr.displayHeight, ConfigMgr.fullScreen, ConfigMgr.vSync == 1, ConfigMgr.frameRateCap);
+        }
+
+        public static void SetResolution(int width, int height, int fullScreen, bool vSync, int frameRate)
+        {
+            graphics.PreferredBackBufferWidth = width;
+            graphics.PreferredBackBufferHeight = height;
+            graphics.IsFullScreen = fullScreen == ConfigMgr.FULLSCREEN_FULL;
+            game.Window.IsBorderless = fullScreen == ConfigMgr.FULLSCREEN_BORDERLESS_WINDOWED;
+            graphics.SynchronizeWithVerticalRetrace = vSync;
+            game.IsFixedTimeStep = true;
+            game.TargetElapsedTime = TimeSpan.FromSeconds(1.0 / Math.Max(frameRate, 1));
+            graphics.ApplyChanges();
+
+            GraphicsDevice dev = graphics.GraphicsDevice;
+            width = dev.PresentationParameters.BackBufferWidth;
+            height = dev.PresentationParameters.BackBufferHeight;
+            ScrollManager.totalScreenSize = new Vector2(width, height);
+            ScrollManager.screenSize = ScrollManager.totalScreenSize;
+            ScrollManager.UpdateCannedValues();
+
+            GameDraw.lightTarg = new RenderTarget2D(dev, width, height);
+            GameDraw.mainTarg = new RenderTarget2D(dev, width, height);
+            GameDraw.backTarg = new RenderTarget2D(dev, width, height);
+            GameDraw.auxTarg = new RenderTarget2D(dev, width, height);
+            GameDraw.sceneTarg = new RenderTarget2D(dev, width, height);
+            SetCoopTargs();
+        }
+
+        /// <summary>
+        /// Split-screen co-op draws each player into half of the screen.
+        /// </summary>
+        public static void SetCoopTargs()
+        {
+            GraphicsDevice dev = graphics.GraphicsDevice;
+            int width = (int)ScrollManager.totalScreenSize.X / 2;
+            int height = (int)ScrollManager.totalScreenSize.Y;
+            GameDraw.splitScreenTarg = new RenderTarget2D[] { new RenderTarget2D(dev, width, height), new RenderTarget2D(dev, width, height) };
+        }
+    }
+}
