@@ -6,6 +6,27 @@ using ProjectTower.config;
 using ProjectTower.game;
 using ProjectTower.gamestate;
 using ProjectTower.menu;
+using ProjectTower.texturesheet;
+using ProjectTower.particles;
+using ProjectTower.hud;
+using ProjectTower.character;
+using ProjectTower.character.draw;
+using ProjectTower.character.def;
+using ProjectTower.character.trigs;
+using ProjectTower.director;
+using ProjectTower.map;
+using ProjectTower.map.pickups;
+using ProjectTower.player;
+using ProjectTower.npcs;
+using ProjectTower.smash;
+using ProjectTower.audio;
+using ProjectTower.steam;
+using ProjectTower.storage;
+using ProjectTower.gameservices;
+using ProjectTower.gameservices.messages;
+using LootEdit.loot;
+using MonsterEdit.monsters;
+using SkillTreeEdit.skilltree;
 
 namespace ProjectTower
 {
@@ -48,6 +69,7 @@ namespace ProjectTower
         protected override void LoadContent()
         {
             ConfigMgr.Read(GraphicsDevice);
+            StorageJobMgr.Init();
 
             SpriteTools.sprite = new SpriteBatch(GraphicsDevice);
             nullTex = new Texture2D(GraphicsDevice, 1, 1);
@@ -58,6 +80,8 @@ namespace ProjectTower
             GameDraw.detailBloomTintEffect = Content.Load<Effect>("fx/detailbloomtint");
             SetResolution();
 
+            Textures.Init(Content, GraphicsDevice);
+            ParticleManager.Init();
             Loader.Init(GraphicsDevice, Content);
             GameStateManager.gameState = GameStateManager.GAME_STATE_LOADING;
         }
@@ -68,6 +92,54 @@ namespace ProjectTower
         /// </summary>
         void LoadGame()
         {
+            GraphicsDevice dev = GraphicsDevice;
+            Text.Init(dev);
+            LootCatalog.Init();
+            LootCatalog.ReadLoot("/enhanced/loot");
+            Consumables.Init();
+            MonsterCatalog.Init();
+            InterfaceRender.Init(Content);
+            LogoRender.Init(Content);
+            GameStateManager.Init();
+            GlobalInputMgr.Init();
+            BottomRightMessage.Init();
+
+            CharDefMgr.Init();
+            CharTrigMgr.Init();
+            CharMgr.Init();
+            CharEffects.Init(dev, Content);
+            CharCapeVertexBufferDraw.Init(dev);
+            CharClothVertexBufferDraw.Init(dev);
+            CharRobeVertexBufferDraw.Init(dev);
+
+            ProjectTower.map.layertint.LayerTintData.SetData();
+            MapBlood.Init(dev, Content);
+            SaltStatueMgr.Init(Content, dev);
+            SmashMgr.Init();
+            MapMgr.Init(Content);
+            MapMgr.ReadMaster();
+
+            SkillTree.Init();
+            LevelMgr.Init();
+            NPCMgr.Init();
+            PlayerStats.Init();
+            InvPicker.Init();
+            HairCatalog.Init();
+            BeardCatalog.Init();
+            ClassCatalog.Init();
+            SkinCatalog.Init();
+            AreaCatalog.Init();
+            EyeCatalog.Init();
+            SuppliesCatalog.Init();
+            RuneMessage.Init();
+
+            Sound.Init(Content);
+            Music.Init();
+            SteamServiceMgr.Init();
+            ProjectTower.steam.ugc.UGCManager.Initialize();
+            GameServicesMgr.Init();
+
+            PlayerMgr.Init();
             Loader.loaded = true;
         }
 

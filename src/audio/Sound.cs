@@ -186,7 +186,7 @@ namespace ProjectTower.audio
 		/// RANGE_CLOSE sounds play only on the main player's layer and within 200 units of a
 		/// visible camera; in co-op either camera counts. Other ranges skip these checks.
 		/// </summary>
-		public static void Play3DSound(string name, Vector2 loc, int range)
+		public static void Play3DSound(string name, Vector2 loc, int range = RANGE_CLOSE)
 		{
 			if (range == RANGE_CLOSE)
 			{
@@ -340,7 +340,7 @@ namespace ProjectTower.audio
 			spres[p].Play();
 		}
 
-		internal static void PlaySpre(int p, Vector2 loc, int range)
+		internal static void PlaySpre(int p, Vector2 loc, int range = RANGE_CLOSE)
 		{
 			if (range == RANGE_CLOSE)
 			{

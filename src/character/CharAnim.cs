@@ -998,7 +998,7 @@ namespace ProjectTower.character
 					}
 				}
 			}
-			if (c.state == Character.CharState.AIR)
+			if (c.state == Character.STATE_AIR)
 			{
 				switch (animName)
 				{
@@ -1482,7 +1482,7 @@ namespace ProjectTower.character
 					}
 					return -1f;
 				default:
-					if (c.dyingFrame > 0f && mDef.type != 7 && (c.state == Character.CharState.DEFAULT || c.state == Character.CharState.UNKNOWN))
+					if (c.dyingFrame > 0f && mDef.type != 7 && (c.state == Character.STATE_GROUND || c.state == Character.STATE_HOVER))
 					{
 						c.anim.SetAnimation("die");
 					}

@@ -165,8 +165,8 @@ namespace ProjectTower.character {
 															// a random delay between 0.5 and 2.
 															if (c.face == 0 && (v.X < 0 && v.X > -wide/2) || (c.face == 1 && (v.X > 0 && v.X < wide/2))) {
 																if (c.traj.X > 0 || c.traj.X < 0) {
-																	c.charAI.job = (int)Character.Job.Attack;
-																	c.charAI.attackType = (int)Character.Attack.RightAttack;
+																	c.charAI.job = CharAI.JOB_ATTACK;
+																	c.charAI.attackType = CharAI.ATTACK_SLASH;
 																	c.charAI.attackFrame = Rand.GetRandomFloat(0.5f, 2);
 																}
 															}
@@ -278,7 +278,7 @@ namespace ProjectTower.character {
 		/// the map are never solid. One-way floors, blinking platforms and slopes only count while
 		/// falling with dropFrame at or below 0.
 		/// </summary>
-		public static bool TestCol(Vector2 v, bool falling, float dropFrame) {
+		public static bool TestCol(Vector2 v, bool falling = false, float dropFrame = 0) {
 			Map  map  = MapMgr.GetMap();
 
 			int  tX  = (int)(v.X/64f);
@@ -763,9 +763,9 @@ namespace ProjectTower.character {
 							}
 
 							if (f == 8) {
-IconMain iM = (IconMain)p.dialog.menuMgr.menuLevel[(int)Dialog.MenuMgr.Sanctuary.ShadowLevel];
+IconMain iM = (IconMain)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_ICON_MAIN];
 								iM.Init(p);
-								p.dialog.Activate(4); 
+								p.dialog.Activate(4, -1); 
 							}
 							else {
 								NPCDialogCatalog.Activate(p, ii);
@@ -843,8 +843,8 @@ IconMain iM = (IconMain)p.dialog.menuMgr.menuLevel[(int)Dialog.MenuMgr.Sanctuary
 						c.anim.SetAnimation("bottleread");
 						c.update.bottleReadIdx = bottle;
 						c.draw.consumableIdx = 26;
-						((ViewMessage)p.dialog.menuMgr.menuLevel[(int)Dialog.MenuMgr.Common.ViewMessage]).Init(gameservices.messages.BottleMessageMgr.bottleMessage[c.update.bottleReadIdx]);
-						p.dialog.Activate((int)Dialog.MenuMgr.Common.ViewMessage);
+						((ViewMessage)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_VIEW_MESSAGE]).Init(gameservices.messages.BottleMessageMgr.bottleMessage[c.update.bottleReadIdx]);
+						p.dialog.Activate(DialogMenuMgr.LEVEL_VIEW_MESSAGE, -1);
 						return true;
 					}
 				}

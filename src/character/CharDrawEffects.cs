@@ -523,11 +523,11 @@ namespace ProjectTower.character
                 // The second pass is 10% larger and turned one radian further, which doubles up
                 // the rune layers.
                 Vector2 scaleMod = new Vector2(1 + i / 10f, 1 + i / 10f);
-                Textures.tex[LogoRender.logoTexIdx].Draw(loc + trans, 10, scale * scaleMod * 0.175f,
+                Textures.tex[LogoDraw.logoTexIdx].Draw(loc + trans, 10, scale * scaleMod * 0.175f,
                     MapMgr.map.delta + i, 1, 1, 0.9f, alpha);
-                Textures.tex[LogoRender.logoTexIdx].Draw(loc + trans, 11, scale * scaleMod * 0.175f,
+                Textures.tex[LogoDraw.logoTexIdx].Draw(loc + trans, 11, scale * scaleMod * 0.175f,
                     -MapMgr.map.delta + i, 1, 1, 0.9f, alpha);
-                Textures.tex[LogoRender.logoTexIdx].Draw(loc + trans, 18, scale * scaleMod * 0.6f,
+                Textures.tex[LogoDraw.logoTexIdx].Draw(loc + trans, 18, scale * scaleMod * 0.6f,
                     MapMgr.map.delta + i, 1, 1, 0.9f, alpha);
             }
             MapMgr.glowMgr.Add(0, loc + trans, 1, 1, 0.9f, 2, 0);

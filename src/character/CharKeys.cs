@@ -151,6 +151,64 @@ namespace ProjectTower.character
 
         }
         /// <summary>
+        /// Fills the flags for this frame from the player's input profile: held actions give the
+        /// movement, look and hold flags, presses (down now, up last frame) the one-shot actions.
+        /// The offhand action blocks while held and fires the offhand when pressed.
+        /// </summary>
+        public void Update(int gamepadIdx)
+        {
+            Clear();
+            config.InputProfile prof = config.InputMgr.inputProfile[config.InputMgr.GetProfIdx(c.GetPlayer())];
+            prof.Update(gamepadIdx);
+            config.InputMapping[] m = prof.inputMapping;
+
+            keyMove = new Vector2(m[config.InputProfile.KEY_RIGHT].pressedVal - m[config.InputProfile.KEY_LEFT].pressedVal,
+                m[config.InputProfile.KEY_DOWN].pressedVal - m[config.InputProfile.KEY_UP].pressedVal);
+            lookVec = new Vector2(m[config.InputProfile.KEY_LOOK_RIGHT].pressedVal - m[config.InputProfile.KEY_LOOK_LEFT].pressedVal,
+                m[config.InputProfile.KEY_LOOK_DOWN].pressedVal - m[config.InputProfile.KEY_LOOK_UP].pressedVal);
+            // A stick pushed less than half way walks; keys always run.
+            keyRightRun = m[config.InputProfile.KEY_RIGHT].pressed && m[config.InputProfile.KEY_RIGHT].pressedVal > 0.5f;
+            keyRightWalk = m[config.InputProfile.KEY_RIGHT].pressed && !keyRightRun;
+            keyLeftRun = m[config.InputProfile.KEY_LEFT].pressed && m[config.InputProfile.KEY_LEFT].pressedVal > 0.5f;
+            keyLeftWalk = m[config.InputProfile.KEY_LEFT].pressed && !keyLeftRun;
+            keyUp = m[config.InputProfile.KEY_UP].pressed;
+            keyDown = m[config.InputProfile.KEY_DOWN].pressed;
+            keyTapLeft = Press(m, config.InputProfile.KEY_LEFT);
+            keyTapRight = Press(m, config.InputProfile.KEY_RIGHT);
+            keyTapUp = Press(m, config.InputProfile.KEY_UP);
+            keyTapDown = Press(m, config.InputProfile.KEY_DOWN);
+
+            keyAttack = Press(m, config.InputProfile.KEY_ATTACK);
+            keyHoldX = m[config.InputProfile.KEY_ATTACK].pressed;
+            keyStrong = Press(m, config.InputProfile.KEY_STRONG);
+            keyHoldY = m[config.InputProfile.KEY_STRONG].pressed;
+            keyJump = Press(m, config.InputProfile.KEY_JUMP);
+            keyJumpHold = m[config.InputProfile.KEY_JUMP].pressed;
+            keyUse = Press(m, config.InputProfile.KEY_USE);
+            keyRoll = Press(m, config.InputProfile.KEY_DODGE);
+            keyHoldB = m[config.InputProfile.KEY_DODGE].pressed;
+            keyOff = Press(m, config.InputProfile.KEY_OFFHAND);
+            keyBlock = m[config.InputProfile.KEY_OFFHAND].pressed;
+            keyToggleWeapon = Press(m, config.InputProfile.KEY_SWITCH_LOADOUT);
+            keyInv = Press(m, config.InputProfile.KEY_INVENTORY);
+            keyItem = Press(m, config.InputProfile.KEY_USE_ITEM);
+            keyDpadLeft = Press(m, config.InputProfile.KEY_ITEM_LEFT);
+            keyDpadRight = Press(m, config.InputProfile.KEY_ITEM_RIGHT);
+            keyHoldTorch = m[config.InputProfile.KEY_TORCH].pressed;
+
+            UpdateDebugCoopFollow();
+            GamePadState gs = gamepadIdx >= 0 ? GamePad.GetState((PlayerIndex)gamepadIdx) : new GamePadState();
+            UpdateDebug(gs);
+            pgs = gs;
+            if (counterFrame > 0) { counterFrame -= Game1.frameTime; }
+        }
+
+        private static bool Press(config.InputMapping[] m, int idx)
+        {
+            return m[idx].pressed && !m[idx].prevPressed;
+        }
+
+        /// <summary>
         /// True only while counterFrame is strictly above 0.6; at exactly 0.6 or below this returns
         /// false.
         /// </summary>

@@ -370,7 +370,7 @@ namespace ProjectTower.character
 							Vector2 gLoc = c.loc;
 							// Respawn leaves dyingFrame set, so position and animation are forced
 							// afterwards.
-							bChar.update.Respawn (cp);//will not unset dyingFrame
+							bChar.update.death.Respawn (cp);//will not unset dyingFrame
 							bChar.loc = gLoc;
 							bChar.loc.Y = CharCols.GetGround (gLoc);
 							bChar.anim.SetAnimation ("rescuedgetup");
@@ -477,7 +477,7 @@ namespace ProjectTower.character
 								}
 								Vector2 newLoc = MapMgr.sanctuaryMgr.sanctuaries [repoSanctuary].loc;//sanctuary loc
 
-								rescuedChar.update.Respawn (respawnPlayer);//will not unset dyingFrame
+								rescuedChar.update.death.Respawn (respawnPlayer);//will not unset dyingFrame
 								rescuedChar.loc = newLoc;
 								// The ground is taken under the rescued character's new sanctuary
 								// location, because loc was just assigned on the line above.
@@ -1014,7 +1014,7 @@ namespace ProjectTower.character
 					int step = -1;
 					for (int i = 0; i < 100; i++) {
 						if (yUnit + i < MapMgr.map.yUnits) {
-							int ladderCol = CharCols.GetCol (xUnit, yUnit + i);
+							int ladderCol = CharCols.GetColOfGridCell (xUnit, yUnit + i);
 							if (ladderCol != 11 && ladderCol != 10) {
 								step = i;
 								break;

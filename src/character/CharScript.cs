@@ -393,7 +393,7 @@ namespace ProjectTower.character
             {
                 if (charKeys.keyJump == true)
                 {
-                    if (c.state == Character.CHARSTATE_STAND)
+                    if (c.state == Character.STATE_GROUND)
                     {
                         c.anim.SetAnimation("idle");
                         charKeys.pendingKey = 2;
@@ -435,19 +435,19 @@ namespace ProjectTower.character
             // Setting idle first and then leaving the action in pendingKey lets the normal input
             // path start it on a following update. In this method, 1 is roll, 2 jump, 3 offhand
             // and 4 block.
-            if (c.anim.canRoll == true && charKeys.keyRoll == true && c.state == Character.CHARSTATE_STAND)
+            if (c.anim.canRoll == true && charKeys.keyRoll == true && c.state == Character.STATE_GROUND)
             {
                 c.anim.SetAnimation("idle");
                 charKeys.pendingKey = 1;
             }
             if (allcancelable == true)
             {
-                if (charKeys.keyRoll == true && c.state == Character.CHARSTATE_STAND)
+                if (charKeys.keyRoll == true && c.state == Character.STATE_GROUND)
                 {
                     c.anim.SetAnimation("idle");
                     charKeys.pendingKey = 1;
                 }
-                if (charKeys.keyBlock == true && c.state == Character.CHARSTATE_STAND && c.equipment.active == true && c.equipment.CanBlock() == true)
+                if (charKeys.keyBlock == true && c.state == Character.STATE_GROUND && c.equipment.active == true && c.equipment.CanBlock() == true)
                 {
                     c.anim.SetAnimation("idle");
                     charKeys.pendingKey = 4;
@@ -457,7 +457,7 @@ namespace ProjectTower.character
                     c.anim.SetAnimation("idle");
                     charKeys.pendingKey = 3;
                 }
-                if (charKeys.keyJump == true && c.state == Character.CHARSTATE_STAND)
+                if (charKeys.keyJump == true && c.state == Character.STATE_GROUND)
                 {
                     c.anim.SetAnimation("idle");
                     charKeys.pendingKey = 2;
@@ -475,7 +475,7 @@ namespace ProjectTower.character
                         // extra frames per second, which fast-forwards out of the recovery.
                         if (charKeys.keyLeftRun == true || charKeys.keyRightRun == true || charKeys.keyBlock == true)
                         {
-                            if (c.state == Character.CHARSTATE_STAND && c.playerIdx > -1)
+                            if (c.state == Character.STATE_GROUND && c.playerIdx > -1)
                             {
                                 c.anim.frame += Game1.frameTime * 100f;
                             }
@@ -848,7 +848,7 @@ namespace ProjectTower.character
                                         c.loc = cLoc;
                                         // The character arrives falling with no speed, facing the
                                         // target.
-                                        c.state = Character.CHARSTATE_FALL;
+                                        c.state = Character.STATE_AIR;
                                         c.traj = Vector2.Zero;
                                         if (c.loc.X > cTarg.loc.X)
                                         {
@@ -1000,7 +1000,7 @@ namespace ProjectTower.character
                                 ParticleManager.AddBackAdditiveParticle(124, c.loc + new Vector2(0f, -50f), Vector2.Zero, 0f, 0f, 0, c.lastHitBy);
                                 CharMgr.character[c.lastHitBy].buffs.SetBuff(16, 30f);
                                 CharMgr.character[c.lastHitBy].loc.Y -= 110f;
-                                CharMgr.character[c.lastHitBy].state = Character.CHARSTATE_FALL;
+                                CharMgr.character[c.lastHitBy].state = Character.STATE_AIR;
                                 CharMgr.character[c.lastHitBy].anim.SetAnimation("fly");
                                 CharMgr.character[c.lastHitBy].traj = Vector2.Zero;
                                 QuakeManager.SetQuake(0.5f, c.loc);
@@ -1160,7 +1160,7 @@ namespace ProjectTower.character
                             {
                                 // Only while standing. Arms rollGotoFrame and starts the buffered
                                 // move at once, with SetAnimation's second argument true.
-                                if (c.state != Character.CHARSTATE_STAND)
+                                if (c.state != Character.STATE_GROUND)
                                 {
                                     break;
                                 }
@@ -1558,7 +1558,7 @@ namespace ProjectTower.character
                                     }
                                     if (noRipostImmune == true)
                                     {
-                                        CharMgr.character[c.grabbingExe].state = Character.CHARSTATE_FALL;
+                                        CharMgr.character[c.grabbingExe].state = Character.STATE_AIR;
                                         CharMgr.character[c.grabbingExe].traj = new Vector2((c.face == Character.FACE_RIGHT ? 1f : -1f) * 1000f, -100f);
                                     }
                                     else
@@ -1621,7 +1621,7 @@ namespace ProjectTower.character
                                     CharMgr.character[c.grabbedBy].anim.SetAnimation(k.GetScriptCommand(i).sParam);
                                     CharMgr.character[c.grabbedBy].traj.X = (((float)CharMgr.character[c.ID].face) - 0.5f) * 3000f;
                                     CharMgr.character[c.grabbedBy].traj.Y = -500f;
-                                    CharMgr.character[c.grabbedBy].state = Character.CHARSTATE_FALL;
+                                    CharMgr.character[c.grabbedBy].state = Character.STATE_AIR;
                                     CharMgr.character[c.grabbedBy].ethereal = true;
                                     if (CharMgr.character[c.grabbedBy].playerIdx > -1)
                                     {
@@ -1743,7 +1743,7 @@ namespace ProjectTower.character
                                     CharMgr.character[c.grabbedBy].anim.SetAnimation(k.GetScriptCommand(i).sParam);
                                     CharMgr.character[c.grabbedBy].traj.X = 0f;
                                     CharMgr.character[c.grabbedBy].traj.Y = 0f;
-                                    CharMgr.character[c.grabbedBy].state = Character.CHARSTATE_FALL;
+                                    CharMgr.character[c.grabbedBy].state = Character.STATE_AIR;
                                     CharMgr.character[c.grabbedBy].ethereal = true;
                                     if (CharMgr.character[c.grabbedBy].playerIdx > -1)
                                     {
@@ -1828,7 +1828,7 @@ namespace ProjectTower.character
                         case 58:
                             {
                                 // A grounded-only dash. It scales with charge like command 4.
-                                if (c.state != Character.CHARSTATE_STAND)
+                                if (c.state != Character.STATE_GROUND)
                                 {
                                     break;
                                 }
@@ -1869,7 +1869,7 @@ namespace ProjectTower.character
                             }
                         case 54:
                             {
-                                c.state = Character.CHARSTATE_FALL;
+                                c.state = Character.STATE_AIR;
                                 c.traj = c.charAI.leapVec;
                                 c.charAI.attackFrame = -1f;
                                 if (c.charAI.leapVec.Y > 0f)
@@ -1910,7 +1910,7 @@ namespace ProjectTower.character
                                             else
                                             {
                                                 c.anim.SetAnimation("slidedoff");
-                                                c.state = Character.CHARSTATE_STAND;
+                                                c.state = Character.STATE_GROUND;
                                                 c.anim.key = -1;
                                             }
                                             break;
@@ -1927,7 +1927,7 @@ namespace ProjectTower.character
                                                 else
                                                 {
                                                     c.anim.SetAnimation("ladderoff");
-                                                    c.state = Character.CHARSTATE_STAND;
+                                                    c.state = Character.STATE_GROUND;
                                                     c.anim.key = -1;
                                                 }
                                             }
@@ -1959,7 +1959,7 @@ namespace ProjectTower.character
                             }
                         case 28:
                             {
-                                c.state = Character.CHARSTATE_STAND;
+                                c.state = Character.STATE_GROUND;
                                 c.anim.SetAnimation("land");
                                 // The landing shifts 44 × (face - 0.5) along the facing sign. The
                                 // re-arm moves the opposite way by 100 × (face - 0.5). Both stop
@@ -1970,7 +1970,7 @@ namespace ProjectTower.character
                             }
                         case 29:
                             {
-                                c.state = Character.CHARSTATE_STAND;
+                                c.state = Character.STATE_GROUND;
                                 c.anim.SetAnimation("rearm");
                                 c.loc.X += ((((float)c.face) - 0.5f) * -100f);
                                 c.traj.X = 0f;
@@ -2213,10 +2213,10 @@ namespace ProjectTower.character
                     // reset does not use a spot taken mid-grab.
                     grabber.update.lastGroundedLoc = grabber.update.grabLastGroundedLoc;
                 }
-                grabber.state = Character.CHARSTATE_STAND;
+                grabber.state = Character.STATE_GROUND;
                 if (grabber.loc.Y > grabber.update.lastGroundedLoc.Y)
                 {
-                    grabber.state = Character.CHARSTATE_FALL;
+                    grabber.state = Character.STATE_AIR;
                 }
             }
             CharMgr.character[c.ID].grabbedBy = -1;

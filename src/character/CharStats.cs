@@ -1325,7 +1325,7 @@ namespace ProjectTower.character
         /// Example with max weight 60: up to 15 is light, up to 30 mid, up to 45 mid-heavy, up to
         /// 60 heavy. Monsters, whose max is 30 and weight 0, are never overburdened.
         /// </summary>
-        internal int GetWeightClass(InvLoot replaceLoot)
+        internal int GetWeightClass(InvLoot replaceLoot = null)
         {
             float wPerc = this.GetEquipWeight();
             float maxWeight = this.GetMaxEquipWeight(replaceLoot);

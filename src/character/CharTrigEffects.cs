@@ -241,7 +241,7 @@ namespace ProjectTower.character
             MonsterDef monster = MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx];
             // Footsteps are made while walking or on any of the ladder animations; otherwise the
             // call does nothing.
-            bool doOnce = c.state == CharacterState.STATE_WALKING;
+            bool doOnce = c.state == Character.STATE_GROUND;
             if (!doOnce)
             {
                 switch (c.anim.animName)
@@ -314,12 +314,12 @@ namespace ProjectTower.character
                 {
                     // Guards the catalog index on both ends before it is used to find the weapon's
                     // texture.
-                    if (c.equipment.loadout[c.equipment.loadoutIdx, (int)LootCategory.Weapon].catalogIdx > -1 &&
-                        c.equipment.loadout[c.equipment.loadoutIdx, (int)LootCategory.Weapon].catalogIdx <
-                        LootCatalog.category[(int)LootCategory.Weapon].loot.Length)
+                    if (c.equipment.loadout[c.equipment.loadoutIdx, LootCatalog.CATEGORY_WEAPON].catalogIdx > -1 &&
+                        c.equipment.loadout[c.equipment.loadoutIdx, LootCatalog.CATEGORY_WEAPON].catalogIdx <
+                        LootCatalog.category[LootCatalog.CATEGORY_WEAPON].loot.Length)
                     {
-                        SheetEdit.TextureSheet.XTexture lTexture = ProjectTower.texturesheet.Textures.tex[LootCatalog.category[(int)LootCategory.Weapon]
-                            .loot[c.equipment.loadout[c.equipment.loadoutIdx, (int)LootCategory.Weapon].catalogIdx].texIdx];
+                        SheetEdit.TextureSheet.XTexture lTexture = ProjectTower.texturesheet.Textures.tex[LootCatalog.category[LootCatalog.CATEGORY_WEAPON]
+                            .loot[c.equipment.loadout[c.equipment.loadoutIdx, LootCatalog.CATEGORY_WEAPON].catalogIdx].texIdx];
                         // Only a negative offset would pass this bound unchecked; a null cell is
                         // also skipped.
                         if (part.idx - 256 < lTexture.GetCellCount())
@@ -379,17 +379,17 @@ namespace ProjectTower.character
                                 // along the shaft, on the side given by the offset's sign, so the
                                 // effect sits at the far end.
                                 if (part.idx - 256 == 0 &&
-                                c.equipment.loadout[c.equipment.loadoutIdx, (int)LootCategory.Weapon].catalogIdx > -1)
+                                c.equipment.loadout[c.equipment.loadoutIdx, LootCatalog.CATEGORY_WEAPON].catalogIdx > -1)
                                 {
-                                    switch (LootCatalog.category[(int)LootCategory.Weapon]
-                                        .loot[c.equipment.loadout[c.equipment.loadoutIdx, (int)LootCategory.Weapon]
+                                    switch (LootCatalog.category[LootCatalog.CATEGORY_WEAPON]
+                                        .loot[c.equipment.loadout[c.equipment.loadoutIdx, LootCatalog.CATEGORY_WEAPON]
                                         .catalogIdx].type)
                                     {
-                                        case (int)WeaponType.Staff:
+                                        case 10:
                                             tLoc = l + new Vector2((float)Math.Cos(olda), (float)Math.Sin(olda)) * Rand.GetRandomFloat(140, 160) * (toffset.X < 0 ? -1 : 1) +
                                                   new Vector2((float)Math.Cos(olda - Math.PI / 2), (float)Math.Sin(olda - Math.PI / 2)) * Rand.GetRandomFloat(0, -70); ;
                                             break;
-                                        case (int)WeaponType.Orb:
+                                        case 16:
                                             tLoc = l + new Vector2((float)Math.Cos(olda), (float)Math.Sin(olda)) * Rand.GetRandomFloat(120, 160) * (toffset.X < 0 ? -1 : 1) +
                                                   new Vector2((float)Math.Cos(olda - Math.PI / 2), (float)Math.Sin(olda - Math.PI / 2)) * Rand.GetRandomFloat(0, -70); ;
                                             break;
@@ -399,23 +399,23 @@ namespace ProjectTower.character
                                 // appears to name the particle's behaviour or list.
                                 switch (mb)
                                 {
-                                    case (int)ProjectTower.player.AnimationType.MagicBuffFire:
+                                    case CharBuffs.CHAR_BUFF_FLAME:
                                         ParticleManager.AddAdditiveParticle(1, tLoc,
                                             Rand.GetRandomVec2(0, 0, -100, 0), Rand.GetRandomFloat(0f, 0.25f), 0f, 0, c.ID);
                                         break;
-                                    case (int)ProjectTower.player.AnimationType.MagicBuffLife:
+                                    case CharBuffs.CHAR_BUFF_LIT:
                                         ParticleManager.AddAdditiveParticle(41, tLoc,
                                             Rand.GetRandomVec2(-50, 50, -50, 50), Rand.GetRandomFloat(0f, 0.125f), 0f, 2, c.ID);
                                         break;
-                                    case (int)ProjectTower.player.AnimationType.MagicBuffManaGain:
+                                    case CharBuffs.CHAR_BUFF_FROST:
                                         ParticleManager.AddSubtractiveParticle(45, tLoc,
                                             Rand.GetRandomVec2(-50, 50, -50, 50), Rand.GetRandomFloat(0f, 0.125f), 0f, -1, c.ID);
                                         break;
-                                    case (int)ProjectTower.player.AnimationType.MagicBuffMagic:
+                                    case CharBuffs.CHAR_BUFF_POISON:
                                         ParticleManager.AddAdditiveParticle(47, tLoc,
                                             Rand.GetRandomVec2(-50, 50, -50, 50), Rand.GetRandomFloat(0f, 0.125f), 0f, -1, c.ID);
                                         break;
-                                    case (int)ProjectTower.player.AnimationType.MagicBuffGold:
+                                    case CharBuffs.CHAR_BUFF_HOLY:
                                         int iidx = ParticleManager.AddAdditiveParticle(41, tLoc,
                                             Rand.GetRandomVec2(-50, 50, -50, 50), Rand.GetRandomFloat(0f, 0.025f), 0f, 5, c.ID);
                                         // A negative return means no particle was added. The gold
@@ -426,7 +426,7 @@ namespace ProjectTower.character
                                             ParticleManager.particleList[5].particle[iidx].size *= 0.5f;
                                         }
                                         break;
-                                    case (int)ProjectTower.player.AnimationType.MagicBuffMana:
+                                    case CharBuffs.CHAR_BUFF_DARK:
                                         int idx = ParticleManager.AddSubtractiveParticle(41, tLoc,
                                             Rand.GetRandomVec2(-50, 50, -50, 50), Rand.GetRandomFloat(0f, 0.025f), 0f, 6, c.ID);
                                         if (idx > -1)

@@ -133,7 +133,7 @@ namespace ProjectTower.character
             // the scaled frameTime, e.g. 0.016 becomes 0.004.
             if (update.slowTime>0) frameTime *= 0.25f;
 
-            anim.Update(frameTime);
+            anim.Update(frameTime, false);
             vox.Update();
             // Only giant monsters refresh their rects every frame.
             if (MonsterCatalog.catalog[monsterIdx].giant) rects.Update();
@@ -297,21 +297,21 @@ namespace ProjectTower.character
                     // on each side. A straight-down aim at PI/2 becomes 1.1 or PI-1.1 depending on
                     // quadrant, so the guide never points straight up or down.
                     float aimad = Trig.GetAngle(aimSpot, Vector2.Zero);
-                    if (aimad < AngleMgr.PI / 2)
+                    if (aimad < MathHelper.Pi / 2)
                     {
                         if (aimad > 1.1f) aimad = 1.1f;
                     }
-                    else if (aimad < AngleMgr.PI)
+                    else if (aimad < MathHelper.Pi)
                     {
-                        if (aimad < AngleMgr.PI - 1.1f) aimad = AngleMgr.PI - 1.1f;
+                        if (aimad < MathHelper.Pi - 1.1f) aimad = MathHelper.Pi - 1.1f;
                     }
-                    else if (aimad < 3 * AngleMgr.PI / 2)
+                    else if (aimad < 3 * MathHelper.Pi / 2)
                     {
-                        if (aimad > AngleMgr.PI + 1.1f) aimad = AngleMgr.PI + 1.1f;
+                        if (aimad > MathHelper.Pi + 1.1f) aimad = MathHelper.Pi + 1.1f;
                     }
-                    else if (aimad < 2 * AngleMgr.PI - 1.1f)
+                    else if (aimad < 2 * MathHelper.Pi - 1.1f)
                     {
-                        aimad = 2 * AngleMgr.PI - 1.1f;
+                        aimad = 2 * MathHelper.Pi - 1.1f;
                     }
 
                     aimSpot = new Vector2((float)(Math.Cos(aimad)), (float)(Math.Sin(aimad)));
@@ -569,7 +569,7 @@ namespace ProjectTower.character
                         charAI.findFrame = -1;
                         charAI.FindNewTarg(MonsterCatalog.catalog[monsterIdx]);
                         charAI.attackFrame = -1;
-                        charAI.job = CharAI.JOB_BRAVE;
+                        charAI.job = CharAI.JOB_HUNT;
                         charAI.jobFrame = -1;
                         aggrod = true;
                         return;
@@ -584,7 +584,7 @@ namespace ProjectTower.character
                     charAI.findFrame = -1;
                     charAI.FindNewTarg(MonsterCatalog.catalog[monsterIdx]);
                     charAI.attackFrame = -1;
-                    charAI.job = CharAI.JOB_BRAVE;
+                    charAI.job = CharAI.JOB_HUNT;
                     charAI.jobFrame = -1;
                 }
                 // While the main player is talking to an NPC, aggrod stays false and no allies are
@@ -812,7 +812,7 @@ namespace ProjectTower.character
             lootDef = null;
             // Mainhand items must have a catalog index in range and below 128, and must not be
             // usables.
-            if (equipment.loadout[equipment.loadoutIdx, 0].catalogIdx > -1 && equipment.loadout[equipment.loadoutIdx, 0].catalogIdx < LootCatalog.category[0].loot.Length && equipment.loadout[equipment.loadoutIdx, 0].catalogIdx < 128 && equipment.loadout[equipment.loadoutIdx, 0].category != (int)ItemSys.ItemCategory.Usable)
+            if (equipment.loadout[equipment.loadoutIdx, 0].catalogIdx > -1 && equipment.loadout[equipment.loadoutIdx, 0].catalogIdx < LootCatalog.category[0].loot.Length && equipment.loadout[equipment.loadoutIdx, 0].catalogIdx < 128 && equipment.loadout[equipment.loadoutIdx, 0].category != 4)
             {
                 lootDef = LootCatalog.category[0].loot[equipment.loadout[equipment.loadoutIdx, 0].catalogIdx];
                 return true;

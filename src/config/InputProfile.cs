@@ -59,33 +59,33 @@ namespace ProjectTower.config
             int i = ID;
             inputMapping = new InputMapping[TOTAL_KEYS];
 
-            inputMapping[KEY_LEFT] = new InputMapping(i, "left", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.A), InputMapping.GP_L_STICK_L, InputMapping.INVALID_KEY);
-            inputMapping[KEY_RIGHT] = new InputMapping(i, "right", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.D), InputMapping.GP_L_STICK_R, InputMapping.INVALID_KEY);
-            inputMapping[KEY_UP] = new InputMapping(i, "up", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.W), InputMapping.GP_L_STICK_U, InputMapping.INVALID_KEY);
-            inputMapping[KEY_DOWN] = new InputMapping(i, "down", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.S), InputMapping.GP_L_STICK_D, InputMapping.INVALID_KEY);
-            inputMapping[KEY_ATTACK] = new InputMapping(i, "attack", InputMapping.MOUSE_LEFT, InputMapping.GP_X, InputMapping.INVALID_KEY);
-            inputMapping[KEY_STRONG] = new InputMapping(i, "strong", InputMapping.MOUSE_RIGHT, InputMapping.GP_Y, InputMapping.INVALID_KEY);
-            inputMapping[KEY_USE] = new InputMapping(i, "use", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.C), InputMapping.GP_B, InputMapping.INVALID_KEY);
-            inputMapping[KEY_JUMP] = new InputMapping(i, "jump", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Space), InputMapping.GP_A, InputMapping.INVALID_KEY);
-            inputMapping[KEY_DODGE] = new InputMapping(i, "dodge", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.LeftShift), InputMapping.GP_RT, InputMapping.INVALID_KEY);
-            inputMapping[KEY_OFFHAND] = new InputMapping(i, "offhand", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.LeftControl), InputMapping.GP_LT, InputMapping.INVALID_KEY);
-            inputMapping[KEY_SWITCH_LOADOUT] = new InputMapping(i, "switch_loadout", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Tab), InputMapping.GP_LB, InputMapping.INVALID_KEY);
-            inputMapping[KEY_INVENTORY] = new InputMapping(i, "inventory", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Escape), InputMapping.GP_START, InputMapping.INVALID_KEY);
-            inputMapping[KEY_USE_ITEM] = new InputMapping(i, "use_item", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.F), InputMapping.GP_RB, InputMapping.INVALID_KEY);
-            inputMapping[KEY_ITEM_LEFT] = new InputMapping(i, "item_left", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Q), InputMapping.GP_DPAD_L, InputMapping.INVALID_KEY);
-            inputMapping[KEY_ITEM_RIGHT] = new InputMapping(i, "item_right", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.E), InputMapping.GP_DPAD_R, InputMapping.INVALID_KEY);
-            inputMapping[KEY_TORCH] = new InputMapping(i, "torch", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.R), InputMapping.GP_DPAD_D, InputMapping.INVALID_KEY);
-            inputMapping[KEY_LOOK_LEFT] = new InputMapping(i, "look_left", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Left), InputMapping.GP_R_STICK_L, InputMapping.INVALID_KEY);
-            inputMapping[KEY_LOOK_RIGHT] = new InputMapping(i, "look_right", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Right), InputMapping.GP_R_STICK_R, InputMapping.INVALID_KEY);
-            inputMapping[KEY_LOOK_UP] = new InputMapping(i, "look_up", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Up), InputMapping.GP_R_STICK_U, InputMapping.INVALID_KEY);
-            inputMapping[KEY_LOOK_DOWN] = new InputMapping(i, "look_down", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Down), InputMapping.GP_R_STICK_D, InputMapping.INVALID_KEY);
+            inputMapping[KEY_LEFT] = new InputMapping(i, "left", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.A), InputMapping.KEY_GAMEPAD_L_ANALOG_LEFT, InputMapping.KEY_NONE);
+            inputMapping[KEY_RIGHT] = new InputMapping(i, "right", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.D), InputMapping.KEY_GAMEPAD_L_ANALOG_RIGHT, InputMapping.KEY_NONE);
+            inputMapping[KEY_UP] = new InputMapping(i, "up", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.W), InputMapping.KEY_GAMEPAD_L_ANALOG_UP, InputMapping.KEY_NONE);
+            inputMapping[KEY_DOWN] = new InputMapping(i, "down", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.S), InputMapping.KEY_GAMEPAD_L_ANALOG_DOWN, InputMapping.KEY_NONE);
+            inputMapping[KEY_ATTACK] = new InputMapping(i, "attack", InputMapping.KEY_LEFT_MOUSE, InputMapping.KEY_GAMEPAD_BUTTON_X, InputMapping.KEY_NONE);
+            inputMapping[KEY_STRONG] = new InputMapping(i, "strong", InputMapping.KEY_RIGHT_MOUSE, InputMapping.KEY_GAMEPAD_BUTTON_Y, InputMapping.KEY_NONE);
+            inputMapping[KEY_USE] = new InputMapping(i, "use", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.C), InputMapping.KEY_GAMEPAD_BUTTON_B, InputMapping.KEY_NONE);
+            inputMapping[KEY_JUMP] = new InputMapping(i, "jump", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Space), InputMapping.KEY_GAMEPAD_BUTTON_A, InputMapping.KEY_NONE);
+            inputMapping[KEY_DODGE] = new InputMapping(i, "dodge", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.LeftShift), InputMapping.KEY_GAMEPAD_BUTTON_R2, InputMapping.KEY_NONE);
+            inputMapping[KEY_OFFHAND] = new InputMapping(i, "offhand", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.LeftControl), InputMapping.KEY_GAMEPAD_BUTTON_L2, InputMapping.KEY_NONE);
+            inputMapping[KEY_SWITCH_LOADOUT] = new InputMapping(i, "switch_loadout", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Tab), InputMapping.KEY_GAMEPAD_BUTTON_L1, InputMapping.KEY_NONE);
+            inputMapping[KEY_INVENTORY] = new InputMapping(i, "inventory", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Escape), InputMapping.KEY_GAMEPAD_BUTTON_START, InputMapping.KEY_NONE);
+            inputMapping[KEY_USE_ITEM] = new InputMapping(i, "use_item", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.F), InputMapping.KEY_GAMEPAD_BUTTON_R1, InputMapping.KEY_NONE);
+            inputMapping[KEY_ITEM_LEFT] = new InputMapping(i, "item_left", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Q), InputMapping.KEY_GAMEPAD_DPAD_LEFT, InputMapping.KEY_NONE);
+            inputMapping[KEY_ITEM_RIGHT] = new InputMapping(i, "item_right", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.E), InputMapping.KEY_GAMEPAD_DPAD_RIGHT, InputMapping.KEY_NONE);
+            inputMapping[KEY_TORCH] = new InputMapping(i, "torch", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.R), InputMapping.KEY_GAMEPAD_DPAD_DOWN, InputMapping.KEY_NONE);
+            inputMapping[KEY_LOOK_LEFT] = new InputMapping(i, "look_left", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Left), InputMapping.KEY_GAMEPAD_R_ANALOG_LEFT, InputMapping.KEY_NONE);
+            inputMapping[KEY_LOOK_RIGHT] = new InputMapping(i, "look_right", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Right), InputMapping.KEY_GAMEPAD_R_ANALOG_RIGHT, InputMapping.KEY_NONE);
+            inputMapping[KEY_LOOK_UP] = new InputMapping(i, "look_up", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Up), InputMapping.KEY_GAMEPAD_R_ANALOG_UP, InputMapping.KEY_NONE);
+            inputMapping[KEY_LOOK_DOWN] = new InputMapping(i, "look_down", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Down), InputMapping.KEY_GAMEPAD_R_ANALOG_DOWN, InputMapping.KEY_NONE);
             // Menu actions reuse the same keys and buttons as gameplay actions, such as Space and
             // A for both jump and accept. CheckConflict never scans these entries, so they do not
             // count as conflicts.
-            inputMapping[KEY_ACCEPT] = new InputMapping(i, "accept", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Space), InputMapping.GP_A, InputMapping.MOUSE_LEFT);
-            inputMapping[KEY_CANCEL] = new InputMapping(i, "cancel", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Escape), InputMapping.GP_B, InputMapping.INVALID_KEY);
-            inputMapping[KEY_Y_OPTION] = new InputMapping(i, "y_option", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Tab), InputMapping.GP_Y, InputMapping.MOUSE_RIGHT);
-            inputMapping[KEY_X_OPTION] = new InputMapping(i, "x_option", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Back), InputMapping.GP_X, GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Back)); // Backspace
+            inputMapping[KEY_ACCEPT] = new InputMapping(i, "accept", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Space), InputMapping.KEY_GAMEPAD_BUTTON_A, InputMapping.KEY_LEFT_MOUSE);
+            inputMapping[KEY_CANCEL] = new InputMapping(i, "cancel", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Escape), InputMapping.KEY_GAMEPAD_BUTTON_B, InputMapping.KEY_NONE);
+            inputMapping[KEY_Y_OPTION] = new InputMapping(i, "y_option", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Tab), InputMapping.KEY_GAMEPAD_BUTTON_Y, InputMapping.KEY_RIGHT_MOUSE);
+            inputMapping[KEY_X_OPTION] = new InputMapping(i, "x_option", GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Back), InputMapping.KEY_GAMEPAD_BUTTON_X, GetKeyFromScancode(Microsoft.Xna.Framework.Input.Keys.Back)); // Backspace
         }
 
         public InputProfile(int idx)
@@ -160,67 +160,67 @@ namespace ProjectTower.config
                             int binding = inputMapping[i].keys[j];
                             switch (binding)
                             {
-                                case InputMapping.GP_A:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_A:
                                     if (curGamepad.Buttons.A == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_B:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_B:
                                     if (curGamepad.Buttons.B == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_X:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_X:
                                     if (curGamepad.Buttons.X == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_Y:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_Y:
                                     if (curGamepad.Buttons.Y == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_L_STICK_BTN:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_L3:
                                     if (curGamepad.Buttons.LeftStick == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_R_STICK_BTN:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_R3:
                                     if (curGamepad.Buttons.RightStick == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_BACK:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_SELECT:
                                     if (curGamepad.Buttons.Back == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_START:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_START:
                                     if (curGamepad.Buttons.Start == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_LB:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_L1:
                                     if (curGamepad.Buttons.LeftShoulder == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_RB:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_R1:
                                     if (curGamepad.Buttons.RightShoulder == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_L_STICK_L:
+                                case InputMapping.KEY_GAMEPAD_L_ANALOG_LEFT:
                                     // 0.3 acts as the stick and trigger press threshold. The state
                                     // is read with GamePadDeadZone.None, so this comparison is the
                                     // only dead zone applied.
@@ -232,88 +232,88 @@ namespace ProjectTower.config
                                     // strength, for example X = -0.7 gives 0.7.
                                     pressedVal = -curGamepad.ThumbSticks.Left.X;
                                     break;
-                                case InputMapping.GP_L_STICK_R:
+                                case InputMapping.KEY_GAMEPAD_L_ANALOG_RIGHT:
                                     if (curGamepad.ThumbSticks.Left.X > 0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = curGamepad.ThumbSticks.Left.X;
                                     break;
-                                case InputMapping.GP_L_STICK_D:
+                                case InputMapping.KEY_GAMEPAD_L_ANALOG_DOWN:
                                     if (curGamepad.ThumbSticks.Left.Y < -0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = -curGamepad.ThumbSticks.Left.Y;
                                     break;
-                                case InputMapping.GP_L_STICK_U:
+                                case InputMapping.KEY_GAMEPAD_L_ANALOG_UP:
                                     if (curGamepad.ThumbSticks.Left.Y > 0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = curGamepad.ThumbSticks.Left.Y;
                                     break;
-                                case InputMapping.GP_R_STICK_L:
+                                case InputMapping.KEY_GAMEPAD_R_ANALOG_LEFT:
                                     if (curGamepad.ThumbSticks.Right.X < -0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = -curGamepad.ThumbSticks.Right.X;
                                     break;
-                                case InputMapping.GP_R_STICK_R:
+                                case InputMapping.KEY_GAMEPAD_R_ANALOG_RIGHT:
                                     if (curGamepad.ThumbSticks.Right.X > 0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = curGamepad.ThumbSticks.Right.X;
                                     break;
-                                case InputMapping.GP_R_STICK_D:
+                                case InputMapping.KEY_GAMEPAD_R_ANALOG_DOWN:
                                     if (curGamepad.ThumbSticks.Right.Y < -0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = -curGamepad.ThumbSticks.Right.Y;
                                     break;
-                                case InputMapping.GP_R_STICK_U:
+                                case InputMapping.KEY_GAMEPAD_R_ANALOG_UP:
                                     if (curGamepad.ThumbSticks.Right.Y > 0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = curGamepad.ThumbSticks.Right.Y;
                                     break;
-                                case InputMapping.GP_LT:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_L2:
                                     if (curGamepad.Triggers.Left > 0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = curGamepad.Triggers.Left;
                                     break;
-                                case InputMapping.GP_RT:
+                                case InputMapping.KEY_GAMEPAD_BUTTON_R2:
                                     if (curGamepad.Triggers.Right > 0.3f)
                                     {
                                         pressed = true;
                                     }
                                     pressedVal = curGamepad.Triggers.Right;
                                     break;
-                                case InputMapping.GP_DPAD_L:
+                                case InputMapping.KEY_GAMEPAD_DPAD_LEFT:
                                     if (curGamepad.DPad.Left == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_DPAD_R:
+                                case InputMapping.KEY_GAMEPAD_DPAD_RIGHT:
                                     if (curGamepad.DPad.Right == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_DPAD_U:
+                                case InputMapping.KEY_GAMEPAD_DPAD_UP:
                                     if (curGamepad.DPad.Up == ButtonState.Pressed)
                                     {
                                         pressed = true;
                                     }
                                     break;
-                                case InputMapping.GP_DPAD_D:
+                                case InputMapping.KEY_GAMEPAD_DPAD_DOWN:
                                     if (curGamepad.DPad.Down == ButtonState.Pressed)
                                     {
                                         pressed = true;
@@ -364,7 +364,7 @@ namespace ProjectTower.config
 
                         for (int i = 0; i < TOTAL_KEYS; i++)
                         {
-                            if (inputMapping[i].keys[j] == InputMapping.MOUSE_LEFT)
+                            if (inputMapping[i].keys[j] == InputMapping.KEY_LEFT_MOUSE)
                             {
                                 inputMapping[i].pressed = true;
                             }
@@ -377,7 +377,7 @@ namespace ProjectTower.config
 
                         for (int i = 0; i < TOTAL_KEYS; i++)
                         {
-                            if (inputMapping[i].keys[j] == InputMapping.MOUSE_RIGHT)
+                            if (inputMapping[i].keys[j] == InputMapping.KEY_RIGHT_MOUSE)
                             {
                                 inputMapping[i].pressed = true;
                             }
@@ -390,7 +390,7 @@ namespace ProjectTower.config
 
                         for (int i = 0; i < TOTAL_KEYS; i++)
                         {
-                            if (inputMapping[i].keys[j] == InputMapping.MOUSE_MIDDLE)
+                            if (inputMapping[i].keys[j] == InputMapping.KEY_MIDDLE_MOUSE)
                             {
                                 inputMapping[i].pressed = true;
                             }
@@ -403,7 +403,7 @@ namespace ProjectTower.config
 
                         for (int i = 0; i < TOTAL_KEYS; i++)
                         {
-                            if (inputMapping[i].keys[j] == InputMapping.MOUSE_XB1)
+                            if (inputMapping[i].keys[j] == InputMapping.KEY_MOUSE_X1)
                             {
                                 inputMapping[i].pressed = true;
                             }
@@ -416,7 +416,7 @@ namespace ProjectTower.config
 
                         for (int i = 0; i < TOTAL_KEYS; i++)
                         {
-                            if (inputMapping[i].keys[j] == InputMapping.MOUSE_XB2)
+                            if (inputMapping[i].keys[j] == InputMapping.KEY_MOUSE_X2)
                             {
                                 inputMapping[i].pressed = true;
                             }
@@ -467,7 +467,7 @@ namespace ProjectTower.config
                                 // catch below then clears all three slots for that action.
                                 int key1 = Convert.ToInt32(keys[0]);
                                 int key2 = Convert.ToInt32(keys[1]);
-                                inputMapping[i].SetKey(key1, InputMapping.IntKeyToName(key1), key2, InputMapping.IntKeyToName(key2), InputMapping.INVALID_KEY, InputMapping.IntKeyToName(InputMapping.INVALID_KEY));
+                                inputMapping[i].SetKey(key1, InputMapping.IntKeyToName(key1), key2, InputMapping.IntKeyToName(key2), InputMapping.KEY_NONE, InputMapping.IntKeyToName(InputMapping.KEY_NONE));
                             }
                             else if (keys.Length == 3)
                             {
@@ -479,7 +479,7 @@ namespace ProjectTower.config
                             else
                             {
                                 // A value with more than three parts clears all three slots.
-                                inputMapping[i].SetKey(InputMapping.INVALID_KEY, InputMapping.IntKeyToName(InputMapping.INVALID_KEY), InputMapping.INVALID_KEY, InputMapping.IntKeyToName(InputMapping.INVALID_KEY), InputMapping.INVALID_KEY, InputMapping.IntKeyToName(InputMapping.INVALID_KEY));
+                                inputMapping[i].SetKey(InputMapping.KEY_NONE, InputMapping.IntKeyToName(InputMapping.KEY_NONE), InputMapping.KEY_NONE, InputMapping.IntKeyToName(InputMapping.KEY_NONE), InputMapping.KEY_NONE, InputMapping.IntKeyToName(InputMapping.KEY_NONE));
                             }
                         }
                         catch (Exception ex)
@@ -487,7 +487,7 @@ namespace ProjectTower.config
                             System.Diagnostics.Debug.WriteLine("Exception found reading InputProfile for input #" + name + " // " + ex.ToString());
                             System.Diagnostics.Debug.WriteLine("Setting input to invalid...");
 
-                            inputMapping[i].SetKey(InputMapping.INVALID_KEY, InputMapping.IntKeyToName(InputMapping.INVALID_KEY), InputMapping.INVALID_KEY, InputMapping.IntKeyToName(InputMapping.INVALID_KEY), InputMapping.INVALID_KEY, InputMapping.IntKeyToName(InputMapping.INVALID_KEY));
+                            inputMapping[i].SetKey(InputMapping.KEY_NONE, InputMapping.IntKeyToName(InputMapping.KEY_NONE), InputMapping.KEY_NONE, InputMapping.IntKeyToName(InputMapping.KEY_NONE), InputMapping.KEY_NONE, InputMapping.IntKeyToName(InputMapping.KEY_NONE));
                         }
                     }
                 }

@@ -51,19 +51,19 @@ namespace ProjectTower.game
 
             switch (gamestate.GameStateManager.gameState)
             {
-                case (gamestate.GameStateManager.STATE_CONTROLCONFIG):
+                case (gamestate.GameStateManager.GAME_STATE_LOADING):
                     Loader.Draw();
                     break;
-                case (gamestate.GameStateManager.STATE_CREDITS):
+                case (gamestate.GameStateManager.GAME_STATE_CREDITS):
                     Credits.Draw(GraphicsDevice);
                     break;
-                case (gamestate.GameStateManager.STATE_INTRO):
+                case (gamestate.GameStateManager.GAME_STATE_MENU_INTRO):
                     DrawMenu(player.PlayerMgr.GetMainPlayer(), true, GraphicsDevice);
                     break;
-                case (gamestate.GameStateManager.STATE_MENU):
+                case (gamestate.GameStateManager.GAME_STATE_MENU):
                     DrawMenu(player.PlayerMgr.GetMainPlayer(), false, GraphicsDevice);
                     break;
-                case (gamestate.GameStateManager.STATE_GAME):
+                case (gamestate.GameStateManager.GAME_STATE_PLAYING):
                     // A negative coopPlayerIdx means no co-op player, so the main player is drawn
                     // straight to the back buffer (null target).
                     if(gamestate.GameStateManager.coopPlayerIdx < 0)
@@ -190,7 +190,7 @@ namespace ProjectTower.game
             SpriteTools.BeginPMAlpha();
             // The weight is 1 - indoors, so with indoors fixed at 0 the menu always draws the
             // outdoor background at full weight.
-            MapMgr.DrawBack(tempTintEffect, 1 - indoors);
+            MapMgr.DrawBack(tempTintEffect, 1 - indoors, p);
             SpriteTools.End();
 
             SpriteTools.BeginAlpha();
@@ -198,7 +198,7 @@ namespace ProjectTower.game
             an = (0.2f );
             SpriteTools.sprite.Draw(Game1.nullTex, new Rectangle(0, 0, (int)MapEdit.ScrollManager.screenSize.X, (int)MapEdit.ScrollManager.screenSize.Y), new Color(an, an, an, 0.7f));
             MapEdit.ScrollManager.GetHdFactor();
-            p.menuMgr.Draw(1);
+            p.menuMgr.Draw(1, new Rectangle(0, 0, (int)ScrollManager.screenSize.X, (int)ScrollManager.screenSize.Y));
 
             particles.ParticleManager.Draw(1);
             p.camMgr.dotsMgr.DrawBack();
@@ -242,11 +242,11 @@ namespace ProjectTower.game
             SpriteTools.BeginPMAlpha();
             if (indoors < 1)
             {
-                MapMgr.DrawFore(tempTintEffect, 1 - indoors);
+                MapMgr.DrawFore(tempTintEffect, 1 - indoors, p);
             }
             if (indoors > 0)
             {
-                MapMgr.DrawIndoorFore(tempTintEffect, indoors);
+                MapMgr.DrawIndoorFore(tempTintEffect, indoors, p);
             }
             SpriteTools.End();
             SpriteTools.BeginAlpha();
@@ -286,7 +286,7 @@ namespace ProjectTower.game
             // afterwards so it is not bloomed.
             BloomComponent.Draw(null, sceneTarg, lightTarg);
             SpriteTools.BeginAlpha();
-            p.menuMgr.Draw(1);
+            p.menuMgr.Draw(1, new Rectangle(0, 0, (int)ScrollManager.screenSize.X, (int)ScrollManager.screenSize.Y));
             
             p.menuMgr.DrawVersionInfo();
 

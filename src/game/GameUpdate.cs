@@ -48,7 +48,7 @@ namespace ProjectTower.game {
 
             // slowTime is consumed in already-scaled time, so while a flashing end frame is active
             // it drains ten times slower.
-            if (GameStateManager.gameState == GameStateManager.GameState.Game && Game1.slowTime > 0f) {
+            if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING && Game1.slowTime > 0f) {
                 Game1.slowTime -= Game1.frameTime;
                 Game1.frameTime *= 0.25f;
             }
@@ -91,16 +91,16 @@ namespace ProjectTower.game {
             // Every state branch reads the final frameTime, so all scaling must come before this
             // switch.
             switch (GameStateManager.gameState) {
-                case GameStateManager.GameState.Loading:
+                case GameStateManager.GAME_STATE_LOADING:
                     Loader.Update();
                     break;
-                case GameStateManager.GameState.Modded:
+                case GameStateManager.GAME_STATE_MENU_INTRO:
                     UpdateMenu(game1);
                     ProjectTower.gamestate.LogoRender.Update(
                         ProjectTower.player.PlayerMgr.GetMainPlayer()
                     );
                     break;
-                case GameStateManager.GameState.Game:
+                case GameStateManager.GAME_STATE_PLAYING:
                     UpdateGame();
                     // While a quit countdown runs in game, the menu update also runs so quitFrame
                     // keeps counting down.
@@ -108,10 +108,10 @@ namespace ProjectTower.game {
                         UpdateMenu(game1);
                     }
                     break;
-                case GameStateManager.GameState.Menu:
+                case GameStateManager.GAME_STATE_MENU:
                     UpdateMenu(game1);
                     break;
-                case GameStateManager.GameState.Credits:
+                case GameStateManager.GAME_STATE_CREDITS:
                     Credits.Update();
                     break;
             }
@@ -148,7 +148,7 @@ namespace ProjectTower.game {
             ScrollManager.zoom = -10f;
 
             ScrollManager.UpdateCannedValues();
-            if (GameStateManager.gameState == GameStateManager.GameState.Menu) {
+            if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU) {
                 ProjectTower.audio.Sound.PlaySpre(0);
             }
             ProjectTower.director.Water.Update();

@@ -184,7 +184,7 @@ namespace ProjectTower.gamestate {
 
 				if (wordsMode == 1) {
 					if (wordsFrame > 15f) {
-						QuakeManager.SetQuake(1f, global::ProjectTower.MapEdit.ScrollManager.
+						QuakeManager.SetQuake(1f, global::MapEdit.ScrollManager.
 						scroll);
 					}
 
@@ -343,9 +343,9 @@ namespace ProjectTower.gamestate {
 					uberDeadFrame = 0f;
 					upsideDown = false;
 					vanquishedFrame = 0f;
-					global::ProjectTower.LogoRender.drawFrame = 0f;
-					global::ProjectTower.LogoRender.frame = 0f;
-					global::ProjectTower.LogoRender.logoAlpha = 1f;
+					global::ProjectTower.gamestate.LogoRender.drawFrame = 0f;
+					global::ProjectTower.gamestate.LogoRender.frame = 0f;
+					global::ProjectTower.gamestate.LogoRender.logoAlpha = 1f;
 					if (coopPlayerIdx > -1) {
 						// coopPlayerIdx must be cleared before SetCoopTargs so that the targets
 						// are rebuilt for a single player.
@@ -517,9 +517,9 @@ namespace ProjectTower.gamestate {
 						f -= (firstFreq - 5f) * 0.25f;
 					}
 
-					float hdFactor = global::ProjectTower.MapEdit.ScrollManager.GetHdFactor();
+					float hdFactor = global::MapEdit.ScrollManager.GetHdFactor();
 					if (f > 0f && obliteratedStr[lineIdx] != null) {
-						global::Microsoft.Xna.Framework.Vector2 posAlias = global::ProjectTower.MapEdit.ScrollManager.totalScreenSize / 2f + new global::Microsoft.Xna.Framework.Vector2(
+						global::Microsoft.Xna.Framework.Vector2 posAlias = global::MapEdit.ScrollManager.totalScreenSize / 2f + new global::Microsoft.Xna.Framework.Vector2(
 						0f, 180f + (float)lineIdx * 40f) * hdFactor;
 						global::ProjectTower.texturesheet.Textures.tex[global::ProjectTower.particles.ParticleManager.spritesTexIdx].Draw(posAlias, 0, new global::Microsoft.Xna.Framework.Vector2(5f, 0.7f) * hdFactor, 0f, 0f, 0f, 0f, f * 0.5f);
 						float alpha = 1f;
@@ -537,7 +537,7 @@ namespace ProjectTower.gamestate {
 
 		private static void DrawWordsScreen() {
 			global::ProjectTower.player.Player playerAlias = GetMainPlayer();
-			float hdFactor = global::ProjectTower.MapEdit.ScrollManager.GetHdFactor();
+			float hdFactor = global::MapEdit.ScrollManager.GetHdFactor();
 			if (wordsMode == 0) {
 				if (wordsIntro1 == null) {
 					int wrapAmount = (int)(50f * hdFactor);
@@ -574,7 +574,7 @@ namespace ProjectTower.gamestate {
 		private static void DrawWords(int type, global::System.Text.StringBuilder[][] wordsIntro1, int lines, float totalTime
 		) {
 			float col = 1f;
-			float hdFactor = global::ProjectTower.MapEdit.ScrollManager.GetHdFactor();
+			float hdFactor = global::MapEdit.ScrollManager.GetHdFactor();
 			if (type == 0) {
 				// For type 0, the overlay brightness runs from 1 down to 0 during the first time
 				// unit. Its alpha fades out over the final 4 units.
@@ -588,7 +588,7 @@ namespace ProjectTower.gamestate {
 					f = 1f;
 				}
 
-				global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.X, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(overlay, overlay, overlay, f
+				global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::MapEdit.ScrollManager.totalScreenSize.X, (int)global::MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(overlay, overlay, overlay, f
 				));
 			}
 
@@ -607,7 +607,7 @@ namespace ProjectTower.gamestate {
 				}
 
 				col = 0f;
-				global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.X, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(1f, 1f, 1f, f2
+				global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::MapEdit.ScrollManager.totalScreenSize.X, (int)global::MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(1f, 1f, 1f, f2
 				));
 			}
 
@@ -645,7 +645,7 @@ namespace ProjectTower.gamestate {
 						float scaleAmount = 1f * hdFactor;
 						for (int word = 0; word < wordsIntro1[line2].Length; word++) {
 							if (thisFrame > 0f) {
-								global::ProjectTower.hud.Text.DrawText(wordsIntro1[line2][word], new global::Microsoft.Xna.Framework.Vector2(global::ProjectTower.MapEdit.ScrollManager.screenSize.X * 0.2f + (float)line2 * 50f * scaleAmount, global::ProjectTower.MapEdit.ScrollManager.screenSize.Y / 2f - totalLines * 32f * scaleAmount / 2f + textLine * 38f * scaleAmount), new global::Microsoft.Xna.Framework.Color(col, col, col, thisFrame), 0.6f * scaleAmount, 0);
+								global::ProjectTower.hud.Text.DrawText(wordsIntro1[line2][word], new global::Microsoft.Xna.Framework.Vector2(global::MapEdit.ScrollManager.screenSize.X * 0.2f + (float)line2 * 50f * scaleAmount, global::MapEdit.ScrollManager.screenSize.Y / 2f - totalLines * 32f * scaleAmount / 2f + textLine * 38f * scaleAmount), new global::Microsoft.Xna.Framework.Color(col, col, col, thisFrame), 0.6f * scaleAmount, 0);
 							}
 
 							textLine += 1f;
@@ -669,9 +669,9 @@ namespace ProjectTower.gamestate {
 				}
 
 				if (faceAlpha > 0f) {
-					global::ProjectTower.hud.Text.DrawText(wordsExitStr[1], global::ProjectTower.MapEdit.ScrollManager.screenSize - new global::Microsoft.Xna.Framework.Vector2(
+					global::ProjectTower.hud.Text.DrawText(wordsExitStr[1], global::MapEdit.ScrollManager.screenSize - new global::Microsoft.Xna.Framework.Vector2(
 					80f, 80f) * hdFactor, new global::Microsoft.Xna.Framework.Color(col, col, col, faceAlpha), 0.6f * hdFactor, 2, (global::ProjectTower.player.Player)null, 1);
-					global::ProjectTower.hud.Text.DrawText(wordsExitStr[0], global::ProjectTower.MapEdit.ScrollManager.screenSize - new global::Microsoft.Xna.Framework.Vector2(
+					global::ProjectTower.hud.Text.DrawText(wordsExitStr[0], global::MapEdit.ScrollManager.screenSize - new global::Microsoft.Xna.Framework.Vector2(
 					80f + global::ProjectTower.hud.Text.GetStringSpace(wordsExitStr[1], 0.48000002f, (global::ProjectTower.player.Player)null, 1) + 12f, 80f
 					) * hdFactor, new global::Microsoft.Xna.Framework.Color(1f, 1f, 1f, faceAlpha), 0.6f * hdFactor, 2, (global::ProjectTower.player.Player)null, 1
 					);
@@ -696,8 +696,8 @@ namespace ProjectTower.gamestate {
 					}
 				}
 
-				float hdFactor = global::ProjectTower.MapEdit.ScrollManager.GetHdFactor();
-				global::Microsoft.Xna.Framework.Vector2 posAlias = global::ProjectTower.MapEdit.ScrollManager.totalScreenSize / 2f + new global::Microsoft.Xna.Framework.Vector2(
+				float hdFactor = global::MapEdit.ScrollManager.GetHdFactor();
+				global::Microsoft.Xna.Framework.Vector2 posAlias = global::MapEdit.ScrollManager.totalScreenSize / 2f + new global::Microsoft.Xna.Framework.Vector2(
 				0f, -50f) * hdFactor;
 				float overlay = 1f;
 				if (frame < 2f) {
@@ -707,13 +707,13 @@ namespace ProjectTower.gamestate {
 				if (screen == 0) {
 					// Screen 0 darkens the scene, then switches to subtractive blending for the
 					// emblem and wisps that follow.
-					global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.X, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(0.2f, 0f, 0f, 0.5f * overlay));
+					global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::MapEdit.ScrollManager.totalScreenSize.X, (int)global::MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(0.2f, 0f, 0f, 0.5f * overlay));
 					global::ProjectTower.SpriteTools.End();
 					global::ProjectTower.SpriteTools.BeginSubtractive();
 				}
 
 				if (screen == 2) {
-					global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.X, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(1f, 1f, 1f, overlay));
+					global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::MapEdit.ScrollManager.totalScreenSize.X, (int)global::MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(1f, 1f, 1f, overlay));
 				} else {
 					float backingAlpha = overlay;
 					if (frame > 2f) {
@@ -843,7 +843,7 @@ namespace ProjectTower.gamestate {
 					global::ProjectTower.SpriteTools.BeginAlpha();
 					if (screen == 0) {
 						if (frame > 4f) {
-							global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.X, (int)global::ProjectTower.MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(0f, 0f, 0f, (frame - 4f) * 2f));
+							global::ProjectTower.SpriteTools.sprite.Draw(global::ProjectTower.Game1.nullTex, new global::Microsoft.Xna.Framework.Rectangle(0, 0, (int)global::MapEdit.ScrollManager.totalScreenSize.X, (int)global::MapEdit.ScrollManager.totalScreenSize.Y), new global::Microsoft.Xna.Framework.Color(0f, 0f, 0f, (frame - 4f) * 2f));
 						}
 
 						DrawObliteratedWords(frame);

@@ -18,8 +18,7 @@ namespace ProjectTower.gamestate
     {
         
         /// <summary>
-        /// Nothing in this class advances frame, so the spin phase and the omiloop timing depend on
-        /// other code updating it.
+        /// Spin phase and omiloop timer; Update advances it with frame time.
         /// </summary>
         public static float frame = 0;
 
@@ -41,6 +40,7 @@ namespace ProjectTower.gamestate
         {
             float oldDrawFrame = drawFrame;
             float oldFrame = frame;
+            frame += Game1.frameTime;
 
             // drawAlpha climbs to about 5 and then stops. It can overshoot 5 by up to one frame's
             // time.

@@ -36,7 +36,7 @@ namespace ProjectTower.hit
 			{
 				// A salt-tornado projectile never breaks the guard through exhausted stamina;
 				// every other hit does.
-				if( p.type != (int)ParticleManager.Type.PROJECTILES || p.flags != (int)ProjectileManager.Type.SALT_TORNADO_POIL )
+				if( p.type != (int)ProjectileManager.Kind.PROJECTILES || p.flags != (int)ProjectileManager.Type.SALT_TORNADO_POIL )
 				{
 					block = false;
 					c.traj.X = (float)(c.face - 0.5) * -500.0f;
@@ -56,9 +56,9 @@ namespace ProjectTower.hit
             {
                 hit = true;
 				
-                if( p.type != (int)ParticleManager.Type.PROJECTILES || p.flags != (int)ProjectileManager.Type.SALT_TORNADO_POIL )
+                if( p.type != (int)ProjectileManager.Kind.PROJECTILES || p.flags != (int)ProjectileManager.Type.SALT_TORNADO_POIL )
 				{
-					if (c.state == Character.FLYING)
+					if (c.state == Character.STATE_HOVER)
 					{
 						if( mDef.hover )
 							c.anim.SetAnimation("hit");
@@ -79,7 +79,7 @@ namespace ProjectTower.hit
 
                 bool foundLoc = false;
 
-                if (c.state == Character.JUMPING)
+                if (c.state == Character.STATE_AIR)
                 {
                     c.traj.Y -= 100;
                     c.anim.SetAnimation("fhit");
@@ -91,7 +91,7 @@ namespace ProjectTower.hit
                     {
                         switch (p.type)
                         {
-							case (int)ParticleManager.Type.PROJECTILES:
+							case (int)ProjectileManager.Kind.PROJECTILES:
 								{
 									// Owner-less projectiles carry no juggle data.
 									if( p.owner <= -1 )
@@ -152,9 +152,9 @@ namespace ProjectTower.hit
 									}
 									break;
 								}
-							case (int)ParticleManager.Type.POW_RETURN:
-							case (int)ParticleManager.Type.POW_RETURN_PLAT:
-							case (int)ParticleManager.Type.ARCS:
+							case (int)ProjectileManager.Kind.POW_RETURN:
+							case (int)ProjectileManager.Kind.POW_RETURN_PLAT:
+							case (int)ProjectileManager.Kind.ARCS:
                             {
 								// Returning and arc particles throw the victim along their own
 								// travel direction at a fixed speed of 800; Normalize is skipped
@@ -171,7 +171,7 @@ namespace ProjectTower.hit
 						}
 					}
                 }
-				else if (p.type == (int)ParticleManager.Type.PROJECTILES)
+				else if (p.type == (int)ProjectileManager.Kind.PROJECTILES)
 				{
 					if (p.flags == (int)ProjectileManager.Type.SALT_TORNADO_POIL ||
 						p.flags == (int)ProjectileManager.Type.SALT_TORNADO_POIL_FINISH)
@@ -189,7 +189,7 @@ namespace ProjectTower.hit
                 if (!foundLoc && MonsterCatalog.catalog[c.monsterIdx].name != "mummy")
 					c.traj.X = (float)(c.face - 0.5) * -800.0f;
 
-                if (c.state == Character.FLYING)
+                if (c.state == Character.STATE_HOVER)
                 {
                     if (mDef.ai == 17)
                     {
@@ -264,7 +264,7 @@ namespace ProjectTower.hit
 		                            c.traj.X = (float)(c.face - 0.5) * -100.0f;
 			                        break;
                             }
-							c.state = Character.JUMPING;
+							c.state = Character.STATE_AIR;
 						}
                         break;
                     case 4:
@@ -279,7 +279,7 @@ namespace ProjectTower.hit
 
 	                        if (c.anim.animName == "jhit")
 	                        {
-	                            c.state = Character.JUMPING;
+	                            c.state = Character.STATE_AIR;
 	                            c.traj.Y = -700;
 	                            c.traj.X = (float)(c.face - 0.5) * -2000.0f;
 	                        }
@@ -300,7 +300,7 @@ namespace ProjectTower.hit
 
 								if (c.anim.animName == "jhit" || c.anim.animName == "jlift")
 								{
-									c.state = Character.JUMPING;
+									c.state = Character.STATE_AIR;
 									c.traj.Y = -100;
 									c.traj.X = (float)(c.face - 0.5) * -4000.0f;
 								}
@@ -313,7 +313,7 @@ namespace ProjectTower.hit
 
 								if (c.anim.animName == "jhit" || c.anim.animName == "jlift")
 								{
-									c.state = Character.JUMPING;
+									c.state = Character.STATE_AIR;
 									c.traj.Y = -200;
 									c.traj.X = (float)(c.face - 0.5) * -4000.0f;
 								}
@@ -323,7 +323,7 @@ namespace ProjectTower.hit
 							// straight lift of 500 instead.
 							if( i == 10 ) {
 								c.traj.Y = 0;
-								if( oldState == Character.JUMPING ) {
+								if( oldState == Character.STATE_AIR ) {
 									c.traj.X = 0;
 									c.traj.Y = -500;
 								}
@@ -333,7 +333,7 @@ namespace ProjectTower.hit
 						break;
 				}
             }
-			else if( c.state != Character.FLYING && MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].name != "mummy")
+			else if( c.state != Character.STATE_HOVER && MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].name != "mummy")
 				c.traj.X = (float)(1 - pFace - 0.5) * -100.0f;
 
 			return hit;
@@ -344,7 +344,7 @@ namespace ProjectTower.hit
 		/// monster latches onto the projectile's owner.
 		/// </summary>
 		public static void DoMonsterGrabs( Particle p, Character c ) {
-			if (p.type == (int)ParticleManager.Type.PROJECTILES)
+			if (p.type == (int)ProjectileManager.Kind.PROJECTILES)
              {
                 // Plain devour and salt devour need the grabber standing; the alternate devour
                 // works in any state.
@@ -355,14 +355,14 @@ namespace ProjectTower.hit
                     switch (p.flags)
                     {
                         case (int)ProjectileManager.Type.GRIM_DEVOUR:
-							if( c.state == Character.STANDING )
+							if( c.state == Character.STATE_GROUND )
 								foundDevourMove = true;
                             break;
                         case (int)ProjectileManager.Type.GRIM_DEVOUR_ALT:
                             foundDevourMove = true;
                             break;
 						case (int)ProjectileManager.Type.SALT_DEVOUR:
-							if( c.state == Character.STANDING )
+							if( c.state == Character.STATE_GROUND )
 								foundDevourMove = true;
 							break;
                     }
@@ -411,7 +411,7 @@ namespace ProjectTower.hit
 
                                 // An airborne victim is forced downward at least 100 so the grab
                                 // pulls it to the ground.
-                                if (CharMgr.character[p.owner].state == Character.JUMPING && CharMgr.character[p.owner].traj.Y < 100)
+                                if (CharMgr.character[p.owner].state == Character.STATE_AIR && CharMgr.character[p.owner].traj.Y < 100)
                                     CharMgr.character[p.owner].traj.Y = 100;
 
                                 CharMgr.character[p.owner].anim.SetAnimation("eat");
@@ -430,7 +430,7 @@ namespace ProjectTower.hit
 								}
 
 								CharMgr.character[p.owner].loc = c.loc;
-								CharMgr.character[p.owner].state = Character.STANDING;
+								CharMgr.character[p.owner].state = Character.STATE_GROUND;
 								CharMgr.character[p.owner].traj.X *= 0.25f;
 								Sound.Play3DSound("hit", c.loc);
 								Sound.Play3DSound("chunk", c.loc);

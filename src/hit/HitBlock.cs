@@ -23,13 +23,13 @@ namespace ProjectTower.hit
 		public static float AdjustBlockedPoiseVal(Particle p, Character c, float poiseVal) {
 			switch (p.type)
 			{
-				case (int)ParticleManager.Type.POW_RETURN:
-				case (int)ParticleManager.Type.POW_RETURN_PLAT:
+				case (int)ProjectileManager.Kind.POW_RETURN:
+				case (int)ProjectileManager.Kind.POW_RETURN_PLAT:
 				case 61:
 					// Returning particles have aux cleared when blocked.
 					p.aux = 0;
 					break;
-				case (int)ParticleManager.Type.PROJECTILES:
+				case (int)ProjectileManager.Kind.PROJECTILES:
 				{
 					switch (p.flags)
 					{

@@ -54,12 +54,12 @@ namespace ProjectTower.hit
 										int count = 0;
 										Character pChar = CharMgr.character[p.owner];
 											
-										if( p.type == (int)ParticleManager.Type.PROJECTILES ) {
+										if( p.type == (int)ProjectileManager.Kind.PROJECTILES ) {
 											// Player projectiles give no base burn; only stacked
 											// fire sources below give it strength.
 											modifier = 0; // no fire base
 											
-											if( pChar.buffs.GetMagicBuff() == (int)Buffs.TORMENT ) {
+											if( pChar.buffs.GetMagicBuff() == CharBuffs.CHAR_BUFF_DARK ) {
 												count++;
 											}
 											
@@ -74,10 +74,10 @@ namespace ProjectTower.hit
 										}
 										else if( GameModeMgr.IsGameEnhanced() ) {
 											switch(p.type) {
-												case (int)ParticleManager.Type.POW_RETURN:
-												case (int)ParticleManager.Type.POW_RETURN_PLAT:
-												case (int)ParticleManager.Type.ARCS:
-													if( pChar.buffs.GetMagicBuff() == (int)Buffs.TORMENT ) {
+												case (int)ProjectileManager.Kind.POW_RETURN:
+												case (int)ProjectileManager.Kind.POW_RETURN_PLAT:
+												case (int)ProjectileManager.Kind.ARCS:
+													if( pChar.buffs.GetMagicBuff() == CharBuffs.CHAR_BUFF_DARK ) {
 														count++;
 													}
 													
@@ -124,7 +124,7 @@ namespace ProjectTower.hit
                                     }
                                     else {
 										switch( p.type ) {
-											case (int)ParticleManager.Type.PROJECTILES:
+											case (int)ProjectileManager.Kind.PROJECTILES:
 											{
 												switch( p.flags ) {
 													case (int)ProjectileManager.Type.SEIKO_MAGIC_TEST: 
@@ -136,8 +136,8 @@ namespace ProjectTower.hit
 												}
 											}
 											break;
-											case (int)ParticleManager.Type.POW_RETURN:
-											case (int)ParticleManager.Type.POW_RETURN_PLAT:
+											case (int)ProjectileManager.Kind.POW_RETURN:
+											case (int)ProjectileManager.Kind.POW_RETURN_PLAT:
 											case 61:
 											modifier *= 3.0f;
 											break;
@@ -149,16 +149,16 @@ namespace ProjectTower.hit
 
                                 // Burn stores twice the adjusted damage instead of dealing it at
                                 // once.
-                                c.buffs.SetBuff(Buffs.BURN, hAdj * 2, modifier);
+                                c.buffs.SetBuff(CharBuffs.CHAR_DEBUFF_FIRE, hAdj * 2, modifier);
                                 break;
                             case 3: // bleed
                                 // Bleed and poison deal a quarter now and put three quarters into
                                 // the status buildup.
-                                c.buffs.SetBuff(Buffs.BLEED, hAdj * 0.75f);
+                                c.buffs.SetBuff(CharBuffs.CHAR_DEBUFF_NATURAL, hAdj * 0.75f);
                                 c.update.Damage(new Vector2(c.loc.X, p.loc.Y), hAdj * 0.25f, i);
                                 break;
                             case 2: // elemental
-                                c.buffs.SetBuff(Buffs.POISON, hAdj * 0.75f);
+                                c.buffs.SetBuff(CharBuffs.CHAR_DEBUFF_POISON, hAdj * 0.75f);
                                 c.update.Damage(new Vector2(c.loc.X, p.loc.Y), hAdj * 0.25f, i);
                                 c.rects.elementalHitRelative = p.loc - c.loc;
                                 break;
@@ -170,12 +170,12 @@ namespace ProjectTower.hit
 					
 					if( c.playerIdx > -1 ) {
 						if( block ) {
-		                    if (i == (int)Character.DType.PHYSICAL ||
-		                        i == (int)Character.DType.BULLET)
+		                    if (i == 0 ||
+		                        i == 6)
 		                    {
-	                            if (p.type == (int)ParticleManager.Type.PROJECTILES &&
+	                            if (p.type == (int)ProjectileManager.Kind.PROJECTILES &&
 	                                p.owner > -1 &&
-	                                c.stats.GetRingFlag(Equipment.MADMAN))
+	                                c.stats.GetRingFlag(LootEdit.loot.Rings.RING_REFLECT))
 	                            {
 	                                Character attacker = CharMgr.character[p.owner];
 
@@ -189,10 +189,10 @@ namespace ProjectTower.hit
 	                            }
 		                    }
 							
-		                    if (i == (int)Character.DType.PHYSICAL ||
-		                        i == (int)Character.DType.BULLET)
+		                    if (i == 0 ||
+		                        i == 6)
 		                    {
-		                        if (c.stats.GetRingFlag(Equipment.BLOODBORNE) &&
+		                        if (c.stats.GetRingFlag(LootEdit.loot.Rings.RING_SHIELD_CORRUPTION_FED) &&
 		                        	PlayerMgr.player[c.playerIdx].corruption >= 100)
 		                        {
 	                                c.AddHP(HitManager.hVal[i] * 0.1f);
@@ -201,12 +201,12 @@ namespace ProjectTower.hit
 						}
 
 						// melee/bullet counter
-						if (i == (int)Character.DType.PHYSICAL ||
-		                    i == (int)Character.DType.BULLET)
+						if (i == 0 ||
+		                    i == 6)
 						{
-							if (p.type == (int)ParticleManager.Type.PROJECTILES && 
+							if (p.type == (int)ProjectileManager.Kind.PROJECTILES && 
 								p.owner > -1 &&
-		                        c.stats.GetRingFlag(Equipment.SALTY_VENGEANCE))
+		                        c.stats.GetRingFlag(LootEdit.loot.Rings.RING_ARMOR_THORNS))
 							{
 								Character attacker = CharMgr.character[p.owner];
 

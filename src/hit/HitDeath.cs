@@ -47,10 +47,10 @@ namespace ProjectTower.hit
 							enableDsPoise = true;
 						break;
                     case 60:
-                    case (int)ParticleManager.Type.ARCS:
+                    case (int)ProjectileManager.Kind.ARCS:
 						enableDsPoise = true;
 						break;
-					case (int)ParticleManager.Type.PROJECTILES:
+					case (int)ProjectileManager.Kind.PROJECTILES:
 	                    switch (p.flags)
 	                    {
                             case 21:
@@ -70,7 +70,7 @@ namespace ProjectTower.hit
                             case (int)ProjectileManager.Type.SALT_TORNADO_POIL_FINISH:
                                 // These projectile kinds burst a body only when the attacker wears
                                 // the salt-splash ring.
-                                enableDsPoise = CharMgr.character[p.owner].stats.GetRingFlag(Equipment.SALT_SPLASH);
+                                enableDsPoise = CharMgr.character[p.owner].stats.GetRingFlag(LootEdit.loot.Rings.RING_SALT_SEEK);
                                 break;
                             default:
                                 enableDsPoise = true;
@@ -84,9 +84,9 @@ namespace ProjectTower.hit
 					// from negative hp, a hit taking over half of the catalog hp, or the
 					// salt-splash ring.
 					if( !(c.anim.animName == "die" || dyingAlready) &&
-						!(c.state == Character.JUMPING && pHP < 0) &&
+						!(c.state == Character.STATE_AIR && pHP < 0) &&
 						!(pHP - c.hp > MonsterCatalog.catalog[c.monsterIdx].hp / 2.0f) &&
-						!CharMgr.character[p.owner].stats.GetRingFlag(Equipment.SALT_SPLASH) )
+						!CharMgr.character[p.owner].stats.GetRingFlag(LootEdit.loot.Rings.RING_SALT_SEEK) )
 					{
 						enableDsPoise = false;
 					}
@@ -98,7 +98,7 @@ namespace ProjectTower.hit
 				
 				int layer = CharCols.GetLayer(c.loc);
 				// Bodies in salt water or magma never burst.
-				if( layer == CharCols.SALT_WATER || layer == CharCols.MAGMA )
+				if( layer == 6 || layer == 7 )
 					enableDsPoise = false;
 				
 				if( enableDsPoise ) {
@@ -120,7 +120,7 @@ namespace ProjectTower.hit
 				                c.draw.charGib = new character.physics.CharGib();
 				            
 				            int capAssist = 0;
-				            if (p.type == (int)ParticleManager.Type.PROJECTILES)
+				            if (p.type == (int)ProjectileManager.Kind.PROJECTILES)
 				            {
 				                switch (p.flags)
 				                {
@@ -155,13 +155,13 @@ namespace ProjectTower.hit
 				                    default:
 				                        // capAssist: 1 from a random 80% roll when standing, 2
 				                        // from a gib-cap animation, 3 from both.
-				                        if (Rand.CoinToss(0.8f) && c.state == Character.STANDING)
+				                        if (Rand.CoinToss(0.8f) && c.state == Character.STATE_GROUND)
 				                            capAssist = 1;
 				                        break;
 				                }
 				            }
 				            
-				            if (c.state == Character.STANDING &&
+				            if (c.state == Character.STATE_GROUND &&
 				                c.anim.CheckAnim("gibcap") > -1)
 				            {
 				                if (capAssist == 0)
@@ -206,7 +206,7 @@ namespace ProjectTower.hit
 	                {
 						c.anim.SetAnimation("die");
 						
-						if (c.state == Character.JUMPING)
+						if (c.state == Character.STATE_AIR)
 							c.anim.SetAnimation("jlift");
 						
                         c.ethereal = true;

@@ -687,7 +687,7 @@ namespace ProjectTower.hit
                     if(attacker.GetMainhandWeapon(out lootRef))
                         DoWeaponLeech(p, lootRef);
                 }
-                else if(p.particleType == 117 || p.particleType == 126)
+                else if(p.type == 117 || p.type == 126)
                 {
                     if(attacker.GetOffhandWeapon(out lootRef))
                         DoWeaponLeech(p, lootRef);
@@ -705,7 +705,7 @@ namespace ProjectTower.hit
                     // restore 2.5, and that test comes last, so it wins over the others.
                     if (p.type == 5 ||
                         p.type == 11 ||
-                        p.particleType == 117 || p.particleType == 126)
+                        p.type == 117 || p.type == 126)
                         mp = 5.0f;
                     if (p.flags == 28 || p.flags == 29 || p.flags == 30)
                         mp = 2.5f;
@@ -716,7 +716,7 @@ namespace ProjectTower.hit
 
             // don't let these abilities run next computation
             if (p.type == 5 || p.type == 11 ||
-                p.particleType == 117 || p.particleType == 126)
+                p.type == 117 || p.type == 126)
                 return;
 
             // cover all other hits through the equipped weapon

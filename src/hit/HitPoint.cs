@@ -36,6 +36,36 @@ namespace ProjectTower.hit
 			return true;
 		}
 
+		/// <summary>
+		/// Side of a strike's box at scaling 1: a trigger part's scaling sizes its box.
+		/// </summary>
+		public const float HIT_BOX_SIZE = 100.0f;
+
+		/// <summary>
+		/// A sword hit (type 5) strikes with a box |traj.X| by |traj.Y| times HIT_BOX_SIZE centred
+		/// on its location and turned by its rotation (mirrored when traj.X is negative); any of
+		/// nine points on the box inside the character counts. Other particles hit with their
+		/// location.
+		/// </summary>
+		public static bool CheckHitPoint(Particle p, Character c)
+		{
+			if (p.type != 5)
+			{ return CheckPoint(p.loc, c, 0.0f); }
+
+			float rot = p.traj.X < 0.0f ? -p.rotation : p.rotation;
+			Vector2 u = new Vector2((float)System.Math.Cos(rot), (float)System.Math.Sin(rot)) * System.Math.Abs(p.traj.X) * HIT_BOX_SIZE * 0.5f;
+			Vector2 v = new Vector2(-(float)System.Math.Sin(rot), (float)System.Math.Cos(rot)) * System.Math.Abs(p.traj.Y) * HIT_BOX_SIZE * 0.5f;
+			for (int i = -1; i <= 1; i++)
+			{
+				for (int j = -1; j <= 1; j++)
+				{
+					if (CheckPoint(p.loc + u * i + v * j, c, 0.0f))
+					{ return true; }
+				}
+			}
+			return false;
+		}
+
 		// point check for hitting character. takes some extra Y space to accommodate enlarged monsters like dadantes.
 		public static bool CheckPoint(Vector2 loc, Character c, float yAdd)
 		{

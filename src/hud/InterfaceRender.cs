@@ -12,6 +12,9 @@ using ProjectTower.particles;
 using ProjectTower.texturesheet;
 using ProjectTower.character;
 using ProjectTower.player;
+using MapEdit;
+using LootEdit;
+using LootEdit.loot;
 
 namespace ProjectTower.hud
 {
@@ -57,6 +60,11 @@ namespace ProjectTower.hud
         public const int ICON_CREED = 51;
         public const int ICON_ONE_HANDED = 64;
         public const int ICON_TWO_HANDED = 77;
+
+        /// <summary>
+        /// Frame style of small buttons and the text style drawn on them.
+        /// </summary>
+        public const int IMAGESHEET_RESIZE = 1;
 
         public const int HALF_X = 0;
         public const int FULL_X = 1;
@@ -534,6 +542,16 @@ namespace ProjectTower.hud
             SpriteTools.sprite.Draw(itemsTex, loc, new Rectangle((img % 512 % 16) * 128 + (img/512)*2048,(img % 512/16) * 128, 128, 128), new Color(brite,brite,brite, alpha), 0f, new Vector2(64, 64), scale, SpriteEffects.None, 1);
         }
 
+        internal static void DrawItem( Vector2 loc, InvLoot loot, float alpha, float scale )
+        {
+            DrawItem( loc, loot, alpha, scale, null, null, false, 1 );
+        }
+
+        internal static void DrawItem( Vector2 loc, InvLoot loot, float alpha, float scale, Player p, Character c )
+        {
+            DrawItem( loc, loot, alpha, scale, p, c, true, 1 );
+        }
+
         /// <summary>
         /// Shows an item, dimmed when the player can't use it. Equippable returns 0 for unusable, 1
         /// for partly usable (half cross) and 2 for usable; 2 is also assumed when there is no
@@ -603,6 +621,17 @@ namespace ProjectTower.hud
             // One arrow sprite serves all four directions: up and down rotate it 90 degrees, and
             // left and up flip it horizontally. Up therefore becomes a flipped, rotated copy.
             SpriteTools.sprite.Draw(interfaceTex, dV, new Rectangle(9 * 64, 128, 64, 64), new Color(1f, 1f, 1f, alpha), arrow == ARROW_UP || arrow == ARROW_DOWN ? ((float)Math.PI / 2f) : 0f, new Vector2(32, 32), 0.7f * scale * AdjacentScaleFactor, (arrow == ARROW_RIGHT || arrow == ARROW_DOWN ? SpriteEffects.None : SpriteEffects.FlipHorizontally), 1);
+        }
+
+        /// <summary>
+        /// One step box of a quantity picker, centred on loc: a left arrow to lower the count, a
+        /// right arrow to raise it. It lights up under the player's mouse.
+        /// </summary>
+        internal static void DrawQuantityBox(Player p, bool raise, Vector2 loc, float scale, float alpha)
+        {
+            Rectangle rect = new Rectangle((int)(loc.X - 14 * scale), (int)(loc.Y - 14 * scale), (int)(28 * scale), (int)(28 * scale));
+            DrawRect(rect, (MouseMgr.IsMouseInRect(p, rect) ? 0.8f : 0.4f) * alpha, 1);
+            DrawArrow(loc, raise ? ARROW_RIGHT : ARROW_LEFT, alpha, 0.5f * scale);
         }
 
         internal static void DrawX( Vector2 loc, float alpha, int x, float scale )

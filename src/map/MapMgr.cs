@@ -74,6 +74,9 @@ namespace ProjectTower.map
 
         public static void Init(ContentManager Content)
         {
+            // The backdrops and world map as the mode switches load them, so the title can draw.
+            mapBack = new Texture2D[] { Content.Load<Texture2D>("gfx/mapback0"), Content.Load<Texture2D>("gfx/mapback1"), Content.Load<Texture2D>("gfx/mapback2") };
+            worldMap = Content.Load<Texture2D>("gfx/worldmap");
             map = new Map();
             glowMgr = new GlowMgr(Content);
             entityMgr = new MapEntityMgr();
@@ -88,7 +91,7 @@ namespace ProjectTower.map
         /// Draws the sky backdrop tinted for the camera's current layer, then map layers 0 to 4 on
         /// top. Without a player the backdrop is drawn in plain grey scaled by 0.9 of the alpha.
         /// </summary>
-        public static void DrawBack(Effect bloomTintEffect, float alpha, Player p)
+        public static void DrawBack(Effect bloomTintEffect, float alpha, Player p = null)
         {
             map.background = 0;
             if (map.background > -1)
@@ -211,7 +214,7 @@ namespace ProjectTower.map
             map.Draw(layer, layer + 1, glowMgr, pmaEffect, alpha, p);
         }
 
-        public static void DrawIndoorFore(Effect bloomTintEffect, float alpha, Player p)
+        public static void DrawIndoorFore(Effect bloomTintEffect, float alpha, Player p = null)
         {
             map.Draw(16, 19, glowMgr, bloomTintEffect, alpha, p);
         }
@@ -223,7 +226,7 @@ namespace ProjectTower.map
 
         }
 
-        public static void DrawFore(Effect bloomTintEffect, float alpha, Player p)
+        public static void DrawFore(Effect bloomTintEffect, float alpha, Player p = null)
         {
             map.Draw(6, 11, glowMgr, bloomTintEffect, alpha, p);
         }

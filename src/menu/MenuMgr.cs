@@ -273,7 +273,7 @@ namespace ProjectTower.menu
 						transFrame += Game1.frameTime * 3f;
 					}
 
-					if (GameStateManager.gameState == GameStateManager.GAMESTATE_INGAME)
+					if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING)
 					{
 						transFrame += Game1.frameTime * 3f;
 					}
@@ -292,18 +292,18 @@ namespace ProjectTower.menu
 						{
 							// Entering creation from the title, or going back to main from the
 							// menu, switches game state; the logo is reset so it replays.
-							if (GameStateManager.gameState == GameStateManager.GAMESTATE_TITLE)
+							if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU_INTRO)
 							{
 								if (transLevel == LEVEL_CREATE_CHARACTER) // NEW GAME
 								{
-									GameStateManager.gameState = GameStateManager.GAMESTATE_MENU;
+									GameStateManager.gameState = GameStateManager.GAME_STATE_MENU;
 								}
 							}
-							else if (GameStateManager.gameState == GameStateManager.GAMESTATE_MENU)
+							else if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU)
 							{
 								if (transLevel == LEVEL_MAIN)
 								{
-									GameStateManager.gameState = GameStateManager.GAMESTATE_TITLE;
+									GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
 									LogoRender.drawFrame = -1;
 									LogoRender.drawAlpha = 0;
 								}
@@ -342,8 +342,8 @@ namespace ProjectTower.menu
 				case TRANS_ALL_IN:
 					// On menu and title screens the selection resets to the first item every frame
 					// of the fade-in, with the list scrolled in from 100.
-					if (GameStateManager.gameState == GameStateManager.GAMESTATE_MENU ||
-						GameStateManager.gameState == GameStateManager.GAMESTATE_TITLE)
+					if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU ||
+						GameStateManager.gameState == GameStateManager.GAME_STATE_MENU_INTRO)
 					{
 						menuLevel[curLev].selected = 0;
 						menuLevel[curLev].scroll = menuLevel[curLev].selectedScroll = 100f;
@@ -362,7 +362,7 @@ namespace ProjectTower.menu
 					}
 
 					// On the title the fade-in waits until the logo has passed frame 3.
-					if (transMode == TRANS_IN && GameStateManager.gameState == GameStateManager.GAMESTATE_TITLE)
+					if (transMode == TRANS_IN && GameStateManager.gameState == GameStateManager.GAME_STATE_MENU_INTRO)
 					{
 						if (LogoRender.drawFrame > 3f)
 						{
@@ -376,7 +376,7 @@ namespace ProjectTower.menu
 
 					// In game, fades run 4x faster and option lists restart scrolled from 520
 					// times the HD factor.
-					if (GameStateManager.gameState == GameStateManager.GAMESTATE_INGAME)
+					if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING)
 					{
 						transFrame += Game1.frameTime * 3;
 
@@ -445,7 +445,7 @@ namespace ProjectTower.menu
 
 			if (a > 0f)
 			{
-				sprite.Draw(Game1.nullTex, new Rectangle(0, 0, (int)ScrollManager.screenSize.X, (int)ScrollManager.screenSize.Y), new Color(1f, 1f, 1f, a));
+				SpriteTools.sprite.Draw(Game1.nullTex, new Rectangle(0, 0, (int)ScrollManager.screenSize.X, (int)ScrollManager.screenSize.Y), new Color(1f, 1f, 1f, a));
 			}
 
 			if (GuideStuff.keyboardActive)
@@ -465,8 +465,8 @@ namespace ProjectTower.menu
 				if (frame > 0f)
 				{
 					Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.screenSize / 2f, 0, new Vector2(1f, 1f) * 1.75f * hdFac, 0, 0, 0, 0, 1f * frame);
-					sprite.Draw(InterfaceRender.interfaceTex, ScrollManager.screenSize / 2f, new Rectangle?(new Rectangle(768, 64, 128, 128)), new Color(1f, 1f, 1f, 1f * frame), GuideStuff.keyboardFrame, new Vector2(128f, 128f) / 2f, 1f * hdFac, SpriteEffects.None, 1f);
-					sprite.Draw(InterfaceRender.interfaceTex, ScrollManager.screenSize / 2f, new Rectangle?(new Rectangle(768, 64, 128, 128)), new Color(1f, 1f, 1f, 0.25f * frame), -GuideStuff.keyboardFrame, new Vector2(128f, 128f) / 2f, 0.8f * hdFac, SpriteEffects.None, 1f);
+					SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, ScrollManager.screenSize / 2f, new Rectangle?(new Rectangle(768, 64, 128, 128)), new Color(1f, 1f, 1f, 1f * frame), GuideStuff.keyboardFrame, new Vector2(128f, 128f) / 2f, 1f * hdFac, SpriteEffects.None, 1f);
+					SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, ScrollManager.screenSize / 2f, new Rectangle?(new Rectangle(768, 64, 128, 128)), new Color(1f, 1f, 1f, 0.25f * frame), -GuideStuff.keyboardFrame, new Vector2(128f, 128f) / 2f, 0.8f * hdFac, SpriteEffects.None, 1f);
 				}
 			}
 		}

@@ -515,7 +515,7 @@ namespace ProjectTower.player
                         ScrollManager.scroll = c.loc - otherLoc * (1f / ScrollManager.cannedDepth[0]);
 
                         // Draw character
-                        c.draw.Draw(ScrollManager.GetScreenLoc(c.loc), ScrollManager.cannedDepth[0]);
+                        c.draw.Draw(ScrollManager.GetScreenLoc(c.loc), ScrollManager.cannedDepth[0], false);
 
                         ScrollManager.scroll = lastDraw;
                         ScrollManager.zoom = lastZ;
@@ -734,7 +734,7 @@ namespace ProjectTower.player
                         new Vector2(
                         (p.ID == GameStateManager.coopPlayerIdx ? -1f : 1f) * 330f + 50f + xOffset,
                         -100f);
-                    c2.draw.Draw(ScrollManager.GetScreenLoc(c2.loc), ScrollManager.cannedDepth[0]);
+                    c2.draw.Draw(ScrollManager.GetScreenLoc(c2.loc), ScrollManager.cannedDepth[0], false);
                 }
 
                 ScrollManager.scroll = lastDraw;

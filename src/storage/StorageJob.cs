@@ -70,7 +70,7 @@ namespace ProjectTower.storage
             if (copyJob.storagePlayer != null)
             {
                 storagePlayer = new Player(copyJob.storagePlayer.ID);
-                storagePlayer.CopyFrom(copyJob.storagePlayer, copy: true);
+                storagePlayer.CopyFrom(copyJob.storagePlayer, copyID: true);
             }
             workComplete = false;
             job = copyJob.job;
@@ -110,7 +110,7 @@ namespace ProjectTower.storage
             if (player != null)
             {
                 storagePlayer = new Player(player.ID);
-                storagePlayer.CopyFrom(player, copy: true);
+                storagePlayer.CopyFrom(player, copyID: true);
             }
             else if (storagePlayer != null)
             {

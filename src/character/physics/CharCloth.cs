@@ -309,7 +309,7 @@ namespace ProjectTower.character.physics
 						}
 						screenLoc = new Vector2(CharCapeVertexBufferDraw.screenSize.X / 2f + 10f + menuProg * 20f, CharCapeVertexBufferDraw.screenSize.Y - 40f + 120f * menuProg) + (clothDrawVec[node] - lastDrawLoc) * (2.25f + menuProg);
 					}
-					CharCapeVertexBufferDraw.SetNode(i * 6 + j, screenLoc, 1f, alpha, gore, emissive: false);
+					CharCapeVertexBufferDraw.SetNode(i * 6 + j, screenLoc, 1f, alpha, gore, tint: false);
 					if (DebugMgr.showCol)
 					{
 						Mass mass = rope[i].masses[j];

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 
 namespace ProjectTower.character.physics {
     /// <summary>
@@ -251,18 +252,18 @@ namespace ProjectTower.character.physics {
                         float distance = trg - this.part[i].rotation;
                         // Both differences are wrapped into [-PI, PI] so the shorter turn is
                         // picked.
-                        while (distance > Trig.PI) {
-                            distance -= Trig.PII;
+                        while (distance > MathHelper.Pi) {
+                            distance -= MathHelper.TwoPi;
                         }
-                        while (distance < -Trig.PI) {
-                            distance += Trig.PII;
+                        while (distance < -MathHelper.Pi) {
+                            distance += MathHelper.TwoPi;
                         }
-                        float distance2 = trg + Trig.PI - this.part[i].rotation;
-                        while (distance2 > Trig.PI) {
-                            distance2 -= Trig.PII;
+                        float distance2 = trg + MathHelper.Pi - this.part[i].rotation;
+                        while (distance2 > MathHelper.Pi) {
+                            distance2 -= MathHelper.TwoPi;
                         }
-                        while (distance2 < -Trig.PI) {
-                            distance2 += Trig.PII;
+                        while (distance2 < -MathHelper.Pi) {
+                            distance2 += MathHelper.TwoPi;
                         }
 
                         if (Math.Abs(distance2) < Math.Abs(distance)) {
@@ -295,7 +296,7 @@ namespace ProjectTower.character.physics {
                                     SheetEdit.TextureSheet.XSprite xSprite = xTex.GetCell(this.part[j].idx);
 
                                     Microsoft.Xna.Framework.Vector2 sdiff = new Microsoft.Xna.Framework.Vector2(xSprite.srcRect.Left - xSprite.origin.X, xSprite.srcRect.Top - xSprite.origin.Y);
-                                    Microsoft.Xna.Framework.Vector2 stre = this.part[j].loc + ((new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[i].rotation) * sdiff.X, (float)Math.Sin(this.part[i].rotation) * sdiff.X)) + (new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[i].rotation + (Trig.PI / 2)) * sdiff.Y, (float)Math.Sin(this.part[i].rotation + (Trig.PI / 2)) * sdiff.Y))) * 0.5f;
+                                    Microsoft.Xna.Framework.Vector2 stre = this.part[j].loc + ((new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[i].rotation) * sdiff.X, (float)Math.Sin(this.part[i].rotation) * sdiff.X)) + (new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[i].rotation + (MathHelper.Pi / 2)) * sdiff.Y, (float)Math.Sin(this.part[i].rotation + (MathHelper.Pi / 2)) * sdiff.Y))) * 0.5f;
 
                                     if (j == i) {
                                         locDiff = stre - this.part[i].loc;
@@ -315,24 +316,24 @@ namespace ProjectTower.character.physics {
                                         switch (monsterDef.creature) {
                                             case 2:
                                                 if (Rand.CoinToss(0.5f)) {
-                                                    ProjectTower.particles.ParticleManager.AddBackAdditiveParticle(46, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 80, -200, 10), Rand.GetRandomFloat(0.1f, 0.3f), Rand.GetRandomFloat(0, Trig.PII));
-                                                    int temp = ProjectTower.particles.ParticleManager.AddAdditiveParticle(46, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 80, -200, 10), Rand.GetRandomFloat(0.1f, 0.3f), Rand.GetRandomFloat(0, Trig.PII));
+                                                    ProjectTower.particles.ParticleManager.AddBackAdditiveParticle(46, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 80, -200, 10), Rand.GetRandomFloat(0.1f, 0.3f), Rand.GetRandomFloat(0, MathHelper.TwoPi));
+                                                    int temp = ProjectTower.particles.ParticleManager.AddAdditiveParticle(46, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 80, -200, 10), Rand.GetRandomFloat(0.1f, 0.3f), Rand.GetRandomFloat(0, MathHelper.TwoPi));
                                                     if (temp > -1) {
                                                         ProjectTower.particles.ParticleManager.particleList[5].particle[temp].aux += 100;
                                                     }
                                                 } else {
                                                     if (Rand.CoinToss(0.5f)) {
-                                                        ProjectTower.particles.ParticleManager.AddBackSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, Trig.PII));
+                                                        ProjectTower.particles.ParticleManager.AddBackSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, MathHelper.TwoPi));
                                                     } else {
-                                                        ProjectTower.particles.ParticleManager.AddSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, Trig.PII));
+                                                        ProjectTower.particles.ParticleManager.AddSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, MathHelper.TwoPi));
                                                     }
                                                 }
                                                 break;
                                             default:
                                                 if (Rand.CoinToss(0.5f)) {
-                                                    ProjectTower.particles.ParticleManager.AddBackSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, Trig.PII));
+                                                    ProjectTower.particles.ParticleManager.AddBackSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, MathHelper.TwoPi));
                                                 } else {
-                                                    ProjectTower.particles.ParticleManager.AddSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, Trig.PII));
+                                                    ProjectTower.particles.ParticleManager.AddSubtractiveParticle(15, (this.part[i].loc + sangGL) / 2, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.1f, 0.4f), Rand.GetRandomFloat(0, MathHelper.TwoPi));
                                                 }
                                                 break;
                                         }
@@ -389,18 +390,18 @@ namespace ProjectTower.character.physics {
                         // a gain of 25 per radian.
                         if (this.part[i].state == CharGibPart.STATE_LANDING) {
                             float distance = origAngle - this.part[i].rotation;
-                            while (distance > Trig.PI) {
-                                distance -= Trig.PII;
+                            while (distance > MathHelper.Pi) {
+                                distance -= MathHelper.TwoPi;
                             }
-                            while (distance < -Trig.PI) {
-                                distance += Trig.PII;
+                            while (distance < -MathHelper.Pi) {
+                                distance += MathHelper.TwoPi;
                             }
-                            float distance2 = origAngle + Trig.PI - this.part[i].rotation;
-                            while (distance2 > Trig.PI) {
-                                distance2 -= Trig.PII;
+                            float distance2 = origAngle + MathHelper.Pi - this.part[i].rotation;
+                            while (distance2 > MathHelper.Pi) {
+                                distance2 -= MathHelper.TwoPi;
                             }
-                            while (distance2 < -Trig.PI) {
-                                distance2 += Trig.PII;
+                            while (distance2 < -MathHelper.Pi) {
+                                distance2 += MathHelper.TwoPi;
                             }
 
                             if (Math.Abs(distance2) < Math.Abs(distance)) {
@@ -411,11 +412,11 @@ namespace ProjectTower.character.physics {
                         }
                         this.part[i].rotation += this.part[i].rDir * frameTime;
                         // Keeps rotation within (-2PI, 2PI].
-                        while (this.part[i].rotation > Trig.PII) {
-                            this.part[i].rotation -= Trig.PII;
+                        while (this.part[i].rotation > MathHelper.TwoPi) {
+                            this.part[i].rotation -= MathHelper.TwoPi;
                         }
-                        while (this.part[i].rotation < -Trig.PII) {
-                            this.part[i].rotation += Trig.PII;
+                        while (this.part[i].rotation < -MathHelper.TwoPi) {
+                            this.part[i].rotation += MathHelper.TwoPi;
                         }
 
                         // X and Y are moved and tested separately, so a wall hit only cancels the
@@ -510,7 +511,7 @@ namespace ProjectTower.character.physics {
         internal void UpdateChildren(int parentIdx) {
             for (int i = 0; i < this.part.Length; i++) {
                 if (this.part[i].exists && this.part[i].parentIdx == parentIdx) {
-                    this.part[i].loc = this.part[parentIdx].loc + ((new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[parentIdx].rotation), (float)Math.Sin(this.part[parentIdx].rotation)) * (this.part[i].parentLocOffset.X)) + ((new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[parentIdx].rotation + (Trig.PI / 2)), (float)Math.Sin(this.part[parentIdx].rotation + (Trig.PI / 2)))) * (this.part[i].parentLocOffset.Y)));
+                    this.part[i].loc = this.part[parentIdx].loc + ((new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[parentIdx].rotation), (float)Math.Sin(this.part[parentIdx].rotation)) * (this.part[i].parentLocOffset.X)) + ((new Microsoft.Xna.Framework.Vector2((float)Math.Cos(this.part[parentIdx].rotation + (MathHelper.Pi / 2)), (float)Math.Sin(this.part[parentIdx].rotation + (MathHelper.Pi / 2)))) * (this.part[i].parentLocOffset.Y)));
                     this.part[i].rotation = this.part[parentIdx].rotation + this.part[i].parentRotationOffset;
                     UpdateChildren(i);
                 }
@@ -592,17 +593,17 @@ namespace ProjectTower.character.physics {
 
             float minRot = minAngle - origAngle;
             float maxRot = maxAngle - origAngle;
-            while (minRot < -Trig.PI) {
-                minRot += Trig.PII;
+            while (minRot < -MathHelper.Pi) {
+                minRot += MathHelper.TwoPi;
             }
-            while (minRot > Trig.PI) {
-                minRot -= Trig.PII;
+            while (minRot > MathHelper.Pi) {
+                minRot -= MathHelper.TwoPi;
             }
-            while (maxRot < -Trig.PI) {
-                maxRot += Trig.PII;
+            while (maxRot < -MathHelper.Pi) {
+                maxRot += MathHelper.TwoPi;
             }
-            while (maxRot > Trig.PI) {
-                maxRot -= Trig.PII;
+            while (maxRot > MathHelper.Pi) {
+                maxRot -= MathHelper.TwoPi;
             }
             // If the range is inverted (min above zero, max below zero), both ends are negated.
             if ((minRot > 0 && maxRot < 0)) { 
@@ -615,7 +616,7 @@ namespace ProjectTower.character.physics {
             this.baseRotation = origAngle;
 
             // A random phase for the trail-width wobble.
-            this.gibTrailFrame = Rand.GetRandomFloat(0, Trig.PII);
+            this.gibTrailFrame = Rand.GetRandomFloat(0, MathHelper.TwoPi);
             this.trailer = Rand.CoinToss(0.35f);
         }
 
@@ -627,8 +628,8 @@ namespace ProjectTower.character.physics {
         internal void Update(ref CharGibPart parent, float frameTime) {
             this.parentRotationOffset += this.rDir * frameTime;
             this.gibTrailFrame += (frameTime * 30);
-            if (gibTrailFrame > Trig.PII) {
-                gibTrailFrame -= Trig.PII;
+            if (gibTrailFrame > MathHelper.TwoPi) {
+                gibTrailFrame -= MathHelper.TwoPi;
             }
 
             float rDirDampening = 10f;

@@ -465,7 +465,7 @@ namespace ProjectTower.character.update
                     }
                 }
 
-                if (c.state == Character.CHAR_STATE_GROUNDED)
+                if (c.state == Character.STATE_GROUND)
                 {
                     int cCol = CharCols.GetCol(c.loc + new Vector2(0, 4));
                     if (cCol >= 100 && cCol < 1100)
@@ -689,11 +689,11 @@ namespace ProjectTower.character.update
             #region STATES
             if (mDef.hover)
             {
-                c.state = Character.CHAR_STATE_HOVER;
+                c.state = Character.STATE_HOVER;
             }
             else if (c.anim.animName == "hover")
             {
-                c.state = Character.CHAR_STATE_HOVER;
+                c.state = Character.STATE_HOVER;
             }
 
             if (c.buffs.GetUpsideDown() == true)
@@ -706,9 +706,9 @@ namespace ProjectTower.character.update
             // 2500/s upward pull.
             if (upsideDown >= 16 && upsideDown <= 19)
             {
-                if (c.state == Character.CHAR_STATE_GROUNDED)
+                if (c.state == Character.STATE_GROUND)
                 {
-                    c.state = Character.CHAR_STATE_AIRBORNE;
+                    c.state = Character.STATE_AIR;
                     c.traj.Y = -300;
                     c.anim.SetAnimation("fly");
                 }
@@ -754,13 +754,13 @@ namespace ProjectTower.character.update
 
             switch (c.state)
             {
-                case Character.CHAR_STATE_HOVER:
+                case Character.STATE_HOVER:
                     stateUpdate.UpdateHoverCharacter(pLoc, frameTime);
                     break;
-                case Character.CHAR_STATE_GROUNDED:
+                case Character.STATE_GROUND:
                     stateUpdate.UpdateGroundedCharacter(pLoc, frameTime);
                     break;
-                case Character.CHAR_STATE_AIRBORNE:
+                case Character.STATE_AIR:
                     stateUpdate.UpdateAirborneCharacter(pLoc, frameTime, runSpd);
                     break;
             }
@@ -952,7 +952,7 @@ namespace ProjectTower.character.update
         private void UpdatePlayerChar(Player p, Vector2 pLoc)
         {
             #region Lastness
-            if (c.state == Character.CHAR_STATE_GROUNDED)
+            if (c.state == Character.STATE_GROUND)
             {
                 canAirGlide = MAX_AIR_GLIDES;
                 canDoubleJump = true;
@@ -1212,7 +1212,7 @@ namespace ProjectTower.character.update
                         int type = MonsterCatalog.catalog[CharMgr.character[i].monsterIdx].type;
                         if (type < 2 || type > 6)
                         {
-                            if (CharMgr.character[i].playerIdx > -1 || CharMgr.character[i].state == Character.CHAR_STATE_GROUNDED)
+                            if (CharMgr.character[i].playerIdx > -1 || CharMgr.character[i].state == Character.STATE_GROUND)
                             {
                                 if (CharMgr.character[i].anim.animName != "walk")
                                 {
@@ -1343,9 +1343,9 @@ namespace ProjectTower.character.update
                         Rand.GetRandomFloat(0, .5f), 0, -1, -1);
                 }
 
-                if (c.state != Character.CHAR_STATE_AIRBORNE)
+                if (c.state != Character.STATE_AIR)
                 {
-                    c.state = Character.CHAR_STATE_AIRBORNE;
+                    c.state = Character.STATE_AIR;
                     c.anim.SetAnimation("fly");
                     c.traj.Y = 0;
                 }
@@ -1491,7 +1491,7 @@ namespace ProjectTower.character.update
                         break;
                 }
 
-                c.state = Character.CHAR_STATE_AIRBORNE;
+                c.state = Character.STATE_AIR;
                 c.traj.Y = 0;
                 c.traj.X = 0;
                 dropFrame = .25f;
@@ -1767,8 +1767,8 @@ namespace ProjectTower.character.update
                 // grounded or 200 for airborne enemies.
                 if (vDist.X < 250)
                 {
-                    if ((cTemp.state == Character.CHAR_STATE_GROUNDED && vDist.Y < 50) ||
-                        (cTemp.state == Character.CHAR_STATE_AIRBORNE && vDist.Y < 200))
+                    if ((cTemp.state == Character.STATE_GROUND && vDist.Y < 50) ||
+                        (cTemp.state == Character.STATE_AIR && vDist.Y < 200))
                     {
                         if (aggroEnemy == -1)
                         {

@@ -120,7 +120,7 @@ namespace ProjectTower.character.update
                     {
                         case 6:
                         case 7:
-                            GameStateManager.SetWordsMode((int)GameStateManager.WordMode.Credits);
+                            GameStateManager.SetWordsMode(1);
                             GameStateManager.vanquishedFrame = 0;
                             break;
                     }
@@ -224,7 +224,7 @@ namespace ProjectTower.character.update
             // A plain death respawn saves and then sets quitGameFrame. A boat respawn, an active
             // challenge or a fast travel only saves; fast travel clears its flag here, so the next
             // death takes the normal path.
-            if (!onBoat && p.challenge.category[0].activeChallenge == (int)Challenges.None && p.isFastTravel == false)
+            if (!onBoat && p.challenge.category[0].activeChallenge == 0 && p.isFastTravel == false)
             {
                 p.WriteCharSave(c);
                 GameStateManager.quitGameFrame = 0.1f;
@@ -236,7 +236,7 @@ namespace ProjectTower.character.update
             }
             if (onBoat)
             {
-                c.face = (int)Face.Right;
+                c.face = Character.FACE_RIGHT;
                 c.anim.SetAnimation("ashore");
             }
         }
@@ -258,7 +258,7 @@ namespace ProjectTower.character.update
                     // Only a standing or ladder character goes through the full death. In any
                     // other state, only the airborne hit animation is kept or forced, and the
                     // death is retried on a later frame.
-                    if(c.state == (int)NPC.StateEnum.Standing || c.state == (int)NPC.StateEnum.Ladder)
+                    if(c.state == Character.STATE_GROUND || c.state == Character.STATE_HOVER)
                     {
                         c.vox.Die();
                         // A playerIdx of -1 marks a monster, so only monster deaths count as beast
@@ -286,7 +286,7 @@ namespace ProjectTower.character.update
                             // also ends PvP mode.
                             p.createSaltStatueFrame = Rand.GetRandomFloat(1.1f, 1.75f);
                             GameStateManager.pvpMode = false;
-                            ProjectTower.steam.SteamServiceMgr.IncrementStat(settings.Stats.statName[(int)settings.Stats.StatEnum.DEATHS], 1);
+                            ProjectTower.steam.SteamServiceMgr.IncrementStat(settings.Stats.statName[settings.Stats.DEATHS], 1);
                             if (c.lastHitBy > -1)
                             {
                                 p.playerBeasts.AddKilledBy(CharMgr.character[c.lastHitBy]);
@@ -442,7 +442,7 @@ namespace ProjectTower.character.update
                     type = "priest_dark";
                 }
             }
-            int idx = CharMgr.AddCharacter(type, c.loc, c.face, -1, (int)Alliance.Ally);
+            int idx = CharMgr.AddCharacter(type, c.loc, c.face, -1, Character.TEAM_GOOD_GUYS);
             if (idx > -1)
             {
                 Character e = CharMgr.character[idx];
@@ -688,7 +688,7 @@ namespace ProjectTower.character.update
                 if (c.lastHitBy > -1)
                 {
                     Character cLastHitBy = CharMgr.character[c.lastHitBy];
-                    if (cLastHitBy.stats.GetRingFlag((int)LootEdit.Flags.LuckyPull))
+                    if (cLastHitBy.stats.GetRingFlag(LootEdit.loot.Rings.RING_GOLD_FIND))
                     {
                         goldMod = 1.10f;
                     }
@@ -697,7 +697,7 @@ namespace ProjectTower.character.update
                         cLastHitBy.equipment.loadout[cLastHitBy.equipment.loadoutIdx, 0].catalogIdx < LootEdit.loot.LootCatalog.category[
                         (int)LootEdit.LootCategories.Weapon].loot.Length &&
                         LootEdit.loot.LootCatalog.category[(int)LootEdit.LootCategories.Weapon].loot[
-                        cLastHitBy.equipment.loadout[cLastHitBy.equipment.loadoutIdx, 0].catalogIdx].flags == (int)LootEdit.WeaponFlags.Red)
+                        cLastHitBy.equipment.loadout[cLastHitBy.equipment.loadoutIdx, 0].catalogIdx].flags == ProjectTower.player.InvLoot.ELEMENTAL_FIRE)
                     {
                         goldMod *= 1.25f;
                     }
@@ -753,7 +753,7 @@ namespace ProjectTower.character.update
                 }
                 for (int i = 0; i < numDropClouds; i++)
                 {
-                    ParticleManager.AddAdditiveParticle(ParticleEdit.particles.Particles.GOLD, c.loc + Rand.GetRandomVec2(-40, 40, -50, -40), new Vector2(), c.boss ? Rand.GetRandomFloat(0, 5) : Rand.GetRandomFloat(0, 1), 0,
+                    ParticleManager.AddAdditiveParticle(112, c.loc + Rand.GetRandomVec2(-40, 40, -50, -40), new Vector2(), c.boss ? Rand.GetRandomFloat(0, 5) : Rand.GetRandomFloat(0, 1), 0,
                         (salt / numDropClouds) + 1);
                 }
             }

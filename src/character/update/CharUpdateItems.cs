@@ -33,7 +33,7 @@ namespace ProjectTower.character.update
 
         public void StartUseItem()
         {
-            bool doAir = c.state == (int)NPC.StateEnum.Airborn;
+            bool doAir = c.state == Character.STATE_AIR;
             c.equipment.usePickerConsumableInvIdx = -1;
             // Slots 0-5 are the consumables and slots 6-11 are the incantations. The search starts
             // at the current selection and wraps around all 12 slots, so it lands on the first
@@ -117,7 +117,7 @@ namespace ProjectTower.character.update
                                         // Snaps the player 69 units from the sanctuary on the side
                                         // they are facing from, and stops their movement.
                                         float offset = 69f;
-                                        if (c.face == (int)Face.Right)
+                                        if (c.face == Character.FACE_RIGHT)
                                         {
                                             c.loc.X = sanctuary.loc.X - offset;
                                         }
@@ -163,8 +163,8 @@ namespace ProjectTower.character.update
                             {
                                 isValid = p.stats.Equippable(lDef, -1) == 2;
                             }
-                            if (lDef.flags == (int)IncantationFlags.Heal ||
-                                lDef.flags == (int)IncantationFlags.HealOthers)
+                            if (lDef.flags == Magic.FLAGS_HEAL ||
+                                lDef.flags == Magic.FLAGS_GREAT_HEAL)
                             {
                                 if (c.equipment.active && !c.equipment.CanBuff())
                                 {
@@ -173,7 +173,7 @@ namespace ProjectTower.character.update
                             }
                             // Revive is only valid in co-op, and only while the other player is
                             // dying (dyingFrame above 0).
-                            if (lDef.flags == (int)IncantationFlags.Revive)
+                            if (lDef.flags == Magic.FLAGS_REVIVE)
                             {
                                 if (GameStateManager.coopPlayerIdx > -1)
                                 {
@@ -192,10 +192,10 @@ namespace ProjectTower.character.update
                             {
                                 switch (lDef.type)
                                 {
-                                    case (int)IncantationCategories.Magic:
+                                    case Magic.TYPE_ELEMENTAL_INCANTATION:
                                         Sound.Play3DSound("magic", c.loc, 0);
                                         break;
-                                    case (int)IncantationCategories.Miracles:
+                                    case Magic.TYPE_HOLY_INCANTATION:
                                         Sound.Play3DSound("holy", c.loc, 0);
                                         break;
                                 }
@@ -254,9 +254,9 @@ namespace ProjectTower.character.update
                 case (int)ConsumablesFlags.BellOfMemory:
                     if (!air)
                     {
-                        p.dialog.Activate((int)Menu.BellTravelYouSure);
+                        p.dialog.Activate(ProjectTower.player.dialog.DialogMenuMgr.LEVEL_BELL_TRAVEL_YOU_SURE, -1);
                         p.playerInv.active = false;
-                        ((BellTravelYouSure)p.dialog.menuMgr.menuLevel[(int)Menu.BellTravelYouSure]).Init(p, consumableIdx);
+                        ((BellTravelYouSure)p.dialog.menuMgr.menuLevel[ProjectTower.player.dialog.DialogMenuMgr.LEVEL_BELL_TRAVEL_YOU_SURE]).Init(p, consumableIdx, BellTravelYouSure.TYPE_NORMAL_BELL);
                     }
                     break;
                 case (int)ConsumablesFlags.FuckItRelic:
@@ -278,9 +278,9 @@ namespace ProjectTower.character.update
                     // The Mimicry bell can only be used by the co-op player.
                     if (!air && p.ID == GameStateManager.coopPlayerIdx)
                     {
-                        p.dialog.Activate((int)Menu.BellTravelYouSure);
+                        p.dialog.Activate(ProjectTower.player.dialog.DialogMenuMgr.LEVEL_BELL_TRAVEL_YOU_SURE, -1);
                         p.playerInv.active = false;
-                        ((BellTravelYouSure)p.dialog.menuMgr.menuLevel[(int)Menu.BellTravelYouSure]).Init(p, consumableIdx, 1);
+                        ((BellTravelYouSure)p.dialog.menuMgr.menuLevel[ProjectTower.player.dialog.DialogMenuMgr.LEVEL_BELL_TRAVEL_YOU_SURE]).Init(p, consumableIdx, 1);
                     }
                     break;
                 case (int)ConsumablesFlags.Red:
@@ -376,10 +376,10 @@ namespace ProjectTower.character.update
                         {
                             if (!air)
                             {
-                                p.dialog.Activate((int)Menu.WriteMessage);
+                                p.dialog.Activate(ProjectTower.player.dialog.DialogMenuMgr.LEVEL_WRITE_MESSAGE, -1);
                                 p.playerInv.active = false;
-                                ((WriteMessage)p.dialog.menuMgr.menuLevel[(int)Menu.WriteMessage]).icon = consumableIdx;
-                                ((WriteMessage)p.dialog.menuMgr.menuLevel[(int)Menu.WriteMessage]).Init();
+                                ((WriteMessage)p.dialog.menuMgr.menuLevel[ProjectTower.player.dialog.DialogMenuMgr.LEVEL_WRITE_MESSAGE]).icon = consumableIdx;
+                                ((WriteMessage)p.dialog.menuMgr.menuLevel[ProjectTower.player.dialog.DialogMenuMgr.LEVEL_WRITE_MESSAGE]).Init();
                             }
                         }
                         else

@@ -669,7 +669,7 @@ namespace ProjectTower.debug.playthrough
                                                 }
                                           }
                                           break;
-                                    case PlaythroughStep.CMD_WARP:
+                                    case PlaythroughStep.CMD_USE_ITEM:
                                           // Warp phase 0 walks to within 10 of the target X. If
                                           // that takes more than 30 units, the hero is placed on
                                           // the spot. The exact position, a zero trajectory and
@@ -783,7 +783,7 @@ namespace ProjectTower.debug.playthrough
                                                 {
                                                       c.anim.SetAnimation("jump");
                                                       c.buffs.SetBuff((int)ProjectTower.character.buff.Buff.BuffFlag.BUFF_GHOST, 0);
-                                                      c.state = Character.STATE_JUMPING;
+                                                      c.state = Character.STATE_AIR;
                                                       if(sequence[curStep].location.X > c.loc.X)
                                                       {
                                                             c.face = Character.FACE_RIGHT;
@@ -812,7 +812,7 @@ namespace ProjectTower.debug.playthrough
                                                 if(pFrame <= 1.75f && stepFrame > 1.75f)
                                                 {
                                                       c.anim.SetAnimation("land");
-                                                      c.state = Character.STATE_ONGROUND;
+                                                      c.state = Character.STATE_GROUND;
                                                       c.loc = sequence[curStep].location;
                                                 }
 
@@ -1127,7 +1127,7 @@ namespace ProjectTower.debug.playthrough
                         // prints a ready-to-paste step line with whole-number coordinates:
                         // CMD_USE_ITEM with facing if up was held (a pickup), otherwise CMD_WARP
                         // with -1.
-                        if(c.state == Character.STATE_ONGROUND && pState == Character.STATE_JUMPING)
+                        if(c.state == Character.STATE_GROUND && pState == Character.STATE_AIR)
                         {
                               if(c.keys.keyUp)
                               {
@@ -1226,7 +1226,7 @@ namespace ProjectTower.debug.playthrough
                   // scale 0.6, and the newest is tinted green.
                   Vector2 pos = new Vector2(50, 240);
                   float scale = 0.6f;
-                  InterfaceRender.DrawArrow(pos + new Vector2(-20, 0), 1);
+                  InterfaceRender.DrawArrow(pos + new Vector2(-20, 0), 1, 1f);
                   for(int i = 0; i < 20; i++)
                   {
                         if(console != null)

@@ -27,12 +27,29 @@ namespace ProjectTower.debug.playthrough
         public const int CMD_ADD_MAGE = 13;
         public const int CMD_ADD_CLERIC = 14;
 
+        /// <summary>
+        /// The names the player (Playthrough) reads, from another version of the code, given the
+        /// commands above that mean the same. No step in this list prays at a shrine.
+        /// </summary>
+        public const int CMD_TELEPORT = CMD_WARP;
+        public const int CMD_SELECT_NPC = CMD_TALK_TO_NPC;
+        public const int CMD_SELECT_DIALOG = CMD_SELECT_NPC_ITEM;
+        public const int CMD_EXIT_DIALOG = CMD_TALK_CONTINUE;
+        public const int CMD_ARENA_AFFIN_HORDE_START = CMD_RIGHT_TO_BOSS;
+        public const int CMD_ARENA_AFFIN_HORDE_STOP = CMD_LEFT_TO_BOSS;
+        public const int CMD_SHRINE_CREED = CMD_CLAIM_SANCTUARY;
+        public const int CMD_ARMORY_PURCHASE = CMD_ADD_BLACKSMITH;
+        public const int CMD_MAGIC_PURCHASE = CMD_ADD_MAGE;
+        public const int CMD_TOOL_PURCHASE = CMD_ADD_GUIDE;
+        public const int CMD_CONSUMABLE_PURCHASE = CMD_ADD_CLERIC;
+        public const int CMD_SHRINE_PRAYER = 15;
+
         public int command;
         public Vector2 location;
         public int idx;
         public string str;
 
-        public PlaythroughStep (int command, Vector2 location, int idx, string str)
+        public PlaythroughStep (int command, Vector2 location = default(Vector2), int idx = -1, string str = null)
         {
             this.command = command;
             this.location = location;

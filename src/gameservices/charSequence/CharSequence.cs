@@ -445,7 +445,7 @@ namespace ProjectTower.gameservices.charSequence
                                         1 - character.face,
                                         num,
                                         frameRef,
-                                        animationFrame.keyFrame[frameRef1].frameRef);
+                                        animationFrame.keyFrame[frameRef1].frameRef, false, -1, false, false, false);
                 }
                 else
                 {
@@ -454,7 +454,7 @@ namespace ProjectTower.gameservices.charSequence
                     {
                         frameRef = 0;
                     }
-                    character.draw.Draw(charDef, loc, 1 - character.face, num, frameRef);
+                    character.draw.Draw(charDef, loc, 1 - character.face, num, frameRef, -1, false, -1, false, false, false);
                 }
             }
             SpriteTools.End();

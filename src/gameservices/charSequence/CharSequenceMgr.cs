@@ -137,7 +137,7 @@ namespace ProjectTower.gameservices.charSequence
         /// </summary>
         internal static void SetDying(Character c)
         {
-            byte charLayer = CharCols.GetLayer(c.loc);
+            int charLayer = CharCols.GetLayer(c.loc);
             bool addChar = true;
             if (charLayer == 6 || charLayer == 7)
                 addChar = false;

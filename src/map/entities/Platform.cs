@@ -1,6 +1,7 @@
 namespace ProjectTower.map.entities
 {
     using Microsoft.Xna.Framework;
+    using ProjectTower.character;
     using ProjectTower.texturesheet;
     using SheetEdit;
     using System;

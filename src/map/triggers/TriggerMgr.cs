@@ -112,7 +112,7 @@ namespace ProjectTower.map.triggers
                 for (int i = 0; i < layer.seg.Length; i++) {
                     Seg seg = layer.seg[i];
 
-                    CellDef cellDef = Textures.tex[seg.textureIdx].GetCell(seg.idx);
+                    SheetEdit.TextureSheet.XSprite cellDef = Textures.tex[seg.textureIdx].GetCell(seg.idx);
 
                     // Only these cell flags become triggers; arenas and areas are read by
                     // InitArenas.

@@ -40,9 +40,10 @@ namespace ProjectTower.menu.levels
 
         public override void SelectedDraw(Player p, float alpha, float scale, Rectangle dRect)
         {
-            // In the main menu the panel is drawn unscaled; in play it follows the HD factor.
+            // In play the panel is drawn unscaled (the caller's scale holds the HD factor); on the
+            // front end it follows the HD factor.
             float hdFactor = 1f;
-            if (GameStateManager.gameState != GameState.MENU)
+            if (GameStateManager.gameState != GameStateManager.GAME_STATE_PLAYING)
             {
                 hdFactor = MapEdit.ScrollManager.GetHdFactor();
             }

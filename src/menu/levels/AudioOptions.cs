@@ -73,7 +73,7 @@ namespace ProjectTower.menu.levels
                 // Settings are saved on leaving, whether by Back or Cancel, never per step; the
                 // return screen depends on whether the game is in the main menu or in play.
                 ConfigMgr.Write();
-                if (GameStateManager.gameState == GameState.MENU)
+                if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING)
                 {
                     p.menuMgr.DoLevelTrans(17);
                 }
@@ -88,7 +88,7 @@ namespace ProjectTower.menu.levels
         public override void Cancel(Player p, int o)
         {
             ConfigMgr.Write();
-            if (GameStateManager.gameState == GameState.MENU)
+            if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING)
             {
                 p.menuMgr.DoLevelTrans(17);
             }

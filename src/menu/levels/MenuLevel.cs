@@ -100,10 +100,10 @@ namespace ProjectTower.menu.levels
                 }
 
             }
-            else if (GameStateManager.gameState == GameState.MENU && optionScroll)
+            else if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING && optionScroll)
             {
 
-                // Option lists in the main menu use a wider dead zone of 100.
+                // In-game option lists use a wider dead zone of 100.
                 float scrollDif = selectedScroll - scroll;
                 if (scrollDif > 100 || scrollDif < -100)
                 {
@@ -124,13 +124,13 @@ namespace ProjectTower.menu.levels
                 switch (p.menuMgr.transMode)
                 {
 
-                    case MenuMgr.TRANS_RIGHT:
+                    case MenuMgr.TRANS_IN:
                         break;
-                    case MenuMgr.TRANS_LEFT:
+                    case MenuMgr.TRANS_OUT:
                         break;
-                    case MenuMgr.TRANS_UP:
+                    case MenuMgr.TRANS_ALL_OUT:
                         break;
-                    case MenuMgr.TRANS_DOWN:
+                    case MenuMgr.TRANS_ALL_IN:
                         break;
                     case MenuMgr.TRANS_NONE:
                         break;
@@ -498,23 +498,21 @@ namespace ProjectTower.menu.levels
                     case MenuMgr.TRANS_NONE:
                         alpha = 1;
                         break;
-                    case MenuMgr.TRANS_LEFT:
-                    case MenuMgr.TRANS_UP:
+                    case MenuMgr.TRANS_OUT:
 
-                        // transFrame runs from 0 to 1. Leaving (left/up) fades this level out;
-                        // entering (right/down) fades it in.
+                        // transFrame runs from 0 to 1. Leaving (TRANS_OUT) fades this level out;
+                        // entering (TRANS_IN) fades it in.
                         alpha = 1 - p.menuMgr.transFrame;
 
-                        // The shared parent fades with this level only on a left transition to a
-                        // level that does not share that parent.
-                        if (showParent > -1 && p.menuMgr.transLevel != showParent && p.menuMgr.transMode == MenuMgr.TRANS_LEFT && p.menuMgr.menuLevel[p.menuMgr.transLevel].showParent != showParent)
+                        // The shared parent fades with this level only when leaving for a level
+                        // that does not share that parent.
+                        if (showParent > -1 && p.menuMgr.transLevel != showParent && p.menuMgr.transMode == MenuMgr.TRANS_OUT && p.menuMgr.menuLevel[p.menuMgr.transLevel].showParent != showParent)
                         {
                             p.menuMgr.menuLevel[showParent].alpha = alpha;
                         }
 
                         break;
-                    case MenuMgr.TRANS_RIGHT:
-                    case MenuMgr.TRANS_DOWN:
+                    case MenuMgr.TRANS_IN:
 
                         alpha = p.menuMgr.transFrame;
 
@@ -552,8 +550,9 @@ namespace ProjectTower.menu.levels
 
             float hdFac = 1.0f;
 
-            // Sizes scale by the HD factor only in-game (LVL/COIN); the front-end menu uses 1.
-            if (GameStateManager.gameState == GameState.LVL || GameStateManager.gameState == GameState.COIN)
+            // Sizes scale by the HD factor only on the front-end screens; in game the caller's
+            // scale already holds it.
+            if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU || GameStateManager.gameState == GameStateManager.GAME_STATE_MENU_INTRO)
             {
                 hdFac = MapEdit.ScrollManager.GetHdFactor();
             }
@@ -612,9 +611,9 @@ namespace ProjectTower.menu.levels
 
                 float textAlpha = alpha;
                 int align = 0;
-                if (GameStateManager.gameState == GameState.LVL || GameStateManager.gameState == GameState.COIN)
+                if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU || GameStateManager.gameState == GameStateManager.GAME_STATE_MENU_INTRO)
                 {
-                    if (GameStateManager.gameState == GameState.COIN)
+                    if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU_INTRO)
                     {
                         x = MapEdit.ScrollManager.screenSize.X / 2 - 0.26f * MapEdit.ScrollManager.screenSize.X;
                         yy -= 16 * hdFac;
@@ -622,7 +621,7 @@ namespace ProjectTower.menu.levels
                     }
 
                     yy -= scroll;
-                    // In-game, items fade by distance from the scroll position: full within 75
+                    // On the front end, items fade by distance from the scroll position: full within 75
                     // scaled units, then linearly to zero at 125. For example, distance 100 gives
                     // a factor of 0.5.
                     textAlpha = yy * 2 / hdFac;
@@ -644,7 +643,7 @@ namespace ProjectTower.menu.levels
                     }
 
                 }
-                else if (GameStateManager.gameState == GameState.MENU)
+                else if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING)
                 {
                     if (optionScroll)
                     {
@@ -684,10 +683,10 @@ namespace ProjectTower.menu.levels
                     (int)(offBase.Y + ((yy + off.Y - 20 * hdFac) - offBase.Y) * scale), (int)(484 * scale * hdFac), (int)(42 * scale * hdFac));
 
                 bool mouseActive = false;
-                if (GameStateManager.gameState != GameState.MENU)
+                if (GameStateManager.gameState != GameStateManager.GAME_STATE_PLAYING)
                 {
                     
-                    // In-game the hit rectangle is fitted to the text width and moved left,
+                    // On the front end the hit rectangle is fitted to the text width and moved left,
                     // matching labels drawn leftward from x.
                     float width = Text.GetStringSpace(item[i].str[item[i].selX], strScale * scale * 0.8f, p, 1);
                     rect.X -= (int)((width - 10 * scale) * hdFac);
@@ -763,7 +762,7 @@ namespace ProjectTower.menu.levels
 
                 }
 
-                if (GameStateManager.gameState != GameState.MENU)
+                if (GameStateManager.gameState != GameStateManager.GAME_STATE_PLAYING)
                 {
 
                     if (item.Length > 1 && !mouseActive && selected == i && item[i].str.Length <= 1)
@@ -781,7 +780,7 @@ namespace ProjectTower.menu.levels
                 // label.
                 Text.arrowHighlight = 0;
 
-                if (GameStateManager.gameState == GameState.MENU || (MouseMgr.isActive && p.menuMgr.curLev != 0))
+                if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING || (MouseMgr.isActive && p.menuMgr.curLev != 0))
                 {
                     if (sel2 > 0)
                     {
@@ -838,10 +837,10 @@ namespace ProjectTower.menu.levels
             int align = 0;
             float hdFac = 1.0f;
 
-            // hdFac is still 1 here, so the default title position is never scaled; only COIN
+            // hdFac is still 1 here, so the default title position is never scaled; only the title state
             // recomputes it.
             Microsoft.Xna.Framework.Vector2 titlePos = new Microsoft.Xna.Framework.Vector2(32, 40) * hdFac;
-            if (GameStateManager.gameState == GameState.COIN)
+            if (GameStateManager.gameState == GameStateManager.GAME_STATE_MENU_INTRO)
             {
                 hdFac = MapEdit.ScrollManager.GetHdFactor();
                 titlePos = new Microsoft.Xna.Framework.Vector2(MapEdit.ScrollManager.screenSize.X / 2 - 0.26f * MapEdit.ScrollManager.screenSize.X,
@@ -932,7 +931,7 @@ namespace ProjectTower.menu.levels
                 for (int i = 0; i < infos.Length; ++i)
                 {
 
-                    if (GameStateManager.gameState == GameState.MENU)
+                    if (GameStateManager.gameState == GameStateManager.GAME_STATE_PLAYING)
                     {
                         // Info lines start 1.65 lines below the title.
                         Text.DrawText(infos[i], offBase + (titlePos + new Microsoft.Xna.Framework.Vector2(0, (i + 1.65f) * infoLine)) * scale,

@@ -91,7 +91,7 @@ namespace ProjectTower.menu.levels
                     int emptySlot = p.menuMgr.menuLevel[15].selected;
                     // The file delete is queued as a storage job, while the in-memory list is
                     // updated right away so the character list shows the slot as empty at once.
-                    StorageJobMgr.AddJob((STORE.DELETE_CHAR), p.ID, emptySlot);
+                    StorageJobMgr.AddJob(StorageJob.JOB_WRITE_DELETE_CHAR, p.ID, emptySlot);
                     // Waits at most one second for the save-list lock; if it is not obtained, the
                     // exists flag is left unchanged.
                     if (Monitor.TryEnter(Game1.charSaveList.charSaveSemaphore, 1000))

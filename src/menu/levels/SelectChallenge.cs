@@ -22,7 +22,7 @@ namespace ProjectTower.menu.levels
 		public SelectChallenge()
 			: base()
 		{
-			showParent = MenuLevel.CHARACTER_CREATE;
+			showParent = MenuMgr.LEVEL_CREATE_CHARACTER;
 			hijackDraw = true;
 			title = new StringBuilder(DialogEdit.LocStrings.GetLocStr(423));
 		}
@@ -150,7 +150,7 @@ namespace ProjectTower.menu.levels
 			// is running.
 			if (p.menuMgr.transMode == 0)
 			{
-				((CreateCharacter)p.menuMgr.menuLevel[MenuLevel.CHARACTER_CREATE]).SelectedUpdate(p);
+				((CreateCharacter)p.menuMgr.menuLevel[MenuMgr.LEVEL_CREATE_CHARACTER]).SelectedUpdate(p);
 			}
 			base.SelectedUpdate(p);
 		}
@@ -191,8 +191,8 @@ namespace ProjectTower.menu.levels
 			// Rebuilds the summary from the current selections, then tells character creation to
 			// cancel its pending change before going back to it.
 			CreateInfosText();
-			((CreateCharacter)p.menuMgr.menuLevel[MenuLevel.CHARACTER_CREATE]).CancelChange();
-			p.menuMgr.DoLevelTrans(MenuLevel.CHARACTER_CREATE);
+			((CreateCharacter)p.menuMgr.menuLevel[MenuMgr.LEVEL_CREATE_CHARACTER]).CancelChange();
+			p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_CREATE_CHARACTER);
 			base.Cancel(p, o);
 		}
 	}

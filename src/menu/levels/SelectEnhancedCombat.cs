@@ -25,7 +25,7 @@ namespace ProjectTower.menu.levels
 		public SelectEnhancedCombat()
 			: base()
 		{
-			showParent = MenuLevel.CHARACTER_CREATE;
+			showParent = MenuMgr.LEVEL_CREATE_CHARACTER;
 			hijackDraw = true;
 			title = new StringBuilder(DialogEdit.LocStrings.GetLocStr(1125));
 			itemStr = new StringBuilder[] { new StringBuilder(DialogEdit.LocStrings.GetLocStr(1129)), new StringBuilder(DialogEdit.LocStrings.GetLocStr(1127)) };
@@ -139,7 +139,7 @@ namespace ProjectTower.menu.levels
 		{
 			if (p.menuMgr.transMode == 0)
 			{
-				((CreateCharacter)p.menuMgr.menuLevel[MenuLevel.CHARACTER_CREATE]).SelectedUpdate(p);
+				((CreateCharacter)p.menuMgr.menuLevel[MenuMgr.LEVEL_CREATE_CHARACTER]).SelectedUpdate(p);
 			}
 			base.SelectedUpdate(p);
 		}
@@ -159,14 +159,14 @@ namespace ProjectTower.menu.levels
 			}
 			Sound.PlayConfirm();
 			CreateInfosText();
-			p.menuMgr.DoLevelTrans(MenuLevel.CHARACTER_CREATE);
+			p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_CREATE_CHARACTER);
 			base.Select(p, o);
 		}
 		public override void Cancel(Player p, int o)
 		{
 			CreateInfosText();
-			((CreateCharacter)p.menuMgr.menuLevel[MenuLevel.CHARACTER_CREATE]).CancelChange();
-			p.menuMgr.DoLevelTrans(MenuLevel.CHARACTER_CREATE);
+			((CreateCharacter)p.menuMgr.menuLevel[MenuMgr.LEVEL_CREATE_CHARACTER]).CancelChange();
+			p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_CREATE_CHARACTER);
 			base.Cancel(p, o);
 		}
 	}

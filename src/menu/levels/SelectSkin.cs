@@ -28,7 +28,7 @@ namespace ProjectTower.menu.levels
 			Rectangle panelRect = new Rectangle ((int)MapEdit.ScrollManager.screenSize.X / 2 - panelWidth / 2, (int)MapEdit.ScrollManager.screenSize.Y / 2 - panelHeight / 2, panelWidth, panelHeight);
 			bool mouseInMap = false;
 			Rectangle mapRect = new Rectangle ((int)((float)panelRect.X - 340f * hdFactor), (int)((float)panelRect.Y + 30f * hdFactor), (int)(320f * hdFactor), (int)(320f * hdFactor));
-			sprite.Draw (InterfaceRender.interfaceTex, new Rectangle ((int)((float)panelRect.X - 340f * hdFactor), (int)((float)panelRect.Y + 30f * hdFactor), (int)(320f * hdFactor), (int)(320f * hdFactor)), new Rectangle? (new Rectangle (1728, 64, 320, 320)), new Color (1f, 1f, 1f, alpha));
+			SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, new Rectangle ((int)((float)panelRect.X - 340f * hdFactor), (int)((float)panelRect.Y + 30f * hdFactor), (int)(320f * hdFactor), (int)(320f * hdFactor)), new Rectangle? (new Rectangle (1728, 64, 320, 320)), new Color (1f, 1f, 1f, alpha));
 			InterfaceRender.DrawRect (mapRect, alpha, 1);
 			int i = 0;
 			while (i < 14) {
@@ -44,9 +44,9 @@ namespace ProjectTower.menu.levels
 				}
 				// Textures alternate between two columns by index parity; highlight strength
 				// follows item sel.
-				sprite.Draw (InterfaceRender.interfaceTex, skinPos, new Rectangle? (new Rectangle (1408 + i % 2 * 64, 64, 64, 64)), new Color (1f, 1f, 1f, alpha * 0.5f + this.item [i].sel * 0.5f), 0f, new Vector2 (32f, 50f), 0.5f * hdFactor, SpriteEffects.None, 1f);
+				SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, skinPos, new Rectangle? (new Rectangle (1408 + i % 2 * 64, 64, 64, 64)), new Color (1f, 1f, 1f, alpha * 0.5f + this.item [i].sel * 0.5f), 0f, new Vector2 (32f, 50f), 0.5f * hdFactor, SpriteEffects.None, 1f);
 				if (this.item [i].sel > 0f) {
-					sprite.Draw (InterfaceRender.interfaceTex, skinPos, new Rectangle? (new Rectangle (1408 + i % 2 * 64, 128, 64, 64)), new Color (1f, 1f, 1f, this.item [i].sel), 0f, new Vector2 (32f, 50f), 0.5f * hdFactor, SpriteEffects.None, 1f);
+					SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, skinPos, new Rectangle? (new Rectangle (1408 + i % 2 * 64, 128, 64, 64)), new Color (1f, 1f, 1f, this.item [i].sel), 0f, new Vector2 (32f, 50f), 0.5f * hdFactor, SpriteEffects.None, 1f);
 				}
 				if (this.item [i].sel > 0f) {
 					Text.DrawText (this.item [i].str [0], new Vector2 ((float)panelRect.X - 340f, (float)panelRect.Y), new Color (1f, 1f, 1f, this.item [i].sel * alpha), 0.6f * hdFactor, 0);

@@ -15,11 +15,11 @@ namespace ProjectTower.player.debug {
         /// </summary>
         public void Update() {
             if (selY < selItem) {
-                selY += (selItem - selY)*game.Game1.realTime*10f;
+                selY += (selItem - selY)*Game1.realTime*10f;
                 if (selY > selItem) { selY = selItem; }
             }
             if (selY > selItem) {
-                selY -= (selY - selItem)*game.Game1.realTime*10f;
+                selY -= (selY - selItem)*Game1.realTime*10f;
                 if (selY < selItem) { selY = selItem; }
             }
         }

@@ -66,17 +66,17 @@ namespace ProjectTower.player.debug {
             if (c != null) {
                 if (active) {
                     if (alpha < 1) {
-                        alpha += game.Game1.realTime*10;
+                        alpha += Game1.realTime*10;
                         if (alpha > 1) { alpha = 1; }
                     }
                     // Eases the horizontal category position, in the same way DebugCategory eases
                     // its rows.
                     if (selX < selCategory) {
-                        selX += (selCategory - selX) * game.Game1.realTime*10;
+                        selX += (selCategory - selX) * Game1.realTime*10;
                         if (selX > selCategory) { selX = selCategory; }
                     }
                     if (selX > selCategory) {
-                        selX -= (selX - selCategory) * game.Game1.realTime*10;
+                        selX -= (selX - selCategory) * Game1.realTime*10;
                         if (selX < selCategory) { selX = selCategory; }
                     }
                     category[selCategory].Update();
@@ -110,12 +110,12 @@ namespace ProjectTower.player.debug {
                         if (dt.curIdx > -1) {
                             // Y is flipped so that up input moves the texture up on screen. This
                             // uses frameTime, not realTime.
-                            dt.loc += c.keys.keyMove*new Vector2(1, -1)*game.Game1.frameTime*500f;
+                            dt.loc += c.keys.keyMove*new Vector2(1, -1)*Game1.frameTime*500f;
                         }
                     }
                 } else {
                     if (alpha > 0) {
-                        alpha -= game.Game1.realTime*10;
+                        alpha -= Game1.realTime*10;
                         if (alpha < 0) { alpha = 0; }
                     }
                     // Any debug direction key opens the menu. The key press is not also applied to
@@ -153,7 +153,7 @@ namespace ProjectTower.player.debug {
                 if (selCategory == CATEGORY_TEXTURE_TEST) {
                     DebugTextureTest dt = (DebugTextureTest)category[CATEGORY_TEXTURE_TEST];
                     if (dt.curIdx > -1 && !dt.busy) {
-                        sprite.Draw(dt.texture, dt.loc, new Rectangle(0, 0, dt.texture.Width, dt.texture.Height), new Color(1, 1, 1, alpha), 0, new Vector2(), dt.scale * hdFactor, SpriteEffects.None, 1f);
+                        SpriteTools.sprite.Draw(dt.texture, dt.loc, new Rectangle(0, 0, dt.texture.Width, dt.texture.Height), new Color(1, 1, 1, alpha), 0, new Vector2(), dt.scale * hdFactor, SpriteEffects.None, 1f);
                     }
                 }
             }

@@ -135,9 +135,9 @@ namespace ProjectTower.player.debug {
 
             switch (selItem) {
                 case TEST_UPGRADE: {
-                        ProjectTower.playstyle.PlaystyleCategory.InvLoot nLootCurrent = new playstyle.PlaystyleCategory.InvLoot();
+                        InvLoot nLootCurrent = new InvLoot();
                         nLootCurrent.InitFromName("sword");
-                        ProjectTower.playstyle.PlaystyleCategory.InvLoot nLootUpgrade = new playstyle.PlaystyleCategory.InvLoot();
+                        InvLoot nLootUpgrade = new InvLoot();
                         nLootUpgrade.InitFromName("sword_dread");
                         p.draw.InitUpgradeGlow(-1, nLootCurrent, nLootUpgrade, 1);
                     }

@@ -674,7 +674,7 @@ public class RandomizerMgr
 					playerMapSegs[k].strFlag = GetAdjustedBossDrops(arena.bossList[0], seg[k], bossDrops);
 					if (arena.bossList[0] == "torturetree")
 					{
-						int activeArenaIdx = MapMgr.map.triggerMgr.GetActiveArenaIdx(new Vector2(seg[k].loc.X, seg[k].loc.Y - 50f), becausePlatform: false);
+						int activeArenaIdx = MapMgr.map.triggerMgr.GetActiveArenaIdx(new Vector2(seg[k].loc.X, seg[k].loc.Y - 50f), isActive: false);
 						Vector2 arenaLoc = MapMgr.map.triggerMgr.GetArenaLoc(activeArenaIdx);
 						// This changes the map's own segment, not the player copy, so the tree's X
 						// snaps to the arena center for the later SetRandomData pass.
@@ -802,7 +802,7 @@ public class RandomizerMgr
 			if ((wasFlying && !isFlying) || (wasPerched && !isPerched) || seg[k].texture == "fiend" || seg[k].texture == "blob")
 			{
 				Vector2 ground = new Vector2(seg[k].loc.X, CharCols.GetGround(seg[k].loc));
-				if (CharCols.GetCol(ground) == 4 || MapMgr.map.triggerMgr.GetActiveArenaIdx(ground, becausePlatform: false) > -1 || ground.Y - seg[k].loc.Y > 900f)
+				if (CharCols.GetCol(ground) == 4 || MapMgr.map.triggerMgr.GetActiveArenaIdx(ground, isActive: false) > -1 || ground.Y - seg[k].loc.Y > 900f)
 				{
 					if (IsBoss(originalIdx))
 					{

@@ -20,7 +20,7 @@ namespace ProjectTower.character.trigs.activators
                     // Footsteps make sparkles and sound only when grounded (state 0).
                     if (c.state == 0)
                     {
-                        ParticleManager.AddNormalParticle(ParticleType.SPARKLES, location,
+                        ParticleManager.AddNormalParticle(2, location,
                             Rand.GetRandomVec2(-50f, 50f, -50f, 50f), Rand.GetRandomFloat(0.25f, 0.35f), 0f, 0, c.ID);
                         c.stats.PlayStep();
                     }
@@ -32,7 +32,7 @@ namespace ProjectTower.character.trigs.activators
                 //Foot slam
                 case 61:
                     Sound.Play3DSound("crash", location, 0);
-                    ParticleManager.AddNormalParticle(ParticleType.RUMBLE_XL, location,
+                    ParticleManager.AddNormalParticle(75, location,
                      new Vector2((((float)c.face) - 0.5f) * -3200, 0f), 0.125f, 0f, -1, c.ID
                      );
                     break;
@@ -40,7 +40,7 @@ namespace ProjectTower.character.trigs.activators
                 //Weapon slam
                 case 62:
                     Sound.Play3DSound("crash", location, 0);
-                    ParticleManager.AddNormalParticle(ParticleType.RUMBLE_XXL, location,
+                    ParticleManager.AddNormalParticle(75, location,
                      new Vector2((((float)c.face) - 0.5f) * -3200, 0f), 0.125f, 0f, -1, c.ID
                      );
                     break;
@@ -52,12 +52,12 @@ namespace ProjectTower.character.trigs.activators
 
                     for (int i = 0; i < 5; i++)
                     {
-                        ParticleManager.AddNormalParticle(ParticleType.ROCK_M,
+                        ParticleManager.AddNormalParticle(20,
                             location, Rand.GetRandomVec2(-10f, 10f, -500f, 0f),
                             Rand.GetRandomFloat(1F, 2F), 0f, -1, c.ID);
                     }
 
-                    ParticleManager.AddNormalParticle(ParticleType.RUBBLE_M, location,
+                    ParticleManager.AddNormalParticle(30, location,
                      new Vector2((((float)c.face) - 0.5f) * 1600, 0f), 0.125f, 0f, -1, c.ID);
                     break;
 
@@ -67,12 +67,12 @@ namespace ProjectTower.character.trigs.activators
 
                     for (int i = 0; i < 5; i++)
                     {
-                        ParticleManager.AddNormalParticle(ParticleType.ROCK_M,
+                        ParticleManager.AddNormalParticle(20,
                             location, Rand.GetRandomVec2(-10f, 10f, -500f, 0f),
                             Rand.GetRandomFloat(1F, 2F), 0f, -1, -1);
                     }
 
-                    ParticleManager.AddNormalParticle(ParticleType.RUBBLE_M, location,
+                    ParticleManager.AddNormalParticle(30, location,
                      new Vector2((((float)c.face) - 0.5f) * 1600, 0f), 0.25f, 0f, -1, c.ID);
                     break;
                 #endregion
@@ -81,7 +81,7 @@ namespace ProjectTower.character.trigs.activators
                 case 11:
                     if (c.state == 0)
                     {
-                        ParticleManager.AddNormalParticle(ParticleType.SPARKLES, location,
+                        ParticleManager.AddNormalParticle(2, location,
                             Rand.GetRandomVec2(-50f, 50f, -50f, 50f), Rand.GetRandomFloat(0.5f, 1.0f), 0f, 0, c.ID);
                     }
                     break;

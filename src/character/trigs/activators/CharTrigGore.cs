@@ -12,7 +12,7 @@ namespace ProjectTower.character.trigs.activators
     /// </summary>
     public class CharTrigGore : CharTrigActivator
     {
-        public override bool TryTrigs(int trig, Vector2 location, float rotation, int face, Vector2 straj, Character c, Character.Part part, bool continuous, MonsterDef mDef, Vector2 scaling, bool flip, int lastFlame) {
+        public override bool TryTrigs(int trig, Vector2 location, float rotation, int face, Vector2 straj, Character c, xCharEdit.Character.Part part, bool continuous, MonsterDef mDef, Vector2 scaling, bool flip, int lastFlame) {
             switch (trig) {
                 case 240: {
                         // grabbingExe below zero means nothing is held. The splash then comes from

@@ -14,7 +14,7 @@ namespace ProjectTower.character.trigs.activators {
     /// player messages online.
     /// </summary>
     class CharTrigItems : CharTrigActivator {
-        public override bool TryTrigs(int trig, Vector2 location, float rotation, int face, Vector2 straj, Character c, Character.Part part, bool continuous, MonsterDef mDef, Vector2 scaling, bool flip, int lastFlame) {
+        public override bool TryTrigs(int trig, Vector2 location, float rotation, int face, Vector2 straj, Character c, xCharEdit.Character.Part part, bool continuous, MonsterDef mDef, Vector2 scaling, bool flip, int lastFlame) {
             switch (trig) {
                 case 83: {
                         Player p = c.GetPlayer();
@@ -85,7 +85,7 @@ namespace ProjectTower.character.trigs.activators {
                         if (p != null) {
                             // This casts the MESSAGE menu level to WriteMessage, then posts its
                             // text and grammar flag at this location, with an empty second text.
-                            SteamServiceMgr.AddMessageToWrite(p, location, ((WriteMessage)p.dialog.menuMgr.menuLevel[(int)SwitchItemType.MESSAGE]).GetMessageString(), "", ((WriteMessage)p.dialog.menuMgr.menuLevel[(int)SwitchItemType.MESSAGE]).grammaticallyCorrect);
+                            SteamServiceMgr.AddMessageToWrite(p, location, ((WriteMessage)p.dialog.menuMgr.menuLevel[ProjectTower.player.dialog.DialogMenuMgr.LEVEL_WRITE_MESSAGE]).GetMessageString(), "", ((WriteMessage)p.dialog.menuMgr.menuLevel[ProjectTower.player.dialog.DialogMenuMgr.LEVEL_WRITE_MESSAGE]).grammaticallyCorrect);
                         }
                         break;
                     }

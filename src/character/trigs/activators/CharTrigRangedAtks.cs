@@ -37,11 +37,11 @@ namespace ProjectTower.character.trigs.activators
 					{
 						if (trig == 163)
 						{
-							Sound.Play3DSound("blunder", location, 0U);
+							Sound.Play3DSound("blunder", location, 0);
 						}
 						else
 						{
-							Sound.Play3DSound("bowfire", location, 0U);
+							Sound.Play3DSound("bowfire", location, 0);
 						}
 						straj.Normalize();
 						// The Y flip turns straj into screen space. It is passed as the reference

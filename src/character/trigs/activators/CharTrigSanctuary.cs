@@ -40,7 +40,7 @@ namespace ProjectTower.character.trigs.activators
 				case 241:
 					{
 					
-						audio.Sound.Play3DSound("black", location, 0U);
+						audio.Sound.Play3DSound("black", location, 0);
 					
 						for (int i = 0; i < 16; i++)
 						{

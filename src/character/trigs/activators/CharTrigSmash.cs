@@ -14,7 +14,7 @@ namespace ProjectTower.character.trigs.activators {
         /// <summary>
         /// Returns true when the trigger ID belongs to this handler, and false for any other ID.
         /// </summary>
-        public override bool TryTrigs(int trig, Vector2 location, float rotation, int face, Vector2 straj, Character c, Character.Part part, bool continuous, MonsterDef mDef, Vector2 scaling, bool flip, int lastFlame) {
+        public override bool TryTrigs(int trig, Vector2 location, float rotation, int face, Vector2 straj, Character c, xCharEdit.Character.Part part, bool continuous, MonsterDef mDef, Vector2 scaling, bool flip, int lastFlame) {
             switch (trig) {
                 case 15: {
                         Sound.Play3DSound("crashbig", location);

@@ -39,7 +39,7 @@ namespace ProjectTower.character.trigs.activators
 										num = 2;
 										if (canCast)
 										{
-											Sound.Play3DSound("zbomb", location, 0U);
+											Sound.Play3DSound("zbomb", location, 0);
 											c.buffs.AddMagBalance(-2f, false);
 										}
 										break;
@@ -47,42 +47,42 @@ namespace ProjectTower.character.trigs.activators
 										num = 5;
 										if (canCast)
 										{
-											Sound.Play3DSound("zexplode", location, 0U);
+											Sound.Play3DSound("zexplode", location, 0);
 											c.buffs.AddMagBalance(-2f, false);
 										}
 										break;
 									case 7:
 										if (canCast)
 										{
-											Sound.Play3DSound("flame", location, 0U);
+											Sound.Play3DSound("flame", location, 0);
 											c.buffs.AddMagBalance(2f, false);
 										}
 										break;
 									case 8:
 										if (canCast)
 										{
-											Sound.Play3DSound("flame", location, 0U);
+											Sound.Play3DSound("flame", location, 0);
 											c.buffs.AddMagBalance(2f, false);
 										}
 										break;
 									case 19:
 										if (canCast)
 										{
-											Sound.Play3DSound("zbomb", location, 0U);
+											Sound.Play3DSound("zbomb", location, 0);
 											c.buffs.AddMagBalance(-2f, false);
 										}
 										break;
 									case 20:
 										if (canCast)
 										{
-											Sound.Play3DSound("zexplode", location, 0U);
+											Sound.Play3DSound("zexplode", location, 0);
 											c.buffs.AddMagBalance(-2f, false);
 										}
 										break;
 									case 28:
 										if (canCast)
 										{
-											Sound.Play3DSound("zbomb", location, 0U);
+											Sound.Play3DSound("zbomb", location, 0);
 											// Holding an attack or block key chains the cast.
 											// Rewinding anim.key by 3 and setting frame 40 replays
 											// the cast, up to 11 repeats tracked by
@@ -129,7 +129,7 @@ namespace ProjectTower.character.trigs.activators
 									case 29:
 										if (canCast)
 										{
-											Sound.Play3DSound("flame", location, 0U);
+											Sound.Play3DSound("flame", location, 0);
 											if (c.keys.keyHoldX || c.keys.keyHoldY || c.keys.keyBlock)
 											{
 												if (c.anim.animName == "xwand")
@@ -159,7 +159,7 @@ namespace ProjectTower.character.trigs.activators
 									case 30:
 										if (canCast)
 										{
-											Sound.Play3DSound("flamebit", location, 0U);
+											Sound.Play3DSound("flamebit", location, 0);
 											if (c.keys.keyHoldX || c.keys.keyHoldY || c.keys.keyBlock)
 											{
 												if (!(c.anim.animName == "xwand") && c.script.magicAutoCount < 15)
@@ -175,14 +175,14 @@ namespace ProjectTower.character.trigs.activators
 									case 31:
 										if (canCast)
 										{
-											Sound.Play3DSound("flame", location, 0U);
+											Sound.Play3DSound("flame", location, 0);
 											c.buffs.AddMagBalance(1f, false);
 										}
 										break;
 									case 38:
 										if (canCast)
 										{
-											Sound.Play3DSound("flame", location, 0U);
+											Sound.Play3DSound("flame", location, 0);
 											c.buffs.AddMagBalance(2f, false);
 										}
 										break;
@@ -250,7 +250,7 @@ namespace ProjectTower.character.trigs.activators
 											else
 											{
 												ParticleManager.particleList[5].particle[num6].aux = lastFlame;
-												Sound.Play3DSound("dragonflame", location, 0U);
+												Sound.Play3DSound("dragonflame", location, 0);
 											}
 										}
 										// Stores the new flame index for the next trigger call.
@@ -282,7 +282,7 @@ namespace ProjectTower.character.trigs.activators
 										{
 											if (canCast2)
 											{
-												Sound.Play3DSound("darkzap", location, 0U);
+												Sound.Play3DSound("darkzap", location, 0);
 											}
 										}
 									}
@@ -290,7 +290,7 @@ namespace ProjectTower.character.trigs.activators
 									{
 										if (canCast2)
 										{
-											Sound.Play3DSound("darkzap", location, 0U);
+											Sound.Play3DSound("darkzap", location, 0);
 										}
 									}
 								}
@@ -298,7 +298,7 @@ namespace ProjectTower.character.trigs.activators
 								{
 									if (canCast2)
 									{
-										Sound.Play3DSound("darkspray", location, 0U);
+										Sound.Play3DSound("darkspray", location, 0);
 										num8 = 3;
 									}
 								}

@@ -17,7 +17,7 @@ namespace ProjectTower.character.trigs.activators
 		 		case 105:
 				case 106:
 					{
-						Sound.PlaySpre((trig == 105) ? 16U : 17U, location, 0U);
+						Sound.PlaySpre((trig == 105) ? 16 : 17, location, 0);
 						if (c.update.hitSwipeFrame > 0.5f)
 						{
 							c.update.hitSwipeFrame = 0f;

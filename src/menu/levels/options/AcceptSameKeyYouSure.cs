@@ -39,7 +39,7 @@ namespace ProjectTower.menu.levels.options
             horizontalButtons = true;
             heavyConfirm = true;
             // Keeps the key mapping screen visible behind this dialog.
-            showParent = MenuManager.KEYMAPPING;
+            showParent = MenuMgr.LEVEL_KEY_MAPPING;
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace ProjectTower.menu.levels.options
                        new Vector2(rect.Center.X, rect.Y + (i * 24 + 30) * scale),
                        new Color(1, 0.8f, 0.8f, alpha),
                        0.55f * scale,
-                       AlignTypes.Center,
+                       TextAlign.Center,
                        270 * scale);
             }
 
@@ -94,7 +94,7 @@ namespace ProjectTower.menu.levels.options
                        pos,
                        new Color(1, 1, 1, alpha * (0.5f + item[i].sel * 0.5f)),
                        0.55f * scale,
-                       AlignTypes.Center);
+                       TextAlign.Center);
 
                 Rectangle btnRect = new Rectangle((int)pos.X - (int)(40 * scale), (int)pos.Y - (int)(18 * scale), (int)(80 * scale), (int)(38 * scale));
 
@@ -127,13 +127,13 @@ namespace ProjectTower.menu.levels.options
                     // Writes keyEnter into slot mapIdx of action keyIdx for the stored profile,
                     // even though the key is also used elsewhere.
                     InputMgr.inputProfile[profileIdx].inputMapping[keyIdx].SetKey(mapIdx, keyEnter);
-                    p.menuMgr.DoLevelTrans(MenuManager.KEYMAPPING);
-                    ((KeyMapping)p.menuMgr.menuLevel[MenuManager.KEYMAPPING]).
+                    p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
+                    ((KeyMapping)p.menuMgr.menuLevel[MenuMgr.LEVEL_KEY_MAPPING]).
                         Init(profileIdx);
                     break;
                 case NO:
-                    p.menuMgr.DoLevelTrans(MenuManager.KEYMAPPING);
-                    ((KeyMapping)p.menuMgr.menuLevel[MenuManager.KEYMAPPING]).
+                    p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
+                    ((KeyMapping)p.menuMgr.menuLevel[MenuMgr.LEVEL_KEY_MAPPING]).
                         Init(profileIdx);
                     break;
             }
@@ -143,8 +143,8 @@ namespace ProjectTower.menu.levels.options
 
         public override void Cancel(Player p, int o)
         {
-            p.menuMgr.DoLevelTrans(MenuManager.KEYMAPPING);
-            ((KeyMapping)p.menuMgr.menuLevel[MenuManager.KEYMAPPING]).
+            p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
+            ((KeyMapping)p.menuMgr.menuLevel[MenuMgr.LEVEL_KEY_MAPPING]).
                 Init(profileIdx);
 
             base.Cancel(p, o);

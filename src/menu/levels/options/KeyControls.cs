@@ -97,11 +97,11 @@ namespace ProjectTower.menu.levels.options
             switch (selected)
             {
                 case REMAP_KEYS:
-                    ((KeyMapping)p.menuMgr.menuLevel[MenuManager.KEYMAPPING]).
+                    ((KeyMapping)p.menuMgr.menuLevel[MenuMgr.LEVEL_KEY_MAPPING]).
                         Init(p.ID == GameStateManager.mainPlayerIdx ? 
                                  0 : 1);
                     
-                    p.menuMgr.DoLevelTrans(MenuManager.KEYMAPPING);
+                    p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
                     break;
                 case BACK:
                     // Leaving by Back or Cancel saves the config, then returns to menu level 32.

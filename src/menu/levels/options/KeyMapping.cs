@@ -150,45 +150,45 @@ namespace ProjectTower.menu.levels.options {
 		private int GetKeyIdx(int sel) {
 			switch(sel) {
 				case KEY_P1_LEFT:
-					return Player.KEY_LEFT;
+					return InputProfile.KEY_LEFT;
 				case KEY_P1_RIGHT:
-					return Player.KEY_RIGHT;
+					return InputProfile.KEY_RIGHT;
 				case KEY_P1_UP:
-					return Player.KEY_UP;
+					return InputProfile.KEY_UP;
 				case KEY_P1_DOWN:
-					return Player.KEY_DOWN;
+					return InputProfile.KEY_DOWN;
 				case KEY_P1_BLOCK:
-					return Player.KEY_BLOCK;
+					return InputProfile.KEY_OFFHAND;
 				case KEY_P1_DODGE:
-					return Player.KEY_DODGE;
+					return InputProfile.KEY_DODGE;
 				case KEY_P1_ATTACK:
-					return Player.KEY_ATTACK;
+					return InputProfile.KEY_ATTACK;
 				case KEY_P1_STRONG:
-					return Player.KEY_STRONG;
+					return InputProfile.KEY_STRONG;
 				case KEY_P1_USE:
-					return Player.KEY_USE;
+					return InputProfile.KEY_USE;
 				case KEY_P1_JUMP:
-					return Player.KEY_JUMP;
+					return InputProfile.KEY_JUMP;
 				case KEY_P1_INV_LEFT:
-					return Player.KEY_INV_LEFT;
+					return InputProfile.KEY_ITEM_LEFT;
 				case KEY_P1_INV_RIGHT:
-					return Player.KEY_INV_RIGHT;
+					return InputProfile.KEY_ITEM_RIGHT;
 				case KEY_P1_USE_ITEM:
-					return Player.KEY_USE_ITEM;
+					return InputProfile.KEY_USE_ITEM;
 				case KEY_P1_TORCH:
-					return Player.KEY_TORCH;
+					return InputProfile.KEY_TORCH;
 				case KEY_P1_SWITCH_LOADOUTS:
-					return Player.KEY_SWITCH_LOADOUTS;
+					return InputProfile.KEY_SWITCH_LOADOUT;
 				case KEY_P1_INV:
-					return Player.KEY_INV;
+					return InputProfile.KEY_INVENTORY;
 				case KEY_P1_LOOK_LEFT:
-					return Player.KEY_LOOK_LEFT;
+					return InputProfile.KEY_LOOK_LEFT;
 				case KEY_P1_LOOK_RIGHT:
-					return Player.KEY_LOOK_RIGHT;
+					return InputProfile.KEY_LOOK_RIGHT;
 				case KEY_P1_LOOK_UP:
-					return Player.KEY_LOOK_UP;
+					return InputProfile.KEY_LOOK_UP;
 				case KEY_P1_LOOK_DOWN:
-					return Player.KEY_LOOK_DOWN;
+					return InputProfile.KEY_LOOK_DOWN;
 				default:
 					return -1;
 			}
@@ -220,45 +220,45 @@ namespace ProjectTower.menu.levels.options {
 		/// </summary>
 		public int GetLineFromInputIdx(int idx) {
 			switch(idx) {
-			case Player.KEY_LEFT:
+			case InputProfile.KEY_LEFT:
 				return KEY_P1_LEFT;
-			case Player.KEY_RIGHT:
+			case InputProfile.KEY_RIGHT:
 				return KEY_P1_RIGHT;
-			case Player.KEY_UP:
+			case InputProfile.KEY_UP:
 				return KEY_P1_UP;
-			case Player.KEY_DOWN:
+			case InputProfile.KEY_DOWN:
 				return KEY_P1_DOWN;
-			case Player.KEY_LOOK_LEFT:
+			case InputProfile.KEY_LOOK_LEFT:
 				return KEY_P1_LOOK_LEFT;
-			case Player.KEY_LOOK_RIGHT:
+			case InputProfile.KEY_LOOK_RIGHT:
 				return KEY_P1_LOOK_RIGHT;
-			case Player.KEY_LOOK_UP:
+			case InputProfile.KEY_LOOK_UP:
 				return KEY_P1_LOOK_UP;
-			case Player.KEY_LOOK_DOWN:
+			case InputProfile.KEY_LOOK_DOWN:
 				return KEY_P1_LOOK_DOWN;
-			case Player.KEY_BLOCK:
+			case InputProfile.KEY_OFFHAND:
 				return KEY_P1_BLOCK;
-			case Player.KEY_DODGE:
+			case InputProfile.KEY_DODGE:
 				return KEY_P1_DODGE;
-			case Player.KEY_JUMP:
+			case InputProfile.KEY_JUMP:
 				return KEY_P1_JUMP;
-			case Player.KEY_USE:
+			case InputProfile.KEY_USE:
 				return KEY_P1_USE;
-			case Player.KEY_USE_ITEM:
+			case InputProfile.KEY_USE_ITEM:
 				return KEY_P1_USE_ITEM;
-			case Player.KEY_INV_RIGHT:
+			case InputProfile.KEY_ITEM_RIGHT:
 				return KEY_P1_INV_RIGHT;
-			case Player.KEY_INV_LEFT:
+			case InputProfile.KEY_ITEM_LEFT:
 				return KEY_P1_INV_LEFT;
-			case Player.KEY_TORCH:
+			case InputProfile.KEY_TORCH:
 				return KEY_P1_TORCH;
-			case Player.KEY_SWITCH_LOADOUTS:
+			case InputProfile.KEY_SWITCH_LOADOUT:
 				return KEY_P1_SWITCH_LOADOUTS;
-			case Player.KEY_ATTACK:
+			case InputProfile.KEY_ATTACK:
 				return KEY_P1_ATTACK;
-			case Player.KEY_STRONG:
+			case InputProfile.KEY_STRONG:
 				return KEY_P1_STRONG;
-			case Player.KEY_INV:
+			case InputProfile.KEY_INVENTORY:
 				return KEY_P1_INV;
 			
 			default:
@@ -422,64 +422,64 @@ namespace ProjectTower.menu.levels.options {
 					int keyIndex = -1;
 					switch(i) {
 					case KEY_P1_LEFT:
-						keyIndex = Player.KEY_LEFT;
+						keyIndex = InputProfile.KEY_LEFT;
 						break;
 					case KEY_P1_RIGHT:
-						keyIndex = Player.KEY_RIGHT;
+						keyIndex = InputProfile.KEY_RIGHT;
 						break;
 					case KEY_P1_UP:
-						keyIndex = Player.KEY_UP;
+						keyIndex = InputProfile.KEY_UP;
 						break;
 					case KEY_P1_DOWN:
-						keyIndex = Player.KEY_DOWN;
+						keyIndex = InputProfile.KEY_DOWN;
 						break;
 					case KEY_P1_ATTACK:
-						keyIndex = Player.KEY_ATTACK;
+						keyIndex = InputProfile.KEY_ATTACK;
 						break;
 					case KEY_P1_STRONG:
-						keyIndex = Player.KEY_STRONG;
+						keyIndex = InputProfile.KEY_STRONG;
 						break;
 					case KEY_P1_USE:
-						keyIndex = Player.KEY_USE;
+						keyIndex = InputProfile.KEY_USE;
 						break;
 					case KEY_P1_USE_ITEM:
-						keyIndex = Player.KEY_USE_ITEM;
+						keyIndex = InputProfile.KEY_USE_ITEM;
 						break;
 					case KEY_P1_INV_RIGHT:
-						keyIndex = Player.KEY_INV_RIGHT;
+						keyIndex = InputProfile.KEY_ITEM_RIGHT;
 						break;
 					case KEY_P1_TORCH:
-						keyIndex = Player.KEY_TORCH;
+						keyIndex = InputProfile.KEY_TORCH;
 						break;
 					case KEY_P1_SWITCH_LOADOUTS:
-						keyIndex = Player.KEY_SWITCH_LOADOUTS;
+						keyIndex = InputProfile.KEY_SWITCH_LOADOUT;
 						break;
 					case KEY_P1_INV_LEFT:
-						keyIndex = Player.KEY_INV_LEFT;
+						keyIndex = InputProfile.KEY_ITEM_LEFT;
 						break;
 					case KEY_P1_JUMP:
-						keyIndex = Player.KEY_JUMP;
+						keyIndex = InputProfile.KEY_JUMP;
 						break;
 					case KEY_P1_BLOCK:
-						keyIndex = Player.KEY_BLOCK;
+						keyIndex = InputProfile.KEY_OFFHAND;
 						break;
 					case KEY_P1_DODGE:
-						keyIndex = Player.KEY_DODGE;
+						keyIndex = InputProfile.KEY_DODGE;
 						break;
 					case KEY_P1_INV:
-						keyIndex = Player.KEY_INV;
+						keyIndex = InputProfile.KEY_INVENTORY;
 						break;
 					case KEY_P1_LOOK_LEFT:
-						keyIndex = Player.KEY_LOOK_LEFT;
+						keyIndex = InputProfile.KEY_LOOK_LEFT;
 						break;
 					case KEY_P1_LOOK_RIGHT:
-						keyIndex = Player.KEY_LOOK_RIGHT;
+						keyIndex = InputProfile.KEY_LOOK_RIGHT;
 						break;
 					case KEY_P1_LOOK_UP:
-						keyIndex = Player.KEY_LOOK_UP;
+						keyIndex = InputProfile.KEY_LOOK_UP;
 						break;
 					case KEY_P1_LOOK_DOWN:
-						keyIndex = Player.KEY_LOOK_DOWN;
+						keyIndex = InputProfile.KEY_LOOK_DOWN;
 						break;
 					}
 					// Profile 0 shows both binding slots. Other profiles show only slot 1, which

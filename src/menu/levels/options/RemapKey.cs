@@ -307,7 +307,7 @@ namespace ProjectTower.menu.levels.options {
 						case (int)Keys.Enter:
 						case -14:
 						case -2:
-							if(this.keyIdx == Player.KEY_INV) {
+							if(this.keyIdx == InputProfile.KEY_INVENTORY) {
 								conflict = false;
 							}
 							break;

@@ -33,7 +33,7 @@ namespace ProjectTower.menu.levels.options
             hijackDraw = true;
             horizontalButtons = true;
             heavyConfirm = true;
-            showParent = MenuManager.KEYMAPPING;
+            showParent = MenuMgr.LEVEL_KEY_MAPPING;
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace ProjectTower.menu.levels.options
                        new Vector2(rect.Center.X, rect.Y + (i * 24 + 30) * scale),
                        new Color(1, 0.8f, 0.8f, alpha),
                        0.55f * scale,
-                       AlignTypes.Center,
+                       TextAlign.Center,
                        270 * scale);
             }
 
@@ -83,7 +83,7 @@ namespace ProjectTower.menu.levels.options
                        pos,
                        new Color(1, 1, 1, alpha * (0.5f + item[i].sel * 0.5f)),
                        0.55f * scale,
-                       AlignTypes.Center);
+                       TextAlign.Center);
 
                 Rectangle btnRect = new Rectangle((int)pos.X - (int)(40 * scale), (int)pos.Y - (int)(18 * scale), (int)(80 * scale), (int)(38 * scale));
 
@@ -116,13 +116,13 @@ namespace ProjectTower.menu.levels.options
                     // Resets the profile before KeyMapping is re-initialised, so the list shows
                     // the defaults.
                     InputMgr.inputProfile[profileIdx].Reset();
-                    p.menuMgr.DoLevelTrans(MenuManager.KEYMAPPING);
-                    ((KeyMapping)p.menuMgr.menuLevel[MenuManager.KEYMAPPING]).
+                    p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
+                    ((KeyMapping)p.menuMgr.menuLevel[MenuMgr.LEVEL_KEY_MAPPING]).
                         Init(profileIdx);
                     break;
                 case NO:
-                    p.menuMgr.DoLevelTrans(MenuManager.KEYMAPPING);
-                    ((KeyMapping)p.menuMgr.menuLevel[MenuManager.KEYMAPPING]).
+                    p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
+                    ((KeyMapping)p.menuMgr.menuLevel[MenuMgr.LEVEL_KEY_MAPPING]).
                         Init(profileIdx);
                     break;
             }
@@ -132,8 +132,8 @@ namespace ProjectTower.menu.levels.options
 
         public override void Cancel(Player p, int o)
         {
-            p.menuMgr.DoLevelTrans(MenuManager.KEYMAPPING);
-            ((KeyMapping)p.menuMgr.menuLevel[MenuManager.KEYMAPPING]).
+            p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
+            ((KeyMapping)p.menuMgr.menuLevel[MenuMgr.LEVEL_KEY_MAPPING]).
                 Init(profileIdx);
 
             base.Cancel(p, o);

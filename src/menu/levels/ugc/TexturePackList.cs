@@ -180,10 +180,10 @@ namespace ProjectTower.menu.levels.ugc
             switch (UGCManager.state)
             {
                 case UGCManager.STATE_READING:
-                    Text.DrawText(readingStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, AlignTypes.Center);
+                    Text.DrawText(readingStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, TextAlign.Center);
                     break;
                 case UGCManager.STATE_ERROR:
-                    Text.DrawText(errorStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, AlignTypes.Center);
+                    Text.DrawText(errorStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, TextAlign.Center);
                     break;
                 case UGCManager.STATE_COMPLETE:
                     if (UGCManager.packages.Count > 0)
@@ -297,7 +297,7 @@ namespace ProjectTower.menu.levels.ugc
                     } 
                     else
                     {
-                        Text.DrawText(noContentStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, AlignTypes.Center);
+                        Text.DrawText(noContentStr, new Vector2(dRect.Center.X, dRect.Center.Y), new Color(1, 1, 1, alpha), txtScale * scale, TextAlign.Center);
                     }
                     break;
             }

@@ -106,7 +106,7 @@ namespace ProjectTower.particles.particles.debris
                                         character.buffs
                                             .SetBuff(1,
                                                 character.stats.GetAdjustedDamage(threat,
-                                                    ProjectTower.character.Character.Stats.DamageType.FIRE));
+                                                    ProjectTower.character.CharStats.ATK_FIRE));
                                         // Being burned also makes the character aggro if it was
                                         // not already.
                                         if (!character.aggrod)

@@ -54,7 +54,7 @@ namespace ProjectTower.particles.particles.gore
         {
             // When gore is omitted, the particle is killed on its first update, before any
             // movement or map blood.
-            if (ConfigMgr.bloodGore == (int) ConfigMgr.BloodGoreMenuSetting.OMITTED)
+            if (ConfigMgr.bloodGore == ConfigMgr.BLOOD_OFF)
             {
                 p.frame     = 0f;
                 p.exists    = false;

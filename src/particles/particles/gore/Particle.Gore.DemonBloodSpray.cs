@@ -38,7 +38,7 @@ namespace ProjectTower.particles.particles.gore
         public override void Update(Particle p, float frameTime)
         {
             // Aux 2 sprays are white and survive with gore omitted. All other values are removed.
-            if (ConfigMgr.bloodGore == (int) ConfigMgr.BloodGoreMenuSetting.OMITTED &&
+            if (ConfigMgr.bloodGore == ConfigMgr.BLOOD_OFF &&
                 p.aux != 2)
             {
                 p.frame     = 0f;

@@ -38,7 +38,7 @@ namespace ProjectTower.particles.particles.gore
 
         public override void Update(Particle p, float frameTime)
         {
-            if (ConfigMgr.bloodGore == (int) ConfigMgr.BloodGoreMenuSetting.OMITTED)
+            if (ConfigMgr.bloodGore == ConfigMgr.BLOOD_OFF)
             {
                 p.frame     = 0f;
                 p.exists    = false;

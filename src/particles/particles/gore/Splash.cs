@@ -2,7 +2,6 @@ using MapEdit;
 using Microsoft.Xna.Framework;
 using ProjectTower;
 using ProjectTower.config;
-using ProjectTower.maps.@base;
 using ProjectTower.texturesheet;
 namespace ProjectTower.particles.particles.gore
 {

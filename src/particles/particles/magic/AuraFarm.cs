@@ -118,7 +118,7 @@ namespace ProjectTower.particles.particles.magic
 								int newIdx = ParticleManager.AddAdditiveParticle(24, p.loc, targLook, 0, 0, 1, p.owner);
 
 								if(newIdx > -1)
-									ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[newIdx].grounded = true;
+									ParticleManager.particleList[5].particle[newIdx].grounded = true;
 
 								ProjectTower.audio.Sound.Play3DSound("zexplode", p.loc, 0);
 							}
@@ -167,7 +167,7 @@ namespace ProjectTower.particles.particles.magic
 								int newIdx = ParticleManager.AddAdditiveParticle(24, orbitLoc, targLook, 0, 0, 7, p.owner);
 
 								if(newIdx > -1)
-									ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[newIdx].grounded = true;
+									ParticleManager.particleList[5].particle[newIdx].grounded = true;
 
 								ProjectTower.audio.Sound.Play3DSound("flame", p.loc, 0);
 							}
@@ -350,8 +350,8 @@ namespace ProjectTower.particles.particles.magic
 
 									if(newIdx > -1)
 									{
-										ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[newIdx].grounded = true;
-										ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[newIdx].frame = 0.1f;
+										ParticleManager.particleList[5].particle[newIdx].grounded = true;
+										ParticleManager.particleList[5].particle[newIdx].frame = 0.1f;
 
 										// Each shot winds frame back by 1.25, so the caster stays
 										// alive while it has a target; it fires at most once per
@@ -373,9 +373,9 @@ namespace ProjectTower.particles.particles.magic
 					// its slot index in aux.
 					if(prevFrame >= 10 && p.frame < 10)
 					{
-						for(int i = 0; i < ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle.Length; i++)
+						for(int i = 0; i < ParticleManager.particleList[5].particle.Length; i++)
 						{
-							Particle part = ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[i];
+							Particle part = ParticleManager.particleList[5].particle[i];
 
 							if(part.exists && part.type == 105 && part.flags == 43 && part.owner == p.owner)
 								part.exists = false;
@@ -386,7 +386,7 @@ namespace ProjectTower.particles.particles.magic
 							int newIdx = ParticleManager.AddAdditiveParticle(105, p.loc, new Vector2(), 0, 0, p.flags, p.owner);
 
 							if(newIdx > -1)
-								ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[newIdx].aux = i;
+								ParticleManager.particleList[5].particle[newIdx].aux = i;
 						}
 					}
 
@@ -404,9 +404,9 @@ namespace ProjectTower.particles.particles.magic
 				{
 					if(prevFrame >= 10 && p.frame < 10)
 					{
-						for(int i = 0; i < ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle.Length; i++)
+						for(int i = 0; i < ParticleManager.particleList[5].particle.Length; i++)
 						{
-							Particle part = ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[i];
+							Particle part = ParticleManager.particleList[5].particle[i];
 
 							if(part.exists && part.type == 105 && part.flags == 32 && part.owner == p.owner)
 								part.exists = false;
@@ -417,7 +417,7 @@ namespace ProjectTower.particles.particles.magic
 							int newIdx = ParticleManager.AddAdditiveParticle(105, p.loc, new Vector2(), 0, 0, p.flags, p.owner);
 
 							if(newIdx > -1)
-								ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[newIdx].aux = i;
+								ParticleManager.particleList[5].particle[newIdx].aux = i;
 						}
 					}
 
@@ -433,9 +433,9 @@ namespace ProjectTower.particles.particles.magic
 				{
 					if(prevFrame >= 10 && p.frame < 10)
 					{
-						for(int i = 0; i < ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle.Length; i++)
+						for(int i = 0; i < ParticleManager.particleList[5].particle.Length; i++)
 						{
-							Particle part = ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[i];
+							Particle part = ParticleManager.particleList[5].particle[i];
 
 							if(part.exists && part.type == 105 && part.flags == 22 && part.owner == p.owner)
 								part.exists = false;
@@ -446,7 +446,7 @@ namespace ProjectTower.particles.particles.magic
 							int newIdx = ParticleManager.AddAdditiveParticle(105, p.loc, new Vector2(), 0, 0, p.flags, p.owner);
 
 							if(newIdx > -1)
-								ParticleManager.particleList[(int)ParticleManager.TYPE.ADDITIVE].particle[newIdx].aux = i;
+								ParticleManager.particleList[5].particle[newIdx].aux = i;
 						}
 					}
 

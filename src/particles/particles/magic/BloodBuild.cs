@@ -12,7 +12,7 @@ namespace ProjectTower.particles.particles.magic
     /// </summary>
     class BloodBuild : BaseParticle
     {
-        public override void Init(particles.Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
+        public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
         {
             p.loc = loc;
             p.traj = traj;
@@ -29,7 +29,7 @@ namespace ProjectTower.particles.particles.magic
             base.Init(p, loc, traj, size, rotation, flags, owner);
         }
 
-        public override void Update(particles.Particle p, float frameTime)
+        public override void Update(Particle p, float frameTime)
         {
 
             TrimFrame(p);
@@ -38,7 +38,7 @@ namespace ProjectTower.particles.particles.magic
             base.Update(p, frameTime);
         }
 
-        public override void Draw(particles.Particle p, float brite)
+        public override void Draw(Particle p, float brite)
         {
             if (p.flags == 0)
             {

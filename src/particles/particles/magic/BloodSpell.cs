@@ -14,7 +14,7 @@ namespace ProjectTower.particles.particles.magic
     /// </summary>
     class BloodSpell : BaseParticle
     {
-        public override void Init(particles.Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
+        public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
         {
             p.loc = loc;
             p.traj = traj;
@@ -44,7 +44,7 @@ namespace ProjectTower.particles.particles.magic
                                     int type = MonsterEdit.monsters.MonsterCatalog.catalog[CharMgr.character[i].monsterIdx].type;
                                     if (type == 1 || type == 8)
                                     {
-                                        if (!hit.HitTeam.GetSameTeam(character.CharMgr.character[p.owner], ProjectTower.character.CharMgr.character[i]))
+                                        if (!ProjectTower.hit.HitTeam.GetSameTeam(character.CharMgr.character[p.owner], ProjectTower.character.CharMgr.character[i]))
                                         {
                                             if ((CharMgr.character[i].loc - p.loc).LengthSquared() < 810000f)
                                             {
@@ -114,7 +114,7 @@ namespace ProjectTower.particles.particles.magic
             base.Init(p, loc, traj, size, rotation, flags, owner);
         }
 
-        public override void Update(particles.Particle p, float frameTime)
+        public override void Update(Particle p, float frameTime)
         {
             // Update is substepped four times per frame so fast bolts do not tunnel through hits
             // and collisions.
@@ -186,7 +186,7 @@ namespace ProjectTower.particles.particles.magic
 
                 // A hit or wall collision ends the bolt; the burst below is then spawned this same
                 // substep.
-                if (hit.HitManager.CheckHit(p))
+                if (ProjectTower.hit.HitManager.CheckHit(p))
                 {
                     p.exists = false;
                 }
@@ -282,7 +282,7 @@ namespace ProjectTower.particles.particles.magic
             }
         }
 
-        public override void Draw(particles.Particle p, float brite)
+        public override void Draw(Particle p, float brite)
         {
             switch (p.flags)
             {

@@ -16,7 +16,7 @@ namespace ProjectTower.particles.particles.magic
         public const int AUX_NORMAL = 0;
         public const int AUX_GRIFF_GLOW = 1;
 
-        public override void Init(particles.Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
+        public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
         {
             p.loc = loc;
             p.traj = traj;
@@ -29,7 +29,7 @@ namespace ProjectTower.particles.particles.magic
             base.Init(p, loc, traj, size, rotation, flags, owner);
         }
 
-        public override void Update(particles.Particle p, float frameTime)
+        public override void Update(Particle p, float frameTime)
         {
             float oldFrame = p.frame;
 
@@ -64,7 +64,7 @@ namespace ProjectTower.particles.particles.magic
             }
         }
 
-        public override void Draw(particles.Particle p, float brite)
+        public override void Draw(Particle p, float brite)
         {
             
             // Fades in over the first unit of frame, then fades out over the final 0.25 (frame*4).

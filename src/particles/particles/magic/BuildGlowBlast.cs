@@ -12,7 +12,7 @@ namespace ProjectTower.particles.particles.magic
     /// </summary>
     class BuildGlowBlast : BaseParticle
     {
-        public override void Init(particles.Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
+        public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
         {
             p.loc = loc;
             p.traj = traj;
@@ -24,7 +24,7 @@ namespace ProjectTower.particles.particles.magic
             base.Init(p, loc, traj, size, rotation, flags, owner);
         }
 
-        public override void Update(particles.Particle p, float frameTime)
+        public override void Update(Particle p, float frameTime)
         {
             float oldFrame = p.frame;
 
@@ -42,13 +42,13 @@ namespace ProjectTower.particles.particles.magic
                 ParticleManager.AddBackAdditiveParticle(102, p.loc, Rand.GetRandomVec2(-1, 1, -1, 1) * 60, 0f, p.rotation + Rand.GetRandomFloat(-1, 1f) * 0.1f, -1, -1);
             }
 
-            if (hit.HitManager.CheckHit(p))
+            if (ProjectTower.hit.HitManager.CheckHit(p))
             {
                 p.exists = false;
             }
         }
 
-        public override void Draw(particles.Particle p, float brite)
+        public override void Draw(Particle p, float brite)
         {
             
             // Full brightness after the first unit of frame, fading linearly over the last one.

@@ -2,6 +2,12 @@ namespace ProjectTower.particles.particles.magic
 {
     using MapEdit;
     using Microsoft.Xna.Framework;
+    using ProjectTower.audio;
+    using ProjectTower.character;
+    using ProjectTower.gamestate;
+    using ProjectTower.map;
+    using ProjectTower.player;
+    using ProjectTower.texturesheet;
     internal class HealAura : BaseParticle
     {
         public const int AUX_NORMAL = 0;
@@ -101,7 +107,7 @@ namespace ProjectTower.particles.particles.magic
                             // spCapDmg, so that penalty is separate from the raw stamina burn.
                             if (CharMgr.character[p.owner].stats.GetCanCast())
                             {
-                                CharMgr.character[p.owner].update.BurnStamina(num3);
+                                CharMgr.character[p.owner].update.BurnStamina(num3, 0f);
                                 num3 *= LootEdit.loot.Magic.GetCharmAdjustedCost(CharMgr.character[player2.charIdx], 5);
                                 num3 *= LootEdit.loot.Magic.GetWeightAdjustedRatio(CharMgr.character[player2.charIdx], 5);
                                 CharMgr.character[p.owner].spCapDmg += num3 / 2f;
@@ -276,7 +282,7 @@ namespace ProjectTower.particles.particles.magic
                         {
                             num15 = true;
                         }
-                        CharMgr.character[p.owner].buffs.SetBuff(21, 60f + LootEdit.loot.Magic.GetScaledValue(1f, player));
+                        CharMgr.character[p.owner].buffs.SetBuff(21, 60f + LootEdit.loot.Magic.GetScaledValue(1f, player, LootEdit.loot.Magic.SCALE_WISDOM));
                         if (config.GameModeMgr.IsGameEnhanced() && !num15)
                         {
                             CharMgr.character[p.owner].poise += CharMgr.character[p.owner].stats.GetMaxPoise() / 3f;
@@ -292,7 +298,7 @@ namespace ProjectTower.particles.particles.magic
                 case 37:
                     if (player != null)
                     {
-                        CharMgr.character[p.owner].buffs.Cleanse();
+                        CharMgr.character[p.owner].buffs.Cleanse(false);
                     }
                     break;
                 case 35:
@@ -304,13 +310,13 @@ namespace ProjectTower.particles.particles.magic
                 case 11:
                     if (player != null)
                     {
-                        CharMgr.character[p.owner].buffs.SetBuff(12, LootEdit.loot.Magic.GetScaledValue(CharBuffs.MAGIC_BUFF_AMT, player));
+                        CharMgr.character[p.owner].buffs.SetBuff(12, LootEdit.loot.Magic.GetScaledValue(CharBuffs.MAGIC_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_WISDOM));
                     }
                     break;
                 case 12:
                     if (player != null)
                     {
-                        CharMgr.character[p.owner].buffs.SetBuff(12, LootEdit.loot.Magic.GetScaledValue(CharBuffs.GREAT_MAGIC_BUFF_AMT, player));
+                        CharMgr.character[p.owner].buffs.SetBuff(12, LootEdit.loot.Magic.GetScaledValue(CharBuffs.GREAT_MAGIC_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_WISDOM));
                     }
                     break;
                 case 21:
@@ -328,7 +334,13 @@ namespace ProjectTower.particles.particles.magic
                 case 45:
                     if (player != null)
                     {
-                        MagicAura.ClearFarm(p.flags, p.owner);
+                        // The caster's earlier farm of this kind ends before the new one starts.
+                        for (int i = 0; i < ParticleManager.particleList[5].particle.Length; i++)
+                        {
+                            Particle farm = ParticleManager.particleList[5].particle[i];
+                            if (farm.exists && farm.type == 104 && farm.flags == p.flags && farm.owner == p.owner)
+                                farm.exists = false;
+                        }
                         ParticleManager.AddAdditiveParticle(104, p.loc + new Vector2(0f, -60f), default(Vector2), 0f, 0f, p.flags, p.owner);
                     }
                     break;
@@ -368,9 +380,9 @@ namespace ProjectTower.particles.particles.magic
         {
             if (type > -1)
             {
-                c.buffs.SetBuff(type, LootEdit.loot.Magic.GetScaledValue(hp, player));
+                c.buffs.SetBuff(type, LootEdit.loot.Magic.GetScaledValue(hp, player, LootEdit.loot.Magic.SCALE_WISDOM));
             }
-            c.hpCapDmg -= LootEdit.loot.Magic.GetScaledValue(wound, player);
+            c.hpCapDmg -= LootEdit.loot.Magic.GetScaledValue(wound, player, LootEdit.loot.Magic.SCALE_WISDOM);
             if (c.hpCapDmg < 0f)
             {
                 c.hpCapDmg = 0f;
@@ -399,25 +411,25 @@ namespace ProjectTower.particles.particles.magic
             {
                 num4 = 1f;
             }
-            Textures.tex[GameStateManager.LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 18, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0], p.frame, num * 5f + 0.2f, num2 * 5f + 0.2f, num3 * 5f + 0.2f, p.frame * 2f * num4);
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 18, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0], p.frame, num * 5f + 0.2f, num2 * 5f + 0.2f, num3 * 5f + 0.2f, p.frame * 2f * num4);
             num4 = (1.9f - p.frame) * 4f;
             if (num4 > 1f)
             {
                 num4 = 1f;
             }
-            Textures.tex[GameStateManager.LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 10, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.2f, -p.frame, num * 2f + 0.2f, num2 * 2f + 0.2f, num3 * 2f + 0.2f, p.frame * 2f * num4);
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 10, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.2f, -p.frame, num * 2f + 0.2f, num2 * 2f + 0.2f, num3 * 2f + 0.2f, p.frame * 2f * num4);
             num4 = (1.8f - p.frame) * 4f;
             if (num4 > 1f)
             {
                 num4 = 1f;
             }
-            Textures.tex[GameStateManager.LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 11, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * (0.3f + (2f - p.frame) * 0.01f), p.frame * 0.5f, num * 2f + 0.2f, num2 * 2f + 0.2f, num3 * 2f + 0.2f, p.frame * 2f * num4);
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 11, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * (0.3f + (2f - p.frame) * 0.01f), p.frame * 0.5f, num * 2f + 0.2f, num2 * 2f + 0.2f, num3 * 2f + 0.2f, p.frame * 2f * num4);
             num4 = (2f - p.frame) * 1f;
             if (num4 > 1f)
             {
                 num4 = 1f;
             }
-            Textures.tex[GameStateManager.LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 14, new Vector2(1f, 1f + (2f - p.frame) * 0.05f) * ScrollManager.cannedDepth[0] * 0.3f, 3.14159274f, num, num2, num3, p.frame * 2f * num4);
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 14, new Vector2(1f, 1f + (2f - p.frame) * 0.05f) * ScrollManager.cannedDepth[0] * 0.3f, 3.14159274f, num, num2, num3, p.frame * 2f * num4);
             // When the caster is in state 0, the base glow is drawn flattened to 0.2 height at the
             // feet. Otherwise it is drawn full height, 30 units up.
             if (CharMgr.character[p.owner].state == 0)

@@ -61,8 +61,8 @@ namespace ProjectTower.particles.particles.magic
         {
             if (p.flags == 31)
             {
-                Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.aux,
-                    ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1.0f + (0.5f - p.frame) * 2, 0.45f),
+                Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.aux,
+                    ScrollManager.cannedDepth[0] * new Vector2(1.0f + (0.5f - p.frame) * 2, 0.45f),
                     Trig.GetAngle(p.traj, Vector2.Zero), 1.0f, 1.0f, 1.0f, p.frame * 1);
             }
             base.Draw(p, brite);
@@ -153,8 +153,8 @@ namespace ProjectTower.particles.particles.magic
             else
                 col = p.frame;
 
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES),
-                0, new Vector2(20, 0.25f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES], p.rotation, 1, 0.3f, 0.2f, col);
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0),
+                0, new Vector2(20, 0.25f) * ScrollManager.cannedDepth[0], p.rotation, 1, 0.3f, 0.2f, col);
 
             if (p.frame > 0.9f)
             if (p.frame < 1.05f)
@@ -165,13 +165,13 @@ namespace ProjectTower.particles.particles.magic
                     col = (1.05f - p.frame) * 20;
                 else
                     col = (p.frame - 0.9f) * 10;
-                Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES),
-                    0, new Vector2(20, 1.0f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES], p.rotation, 1, 1, 1, col);
+                Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0),
+                    0, new Vector2(20, 1.0f) * ScrollManager.cannedDepth[0], p.rotation, 1, 1, 1, col);
             }
             if (p.frame < 1.0f)
             {
-                Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES),
-                    0, new Vector2(20, 0.25f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES], p.rotation, 1, 1, 1, p.frame);
+                Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0),
+                    0, new Vector2(20, 0.25f) * ScrollManager.cannedDepth[0], p.rotation, 1, 1, 1, p.frame);
             }
         }
     }
@@ -243,8 +243,8 @@ namespace ProjectTower.particles.particles.magic
         }
         public override void Draw(Particle p, float brite)
         {
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), 0,
-                new Vector2(0.5f, 1.0f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * 0.25f);
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), 0,
+                new Vector2(0.5f, 1.0f) * ScrollManager.cannedDepth[0] * 0.25f);
 
             float alpha = 0.5f - p.frame;
             if (p.frame < 0.25f)
@@ -252,11 +252,11 @@ namespace ProjectTower.particles.particles.magic
             // Pulse rises over frame 0.5..0.25, then falls; at 0.25 the scale is 6.25.
             alpha = alpha * 25;
 
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), 0,
-                new Vector2(0.5f, 1.0f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * alpha,
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), 0,
+                new Vector2(0.5f, 1.0f) * ScrollManager.cannedDepth[0] * alpha,
                 0, 0.1f, 0.7f, 0.1f, 1);
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), 0,
-                new Vector2(0.5f, 1.0f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * alpha * 0.5f,
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), 0,
+                new Vector2(0.5f, 1.0f) * ScrollManager.cannedDepth[0] * alpha * 0.5f,
                 0, 0.7f, 0.7f, 0.7f, 1);
 
         }
@@ -312,12 +312,12 @@ namespace ProjectTower.particles.particles.magic
             if (p.frame > 0.5f)
                 alpha = 1.0f - p.frame;
             alpha = alpha * 2;
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), 0,
-                new Vector2(4, 1.0f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * 0.5f,
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), 0,
+                new Vector2(4, 1.0f) * ScrollManager.cannedDepth[0] * 0.5f,
                 0, 0.5f, 1f, 0.7f, alpha);
 
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + Vector2.UnitY * -60, (int)BKG_TEX.IDX_SPRITES), 0, 
-                new Vector2(4, 4) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * 0.5f, 0, 0.5f, 1f, 0.7f, alpha * 0.4f);
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + Vector2.UnitY * -60, 0), 0, 
+                new Vector2(4, 4) * ScrollManager.cannedDepth[0] * 0.5f, 0, 0.5f, 1f, 0.7f, alpha * 0.4f);
             base.Draw(p, brite);
         }
     }
@@ -356,7 +356,7 @@ namespace ProjectTower.particles.particles.magic
                 if (queueFrame >= 1 && CharMgr.character[(int)p.owner].charAI.targetIdx > -1)
                 {
                     Character target = CharMgr.character[CharMgr.character[(int)p.owner].charAI.targetIdx];
-                    if (target.state == Character.ST_ALIVE)
+                    if (target.hp > 0)
                         warp = target.loc;
                 }
 
@@ -372,8 +372,8 @@ namespace ProjectTower.particles.particles.magic
                 alpha = 2.0f - p.frame;
             alpha = alpha * 2;
 
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), 0,
-                new Vector2(4, 1.0f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES], 0, 0.5f, 1f, 0.7f, alpha);
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), 0,
+                new Vector2(4, 1.0f) * ScrollManager.cannedDepth[0], 0, 0.5f, 1f, 0.7f, alpha);
             base.Draw(p, brite);
         }
     }
@@ -467,64 +467,64 @@ namespace ProjectTower.particles.particles.magic
             switch (p.aux)
             {
                 case 9:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                    ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(2 - warp, (stretch + warp * 5)*0.5f) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                    ScrollManager.cannedDepth[0] * new Vector2(2 - warp, (stretch + warp * 5)*0.5f) * p.size,
                     p.rotation, 1, 0.2f, 0.2f, p.frame * 3);
                     break;
                 case 4:
                 case 1:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
                         p.rotation, 1, 0.2f, 0.2f, p.frame);
                     break;
                 case 6:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
                         p.rotation, 1, 1, 1, p.frame * 2);
                     break;
                 case 2:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES),
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0),
                         (p.flags % 4) + 56,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
                         p.rotation, 1, 1, 1, p.frame * 1.5f);
                     break;
                 case AUX_BLUE_ZAP:
                     // Height shrinks as frame rises and becomes zero or negative once frame
                     // reaches 0.7.
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), 65 + p.flags % 3,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, 0.7f-p.frame) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), 65 + p.flags % 3,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, 0.7f-p.frame) * p.size,
                         p.rotation, 1, 1, 1, p.frame * 3);
                     break;
                 case 8:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), 65 + p.flags % 3,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, 0.7f-p.frame) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), 65 + p.flags % 3,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, 0.7f-p.frame) * p.size,
                         p.rotation, 1, 1, 1, p.frame * 3);
                     break;
                 case 3:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES),
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0),
                         (p.flags % 4) + 56,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(2 - warp, stretch + warp * 5) * p.size,
+                        ScrollManager.cannedDepth[0] * new Vector2(2 - warp, stretch + warp * 5) * p.size,
                         p.rotation, 1, 1, 1, p.frame * 1.5f);
                     break;
                 case 5:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
                         p.rotation, 1, 0.9f, 0.75f, p.frame * 2);
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size * new Vector2(2, 0.1f),
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size * new Vector2(2, 0.1f),
                         p.rotation, 1, 0.9f, 0.75f, p.frame * 2);
                     break;
                 case 7:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
                         p.rotation, 0.1f, 1, 0.1f, p.frame * 2);
                     break;
                 default:
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                    ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                    ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size,
                     p.rotation, 0.5f, 1, 0.7f, p.frame * 0.5f);
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES), p.flags,
-                        ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * new Vector2(1 - warp, stretch + warp * 5) * p.size * new Vector2(2, 0.1f),
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, 0), p.flags,
+                        ScrollManager.cannedDepth[0] * new Vector2(1 - warp, stretch + warp * 5) * p.size * new Vector2(2, 0.1f),
                         p.rotation, 0.5f, 1, 0.7f, p.frame * 2);
                     break;
             }

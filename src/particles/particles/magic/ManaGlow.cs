@@ -11,7 +11,7 @@ namespace ProjectTower.particles.particles.magic
     /// </summary>
     public class ManaGlow : BaseParticle
     {
-        public override void Init(particles.Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
+        public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
         {
             p.frame = 0.4f;
             p.size = size;
@@ -28,12 +28,12 @@ namespace ProjectTower.particles.particles.magic
             base.Init(p, loc, traj, size, rotation, flags, owner);
         }
 
-        public override void Update(particles.Particle p, float frameTime)
+        public override void Update(Particle p, float frameTime)
         {
             base.Update(p, frameTime);
         }
 
-        public override void Draw(particles.Particle p, float brite)
+        public override void Draw(Particle p, float brite)
         {
             // Alpha ramps up then down around 0.2: at frame 0.3 it is 0.1, at 0.1 it is 0.1,
             // peaking at 0.2.

@@ -70,14 +70,14 @@ namespace ProjectTower.particles.particles.magic
                 }
 
                 //check for stop
-                if ((p.rotation < Trig.PI && oldRot >= Trig.PI) || 
-                    (p.rotation > Trig.PI && oldRot <= Trig.PI) 
-                      || (p.rotation < -Trig.PI && oldRot >= -Trig.PI) ||
-                     (p.rotation > -Trig.PI && oldRot <= -Trig.PI))
+                if ((p.rotation < MathHelper.Pi && oldRot >= MathHelper.Pi) || 
+                    (p.rotation > MathHelper.Pi && oldRot <= MathHelper.Pi) 
+                      || (p.rotation < -MathHelper.Pi && oldRot >= -MathHelper.Pi) ||
+                     (p.rotation > -MathHelper.Pi && oldRot <= -MathHelper.Pi))
                 {
                     // Spin crossed ±PI, so it is snapped upright and locked. rDir is reused to
                     // hold the frame at which wind-up began, which Draw divides by.
-                    p.rotation = Trig.PI;
+                    p.rotation = MathHelper.Pi;
                     p.aux += 100;
                     p.rDir = p.frame;
                 }

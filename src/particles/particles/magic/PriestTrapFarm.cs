@@ -65,7 +65,7 @@ namespace ProjectTower.particles.particles.magic
                         }
                     }
                 }
-                ParticleManager.AddAdditiveParticle((int)ParticleIdx.PRIEST_TRAP, particleLocation, Vector2.Zero, p.size, 0, p.flags, p.owner);
+                ParticleManager.AddAdditiveParticle(139, particleLocation, Vector2.Zero, p.size, 0, p.flags, p.owner);
             }
         }
         
@@ -80,7 +80,7 @@ namespace ProjectTower.particles.particles.magic
             for (int n = 0; n < ParticleManager.particleList[5].particle.Length; n++)
             {
                 Particle particle = ParticleManager.particleList[5].particle[n];
-                if (particle.type == (int)ParticleIdx.PRIEST_TRAP)
+                if (particle.type == 139)
                 {
                     float dx = particle.loc.X - trapLoc.X;
                     float dy = particle.loc.Y - trapLoc.Y;
@@ -148,8 +148,8 @@ namespace ProjectTower.particles.particles.magic
 
         public override void Draw(Particle p, float brite)
         {
-            float depth = ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES];
-            Vector2 loc = ScrollManager.GetScreenLoc(p.loc, (int)BKG_TEX.IDX_SPRITES);
+            float depth = ScrollManager.cannedDepth[0];
+            Vector2 loc = ScrollManager.GetScreenLoc(p.loc, 0);
 
             float alpha = 1;
             if (p.frame > 4.8f)
@@ -234,7 +234,7 @@ namespace ProjectTower.particles.particles.magic
                 alpha *= 10;
 
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(loc, 0,
-                    new Vector2(1.0f, 1.0f) * ScrollManager.cannedDepth[(int)BKG_TEX.IDX_SPRITES] * 2,
+                    new Vector2(1.0f, 1.0f) * ScrollManager.cannedDepth[0] * 2,
                     0, 1.0f, 1.0f, 1.0f, alpha);
                 //Add bright glow
                 MapMgr.glowMgr.Add(1, loc, 0.3f * alpha, 0.2f * alpha, 0.1f * alpha, 5.0f, 0);

@@ -199,8 +199,8 @@ namespace ProjectTower.particles.particles.magic
 		                // Aims 50 units above the target's loc. The difference is then wrapped
 		                // into [-PI, PI] so the bolt turns the short way.
 		                float desiredRotate = Trig.GetAngle(CharMgr.character[p.face].loc + new Vector2(0, -50f), p.loc) - p.rotation;
-		                for (; desiredRotate > Trig.PI; desiredRotate -= Trig.TWO_PI) { }
-		                for (; desiredRotate < -Trig.PI; desiredRotate += Trig.TWO_PI) { }
+		                for (; desiredRotate > MathHelper.Pi; desiredRotate -= MathHelper.TwoPi) { }
+		                for (; desiredRotate < -MathHelper.Pi; desiredRotate += MathHelper.TwoPi) { }
 		
 		                // The fraction of the remaining angle closed per second. Values above
 		                // 1/frameTime overshoot, so 20 stays stable only while frames stay short.
@@ -303,8 +303,8 @@ namespace ProjectTower.particles.particles.magic
             		case AUX_WITCH_LASER:
             			break;
             		default:
-		                int pIdx = ParticleManager.AddAdditiveParticle((int)BaseTex.SPRITES, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10) * 4 + p.traj * 0.5f, Rand.GetRandomFloat(0f, 1f), Rand.GetRandomFloat(0f, Trig.TWO_PI), -1, -1);
-		                if (pIdx > -1) { ParticleManager.particleList[(int)ParticlePhase.ADDITIVE].particle[pIdx].aux = p.aux; }
+		                int pIdx = ParticleManager.AddAdditiveParticle(71, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10) * 4 + p.traj * 0.5f, Rand.GetRandomFloat(0f, 1f), Rand.GetRandomFloat(0f, MathHelper.TwoPi), -1, -1);
+		                if (pIdx > -1) { ParticleManager.particleList[5].particle[pIdx].aux = p.aux; }
             			break;
             	}
 
@@ -313,8 +313,8 @@ namespace ProjectTower.particles.particles.magic
                     case AUX_GHOST:
                         Sound.Play3DSound("sorchit",p.loc,0);
                         for(int i=0; i <4; i++){
-                            int pIdx = ParticleManager.AddAdditiveParticle((int)BaseTex.SPRITES, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10) * -4 + p.traj * -Rand.GetRandomFloat(0f, 0.4f), Rand.GetRandomFloat(0.5f, 2f), Rand.GetRandomFloat(0f, Trig.TWO_PI), -1, -1);
-	                        if (pIdx > -1) { ParticleManager.particleList[(int)ParticlePhase.ADDITIVE].particle[pIdx].aux = p.aux; }
+                            int pIdx = ParticleManager.AddAdditiveParticle(71, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10) * -4 + p.traj * -Rand.GetRandomFloat(0f, 0.4f), Rand.GetRandomFloat(0.5f, 2f), Rand.GetRandomFloat(0f, MathHelper.TwoPi), -1, -1);
+	                        if (pIdx > -1) { ParticleManager.particleList[5].particle[pIdx].aux = p.aux; }
                         }
                         break;
                         
@@ -340,8 +340,8 @@ namespace ProjectTower.particles.particles.magic
             		float desiredRotate = Trig.GetAngle(CharMgr.character[p.face].loc + new Vector2(0, -50f), p.loc);
 	                p.rotation = desiredRotate + Rand.GetRandomFloat(-2f, 2f);
             		for(int i = 0; i < 3; i++){
-            			int pIdx = ParticleManager.AddAdditiveParticle((int)BaseTex.SPRITES, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10) * -4 + p.traj * -Rand.GetRandomFloat(0f, 0.4f), Rand.GetRandomFloat(0.4f, 0.6f), Rand.GetRandomFloat(0f, Trig.TWO_PI), -1, -1);
-                        if (pIdx > -1) { ParticleManager.particleList[(int)ParticlePhase.ADDITIVE].particle[pIdx].aux = AUX_GHOST; }
+            			int pIdx = ParticleManager.AddAdditiveParticle(71, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10) * -4 + p.traj * -Rand.GetRandomFloat(0f, 0.4f), Rand.GetRandomFloat(0.4f, 0.6f), Rand.GetRandomFloat(0f, MathHelper.TwoPi), -1, -1);
+                        if (pIdx > -1) { ParticleManager.particleList[5].particle[pIdx].aux = AUX_GHOST; }
             		}
             	}
             	
@@ -360,11 +360,11 @@ namespace ProjectTower.particles.particles.magic
                 			break;
                 		
                 		default:{
-		                    int pIdx = ParticleManager.AddBackSubtractiveParticle((int)BaseTex.SMOKE, p.loc, Rand.GetRandomVec2(-10, 10, -100, 10), Rand.GetRandomFloat(0f, 0.75f), 0f, -1, -1);
+		                    int pIdx = ParticleManager.AddBackSubtractiveParticle(0, p.loc, Rand.GetRandomVec2(-10, 10, -100, 10), Rand.GetRandomFloat(0f, 0.75f), 0f, -1, -1);
 		                    if (pIdx > -1)
 		                    {
 		                        //backtrail
-		                        ParticleManager.particleList[(int)ParticlePhase.BACKSUBTRACTIVE].particle[pIdx].aux = 1;
+		                        ParticleManager.particleList[0].particle[pIdx].aux = 1;
 		                    }
                 		}
                 		break;
@@ -389,28 +389,28 @@ namespace ProjectTower.particles.particles.magic
                             break;
                             
                         case AUX_WITCH_LASER:
-                        	ParticleManager.AddBackSubtractiveParticle((int)BaseTex.SPARKLES,p.loc,Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(.3f, .4f),p.rotation,-1,p.owner);
+                        	ParticleManager.AddBackSubtractiveParticle(27,p.loc,Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(.3f, .4f),p.rotation,-1,p.owner);
                         	break;
                         
                     }
                     //SPARKS
                     for (int i = firstSpark; i < lastSpark; i++)
                     {
-                        int pIdx = ParticleManager.AddParticle((i == 0 ? (int)ParticlePhase.SUBTRACTIVE : (int)ParticlePhase.REFRACT),
-                                                               (int)BaseTex.SPRITES, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.2f, 0.6f), 
-                                                               p.aux == AUX_SORCERY ? Rand.GetRandomFloat(0f, Trig.TWO_PI) : p.rotation, -1, -1);
+                        int pIdx = ParticleManager.AddParticle((i == 0 ? 3 : 7),
+                                                               71, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.2f, 0.6f), 
+                                                               p.aux == AUX_SORCERY ? Rand.GetRandomFloat(0f, MathHelper.TwoPi) : p.rotation, -1, -1);
                         if (pIdx > -1)
                         {
-                            ParticleManager.particleList[i == 0 ? (int)ParticlePhase.SUBTRACTIVE : (int)ParticlePhase.REFRACT].particle[pIdx].aux = p.aux;
+                            ParticleManager.particleList[i == 0 ? 3 : 7].particle[pIdx].aux = p.aux;
                             if(p.aux == AUX_HOLY){
-                            	ParticleManager.particleList[i == 0 ? (int)ParticlePhase.SUBTRACTIVE : (int)ParticlePhase.REFRACT].particle[pIdx].rotation = Rand.GetRandomFloat(0f, Trig.TWO_PI);
+                            	ParticleManager.particleList[i == 0 ? 3 : 7].particle[pIdx].rotation = Rand.GetRandomFloat(0f, MathHelper.TwoPi);
                             }
                         }
 
                         //FLARES
                         if (i == 0)
                         {
-                            ParticleManager.AddBackRefractParticle((int)BaseTex.FLARES, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.2f, 0.6f), 0f, -1, -1);
+                            ParticleManager.AddBackRefractParticle(63, p.loc, Rand.GetRandomVec2(-10, 10, -10, 10), Rand.GetRandomFloat(0.2f, 0.6f), 0f, -1, -1);
                         }
                     }
                 }
@@ -497,9 +497,9 @@ namespace ProjectTower.particles.particles.magic
                     {
                         // Per-frame random length flickers the beam. A red outer stroke is drawn,
                         // then a thinner black inner stroke.
-                        Vector2 v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * (float)MELTEDOR.Rand.GetRandomFloat(.6f, .8f);
+                        Vector2 v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * (float)ProjectTower.Rand.GetRandomFloat(.6f, .8f);
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc),0, v, p.rotation,1f,0f,0f,1f);
-                        v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * (float)MELTEDOR.Rand.GetRandomFloat(.2f, .4f);
+                        v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * (float)ProjectTower.Rand.GetRandomFloat(.2f, .4f);
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc),0, v, p.rotation,0f,0f,0f,1f);
                     }
                     break;
@@ -510,7 +510,7 @@ namespace ProjectTower.particles.particles.magic
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc),0, new Vector2(1f,1f) * ScrollManager.cannedDepth[0] * 0.25f,0f,0f,0,0f,1);
 
                         //core
-                        Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc), MELTEDOR.Rand.GetRandomInt(56, 59), new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.5f, MELTEDOR.Rand.GetRandomFloat(0, Trig.TWO_PI),0,0,0,.5f);
+                        Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc), ProjectTower.Rand.GetRandomInt(56, 59), new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.5f, ProjectTower.Rand.GetRandomFloat(0, MathHelper.TwoPi),0,0,0,.5f);
 
                         //corners
                         for (int ns = -1; ns < 2; ns += 2)
@@ -544,7 +544,7 @@ namespace ProjectTower.particles.particles.magic
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc),0, new Vector2(2f,1f) * ScrollManager.cannedDepth[0] * 0.25f, p.rotation,1f, 1f,1f,1f);
 
                         //core
-                        Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc), MELTEDOR.Rand.GetRandomInt(56, 59), new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.5f, MELTEDOR.Rand.GetRandomFloat(0, Trig.TWO_PI),1f,1f,1f,.5f);
+                        Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc), ProjectTower.Rand.GetRandomInt(56, 59), new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.5f, ProjectTower.Rand.GetRandomFloat(0, MathHelper.TwoPi),1f,1f,1f,.5f);
                     }
                 	break;
             }

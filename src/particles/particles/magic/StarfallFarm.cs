@@ -12,7 +12,7 @@ namespace ProjectTower.particles.particles.magic
     /// </summary>
     public class StarfallFarm : BaseParticle
     {
-        public override void Init(particles.Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
+        public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int owner)
         {
             p.frame = 3f;
             p.size = size;
@@ -25,7 +25,7 @@ namespace ProjectTower.particles.particles.magic
             base.Init(p, loc, traj, size, rotation, flags, owner);
         }
 
-        public override void Update(particles.Particle p, float frameTime)
+        public override void Update(Particle p, float frameTime)
         {
             // Kept so spawns fire once each time frame*30 crosses an integer, about 30 per unit of
             // frame regardless of frame rate.
@@ -65,7 +65,7 @@ namespace ProjectTower.particles.particles.magic
             }
         }
 
-        public override void Draw(particles.Particle p, float brite)
+        public override void Draw(Particle p, float brite)
         {
             if (p.frame < 3f)
             {

@@ -70,8 +70,8 @@ namespace ProjectTower.particles.particles.proj
                     p.traj.Y += (frameTime * 1000);
                     p.rotation += p.rDir * frameTime;
 
-                    // A deflected combustion arrow lasts at most 0.5 s.
-                    if (p.flags == (int)ItemInfo.Attribs.AttackModifiers.COMBUSTION_ARROW && p.frame > 0.5f)
+                    // A deflected lit arrow lasts at most 0.5 s.
+                    if (p.flags == LootEdit.loot.Consumables.FLAGS_LIT_ARROW && p.frame > 0.5f)
                         p.frame = 0.5f;
                 }
 
@@ -134,18 +134,18 @@ namespace ProjectTower.particles.particles.proj
                     {
                         switch (p.flags)
                         {
-                            case (int)ItemInfo.Attribs.AttackModifiers.FIRE_ARROW:
+                            case LootEdit.loot.Consumables.FLAGS_FIRE_ARROW:
                                 for (int loop = 0; loop < 2; loop++)
                                     ParticleManager.AddAdditiveParticle(1, p.loc + p.traj * Rand.GetRandomFloat(0, 0.05f), p.traj * 0.025f + Rand.GetRandomVec2(-10, 10, 0, -80), Rand.GetRandomFloat(0.1f, 0.25f), 0, 0);
                                 ParticleManager.AddBackSubtractiveParticle(0, p.loc, Rand.GetRandomVec2(-10, 100, -300, 0), Rand.GetRandomFloat(0.1f, 0.3f), Rand.GetRandomFloat(-1, 1), 0, 0);
                                 break;
 
-                            case (int)ItemInfo.Attribs.AttackModifiers.POISON_ARROW:
+                            case LootEdit.loot.Consumables.FLAGS_POISON_ARROW:
                                 for (int loop = 0; loop < 2; loop++)
                                     ParticleManager.AddSubtractiveParticle(45, p.loc + p.traj * Rand.GetRandomFloat(0, 0.05f), p.traj * 0.025f + Rand.GetRandomVec2(-10, 10, 0, -80), Rand.GetRandomFloat(0.05f, 0.125f), 0, 0);
                                 break;
 
-                            case (int)ItemInfo.Attribs.AttackModifiers.COMBUSTION_ARROW:
+                            case LootEdit.loot.Consumables.FLAGS_LIT_ARROW:
                                 for (int loop = 0; loop < 2; loop++)
                                     ParticleManager.AddAdditiveParticle(41, p.loc + p.traj * Rand.GetRandomFloat(0, 0.05f), p.traj * 0.025f + Rand.GetRandomVec2(-10, 10, 0, -80), Rand.GetRandomFloat(0.05f, 0.125f) * 5.0f, 0, 5);
                                 break;
@@ -166,11 +166,11 @@ namespace ProjectTower.particles.particles.proj
             if (p.aux == 1)
                 p.rotation = Trig.GetAngle(Vector2.Zero, p.traj);
 
-            if (p.flags == (int)ItemInfo.Attribs.AttackModifiers.COMBUSTION_ARROW)
+            if (p.flags == LootEdit.loot.Consumables.FLAGS_LIT_ARROW)
             {
                 float dm = p.frame;
 
-                // Combustion arrows draw as a glow capped at 0.35 alpha. Other arrows fade with
+                // Lit arrows draw as a glow capped at 0.35 alpha. Other arrows fade with
                 // frame * 2, which is opaque until the last 0.5 s.
                 if (dm > 0.35f)
                     dm = 0.35f;

@@ -116,11 +116,11 @@ namespace ProjectTower.particles.particles.proj {
 					p.rotation += (p.frame - 4.75f) * 30f * (p.traj.X < 0 ? 1 : -1);
 			}
 			if ((double)p.frame > 4.900000095367432 && (int)((double)p.frame * 60.0) != (int)((double)oldFrame * 60.0))
-				ParticleManager.AddNormalParticle((int)Enums.Particle.BUBBLE_SMALL, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
+				ParticleManager.AddNormalParticle(7, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
 			if (p.aux == 1)
 			{
 				if ((int)((double)p.frame * 30.0) != (int)((double)oldFrame * 30.0))
-					ParticleManager.AddNormalParticle((int)Enums.Particle.BUBBLE_SMALL, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.1f, 0.2f), 0f, 0, -1);
+					ParticleManager.AddNormalParticle(7, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.1f, 0.2f), 0f, 0, -1);
 				if ((int)((double)p.frame * 60.0) != (int)((double)oldFrame * 60.0))
 				{
 					switch (p.flags)
@@ -130,9 +130,9 @@ namespace ProjectTower.particles.particles.proj {
 						case 63:
 							for (int index = 0; index < 2; ++index)
 							{
-								ParticleManager.AddAdditiveParticle((int)Enums.Particle.FIRE_SMALL, p.loc + p.traj * Rand.GetRandomFloat(0.0f, 0.05f), p.traj * 0.025f + Rand.GetRandomVec2(-10f, 10f, 0.0f, -80f), Rand.GetRandomFloat(0.1f, 0.25f), 0.0f, 0, -1);
+								ParticleManager.AddAdditiveParticle(1, p.loc + p.traj * Rand.GetRandomFloat(0.0f, 0.05f), p.traj * 0.025f + Rand.GetRandomVec2(-10f, 10f, 0.0f, -80f), Rand.GetRandomFloat(0.1f, 0.25f), 0.0f, 0, -1);
 							}
-							ParticleManager.AddBackSubtractiveParticle((int)Enums.Particle.SMOKE_SMALL, p.loc, Rand.GetRandomVec2(-10f, 100f, -300f, 0.0f), Rand.GetRandomFloat(0.1f, 0.3f), Rand.GetRandomFloat(-1f, 1f), 0, 0);
+							ParticleManager.AddBackSubtractiveParticle(0, p.loc, Rand.GetRandomVec2(-10f, 100f, -300f, 0.0f), Rand.GetRandomFloat(0.1f, 0.3f), Rand.GetRandomFloat(-1f, 1f), 0, 0);
 							break;
 						case 62:
 						case 69:

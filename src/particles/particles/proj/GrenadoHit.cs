@@ -37,7 +37,7 @@ namespace ProjectTower.particles.particles.proj
                 if (character.CharCols.TestCol(p.loc, false))
                     p.exists = false;
 
-                if (hit.HitManager.CheckHit(p))
+                if (ProjectTower.hit.HitManager.CheckHit(p))
                     p.exists = false;
 
                 if (!p.exists)

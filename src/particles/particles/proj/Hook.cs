@@ -61,10 +61,10 @@ namespace ProjectTower.particles.particles.proj {
                 return;
 
 			if ((double)p.frame > 4.900000095367432 && (int)((double)p.frame * 60.0) != (int)((double)oldFrame * 60.0))
-				ParticleManager.AddNormalParticle((int)Enums.Particle.BUBBLE_SMALL, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
+				ParticleManager.AddNormalParticle(7, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
 			if ((int)((double)p.frame * 30.0) != (int)((double)oldFrame * 30.0))
 			{
-				ParticleManager.AddAdditiveParticle((int)Enums.Particle.FIRE_SMALL, p.loc + new Vector2((float)Math.Cos((double)p.rotation), (float)Math.Sin((double)p.rotation)) * (p.traj.X > 0f ? 1f : -1f) * -32f, new Vector2(), Rand.GetRandomFloat(0.0f, 0.5f), 0.0f, -1, -1);
+				ParticleManager.AddAdditiveParticle(1, p.loc + new Vector2((float)Math.Cos((double)p.rotation), (float)Math.Sin((double)p.rotation)) * (p.traj.X > 0f ? 1f : -1f) * -32f, new Vector2(), Rand.GetRandomFloat(0.0f, 0.5f), 0.0f, -1, -1);
 			}
 		}
 

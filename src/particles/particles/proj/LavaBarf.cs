@@ -51,7 +51,7 @@ namespace ProjectTower.particles.particles.proj {
 				// spawns at the position before the move.
 				if (HitManager.CheckHit(p))
 				{
-					ParticleManager.AddAdditiveParticle((int)Enums.Particle.LAVA_IMPACT, oldLoc, p.traj * 0.25f + Rand.GetRandomVec2(-400, 400, -200, 0), 0.5f, 0f, -1, p.owner);
+					ParticleManager.AddAdditiveParticle(54, oldLoc, p.traj * 0.25f + Rand.GetRandomVec2(-400, 400, -200, 0), 0.5f, 0f, -1, p.owner);
 					p.exists = false;
 				}
 			}
@@ -67,18 +67,18 @@ namespace ProjectTower.particles.particles.proj {
 			// or under a ledge is not destroyed at once.
 			if (p.traj.Y > 0 && CharCols.TestCol(p.loc, true, 0f))
 			{
-				ParticleManager.AddAdditiveParticle((int)Enums.Particle.LAVA_IMPACT, oldLoc, p.traj*0.25f + Rand.GetRandomVec2(-400, 400, -200, 0), 0.5f, 0f, -1, p.owner);
+				ParticleManager.AddAdditiveParticle(54, oldLoc, p.traj*0.25f + Rand.GetRandomVec2(-400, 400, -200, 0), 0.5f, 0f, -1, p.owner);
 				p.exists = false;
 			}
 
 			if ((double)p.frame > 4.900000095367432 && (int)((double)p.frame * 60.0) != (int)((double)oldFrame * 60.0))
-				ParticleManager.AddAdditiveParticle((int)Enums.Particle.BUBBLE_MEDIUM, p.loc, p.traj, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, Trig.GetAngle(p.traj, new Vector2()), 0, -1);
+				ParticleManager.AddAdditiveParticle(7, p.loc, p.traj, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, Trig.GetAngle(p.traj, new Vector2()), 0, -1);
 			// Fire and smoke are spawned at most once per 1/30 of frame time, 32 units behind the
 			// head along its rotation.
 			if ((int)((double)p.frame * 30.0) != (int)((double)oldFrame * 30.0))
 			{
-				ParticleManager.AddAdditiveParticle((int)Enums.Particle.FIRE_SMALL, p.loc + new Vector2((float)Math.Cos((double)p.rotation), (float)Math.Sin((double)p.rotation)) * (p.traj.X > 0f ? 1f : -1f) * -32f, new Vector2(), Rand.GetRandomFloat(0.0f, 0.5f), 0.0f, -1, -1);
-				ParticleManager.AddSubtractiveParticle((int)Enums.Particle.SMOKE_SMALL, p.loc + new Vector2((float)Math.Cos((double)p.rotation), (float)Math.Sin((double)p.rotation)) * (p.traj.X > 0f ? 1f : -1f) * -32f, new Vector2(), Rand.GetRandomFloat(0.0f, 0.5f), 0.0f, -1, -1);
+				ParticleManager.AddAdditiveParticle(1, p.loc + new Vector2((float)Math.Cos((double)p.rotation), (float)Math.Sin((double)p.rotation)) * (p.traj.X > 0f ? 1f : -1f) * -32f, new Vector2(), Rand.GetRandomFloat(0.0f, 0.5f), 0.0f, -1, -1);
+				ParticleManager.AddSubtractiveParticle(0, p.loc + new Vector2((float)Math.Cos((double)p.rotation), (float)Math.Sin((double)p.rotation)) * (p.traj.X > 0f ? 1f : -1f) * -32f, new Vector2(), Rand.GetRandomFloat(0.0f, 0.5f), 0.0f, -1, -1);
 			}
 		}
 

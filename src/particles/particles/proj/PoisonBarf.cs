@@ -71,7 +71,7 @@ namespace ProjectTower.particles.particles.proj
                     for (int loop = 0; loop < CharMgr.maxChars; loop++)
                     {
                         if (character.CharMgr.character[loop].exists &&
-                            !hit.HitTeam.GetSameTeam(character.CharMgr.character[loop], character.CharMgr.character[p.owner]) && 
+                            !ProjectTower.hit.HitTeam.GetSameTeam(character.CharMgr.character[loop], character.CharMgr.character[p.owner]) && 
                             MonsterEdit.monsters.MonsterCatalog.catalog[character.CharMgr.character[loop].monsterIdx].type != (int)MonsterEdit.monsters.MonsterCatalog.Attribs.Type.SCENERY &&
                             MonsterEdit.monsters.MonsterCatalog.catalog[character.CharMgr.character[loop].monsterIdx].type != (int)MonsterEdit.monsters.MonsterCatalog.Attribs.Type.PROJECTILE &&
                             MonsterEdit.monsters.MonsterCatalog.catalog[character.CharMgr.character[loop].monsterIdx].type != (int)MonsterEdit.monsters.MonsterCatalog.Attribs.Type.ITEM &&
@@ -90,7 +90,7 @@ namespace ProjectTower.particles.particles.proj
                                     attack *= 2.0f;
 
 
-                                attack = character.CharMgr.character[loop].stats.GetAdjustedDamage(attack, DamageTypes.POISON);
+                                attack = character.CharMgr.character[loop].stats.GetAdjustedDamage(attack, ProjectTower.character.CharStats.ATK_POISON);
 
 
                                 // Poison is applied as a buff with a 0.5 value rather than direct

@@ -1,4 +1,3 @@
-using ProjectTower.player.dialog.menus;
 using ProjectTower.hud;
 using ProjectTower.gamestate;
 using Microsoft.Xna.Framework;
@@ -116,8 +115,8 @@ namespace ProjectTower.player.dialog.levels
 			{
 				case YES:
 					if(mode == MODE_HIRE){
-						((player.dialog.menus.HireMenu)p.dialog.menuMgr.menuLevel[19]).Init(p);
-						((player.dialog.menus.HireMenu)p.dialog.menuMgr.menuLevel[19]).pendingGamepadIdx = gamepadIdx;
+						((HireMenu)p.dialog.menuMgr.menuLevel[19]).Init(p);
+						((HireMenu)p.dialog.menuMgr.menuLevel[19]).pendingGamepadIdx = gamepadIdx;
 						p.dialog.menuMgr.DoLevelTrans(19);
 					}
 					break;

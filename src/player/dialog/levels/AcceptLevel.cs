@@ -3,6 +3,8 @@ using System.Text;
 using ProjectTower.character;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
+using MapEdit;
+using SkillTreeEdit.skilltree;
 
 namespace ProjectTower.player.dialog.levels
 {

@@ -76,7 +76,7 @@ namespace ProjectTower.player.dialog.levels
                 // Draws the corner ornament four times; i % 2 picks left or right, i / 2 picks top
                 // or bottom, and the sprite is flipped to match, with the origin moved to the
                 // mirrored corner.
-                sprite.Draw(InterfaceRender.interfaceTex, new Vector2((i % 2 == 0) ? rectangle.X : rectangle.Right, (i / 2 == 0) ? rectangle.Y : rectangle.Bottom), (Rectangle?)new Rectangle(128, 128, 448, 384), new Color(1f, 1f, 1f, alpha * 0.45f), 0f, new Vector2(64f + ((i % 2 != 0) ? 320f : 0f), 64f + ((i / 2 > 0) ? 256f : 0f)), 0.65f, ((i % 2 != 0) ? SpriteEffects.FlipHorizontally : SpriteEffects.None) | ((i / 2 > 0) ? SpriteEffects.FlipVertically : SpriteEffects.None), 1f);
+                SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, new Vector2((i % 2 == 0) ? rectangle.X : rectangle.Right, (i / 2 == 0) ? rectangle.Y : rectangle.Bottom), (Rectangle?)new Rectangle(128, 128, 448, 384), new Color(1f, 1f, 1f, alpha * 0.45f), 0f, new Vector2(64f + ((i % 2 != 0) ? 320f : 0f), 64f + ((i / 2 > 0) ? 256f : 0f)), 0.65f, ((i % 2 != 0) ? SpriteEffects.FlipHorizontally : SpriteEffects.None) | ((i / 2 > 0) ? SpriteEffects.FlipVertically : SpriteEffects.None), 1f);
             }
             for (int j = 0; j < lines.Length; j++)
             {

@@ -1,4 +1,3 @@
-using ProjectTower.player.dialog.menus;
 using ProjectTower.hud;
 using Microsoft.Xna.Framework;
 using System.Text;

@@ -129,9 +129,9 @@ namespace ProjectTower.player.dialog.levels
                             }
                             else
                             {
-                                ((AcceptHireGamepad)p.dialog.menuMgr.menuLevel[(int)HireLevel.AcceptHireGamepad]).Init(gamepadIdx, 0);
+                                ((AcceptHireGamepad)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_ACCEPT_HIRE_GAMEPAD]).Init(gamepadIdx, 0);
 
-                                p.dialog.menuMgr.DoLevelTrans((int)HireLevel.AcceptHireGamepad);
+                                p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_ACCEPT_HIRE_GAMEPAD);
 
                                 return;
                             }
@@ -162,7 +162,7 @@ namespace ProjectTower.player.dialog.levels
 
                             // The save list is reset to fresh fields and filled in the background
                             // for p2. The busy check above holds input until the load finishes.
-                            StorageJobMgr.AddJob((int)StorageAction.LoadCoopChars, p2.ID);
+                            StorageJobMgr.AddJob(StorageJob.JOB_READ_HIRE_MENU, p2.ID);
                         }
                     }
                 }
@@ -476,15 +476,15 @@ namespace ProjectTower.player.dialog.levels
 
                 dRect = CoopAdjustRect(dRect, p, 0);
 
-                HUD.InterfaceRender.DrawRect(dRect, alpha * 0.7f);
+                InterfaceRender.DrawRect(dRect, alpha * 0.7f);
 
-                HUD.InterfaceRender.DrawRect(new Rectangle(dRect.X, (int)(dRect.Bottom + 5 * scale), dRect.Width, (int)(50 * scale)), alpha);
+                InterfaceRender.DrawRect(new Rectangle(dRect.X, (int)(dRect.Bottom + 5 * scale), dRect.Width, (int)(50 * scale)), alpha);
 
-                HUD.Text.DrawText(InvPicker.strs[98],
+                Text.DrawText(InvPicker.strs[98],
                         new Vector2(dRect.X + 20 * scale, dRect.Bottom + 30 * scale),
                         new Color(1, 1, 1, alpha), 0.45f * scale, 0, p);
 
-                HUD.Text.DrawText(InvPicker.strs[82],
+                Text.DrawText(InvPicker.strs[82],
                     new Vector2(dRect.X + 360 * scale, dRect.Bottom + 30 * scale),
                     new Color(1, 1, 1, alpha), 0.45f * scale, 0, p);
 
@@ -499,7 +499,7 @@ namespace ProjectTower.player.dialog.levels
                 {
                     for (int i = 0; i < pressA.Length; i++)
                     {
-                        HUD.Text.DrawText(
+                        Text.DrawText(
                             pressA[i],
                             new Vector2(dRect.Center.X, dRect.Center.Y - ((pressA.Length * 18) - 18) * scale + i * 36 * scale),
                             new Color(1, 1, 1, alpha), 0.6f * scale, 1, p);
@@ -533,7 +533,7 @@ namespace ProjectTower.player.dialog.levels
                             {
                                 for (int i = 0; i < noChars.Length; i++)
                                 {
-                                    HUD.Text.DrawText(
+                                    Text.DrawText(
                                         noChars[i],
                                         new Vector2(dRect.Center.X, dRect.Center.Y - 40 * scale + i * 36 * scale),
                                         new Color(1, 1, 1, alpha), 0.6f * scale, 1);
@@ -545,7 +545,7 @@ namespace ProjectTower.player.dialog.levels
                     {
                         for (int i = 0; i < waiting.Length; i++)
                         {
-                            HUD.Text.DrawText(
+                            Text.DrawText(
                                 waiting[i],
                                 new Vector2(dRect.Center.X, dRect.Center.Y - 40 * scale + i * 36 * scale),
                                 new Color(1, 1, 1, alpha), 0.6f * scale, 1);
@@ -629,20 +629,20 @@ namespace ProjectTower.player.dialog.levels
                                 ca *= 0.35f;
                             }
 
-                            HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
+                            InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
                                 (int)(488 * scale), (int)(80 * scale)), 0.2f * alpha * ca, 1);
-                            HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
+                            InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
                                 (int)(488 * scale), (int)(40 * scale)), 0.2f * alpha * ca, 1);
 
                             if (charAlpha[i] > 0)
                             {
-                                HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
+                                InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
                                     (int)(488 * scale), (int)(80 * scale)), alpha * ca * charAlpha[i], 1);
-                                HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
+                                InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
                                     (int)(488 * scale), (int)(80 * scale)), alpha * ca * charAlpha[i] * 0.5f, 0);
                             }
 
-                            HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 12 * scale), (int)(v.Y - 12 * scale),
+                            InterfaceRender.DrawRect(new Rectangle((int)(v.X - 12 * scale), (int)(v.Y - 12 * scale),
                                 (int)(72 * scale), (int)(72 * scale)), alpha * ca * 0.5f, 2);
 
                             if (charSaveList.charSaveChar[i].exists)
@@ -654,19 +654,19 @@ namespace ProjectTower.player.dialog.levels
                                     charSaveList.charSaveChar[i].p.nameStr = new StringBuilder(charSaveList.charSaveChar[i].p.name);
                                 }
 
-                                HUD.Text.DrawText(
+                                Text.DrawText(
                                     charSaveList.charSaveChar[i].p.nameStr,
                                     v + new Vector2(74, 4) * scale,
                                     new Color(1, 1, 1, alpha * ca),
                                     0.5f * scale, 0);
 
-                                HUD.Text.DrawText(
+                                Text.DrawText(
                                     PlayerStats.strs[1],
                                     v + new Vector2(74, 41) * scale,
                                     new Color(1, 1, 1, alpha * ca),
                                     0.5f * scale, 0);
 
-                                HUD.Text.DrawScore(
+                                Text.DrawScore(
                                     charSaveList.charSaveChar[i].p.stats.level,
                                     v + new Vector2(138, 41) * scale,
                                     new Color(1, 1, 1, alpha * ca),

@@ -87,7 +87,7 @@ namespace ProjectTower.player.dialog.levels
                         DoSkillTree(p);
                         break;
                     case APOS_DONE:
-                        p.dialog.menuMgr.DoSpecialTrans(MenuManager.VENDOR_LEVEL_MAIN);
+                        p.dialog.menuMgr.DoSpecialTrans(DialogMenuMgr.SPECIAL_DONE);
                         break;
                 }
             }
@@ -102,7 +102,7 @@ namespace ProjectTower.player.dialog.levels
                         DoSkillTree(p);
                         break;
                     case LONG_DONE:
-                        p.dialog.menuMgr.DoSpecialTrans(MenuManager.VENDOR_LEVEL_MAIN);
+                        p.dialog.menuMgr.DoSpecialTrans(DialogMenuMgr.SPECIAL_DONE);
                         break;
                     case LONG_TAKE_OATH:
                         if (c != null)
@@ -115,8 +115,8 @@ namespace ProjectTower.player.dialog.levels
                                 // have changed after Init built the menu.
                                 if (p.creedLevel[s.creed] <= 0)
                                 {
-                                    ((JoinCreedYouSure)p.dialog.menuMgr.menuLevel[MenuManager.JOIN_CREED_YOUSURE]).Init(p);
-                                    p.dialog.menuMgr.DoLevelTrans(MenuManager.JOIN_CREED_YOUSURE);
+                                    ((JoinCreedYouSure)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_JOIN_CREED_YOU_SURE]).Init(p);
+                                    p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_JOIN_CREED_YOU_SURE);
                                 }
                             }
                         }
@@ -134,7 +134,7 @@ namespace ProjectTower.player.dialog.levels
                         DoSkillTree(p);
                         break;
                     case DONE:
-                        p.dialog.menuMgr.DoSpecialTrans(MenuManager.VENDOR_LEVEL_MAIN);
+                        p.dialog.menuMgr.DoSpecialTrans(DialogMenuMgr.SPECIAL_DONE);
                         break;
                     case STATUE_STUFF:
                         // The co-op guest cannot make offerings and gets a notice instead.
@@ -162,30 +162,30 @@ namespace ProjectTower.player.dialog.levels
                 {
                     ProjectTower.sanctuary.Sanctuary s = MapMgr.sanctuaryMgr.sanctuaries[sanc];
 
-                    ((IconOffer)p.dialog.menuMgr.menuLevel[MenuManager.ICON_OFFER]).Init(IconOffer.TYPE_STANDING, p);
-                    p.dialog.menuMgr.DoLevelTrans(MenuManager.ICON_OFFER);
+                    ((IconOffer)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_ICON_OFFER]).Init(IconOffer.TYPE_STANDING, p);
+                    p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_ICON_OFFER);
                 }
             }
         }
 
         private void DoFastTravel(Player p)
         {
-            ((FastTravel)p.dialog.menuMgr.menuLevel[MenuManager.FAST_TRAVEL]).Init(p, false);
-            p.dialog.menuMgr.DoLevelTrans(MenuManager.FAST_TRAVEL);
+            ((FastTravel)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_FAST_TRAVEL]).Init(p, false);
+            p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_FAST_TRAVEL);
         }
 
         private void DoLevelUp(Player p)
         {
             // At the maximum level a notice is shown instead of the confirmation screen.
-            if (p.stats.level < LevelMgr.LEVEL_MAX)
+            if (p.stats.level < LevelMgr.MAX_LEVEL)
             {
                 // These values are computed but not passed on; LevelUpYouSure receives only the
                 // player.
                 int currSalt = p.salt;
                 int neededSalt = LevelMgr.GetLevelSaltDifference(p.stats.level, p.stats.level + 1);
 
-                ((LevelUpYouSure)p.dialog.menuMgr.menuLevel[MenuManager.LEVEL_UP_YOUSURE]).Init(p);
-                p.dialog.menuMgr.DoLevelTrans(MenuManager.LEVEL_UP_YOUSURE);
+                ((LevelUpYouSure)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_UP_YOU_SURE]).Init(p);
+                p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_UP_YOU_SURE);
             }
             else
             {
@@ -195,13 +195,13 @@ namespace ProjectTower.player.dialog.levels
 
         private void DoSkillTree(Player p)
         {
-            ((MenuSkillTree)p.dialog.menuMgr.menuLevel[MenuManager.SKILL_TREE_MAIN]).Init(p);
-            p.dialog.menuMgr.DoLevelTrans(MenuManager.SKILL_TREE_MAIN);
+            ((MenuSkillTree)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_SKILL_TREE]).Init(p);
+            p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_SKILL_TREE);
         }
 
         public override void Cancel(Player p)
         {
-            p.dialog.menuMgr.DoSpecialTrans(MenuManager.VENDOR_LEVEL_MAIN);
+            p.dialog.menuMgr.DoSpecialTrans(DialogMenuMgr.SPECIAL_DONE);
 
             base.Cancel(p);
         }

@@ -121,8 +121,8 @@ namespace ProjectTower.player.dialog.levels
             }
 
             InterfaceRender.DrawRect(new Rectangle(menuRect.X, (int)(menuRect.Bottom + 5 * scale), menuRect.Width, (int)(50 * scale)), this.alpha);
-            Text.DrawText(InvPicker.strs[156], new Vector2(menuRect.X + 20 * scale, menuRect.Bottom + 30 * scale), new Color(1, 1, 1, this.alpha), 0.45f * scale, 0, 190 * scale, p);
-            Text.DrawText(InvPicker.strs[157], new Vector2(menuRect.X + 220 * scale, menuRect.Bottom + 30 * scale), new Color(1, 1, 1, this.alpha), 0.45f * scale, 0, 190 * scale, p);
+            Text.DrawText(InvPicker.strs[156], new Vector2(menuRect.X + 20 * scale, menuRect.Bottom + 30 * scale), new Color(1, 1, 1, this.alpha), 0.45f * scale, 0, 190 * scale, p, 0);
+            Text.DrawText(InvPicker.strs[157], new Vector2(menuRect.X + 220 * scale, menuRect.Bottom + 30 * scale), new Color(1, 1, 1, this.alpha), 0.45f * scale, 0, 190 * scale, p, 0);
             Text.DrawText(InvPicker.strs[82], new Vector2(menuRect.X + 420 * scale, menuRect.Bottom + 30 * scale), new Color(1, 1, 1, this.alpha), 0.45f * scale, 0, p);
 
             // The description panel is placed just right of the tree window. In shared-screen

@@ -1,4 +1,3 @@
-using ProjectTower.player.dialog.menus;
 
 namespace ProjectTower.player.dialog.levels
 {

@@ -88,7 +88,7 @@ namespace ProjectTower.player.dialog.levels {
 			bool animIsDoneReading = false;
 			// The read animation counts as finished only when no menu transition is running and
 			// the character has left "bottleread".
-			if (pc != null && p.dialog.menuMgr.transMode == (byte)global::ProjectTower.player.dialog.DialogTransMode.None &&
+			if (pc != null && p.dialog.menuMgr.transMode == DialogMenuMgr.TRANS_NONE &&
 			    pc.anim.animName != "bottleread") {
 				animIsDoneReading = true;
 			}
@@ -108,7 +108,7 @@ namespace ProjectTower.player.dialog.levels {
 				    pc.draw.consumableIdx = lastBottleIdx;
 				}
 
-				p.dialog.menuMgr.DoSpecialTrans((byte) global::ProjectTower.player.dialog.DialogTransMode.None);
+				p.dialog.menuMgr.DoSpecialTrans(DialogMenuMgr.SPECIAL_DONE);
 				global::ProjectTower.audio.Sound.PlayCancel();
 			}
 			base.SelectedUpdate(p);

@@ -120,7 +120,7 @@ namespace ProjectTower.player.dialog.levels
 
                     // Counts the upgrade picked in the WorkUpgrade level against this creed.
                     // PurgeWork clears four of these upgrade slots.
-                    p.creedUnlocks[s.creed, ((WorkUpgrade)p.dialog.menuMgr.menuLevel[(int)HireLevel.WorkUpgrade]).selItem]++;
+                    p.creedUnlocks[s.creed, ((WorkUpgrade)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_WORK_UPGRADE]).selItem]++;
 
                     string title = WorkTitle(s, workItem[selItem]);
 
@@ -316,9 +316,9 @@ namespace ProjectTower.player.dialog.levels
                         {
                             Sound.PlayConfirm();
 
-                            ((WorkUpgrade)p.dialog.menuMgr.menuLevel[(int)HireLevel.WorkUpgrade]).Init(p);
+                            ((WorkUpgrade)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_WORK_UPGRADE]).Init(p);
 
-                            p.dialog.menuMgr.DoLevelTrans((int)HireLevel.WorkUpgrade);
+                            p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_WORK_UPGRADE);
                         }
                     }
                 }
@@ -397,24 +397,24 @@ namespace ProjectTower.player.dialog.levels
                         (int)(MapEdit.ScrollManager.screenSize.Y / 2 - 200 * scale),
                         (int)(520 * scale), (int)(370 * scale));
 
-                    dRect = CoopAdjustRect(dRect, p, CoopOffset.Work);
+                    dRect = CoopAdjustRect(dRect, p, 0);
 
-                    HUD.InterfaceRender.DrawRect(dRect, alpha * 0.7f);
+                    InterfaceRender.DrawRect(dRect, alpha * 0.7f);
 
-                    HUD.InterfaceRender.DrawRect(new Rectangle(dRect.X, (int)(dRect.Bottom + 5 * scale), dRect.Width, (int)(50 * scale)), alpha);
+                    InterfaceRender.DrawRect(new Rectangle(dRect.X, (int)(dRect.Bottom + 5 * scale), dRect.Width, (int)(50 * scale)), alpha);
 
-                    HUD.Text.DrawText(InvPicker.strs[(int)InvString.Work],
+                    Text.DrawText(InvPicker.strs[InvPicker.STRING_SELECT],
                         new Vector2(dRect.X + 20 * scale, dRect.Bottom + 30 * scale),
                         new Color(1, 1, 1, alpha), 0.45f * scale, 0, p);
                     
-                    if (p.dialog.menuMgr.curLev == (int)HireLevel.WorkUpgrade)
+                    if (p.dialog.menuMgr.curLev == DialogMenuMgr.LEVEL_WORK_UPGRADE)
                     {
-                        HUD.Text.DrawText(InvPicker.strs[(int)InvString.Upgrade],
+                        Text.DrawText(InvPicker.strs[InvPicker.STRING_UPGRADE],
                             new Vector2(dRect.X + 190 * scale, dRect.Bottom + 30 * scale),
                             new Color(1, 1, 1, alpha), 0.45f * scale, 0, p);
                     }
 
-                    HUD.Text.DrawText(InvPicker.strs[(int)InvString.Close],
+                    Text.DrawText(InvPicker.strs[InvPicker.STRING_CLOSE],
                         new Vector2(dRect.X + 360 * scale, dRect.Bottom + 30 * scale),
                         new Color(1, 1, 1, alpha), 0.45f * scale, 0, p);
 
@@ -440,11 +440,11 @@ namespace ProjectTower.player.dialog.levels
 
                         // Hovering selects a row only while this level is the current one. A click
                         // queues an accept for the next update to act on.
-                        if (p.dialog.menuMgr.curLev == (int)HireLevel.WorkMenu && HUD.MouseMgr.IsMouseInRect(p, rect))
+                        if (p.dialog.menuMgr.curLev == DialogMenuMgr.LEVEL_WORK && MouseMgr.IsMouseInRect(p, rect))
                         {
                             selItem = i;
 
-                            if (HUD.MouseMgr.isClick)
+                            if (MouseMgr.isClick)
                             {
                                 p.keyQueueAccept = true;
                             }
@@ -452,33 +452,33 @@ namespace ProjectTower.player.dialog.levels
 
                         if (ca > 0)
                         {
-                            HUD.InterfaceRender.DrawRect(rect, 0.2f * alpha * ca, 1);
-                            HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale), (int)(488 * scale), (int)(40 * scale)), 0.2f * alpha * ca, 1);
+                            InterfaceRender.DrawRect(rect, 0.2f * alpha * ca, 1);
+                            InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale), (int)(488 * scale), (int)(40 * scale)), 0.2f * alpha * ca, 1);
 
                             if (workItem[i].alpha > 0)
                             {
-                                HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
+                                InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
                                     (int)(488 * scale), (int)(80 * scale)), alpha * ca * workItem[i].alpha, 1);
 
-                                HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
+                                InterfaceRender.DrawRect(new Rectangle((int)(v.X - 16 * scale), (int)(v.Y - 16 * scale),
                                     (int)(488 * scale), (int)(80 * scale)), alpha * ca * workItem[i].alpha * 0.5f, 0);
                             }
 
-                            HUD.InterfaceRender.DrawRect(new Rectangle((int)(v.X - 12 * scale), (int)(v.Y - 12 * scale),
+                            InterfaceRender.DrawRect(new Rectangle((int)(v.X - 12 * scale), (int)(v.Y - 12 * scale),
                                 (int)(72 * scale), (int)(72 * scale)), alpha * ca * 0.5f, 2);
 
-                            HUD.InterfaceRender.DrawCreed(s.creed, v + new Vector2(24, 24) * scale, 1.1f * scale, alpha * ca);
+                            InterfaceRender.DrawCreed(s.creed, v + new Vector2(24, 24) * scale, 1.1f * scale, alpha * ca);
 
                             // While WorkUpgrade fades in, the row text and costs fade out, leaving
                             // only the row frames and creed icons.
-                            if (p.dialog.menuMgr.menuLevel[(int)HireLevel.WorkUpgrade].alpha > 0)
+                            if (p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_WORK_UPGRADE].alpha > 0)
                             {
-                                ca -= p.dialog.menuMgr.menuLevel[(int)HireLevel.WorkUpgrade].alpha;
+                                ca -= p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_WORK_UPGRADE].alpha;
                             }
 
                             if (ca > 0)
                             {
-                                HUD.Text.DrawText(
+                                Text.DrawText(
                                     workItem[i].title,
                                     v + new Vector2(74, 4) * scale,
                                     new Color(1, 1, 1, alpha * ca),
@@ -487,18 +487,18 @@ namespace ProjectTower.player.dialog.levels
                                 int reqCount = workItem[i].count;
                                 int hasCount = p.playerInv.GetMaterialDefCount(workItem[i].loot.category, workItem[i].loot.catalogIdx);
 
-                                HUD.InterfaceRender.DrawItem(v + new Vector2(333, 41) * scale,
+                                InterfaceRender.DrawItem(v + new Vector2(333, 41) * scale,
                                     workItem[i].loot, alpha * ca, 0.4f * scale, p, pc);
 
                                 // The count is drawn red when the player holds less than required.
-                                HUD.Text.DrawFraction(hasCount, workItem[i].count,
+                                Text.DrawFraction(hasCount, workItem[i].count,
                                     v + new Vector2(308, 41) * scale,
                                     new Color(1, (hasCount >= reqCount) ? 1 : 0, (hasCount >= reqCount) ? 1 : 0, alpha * ca),
                                     0.5f * scale);
 
-                                HUD.InterfaceRender.DrawIcon(InvIcon.Creed, v + new Vector2(432, 41) * scale, 0.45f * scale, alpha * ca);
+                                InterfaceRender.DrawCreed(s.creed, v + new Vector2(432, 41) * scale, 0.45f * scale, alpha * ca);
 
-                                HUD.Text.DrawScore(workItem[i].devotion,
+                                Text.DrawScore(workItem[i].devotion,
                                     v + new Vector2(400, 41) * scale,
                                     new Color(1, 1, 1, alpha * ca),
                                     0.5f * scale, 0);

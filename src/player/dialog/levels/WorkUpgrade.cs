@@ -314,7 +314,7 @@ namespace ProjectTower.player.dialog.levels
 					InterfaceRender.DrawRect(new Rectangle((int)(vector.X - 16f * scale), (int)(vector.Y - 16f * scale), (int)(388f * scale), (int)(80f * scale)), alpha * num * upgradeItem[i].alpha * 0.5f, 0);
 				}
 				InterfaceRender.DrawRect(new Rectangle((int)(vector.X - 12f * scale), (int)(vector.Y - 12f * scale), (int)(72f * scale), (int)(72f * scale)), alpha * num * 0.5f, 2);
-				InterfaceRender.DrawItem(vector + new Vector2(24f, 24f) * scale, upgradeItem[i].loot, alpha * num, 0.7f * scale, p, playerCharacter, loadOnly: false, upgradeItem[i].loot.count);
+				InterfaceRender.DrawItem(vector + new Vector2(24f, 24f) * scale, upgradeItem[i].loot, alpha * num, 0.7f * scale, p, playerCharacter, drawX: false, upgradeItem[i].loot.count);
 				Text.DrawText(upgradeItem[i].title, vector + new Vector2(74f, 4f) * scale, new Color(1f, 1f, 1f, alpha * num), 0.5f * scale, 0);
 			}
 			if (page != 1)
@@ -326,7 +326,7 @@ namespace ProjectTower.player.dialog.levels
 			InterfaceRender.DrawRect(rectangle, alpha * 0.9f);
 			Vector2 vector2 = new Vector2(rectangle.X, rectangle.Y) + new Vector2(32f, 32f) * scale;
 			InterfaceRender.DrawRect(new Rectangle((int)(vector2.X - 12f * scale), (int)(vector2.Y - 12f * scale), (int)(72f * scale), (int)(72f * scale)), alpha * 0.5f, 2);
-			InterfaceRender.DrawItem(vector2 + new Vector2(24f, 24f) * scale, upgradeItem[selItem].loot, alpha, 0.7f * scale, p, playerCharacter, loadOnly: false, upgradeItem[selItem].loot.count);
+			InterfaceRender.DrawItem(vector2 + new Vector2(24f, 24f) * scale, upgradeItem[selItem].loot, alpha, 0.7f * scale, p, playerCharacter, drawX: false, upgradeItem[selItem].loot.count);
 			Text.DrawText(upgradeItem[selItem].title, vector2 + new Vector2(74f, 4f) * scale, new Color(1f, 1f, 1f, alpha), 0.5f * scale, 0);
 			if (description == null)
 			{

@@ -142,37 +142,37 @@ namespace ProjectTower.player.dialog.levels
                     {
                         InputMgr.inputProfile[inputProfIdx].mouseEnable = false;
 
-                        ProjectTower.hud.Text.DrawText(strs[X_DEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 160 * scale, p);
-                        ProjectTower.hud.Text.DrawText(strs[Y_FINISH], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 160 + 12, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 160 * scale, p);
+                        ProjectTower.hud.Text.DrawText(strs[X_DEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 160 * scale, p, 0);
+                        ProjectTower.hud.Text.DrawText(strs[Y_FINISH], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 160 + 12, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 160 * scale, p, 0);
                     }
                     else
                     {
-                        ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p);
+                        ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p, 0);
                         InputMgr.inputProfile[inputProfIdx].mouseEnable = false;
 
-                        ProjectTower.hud.Text.DrawText(strs[X_DEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110 + 6, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p);
-                        ProjectTower.hud.Text.DrawText(strs[Y_FINISH], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110 * 2 + 12, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p);
+                        ProjectTower.hud.Text.DrawText(strs[X_DEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110 + 6, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p, 0);
+                        ProjectTower.hud.Text.DrawText(strs[Y_FINISH], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110 * 2 + 12, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p, 0);
                     }
                     InputMgr.inputProfile[inputProfIdx].mouseEnable = prevEnable;
                 }
                 else
                 {
-                    ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p);
-                    ProjectTower.hud.Text.DrawText(strs[B_CANCEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40-32) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p);
+                    ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p, 0);
+                    ProjectTower.hud.Text.DrawText(strs[B_CANCEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40-32) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p, 0);
                 }
             }
             else
             {
                 if (mode == MODE_ALPHABET)
                 {
-                    ProjectTower.hud.Text.DrawText(strs[X_DEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p);
-                    ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110+6, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p);
-                    ProjectTower.hud.Text.DrawText(strs[Y_FINISH], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110 * 2 + 12, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p);
+                    ProjectTower.hud.Text.DrawText(strs[X_DEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p, 0);
+                    ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110+6, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p, 0);
+                    ProjectTower.hud.Text.DrawText(strs[Y_FINISH], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32 + 110 * 2 + 12, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 110 * scale, p, 0);
                 }
                 else
                 {
-                    ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p);
-                    ProjectTower.hud.Text.DrawText(strs[B_CANCEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40 - 32) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p);
+                    ProjectTower.hud.Text.DrawText(strs[A_SELECT], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p, 0);
+                    ProjectTower.hud.Text.DrawText(strs[B_CANCEL], new Vector2(dRect.X, dRect.Bottom) + new Vector2(32, -40 - 32) * scale, new Color(1, 1, 1, alpha), 0.5f * scale, 0, 200 * scale, p, 0);
                 }
             }
             // Index 0 is the current message, with alpha 1 - messageFrame. Index 1 is the snapshot
@@ -228,7 +228,7 @@ namespace ProjectTower.player.dialog.levels
             if (mode == MODE_ALPHABET && p.dialog.menuMgr.curLev == 9 && ProjectTower.hud.MouseMgr.IsMouseInRect(p, wheelRect))
             {
                 gamePadVec = ProjectTower.hud.MouseMgr.mLoc - center;
-                gamePadAngle = Trig.GetAngle(gamePadVec);
+                gamePadAngle = Trig.GetAngle(Vector2.Zero, gamePadVec);
                 drawGamePadAngle = gamePadAngle;
                 mouseOverWheel = true;
             }
@@ -427,7 +427,7 @@ namespace ProjectTower.player.dialog.levels
                         // at -1.
                         if (gamePadVec.Length() > 0.9f)
                         {
-                            gamePadAngle = Trig.GetAngle(gamePadVec);
+                            gamePadAngle = Trig.GetAngle(Vector2.Zero, gamePadVec);
                             drawGamePadAngle = gamePadAngle;
                         }
 

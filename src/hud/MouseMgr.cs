@@ -1,0 +1,65 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using ProjectTower.config;
+using ProjectTower.gamestate;
+using ProjectTower.player;
+
+namespace ProjectTower.hud
+{
+    /// <summary>
+    /// The mouse, read once per frame. It becomes the active input when it moves, clicks or
+    /// scrolls, and stays so until a pad press clears activeFrame. Clicks and scrolls are the
+    /// edges since the last EndDraw. The mouse belongs to the main player.
+    /// </summary>
+    public class MouseMgr
+    {
+        public static Vector2 mLoc;
+        public static float activeFrame;
+        public static bool isActive;
+        public static bool isClick;
+        public static bool isRightClick;
+        public static float isScrollUp;
+        public static float isScrollDown;
+
+        static MouseState ms;
+        static MouseState pms;
+
+        public static void Update()
+        {
+            ms = Mouse.GetState();
+            Vector2 loc = new Vector2(ms.X, ms.Y);
+            if (loc != mLoc || ms.LeftButton == ButtonState.Pressed || ms.RightButton == ButtonState.Pressed || ms.ScrollWheelValue != pms.ScrollWheelValue)
+                activeFrame = 1f;
+            mLoc = loc;
+
+            isActive = activeFrame > 0f && GameStateManager.activeFocus && InputMgr.inputProfile[0].mouseEnable;
+            isClick = isActive && ms.LeftButton == ButtonState.Pressed && pms.LeftButton == ButtonState.Released;
+            isRightClick = isActive && ms.RightButton == ButtonState.Pressed && pms.RightButton == ButtonState.Released;
+            isScrollUp = isActive && ms.ScrollWheelValue > pms.ScrollWheelValue ? 1f : 0f;
+            isScrollDown = isActive && ms.ScrollWheelValue < pms.ScrollWheelValue ? 1f : 0f;
+        }
+
+        public static bool IsMouseInRect(Player p, Rectangle rect)
+        {
+            return isActive && p != null && p.ID == GameStateManager.mainPlayerIdx && rect.Contains((int)mLoc.X, (int)mLoc.Y);
+        }
+
+        public static bool IsClick(Player p)
+        {
+            return isClick && p != null && p.ID == GameStateManager.mainPlayerIdx;
+        }
+
+        /// <summary>
+        /// The system pointer is the cursor; it shows while the mouse is the active input.
+        /// </summary>
+        public static void Draw()
+        {
+            Game1.game.IsMouseVisible = isActive;
+        }
+
+        public static void EndDraw()
+        {
+            pms = ms;
+        }
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using LootEdit.loot;
+using Microsoft.Xna.Framework;
+using MonsterEdit.monsters;
+using ProjectTower.character;
+using ProjectTower.character.def;
+using ProjectTower.character.trigs;
+using ProjectTower.hit;
+using ProjectTower.particles;
+using SheetEdit.TextureSheet;
+using Xunit;
+
+namespace ProjectTower.Tests
+{
+    [Collection("Game")]
+    public class CharacterTests
+    {
+        /// <summary>
+        /// Loads what a character needs the way the start does; the sheets are read without their
+        /// art, which needs a graphics device.
+        /// </summary>
+        static void Load()
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            LootCatalog.Init();
+            LootCatalog.ReadLoot("/enhanced/loot");
+            MonsterCatalog.Init();
+            CharDefMgr.Init();
+            CharTrigMgr.Init();
+            ParticleManager.Init();
+            string[] files = Directory.GetFiles(texturesheet.Textures.SHEET_DIR, "*.zsx");
+            texturesheet.Textures.tex = new XTexture[files.Length];
+            for (int i = 0; i < files.Length; i++)
+            {
+                texturesheet.Textures.tex[i] = new XTexture();
+                texturesheet.Textures.tex[i].name = Path.GetFileNameWithoutExtension(files[i]);
+                texturesheet.Textures.tex[i].Read(files[i]);
+            }
+            CharMgr.Init();
+            player.PlayerMgr.Init();
+            Game1.frameTime = 1f / 60f;
+        }
+
+        static Character Spawn(int slot, float x, int face)
+        {
+            Character c = CharMgr.character[slot];
+            c.Init("hero", new Vector2(x, 1000f), face, -1, 1);
+            c.state = Character.STATE_GROUND;
+            return c;
+        }
+
+        /// <summary>
+        /// Steps the character's animation until it leaves the attack, and returns the sword hit
+        /// its strike added (or null).
+        /// </summary>
+        static Particle StepAttack(Character c)
+        {
+            c.anim.SetAnimation("attack");
+            Assert.Equal("attack", c.anim.animName);
+            Particle hit = null;
+            for (int i = 0; i < 300 && c.anim.animName == "attack"; i++)
+            {
+                c.anim.Update(Game1.frameTime, false);
+                foreach (Particle p in ParticleManager.particleList[4].particle)
+                {
+                    if (p.exists && p.type == 5 && p.owner == c.ID) { hit = p; }
+                }
+            }
+            return hit;
+        }
+
+        /// <summary>
+        /// The hero's definition loads (the enhanced set falls back to the classic files), and a
+        /// character plays its attack through: the strike key adds one sword hit carrying the
+        /// slash trigger, and the last key's script hands back to idle.
+        /// </summary>
+        [Fact]
+        public void HeroAttackStrikesOnceThenReturnsToIdle()
+        {
+            Load();
+            xCharEdit.Character.CharDef hero = CharDefMgr.charDefList[CharDefMgr.DEF_MALE];
+            Assert.Equal("skin", hero.path);
+            Assert.Same(CharDefMgr.classicList[CharDefMgr.DEF_MALE], hero);
+            foreach (string name in new[] { "idle", "run", "jump", "fly", "land", "attack", "punch", "block", "roll", "hit", "die" })
+            {
+                Assert.True(hero.GetHasAnimation(name), name);
+            }
+
+            Character c = Spawn(1, 1000f, Character.FACE_RIGHT);
+            Particle hit = StepAttack(c);
+
+            Assert.NotNull(hit);
+            Assert.Equal(xCharEdit.Triggers.TRIGGER_SLASH_SWORD, hit.flags);
+            Assert.Equal("idle", c.anim.animName);
+            Assert.Equal(0, c.anim.key);
+        }
+
+        /// <summary>
+        /// Keyframes are drawn facing left and mirrored for a right-facing character: a strike
+        /// facing right reaches a character standing to the right and misses one behind.
+        /// </summary>
+        [Fact]
+        public void StrikeReachesOnlyTheFacingSide()
+        {
+            Load();
+            Character c = Spawn(1, 1000f, Character.FACE_RIGHT);
+            Character front = Spawn(2, 1100f, Character.FACE_LEFT);
+            Character behind = Spawn(3, 900f, Character.FACE_RIGHT);
+
+            Particle hit = StepAttack(c);
+
+            Assert.NotNull(hit);
+            Assert.True(HitPoint.CheckHitPoint(hit, front));
+            Assert.False(HitPoint.CheckHitPoint(hit, behind));
+        }
+
+        /// <summary>
+        /// Every script line in the shipped definitions names a command, so no keyframe silently
+        /// skips one (DoScript passes over lines that parse to nothing).
+        /// </summary>
+        [Fact]
+        public void EveryShippedScriptLineNamesACommand()
+        {
+            Load();
+            foreach (xCharEdit.Character.CharDef def in CharDefMgr.classicList)
+            {
+                foreach (xCharEdit.Character.Animation a in def.animation)
+                {
+                    foreach (xCharEdit.Character.KeyFrame k in a.keyFrame)
+                    {
+                        Assert.InRange(k.frameRef, 0, def.frame.Length - 1);
+                        for (int i = 0; i < k.script.Length; i++)
+                        {
+                            Assert.True(k.scriptCommand[i] != null, def.path + " " + a.name + ": " + k.script[i]);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

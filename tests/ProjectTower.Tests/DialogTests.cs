@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using DialogEdit;
+using DialogEdit.dialog;
+using LootEdit.loot;
+using MonsterEdit.monsters;
+using ProjectTower.character;
+using ProjectTower.character.def;
+using ProjectTower.config;
+using ProjectTower.gamestate;
+using ProjectTower.player;
+using ProjectTower.player.dialog;
+using SkillTreeEdit.skilltree;
+using Xunit;
+
+namespace ProjectTower.Tests
+{
+    [Collection("Game")]
+    public class DialogTests
+    {
+        /// <summary>
+        /// Reads the shipped dialog file as the start does: the loot catalog first (give scripts
+        /// are looked up in it), then the dialog file.
+        /// </summary>
+        static void ReadShipped(bool classic)
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            LootCatalog.Init();
+            LootCatalog.ReadLoot(classic ? "/classic/loot" : "/enhanced/loot");
+            using (BinaryReader reader = new BinaryReader(File.Open("dialog/data/" + (classic ? "classic" : "enhanced") + "/dialog.zdx", FileMode.Open, FileAccess.Read)))
+                DialogMgr.Read(reader, classic);
+        }
+
+        /// <summary>
+        /// The managers a player needs, in the start's order (as SaveTests loads them).
+        /// </summary>
+        static Player NewPlayer()
+        {
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), "dialogtests-home"));
+            ReadShipped(false);
+            MonsterCatalog.Init();
+            SkillTree.Init();
+            PlayerStats.Init();
+            InvPicker.Init();
+            HairCatalog.Init();
+            BeardCatalog.Init();
+            ClassCatalog.Init();
+            SkinCatalog.Init();
+            EyeCatalog.Init();
+            SuppliesCatalog.Init();
+            Creeds.Init();
+            LevelMgr.Init();
+            CharDefMgr.Init();
+            CharMgr.Init();
+            PlayerMgr.Init();
+            GameStateManager.coopPlayerIdx = -1;
+            Player p = PlayerMgr.player[0];
+            p.charIdx = -1;
+            return p;
+        }
+
+        static int Count(Player p, string name)
+        {
+            int n = 0;
+            foreach (InvLoot l in p.playerInv.inventory)
+                if (l != null && l.name == name)
+                    n += l.count;
+            return n;
+        }
+
+        static int DialogIdx(string name)
+        {
+            int idx = Array.FindIndex(DialogMgr.dialogList, d => d.name == name);
+            Assert.True(idx > -1, "no dialog " + name);
+            return idx;
+        }
+
+        /// <summary>
+        /// The loading screen's words come from the shipped strings, and a language with no text
+        /// of its own gets the English text.
+        /// </summary>
+        [Fact]
+        public void ShippedStringsLoadAndOtherLanguagesFallBackToEnglish()
+        {
+            ReadShipped(false);
+            Assert.True(DialogMgr.locStringsLoaded);
+            string english = LocStrings.GetLocStr(335);
+            Assert.NotEqual("", english);
+            Assert.NotEqual("", LocStrings.GetLocStr(1038));
+            try
+            {
+                Game1.language = 3;
+                Assert.Equal(english, LocStrings.GetLocStr(335));
+                Assert.Equal(english, LocStrings.GetLocString(335).ToString());
+                Assert.Equal(english, DialogMgr.GetEnglishLocStr(335));
+            }
+            finally
+            {
+                Game1.language = 0;
+            }
+        }
+
+        /// <summary>
+        /// The merchant says its pages, then offers its options; picking "Buy" leads (as the menu's
+        /// return to the dialog does) to the node whose store script opens the store, and the
+        /// store's way back is the option menu.
+        /// </summary>
+        [Fact]
+        public void MerchantAnswersThenOpensItsStore()
+        {
+            Player p = NewPlayer();
+            int idx = DialogIdx("masterless");
+            NPCDialog merchant = DialogMgr.dialogList[idx];
+
+            NPCDialogCatalog.DoDialog(idx, merchant.GetNodeIdx("talk"), p, -1);
+            Assert.True(p.dialog.active);
+            Assert.False(p.dialog.menuMgr.active);
+
+            NPCDialogCatalog.FinishDialog(p);
+            Assert.True(p.dialog.menuMgr.active);
+            Assert.Equal(DialogMenuMgr.LEVEL_NPC_QUESTION, p.dialog.menuMgr.curLev);
+            Assert.Equal("Buy", p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_NPC_QUESTION].item[0].str[0].ToString());
+
+            // The question menu takes a choice once its fade-in has run.
+            Game1.frameTime = 0.5f;
+            p.dialog.menuMgr.Update();
+            p.dialog.menuMgr.Update();
+            Assert.Equal(DialogMenuMgr.TRANS_NONE, p.dialog.menuMgr.transMode);
+            NPCDialogCatalog.QuestionSelect(p, "Buy");
+            Assert.Equal(merchant.GetNodeIdx("buy"), p.dialog.dialogCatNodeIdx);
+            Assert.Equal(DialogMenuMgr.SPECIAL_RETURN_TO_DIALOG, p.dialog.menuMgr.transSpecial);
+
+            // What the menu does once its fade-out ends (SPECIAL_RETURN_TO_DIALOG).
+            NPCDialogCatalog.DoDialog(idx, p.dialog.dialogCatNodeIdx, p, -1);
+            Assert.Equal(DialogMenuMgr.LEVEL_STORE, p.dialog.menuMgr.transLevel);
+            Assert.Equal(merchant.GetNodeIdx("menu"), p.dialog.dialogCatNodeIdx);
+        }
+
+        /// <summary>
+        /// The giver hands over its item when its pages end, and once its flag is set the same
+        /// talk goes to its follow-up node; "end" closes the dialog.
+        /// </summary>
+        [Fact]
+        public void GiverGivesOnceThenSaysItsFollowUp()
+        {
+            Player p = NewPlayer();
+            int idx = DialogIdx("wisewoman");
+            NPCDialog giver = DialogMgr.dialogList[idx];
+            int talk = giver.GetNodeIdx("talk");
+
+            int before = Count(p, "salt1");
+            NPCDialogCatalog.DoDialog(idx, talk, p, -1);
+            Assert.Equal(talk, p.dialog.dialogCatNodeIdx);
+            NPCDialogCatalog.FinishDialog(p);
+            Assert.Equal(before + 1, Count(p, "salt1"));
+            Assert.False(p.dialog.active);
+
+            NPCDialogCatalog.DoDialog(idx, talk, p, -1);
+            Assert.Equal(giver.GetNodeIdx("talk2"), p.dialog.dialogCatNodeIdx);
+            Assert.True(p.dialog.active);
+
+            NPCDialogCatalog.DoDialog(idx, giver.GetNodeIdx("end"), p, -1);
+            Assert.False(p.dialog.active);
+        }
+    }
+}

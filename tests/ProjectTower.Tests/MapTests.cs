@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using MapEdit;
+using MapEdit.map;
+using Microsoft.Xna.Framework;
+using ProjectTower.character;
+using ProjectTower.director;
+using ProjectTower.map;
+using ProjectTower.map.entities;
+using ProjectTower.map.triggers;
+using ProjectTower.texturesheet;
+using SheetEdit.TextureSheet;
+using Xunit;
+
+namespace ProjectTower.Tests
+{
+    [Collection("Game")]
+    public class MapTests
+    {
+        /// <summary>
+        /// The shipped sheets' cells, as Textures.Init reads them (the art needs a device).
+        /// </summary>
+        static void ReadSheets()
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            string[] files = Directory.GetFiles("gfx", "*.zsx");
+            Array.Sort(files, StringComparer.Ordinal);
+            Textures.tex = new XTexture[files.Length];
+            for (int i = 0; i < files.Length; i++)
+            {
+                Textures.tex[i] = new XTexture();
+                Textures.tex[i].name = Path.GetFileNameWithoutExtension(files[i]);
+                Textures.tex[i].Read(files[i]);
+            }
+        }
+
+        static Map ReadShipped(string path)
+        {
+            ReadSheets();
+            Map map = new Map();
+            map.Read(path);
+            return map;
+        }
+
+        static Seg Find(Layer layer, string texture)
+        {
+            return Array.Find(layer.seg, s => s.texture == texture);
+        }
+
+        /// <summary>
+        /// Both modes' maps read: the grid and its areas, the pieces on their sheets, the people and
+        /// monsters with their script lines, and the sequences.
+        /// </summary>
+        [Theory]
+        [InlineData("/enhanced/fortress")]
+        [InlineData("/classic/fortress")]
+        public void ShippedMapReadsItsCollisionAndSegments(string path)
+        {
+            Map map = ReadShipped(path);
+
+            Assert.Equal(64, map.xUnits);
+            Assert.Equal(480, map.yUnits);
+            Assert.Equal(1, map.col[14, 464].col);   // the shore floor
+            Assert.Equal(11, map.col[1, 300].col);   // the ladder
+            Assert.Equal(5, map.col[30, 458].col);   // a one-way ledge
+            Assert.Equal(1, map.col[40, 460].col);   // the closed door
+            Assert.Equal(5, map.col[52, 150].layer); // the sanctuary level's area
+            Assert.Equal(0, map.col[14, 450].layer);
+
+            Assert.Equal(Textures.GetTextureIdx("dungeon"), map.layer[5].seg[0].textureIdx);
+            Assert.True(map.layer[5].seg[0].textureIdx > -1);
+            Seg crate = Find(map.layer[5], "smashables");
+            Assert.NotNull(crate);
+            Assert.Equal(Textures.GetTextureIdx("smashables"), crate.textureIdx);
+
+            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
+            Assert.Equal("flag chest_shore\nchest salt1", map.layer[19].seg[1].strFlag);
+            Assert.Equal("boss dread", map.layer[19].seg[3].strFlag);
+            Assert.Equal("", map.layer[19].seg[0].strFlag);
+
+            Assert.Equal(new[] { "door_shore", "bodiespit1", "bodiespit2" }, Array.ConvertAll(map.sequenceMgr.sequences, s => s.name));
+            Assert.Equal(1, map.sequenceMgr.sequences[0].sequenceType);
+            Assert.Equal(1f, map.sequenceMgr.sequences[0].duration);
+            // The effect scan's chunks list the segments that lie in them.
+            Assert.Equal(new[] { 0, 1, 2 }, map.mapGrid.chunk[0, 9].layer[19]);
+            Assert.Equal(new[] { 3 }, map.mapGrid.chunk[1, 9].layer[19]);
+        }
+
+        /// <summary>
+        /// The places the code puts the hero have ground under them: the home sanctuary of a new
+        /// game and the shore it respawns on; the ladder is climbable from the shore floor.
+        /// </summary>
+        [Fact]
+        public void HeroStartsAndRespawnsOnGround()
+        {
+            MapMgr.map = ReadShipped("/enhanced/fortress");
+
+            Assert.Equal(4960f, CharCols.GetGround(new Vector2(3377f, 4951f)));
+            Assert.Equal(14848f, CharCols.GetGround(new Vector2(900f, 14800f)));
+            Assert.True(CharCols.TestCol(new Vector2(900f, 14850f), true, 0));
+            Assert.False(CharCols.TestCol(new Vector2(900f, 14840f), true, 0));
+            // A ladder cell just above the shore floor and one a full square above the feet.
+            Assert.Equal(11, CharCols.GetCol(new Vector2(96f, 14848f - 4f)));
+            Assert.Equal(11, CharCols.GetCol(new Vector2(96f, 14848f - 64f)));
+            // The one-way ledge holds only while falling.
+            Assert.True(CharCols.TestCol(new Vector2(1900f, 14660f), true, 0));
+            Assert.False(CharCols.TestCol(new Vector2(1900f, 14660f), false, 0));
+        }
+
+        /// <summary>
+        /// The door: read as the world's map, its marker is a door trigger and the boss marker's
+        /// flag waits for an arena; firing the door's sequence opens the wall only once the door
+        /// has slid up, a second fire does nothing, and a reset closes it again.
+        /// </summary>
+        [Fact]
+        public void DoorSequenceOpensTheWallWhenDone()
+        {
+            ReadSheets();
+            MapMgr.entityMgr = new MapEntityMgr();
+            MapMgr.map = new Map();
+            Map map = MapMgr.map;
+            map.Read("/enhanced/fortress");
+            Assert.Equal(Trigger.TYPE_DOOR, map.triggerMgr.GetTriggerType(0));
+            Assert.Equal(-1, map.triggerMgr.bossFlagToArenaIdx["boss dread"]);
+
+            Seg door = map.layer[5].seg[9];
+            Vector2 closed = door.loc;
+            map.sequenceMgr.Fire("door_shore");
+            Assert.Equal(1, map.sequenceMgr.sequences[0].playState);
+
+            map.sequenceMgr.sequences[0].Update(map, 0.5f);
+            Assert.Equal(1, map.col[40, 460].col);
+            Assert.Equal(closed.Y - 96f, door.loc.Y, 3);
+
+            map.sequenceMgr.sequences[0].Update(map, 0.6f);
+            for (int y = 458; y < 464; y++)
+                Assert.Equal(0, map.col[40, y].col);
+            Assert.Equal(1, map.col[40, 457].col);
+            Assert.Equal(closed.Y - 192f, door.loc.Y, 3);
+
+            map.sequenceMgr.Fire("door_shore");
+            Assert.Equal(1f, map.sequenceMgr.sequences[0].frame);
+
+            map.Reset();
+            Assert.Equal(0, map.sequenceMgr.sequences[0].playState);
+            Assert.Equal(1, map.col[40, 460].col);
+            Assert.Equal(closed, door.loc);
+        }
+
+        /// <summary>
+        /// The pool's surface is the water level while the pool is on screen, and there is none
+        /// when the camera is away from it.
+        /// </summary>
+        [Fact]
+        public void WaterLevelIsThePoolSurfaceWhenInView()
+        {
+            Map map = ReadShipped("/enhanced/fortress");
+            ScrollManager.screenSize = new Vector2(1280, 720);
+            ScrollManager.zoom = -10f;
+            ScrollManager.UpdateCannedValues();
+
+            ScrollManager.scroll = new Vector2(900f, 14700f);
+            Water.Update(map.layer[5], 5, map, null);
+            Assert.Equal(14848, Water.waterLev);
+
+            ScrollManager.scroll = new Vector2(3377f, 4900f);
+            Water.Update(map.layer[5], 5, map, null);
+            Assert.Equal(-1, Water.waterLev);
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using ProjectTower.particles;
+using SheetEdit.TextureSheet;
+using Xunit;
+
+namespace ProjectTower.Tests
+{
+    [Collection("Game")]
+    public class ParticleTests
+    {
+        static int CountLive()
+        {
+            int n = 0;
+            foreach (ParticleManager.ParticleList list in ParticleManager.particleList)
+                foreach (Particle p in list.particle)
+                    if (p.exists) n++;
+            return n;
+        }
+
+        /// <summary>
+        /// Particles added by number run their class each update and are gone once their life
+        /// runs out: a slash (0.1 to 0.2 s) and a waterfall splash (0.5 to 0.6 s).
+        /// </summary>
+        [Fact]
+        public void AddedParticlesStepUntilTheyExpire()
+        {
+            ParticleManager.Init();
+            Game1.frameTime = 1f / 60f;
+            int slash = ParticleManager.AddNormalParticle(9, new Vector2(100, 100), new Vector2(2, 1), 0, 0.5f, 1, -1);
+            int splash = ParticleManager.AddBackAdditiveParticle(135, new Vector2(100, 100), Vector2.Zero, 0.2f, 1f, 1, 1);
+            Assert.True(slash > -1 && splash > -1);
+            Assert.Equal(9, ParticleManager.particleList[4].particle[slash].type);
+            Assert.Equal(135, ParticleManager.particleList[2].particle[splash].type);
+
+            int steps = 0;
+            while (CountLive() > 0 && steps < 600)
+            {
+                ParticleManager.UpdateParticles();
+                steps++;
+            }
+            Assert.Equal(0, CountLive());
+            // The splash's 0.5 to 0.6 s life sets the count, at 60 updates a second.
+            Assert.InRange(steps, 30, 37);
+        }
+
+        /// <summary>
+        /// A number with no particle class adds nothing, and a full list refuses the add; both
+        /// report -1, which the callers check before using the index.
+        /// </summary>
+        [Fact]
+        public void AddReturnsMinusOneWhenNothingIsAdded()
+        {
+            ParticleManager.Init();
+            Assert.Equal(-1, ParticleManager.AddSubtractiveParticle(0, Vector2.Zero));
+            Assert.Equal(0, CountLive());
+
+            for (int i = 0; i < ParticleManager.MAX_PARTICLES; i++)
+                Assert.Equal(i, ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One));
+            Assert.Equal(-1, ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One));
+        }
+
+        /// <summary>
+        /// A second damage number from the same owner takes the running total and cuts the first
+        /// to its fading tail; the new slot must not count as an older number.
+        /// </summary>
+        [Fact]
+        public void HitNumbersFromOneOwnerAddUp()
+        {
+            ParticleManager.Init();
+            int first = ParticleManager.AddNormalParticle(127, Vector2.Zero, Vector2.Zero, 10f, 0, 0, 3);
+            int second = ParticleManager.AddNormalParticle(127, Vector2.Zero, Vector2.Zero, 20f, 0, 0, 3);
+            Particle a = ParticleManager.particleList[4].particle[first];
+            Particle b = ParticleManager.particleList[4].particle[second];
+            Assert.Equal(0.25f, a.frame);
+            Assert.Equal(30f, b.size);
+            Assert.Equal(1f, b.frame);
+        }
+
+        /// <summary>
+        /// Clearing a character's particles leaves the other owners' alone.
+        /// </summary>
+        [Fact]
+        public void RemoveCharacterParticlesOnlyEndsThatOwner()
+        {
+            ParticleManager.Init();
+            int mine = ParticleManager.AddNormalParticle(9, Vector2.Zero, Vector2.One, 0, 0, 0, 4);
+            int other = ParticleManager.AddNormalParticle(9, Vector2.Zero, Vector2.One, 0, 0, 0, 5);
+            ParticleManager.RemoveCharacterParticles(4);
+            Assert.False(ParticleManager.particleList[4].particle[mine].exists);
+            Assert.True(ParticleManager.particleList[4].particle[other].exists);
+        }
+
+        /// <summary>
+        /// A part at rotation 0 fires right when its character faces right (face 1) and left
+        /// otherwise, with Y up as the trigger code expects.
+        /// </summary>
+        [Fact]
+        public void TrajFromFaceRotFollowsFacing()
+        {
+            Assert.Equal(1f, ParticleManager.GetTrajFromFaceRot(1, 0f).X, 4);
+            Assert.Equal(-1f, ParticleManager.GetTrajFromFaceRot(0, 0f).X, 4);
+            Assert.Equal(-1f, ParticleManager.GetTrajFromFaceRot(1, MathHelper.PiOver2).Y, 4);
+        }
+
+        /// <summary>
+        /// The shipped sprites sheet reads through XTexture.Read and holds every cell the particle
+        /// code names, each with its origin inside its rectangle.
+        /// </summary>
+        [Fact]
+        public void ShippedSpritesSheetReadsWithItsCells()
+        {
+            XTexture x = new XTexture();
+            x.Read(Path.Combine(AppContext.BaseDirectory, "gfx", "sprites.zsx"));
+            Assert.True(x.GetCellCount() > (int)ParticleSettings.SettingName.sword_runedraw);
+            for (int i = 0; i < x.GetCellCount(); i++)
+            {
+                Rectangle r = x.GetSpriteRect(i);
+                Vector2 o = x.GetSpriteOrigin(i);
+                Assert.True(r.Width > 0 && r.Height > 0);
+                Assert.True(r.Contains((int)o.X, (int)o.Y));
+                Assert.Same(x.GetCell(i), x.GetOriginalCell(i));
+            }
+        }
+    }
+}

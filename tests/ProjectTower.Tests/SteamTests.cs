@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using ProjectTower.gamestate;
+using ProjectTower.gameservices.messages;
+using ProjectTower.player;
+using ProjectTower.settings;
+using ProjectTower.steam;
+using Xunit;
+
+namespace ProjectTower.Tests
+{
+    [Collection("Game")]
+    public class SteamTests
+    {
+        /// <summary>
+        /// Starts the service as the game does; a game state other than 1 keeps the refresh thread
+        /// from reading boards on its own.
+        /// </summary>
+        static void Start()
+        {
+            GameStateManager.gameState = 0;
+            SteamServiceMgr.Init();
+            Assert.True(SteamServiceMgr.steamInitialized);
+        }
+
+        /// <summary>
+        /// Hands results back through Update, as the frame loop does, until the board step is done.
+        /// </summary>
+        static void Pump()
+        {
+            for (int i = 0; i < 10 && SteamServiceMgr.leaderState.state != 0; i++)
+                SteamServiceMgr.Update(0);
+            Assert.Equal(0, SteamServiceMgr.leaderState.state);
+        }
+
+        [Fact]
+        public void AwardedAchievementIsHeld()
+        {
+            Start();
+            try
+            {
+                string name = Achievements.achievementName[Achievements.ACHIEVEMENT_SANCTUARY];
+                Achievements.ResetAchievements();
+                Assert.False(SteamServiceMgr.GetHasAchievement(name));
+                Achievements.AwardAchievement(Achievements.ACHIEVEMENT_SANCTUARY, null);
+                Assert.True(SteamServiceMgr.GetHasAchievement(name));
+            }
+            finally
+            {
+                SteamServiceMgr.Close();
+            }
+        }
+
+        /// <summary>
+        /// A message written to the area's board comes back from it into a fresh bottle pool,
+        /// as in the next run of the game.
+        /// </summary>
+        [Fact]
+        public void BottleMessageIsReadBackFromTheBoard()
+        {
+            Start();
+            try
+            {
+                Player p = new Player(0);
+                p.name = "writer";
+                p.zoneEnter = -2;
+                PlayerMgr.player = new Player[] { p };
+                GameStateManager.mainPlayerIdx = 0;
+                string text = "try jumping " + DateTime.UtcNow.Ticks % 10000;
+                Vector2 loc = new Vector2(DateTime.UtcNow.Ticks % 100000, 640);
+
+                SteamServiceMgr.AddMessageToWrite(p, loc, text, "", true);
+                Pump();
+
+                BottleMessageMgr.Init();
+                for (int i = 0; i < 3; i++)
+                {
+                    SteamServiceMgr.GetLeaderboard("MSG_UNKNOWN_" + i, 7);
+                    Pump();
+                }
+                Assert.Contains(BottleMessageMgr.bottleMessage, b => b.active && b.message == text && b.loc == loc);
+            }
+            finally
+            {
+                SteamServiceMgr.Close();
+            }
+        }
+    }
+}
