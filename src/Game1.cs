@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using DialogEdit.dialog;
+using ProjectTower.gameservices.charSequence;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MapEdit;
@@ -98,6 +101,10 @@ namespace ProjectTower
             LootCatalog.ReadLoot("/enhanced/loot");
             Consumables.Init();
             MonsterCatalog.Init();
+            using (BinaryReader reader = new BinaryReader(File.Open("dialog/data/classic/dialog.zdx", FileMode.Open, FileAccess.Read)))
+                DialogMgr.Read(reader, true);
+            using (BinaryReader reader = new BinaryReader(File.Open("dialog/data/enhanced/dialog.zdx", FileMode.Open, FileAccess.Read)))
+                DialogMgr.Read(reader, false);
             InterfaceRender.Init(Content);
             LogoRender.Init(Content);
             GameStateManager.Init();
@@ -140,6 +147,7 @@ namespace ProjectTower
             GameServicesMgr.Init();
 
             PlayerMgr.Init();
+            CharSequenceMgr.Init(dev, Content);
             Loader.loaded = true;
         }
 

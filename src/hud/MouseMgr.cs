@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ProjectTower.config;
 using ProjectTower.gamestate;
@@ -23,14 +24,15 @@ namespace ProjectTower.hud
 
         static MouseState ms;
         static MouseState pms;
+        static bool read;
 
         public static void Update()
         {
             ms = Mouse.GetState();
-            Vector2 loc = new Vector2(ms.X, ms.Y);
-            if (loc != mLoc || ms.LeftButton == ButtonState.Pressed || ms.RightButton == ButtonState.Pressed || ms.ScrollWheelValue != pms.ScrollWheelValue)
+            // The first reading only places the pointer; where it starts is no use of the mouse.
+            if (read && (ms.X != pms.X || ms.Y != pms.Y || ms.LeftButton == ButtonState.Pressed || ms.RightButton == ButtonState.Pressed || ms.ScrollWheelValue != pms.ScrollWheelValue))
                 activeFrame = 1f;
-            mLoc = loc;
+            mLoc = new Vector2(ms.X, ms.Y);
 
             isActive = activeFrame > 0f && GameStateManager.activeFocus && InputMgr.inputProfile[0].mouseEnable;
             isClick = isActive && ms.LeftButton == ButtonState.Pressed && pms.LeftButton == ButtonState.Released;
@@ -50,16 +52,22 @@ namespace ProjectTower.hud
         }
 
         /// <summary>
-        /// The system pointer is the cursor; it shows while the mouse is the active input.
+        /// The pointer, drawn while the mouse is the active input, its tip at the mouse.
         /// </summary>
         public static void Draw()
         {
-            Game1.game.IsMouseVisible = isActive;
+            if (!isActive)
+                return;
+            int icon = InterfaceRender.ICON_ARROW;
+            SpriteTools.BeginAlpha();
+            SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, mLoc, new Rectangle((icon % 13) * 64 + 192, (icon / 13) * 64, 64, 64), Color.White, 0f, Vector2.Zero, 0.5f * MapEdit.ScrollManager.GetHdFactor(), SpriteEffects.None, 1);
+            SpriteTools.End();
         }
 
         public static void EndDraw()
         {
             pms = ms;
+            read = true;
         }
     }
 }

@@ -1,14 +1,20 @@
 using System;
 using System.IO;
+using DialogEdit.dialog;
 using LootEdit.loot;
 using Microsoft.Xna.Framework;
 using MonsterEdit.monsters;
 using ProjectTower.character;
 using ProjectTower.character.def;
 using ProjectTower.character.trigs;
+using ProjectTower.config;
+using ProjectTower.gamestate;
 using ProjectTower.hit;
 using ProjectTower.particles;
+using ProjectTower.player;
+using ProjectTower.texturesheet;
 using SheetEdit.TextureSheet;
+using SkillTreeEdit.skilltree;
 using Xunit;
 
 namespace ProjectTower.Tests
@@ -17,28 +23,43 @@ namespace ProjectTower.Tests
     public class CharacterTests
     {
         /// <summary>
-        /// Loads what a character needs the way the start does; the sheets are read without their
-        /// art, which needs a graphics device.
+        /// Loads what a character needs in the start's order (as DialogTests does for a player).
         /// </summary>
         static void Load()
         {
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), "charactertests-home"));
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            LootCatalog.Init();
-            LootCatalog.ReadLoot("/enhanced/loot");
-            MonsterCatalog.Init();
-            CharDefMgr.Init();
-            CharTrigMgr.Init();
-            ParticleManager.Init();
-            string[] files = Directory.GetFiles(texturesheet.Textures.SHEET_DIR, "*.zsx");
-            texturesheet.Textures.tex = new XTexture[files.Length];
+            // The sheets are read without their art, which needs a graphics device.
+            string[] files = Directory.GetFiles(Textures.SHEET_DIR, "*.zsx");
+            Textures.tex = new XTexture[files.Length];
             for (int i = 0; i < files.Length; i++)
             {
-                texturesheet.Textures.tex[i] = new XTexture();
-                texturesheet.Textures.tex[i].name = Path.GetFileNameWithoutExtension(files[i]);
-                texturesheet.Textures.tex[i].Read(files[i]);
+                Textures.tex[i] = new XTexture();
+                Textures.tex[i].name = Path.GetFileNameWithoutExtension(files[i]);
+                Textures.tex[i].Read(files[i]);
             }
+            LootCatalog.Init();
+            LootCatalog.ReadLoot("/enhanced/loot");
+            using (BinaryReader reader = new BinaryReader(File.Open("dialog/data/enhanced/dialog.zdx", FileMode.Open, FileAccess.Read)))
+                DialogMgr.Read(reader, false);
+            MonsterCatalog.Init();
+            SkillTree.Init();
+            PlayerStats.Init();
+            InvPicker.Init();
+            HairCatalog.Init();
+            BeardCatalog.Init();
+            ClassCatalog.Init();
+            SkinCatalog.Init();
+            EyeCatalog.Init();
+            SuppliesCatalog.Init();
+            Creeds.Init();
+            LevelMgr.Init();
+            CharDefMgr.Init();
+            CharTrigMgr.Init();
             CharMgr.Init();
-            player.PlayerMgr.Init();
+            PlayerMgr.Init();
+            GameStateManager.coopPlayerIdx = -1;
+            ParticleManager.Init();
             Game1.frameTime = 1f / 60f;
         }
 

@@ -3,14 +3,13 @@ using System.IO;
 using DialogEdit;
 using DialogEdit.dialog;
 using LootEdit.loot;
+using Microsoft.Xna.Framework;
 using MonsterEdit.monsters;
 using ProjectTower.character;
-using ProjectTower.character.def;
-using ProjectTower.config;
 using ProjectTower.gamestate;
+using ProjectTower.npcs;
 using ProjectTower.player;
 using ProjectTower.player.dialog;
-using SkillTreeEdit.skilltree;
 using Xunit;
 
 namespace ProjectTower.Tests
@@ -22,40 +21,38 @@ namespace ProjectTower.Tests
         /// Reads the shipped dialog file as the start does: the loot catalog first (give scripts
         /// are looked up in it), then the dialog file.
         /// </summary>
-        static void ReadShipped(bool classic)
+        static void ReadShipped()
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             LootCatalog.Init();
-            LootCatalog.ReadLoot(classic ? "/classic/loot" : "/enhanced/loot");
-            using (BinaryReader reader = new BinaryReader(File.Open("dialog/data/" + (classic ? "classic" : "enhanced") + "/dialog.zdx", FileMode.Open, FileAccess.Read)))
-                DialogMgr.Read(reader, classic);
+            LootCatalog.ReadLoot("/enhanced/loot");
+            using (BinaryReader reader = new BinaryReader(File.Open("dialog/data/enhanced/dialog.zdx", FileMode.Open, FileAccess.Read)))
+                DialogMgr.Read(reader, false);
         }
 
         /// <summary>
-        /// The managers a player needs, in the start's order (as SaveTests loads them).
+        /// Starts the game the way the program does and lets it load; the player is the one the
+        /// title's "press start" makes the main player, with no co-op player.
         /// </summary>
-        static Player NewPlayer()
+        static Player StartedPlayer()
         {
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), "dialogtests-home"));
-            ReadShipped(false);
-            MonsterCatalog.Init();
-            SkillTree.Init();
-            PlayerStats.Init();
-            InvPicker.Init();
-            HairCatalog.Init();
-            BeardCatalog.Init();
-            ClassCatalog.Init();
-            SkinCatalog.Init();
-            EyeCatalog.Init();
-            SuppliesCatalog.Init();
-            Creeds.Init();
-            LevelMgr.Init();
-            CharDefMgr.Init();
-            CharMgr.Init();
-            PlayerMgr.Init();
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (Game1.game == null)
+                new Game1();
+            while (!Loader.loaded)
+                Game1.game.RunOneFrame();
             GameStateManager.coopPlayerIdx = -1;
-            Player p = PlayerMgr.player[0];
-            p.charIdx = -1;
+            return PlayerMgr.GetMainPlayer();
+        }
+
+        /// <summary>
+        /// A new game started from the title, as character creation's "venture forth" does: NPCs
+        /// are talked to in the world.
+        /// </summary>
+        static Player InGamePlayer()
+        {
+            Player p = StartedPlayer();
+            NewGameManager.NewGame(p);
             return p;
         }
 
@@ -82,7 +79,7 @@ namespace ProjectTower.Tests
         [Fact]
         public void ShippedStringsLoadAndOtherLanguagesFallBackToEnglish()
         {
-            ReadShipped(false);
+            ReadShipped();
             Assert.True(DialogMgr.locStringsLoaded);
             string english = LocStrings.GetLocStr(335);
             Assert.NotEqual("", english);
@@ -101,19 +98,24 @@ namespace ProjectTower.Tests
         }
 
         /// <summary>
-        /// The merchant says its pages, then offers its options; picking "Buy" leads (as the menu's
-        /// return to the dialog does) to the node whose store script opens the store, and the
-        /// store's way back is the option menu.
+        /// Talking to the NPC the shipped map places (added as the map's reserve adds it): it
+        /// says its pages, then offers its options; picking "Buy" leads (as the menu's return to
+        /// the dialog does) to the node whose store script opens the store, and the store's way
+        /// back is the option menu.
         /// </summary>
         [Fact]
-        public void MerchantAnswersThenOpensItsStore()
+        public void NPCAnswersThenOpensItsStore()
         {
-            Player p = NewPlayer();
-            int idx = DialogIdx("masterless");
-            NPCDialog merchant = DialogMgr.dialogList[idx];
+            Player p = InGamePlayer();
+            int c = CharMgr.AddCharacter("oldman", new Vector2(700, 14848), 0, -1, 1);
+            CharMgr.character[c].npcIdx = NPCMgr.GetNPCIdx(MonsterCatalog.catalog[CharMgr.character[c].monsterIdx]);
+            Assert.Equal(NPCMgr.NPC_OLDMAN, CharMgr.character[c].npcIdx);
 
-            NPCDialogCatalog.DoDialog(idx, merchant.GetNodeIdx("talk"), p, -1);
+            NPCDialogCatalog.Activate(p, c);
             Assert.True(p.dialog.active);
+            NPCDialog npc = DialogMgr.dialogList[p.dialog.dialogCatIdx];
+            Assert.Equal("oldman", npc.name);
+            Assert.Equal(npc.GetNodeIdx("talk"), p.dialog.dialogCatNodeIdx);
             Assert.False(p.dialog.menuMgr.active);
 
             NPCDialogCatalog.FinishDialog(p);
@@ -127,13 +129,14 @@ namespace ProjectTower.Tests
             p.dialog.menuMgr.Update();
             Assert.Equal(DialogMenuMgr.TRANS_NONE, p.dialog.menuMgr.transMode);
             NPCDialogCatalog.QuestionSelect(p, "Buy");
-            Assert.Equal(merchant.GetNodeIdx("buy"), p.dialog.dialogCatNodeIdx);
+            Assert.Equal(npc.GetNodeIdx("buy"), p.dialog.dialogCatNodeIdx);
             Assert.Equal(DialogMenuMgr.SPECIAL_RETURN_TO_DIALOG, p.dialog.menuMgr.transSpecial);
 
             // What the menu does once its fade-out ends (SPECIAL_RETURN_TO_DIALOG).
-            NPCDialogCatalog.DoDialog(idx, p.dialog.dialogCatNodeIdx, p, -1);
+            NPCDialogCatalog.DoDialog(p.dialog.dialogCatIdx, p.dialog.dialogCatNodeIdx, p, c);
             Assert.Equal(DialogMenuMgr.LEVEL_STORE, p.dialog.menuMgr.transLevel);
-            Assert.Equal(merchant.GetNodeIdx("menu"), p.dialog.dialogCatNodeIdx);
+            Assert.Equal(npc.GetNodeIdx("menu"), p.dialog.dialogCatNodeIdx);
+            CharMgr.character[c].exists = false;
         }
 
         /// <summary>
@@ -143,7 +146,7 @@ namespace ProjectTower.Tests
         [Fact]
         public void GiverGivesOnceThenSaysItsFollowUp()
         {
-            Player p = NewPlayer();
+            Player p = InGamePlayer();
             int idx = DialogIdx("wisewoman");
             NPCDialog giver = DialogMgr.dialogList[idx];
             int talk = giver.GetNodeIdx("talk");

@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using Microsoft.Xna.Framework;
 using ProjectTower.character;
 using ProjectTower.debug;
+using ProjectTower.gamestate;
 using ProjectTower.player;
 using ProjectTower.player.debug;
 using Xunit;
@@ -11,16 +14,20 @@ namespace ProjectTower.Tests
     public class PlaythroughTests
     {
         /// <summary>
-        /// Playthrough mode on and play back from the debug page, then the frames as
-        /// Character.Update hands them on: the first step (a move far from the hero) fades, warps
-        /// the hero onto its spot and moves on; the second (talk to NPC 13) waits, as no NPC is
-        /// there.
+        /// In the loaded game, playthrough mode on and play back from the debug page, then the
+        /// frames as Character.Update hands them on: the first step (a move far from the hero)
+        /// fades, warps the hero onto its spot and moves on; the second (talk to NPC 13) waits, as
+        /// no NPC is there.
         /// </summary>
         [Fact]
         public void PlaybackWarpsTheHeroThroughTheFirstStep()
         {
-            CharMgr.Init();
-            Player p = new Player(0);
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (Game1.game == null)
+                new Game1();
+            while (!Loader.loaded)
+                Game1.game.RunOneFrame();
+            Player p = PlayerMgr.GetMainPlayer();
             p.gamepadIdx = 0;
             Character c = CharMgr.character[0];
             c.loc = new Vector2(100, 100);

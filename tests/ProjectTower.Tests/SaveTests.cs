@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using DialogEdit;
-using LootEdit.loot;
-using MonsterEdit.monsters;
 using ProjectTower.character;
-using ProjectTower.character.def;
 using ProjectTower.config;
+using ProjectTower.gamestate;
+using ProjectTower.menu;
 using ProjectTower.player;
 using ProjectTower.player.dialog.levels;
 using ProjectTower.storage;
@@ -18,31 +16,18 @@ namespace ProjectTower.Tests
     public class SaveTests
     {
         /// <summary>
-        /// The shipped data and managers a player needs, loaded in the start's order; saves go
-        /// to a scratch home folder.
+        /// Starts the game the way the program does and lets it load; saves go to a scratch home
+        /// folder. The first player is returned without a character.
         /// </summary>
         static Player NewPlayer()
         {
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), "savetests-home"));
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            LootCatalog.Init();
-            LootCatalog.ReadLoot("/enhanced/loot");
-            MonsterCatalog.Init();
-            using (BinaryReader reader = new BinaryReader(File.Open("dialog/data/enhanced/dialog.zdx", FileMode.Open, FileAccess.Read)))
-                DialogMgr.Read(reader, false);
-            SkillTree.Init();
-            PlayerStats.Init();
-            InvPicker.Init();
-            HairCatalog.Init();
-            BeardCatalog.Init();
-            ClassCatalog.Init();
-            SkinCatalog.Init();
-            EyeCatalog.Init();
-            SuppliesCatalog.Init();
+            if (Game1.game == null)
+                new Game1();
+            while (!Loader.loaded)
+                Game1.game.RunOneFrame();
             Creeds.Init();
-            LevelMgr.Init();
-            CharDefMgr.Init();
-            CharMgr.Init();
             PlayerMgr.Init();
             Player p = PlayerMgr.player[0];
             p.charIdx = -1;

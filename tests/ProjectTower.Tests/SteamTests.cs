@@ -1,5 +1,5 @@
 using System;
-using System.Linq;
+using System.IO;
 using Microsoft.Xna.Framework;
 using ProjectTower.gamestate;
 using ProjectTower.gameservices.messages;
@@ -14,14 +14,18 @@ namespace ProjectTower.Tests
     public class SteamTests
     {
         /// <summary>
-        /// Starts the service as the game does; a game state other than 1 keeps the refresh thread
-        /// from reading boards on its own.
+        /// Starts the game the way the program does and lets it load (the load starts the
+        /// service); the main player is the one who writes.
         /// </summary>
-        static void Start()
+        static Player Started()
         {
-            GameStateManager.gameState = 0;
-            SteamServiceMgr.Init();
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (Game1.game == null)
+                new Game1();
+            while (!Loader.loaded)
+                Game1.game.RunOneFrame();
             Assert.True(SteamServiceMgr.steamInitialized);
+            return PlayerMgr.GetMainPlayer();
         }
 
         /// <summary>
@@ -37,19 +41,12 @@ namespace ProjectTower.Tests
         [Fact]
         public void AwardedAchievementIsHeld()
         {
-            Start();
-            try
-            {
-                string name = Achievements.achievementName[Achievements.ACHIEVEMENT_SANCTUARY];
-                Achievements.ResetAchievements();
-                Assert.False(SteamServiceMgr.GetHasAchievement(name));
-                Achievements.AwardAchievement(Achievements.ACHIEVEMENT_SANCTUARY, null);
-                Assert.True(SteamServiceMgr.GetHasAchievement(name));
-            }
-            finally
-            {
-                SteamServiceMgr.Close();
-            }
+            Started();
+            string name = Achievements.achievementName[Achievements.ACHIEVEMENT_SANCTUARY];
+            Achievements.ResetAchievements();
+            Assert.False(SteamServiceMgr.GetHasAchievement(name));
+            Achievements.AwardAchievement(Achievements.ACHIEVEMENT_SANCTUARY, null);
+            Assert.True(SteamServiceMgr.GetHasAchievement(name));
         }
 
         /// <summary>
@@ -59,14 +56,13 @@ namespace ProjectTower.Tests
         [Fact]
         public void BottleMessageIsReadBackFromTheBoard()
         {
-            Start();
+            Player p = Started();
+            // Holds the refresh thread between its steps, so only this test's board steps run.
+            SteamServiceMgr.stalled = true;
             try
             {
-                Player p = new Player(0);
-                p.name = "writer";
+                // Outside any area the boards are MSG_UNKNOWN_0 to _2.
                 p.zoneEnter = -2;
-                PlayerMgr.player = new Player[] { p };
-                GameStateManager.mainPlayerIdx = 0;
                 string text = "try jumping " + DateTime.UtcNow.Ticks % 10000;
                 Vector2 loc = new Vector2(DateTime.UtcNow.Ticks % 100000, 640);
 
@@ -83,7 +79,7 @@ namespace ProjectTower.Tests
             }
             finally
             {
-                SteamServiceMgr.Close();
+                SteamServiceMgr.stalled = false;
             }
         }
     }
