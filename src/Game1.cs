@@ -120,6 +120,7 @@ namespace ProjectTower
             CharRobeVertexBufferDraw.Init(dev);
 
             ProjectTower.map.layertint.LayerTintData.SetData();
+            LayerTintCatalog.Init(Content);
             MapBlood.Init(dev, Content);
             SaltStatueMgr.Init(Content, dev);
             SmashMgr.Init();
@@ -147,6 +148,7 @@ namespace ProjectTower
             GameServicesMgr.Init();
 
             PlayerMgr.Init();
+            charSaveList.InitFields();
             CharSequenceMgr.Init(dev, Content);
             Loader.loaded = true;
         }
@@ -202,6 +204,7 @@ namespace ProjectTower
             GameDraw.backTarg = new RenderTarget2D(dev, width, height);
             GameDraw.auxTarg = new RenderTarget2D(dev, width, height);
             GameDraw.sceneTarg = new RenderTarget2D(dev, width, height);
+            MapBlood.CreateTarg(dev);
             SetCoopTargs();
         }
 

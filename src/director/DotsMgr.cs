@@ -37,7 +37,7 @@ namespace ProjectTower.director
         public void Update(float frameTime, int curLayer)
         {
             frame += frameTime;
-            float goal = curLayer > -1 && LayerTintCatalog.layerTintData[curLayer] != null && LayerTintCatalog.layerTintData[curLayer].indoors ? 0f : 1f;
+            float goal = LayerTintCatalog.layerTintData[curLayer].indoors ? 0f : 1f;
             snowAlpha = MathHelper.Clamp(snowAlpha + (goal > snowAlpha ? frameTime : -frameTime), 0f, 1f);
             for (int i = 0; i < TOTAL_DOTS; i++)
             {

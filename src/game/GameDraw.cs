@@ -198,7 +198,7 @@ namespace ProjectTower.game
             an = (0.2f );
             SpriteTools.sprite.Draw(Game1.nullTex, new Rectangle(0, 0, (int)MapEdit.ScrollManager.screenSize.X, (int)MapEdit.ScrollManager.screenSize.Y), new Color(an, an, an, 0.7f));
             MapEdit.ScrollManager.GetHdFactor();
-            p.menuMgr.Draw(1, new Rectangle(0, 0, (int)ScrollManager.screenSize.X, (int)ScrollManager.screenSize.Y));
+            p.menuMgr.Draw(1, new Rectangle());
 
             particles.ParticleManager.Draw(1);
             p.camMgr.dotsMgr.DrawBack();
@@ -286,7 +286,7 @@ namespace ProjectTower.game
             // afterwards so it is not bloomed.
             BloomComponent.Draw(null, sceneTarg, lightTarg);
             SpriteTools.BeginAlpha();
-            p.menuMgr.Draw(1, new Rectangle(0, 0, (int)ScrollManager.screenSize.X, (int)ScrollManager.screenSize.Y));
+            p.menuMgr.Draw(1, new Rectangle());
             
             p.menuMgr.DrawVersionInfo();
 

@@ -43,52 +43,50 @@ namespace ProjectTower.hud
 
         const int GLYPH_H = 30;
         const string GLYPH_CHARS = " !\u0022#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\u005C]^_`abcdefghijklmnopqrstuvwxyz{|}~\u0081\u0085\u0086\u0236\u0237\u0238\u0239\u023A\u023B\u023C\u023D\u023E\u023F\u0240\u0241\u0242\u0243\u0244\u0245\u0246\u0247\u0248\u0249\u024A\u02E5\u02E6\u02E7\u02E8";
-        static readonly byte[] GLYPH_W = { 18, 12, 14, 21, 18, 25, 22, 8, 12, 12, 14, 21, 10, 11, 10, 10, 18, 18, 18, 18, 18, 18, 18, 18, 18, 18, 11, 11, 21, 21, 21, 15, 25, 20, 19, 19, 21, 17, 17, 21, 21, 10, 10, 20, 16, 25, 21, 21, 19, 21, 19, 18, 17, 20, 20, 27, 20, 19, 18, 12, 10, 12, 21, 13, 13, 17, 18, 15, 18, 17, 12, 18, 18, 9, 9, 17, 9, 26, 18, 17, 18, 18, 13, 15, 12, 18, 17, 23, 16, 17, 15, 18, 10, 18, 21, 24, 19, 19, 21, 21, 21, 21, 28, 34, 34, 37, 20, 19, 20, 19, 21, 29, 33, 36, 21, 39, 39, 39, 39, 36, 36, 36, 36 };
+        static readonly byte[] GLYPH_W = { 7, 6, 9, 18, 14, 22, 19, 5, 8, 8, 12, 16, 7, 9, 6, 9, 15, 14, 13, 14, 15, 14, 15, 14, 15, 15, 6, 6, 16, 16, 16, 12, 21, 17, 15, 15, 17, 13, 13, 17, 16, 6, 7, 17, 13, 20, 16, 18, 15, 18, 16, 14, 16, 16, 17, 24, 17, 17, 16, 8, 9, 9, 15, 12, 7, 14, 14, 12, 15, 15, 11, 15, 14, 6, 7, 14, 6, 21, 14, 15, 14, 15, 11, 13, 11, 14, 15, 20, 14, 15, 13, 12, 4, 12, 16, 18, 17, 18, 18, 18, 11, 11, 25, 31, 29, 32, 17, 17, 17, 15, 16, 26, 27, 30, 18, 31, 31, 34, 34, 28, 28, 31, 31 };
         const string GLYPH_BITS =
-            "7ZnPbhvHHcdnM4YmB4EToBcXYHf8COpNRre76Qv0GWz0kCt9iVfIgjsEgfISlOcCgfQKfYAUHoYH3uInaDICD7wE9RACqhGy2en3" +
-            "N0tSlEw1aYEYLeoFvKSk3fnz+33m+/vOmLH31/vr/fX+6q5n/ztDNZvPxLp323HNkoY+Bf6l8YtmrKAPDKVk2Y+8LsxAvbvBVr0B" +
-            "W7Jjlic68cz2BXu8+QvXnrWs0NLij8EIW7SY13DvXe6ZMvhN7VidBC2DCFpZxa3P5ch51nA3FFoZ1bB4q3loKqlY6XJ5kSxtXoTJ" +
-            "2ihD8TmlRFGjJWPS0UcqhebmfnDu/pg0oov1nesROE1cCKopwsLIFqOvnaIOE4/veKLQA6mFEwHJwjyCZhrfOZMtflTUYs7Yx9xS" +
-            "YOgBu8nMih0PmBHulNWmx02Z6E2XJ4VVVrZoSVjVJIEHiy73wasNeqAuEQkVWHC1F2GESIwpXIhyLWwpQhIc3Ww3dufklFvncsWX" +
-            "wdd9TBaDS8weWOFhsPzdHxXAuh9PCrpgSoZ1WCI5LHjVYojUoUXO0DhiIjWFrfYxMEWDjmqPhAVMDyON4UkpTjbGKd+BlSxYYVZj" +
-            "JhtmMzF6rI+6MGKCLd5GS5SawhWtDJSD2yy3CfCpWd3wMAs+goWRRbAmBlgKVwv6Tfw13p0TWBimH0o5mbkKYGnDjcJ4jvfBYg+C" +
-            "JfW9sIgDCxWLeBDBChGsMEIWm9hhgpx34fBSUwhnMTDBCotwcqwNtB/DmTPuEKfefbD6z2TbOx0w/3FP6OxXX2ykdnDjfml7BRdG" +
-            "2pSJGZ71PuuGpiPqf7BZYqQTC1tnKhgCSy02YHkCKwhXqovZ2uN25Qs8BLC8FBPrqlJOR8GXPZYloZvjDizXfbAfBytlgxjPOti9" +
-            "HHoCS4T11Q2B5RtVTBaWOtSFUYrCcU5gjW3VPqZY5DVYrlqAdUOMX/kYnlofAEtReJd/onzakpuwAesICKRMO0zmG6wRNJABh7kp" +
-            "8RzNYYChct1jQVe5NL9zQ2iA4e7DDqwLvBCkqycYkRJ0k2ODLiopRq4cKv5aVxA8oS03yBOG2CYrZCUvha1t5c4cwBrPZ6uJOXPc" +
-            "yZzd2KtZU3hXlmmWZWXu06LZgiVCuxdBiBLAArBSO2QaRPkqjx1yWgqYr+Vhqlkq5pZo5pdOeXwHWBNEXhG9OdbZAbCS0KRf9U4p" +
-            "HAQW/tCB9cyVaEkybn5L0kXPUqcC4VMmNMJiDQzYM1miG0wbIWIVmk4iWN9bgOWC8GWOoVR085gVxu6qVEzWtnDiWwyiPGKZ4ERR" +
-            "4VMsdnE9CpNWvhGvRlCsMkubVrzSwVw79Y2s6mWYisloOZ/PF4vRMpj7YD35CND3viOwkGMwjCF55Gky7zrETOQI80VvHsOvcqCp" +
-            "Wa6SvyHjAMtXjxgpyyNE4e9mA5amgD2KYJ0g0N+x1ReIBbODxAxZB1YPWU9pRVT8HIXu2jBgjLgALAl1soVh+ZH6JFnpaijRQ0qK" +
-            "BXhUILAahP76wtWLicmVWOCGCHZgzWz1MoUYFpZVQmOyth/rEQmLC75o6kuSGIA15bNAXxW0chxsWLQRLHCV5fi4AxZVcE5h74OG" +
-            "O2BNCaxh7FCcJ2sCy0WwcoIJnSORidmCZSNYdhMnAqsfwbIEC0q2SY1Ya9ammEyq/AasywiWwsp9gSomA6S1thmMgOMNA/WogmbZ" +
-            "nqQVRBKsQU+hWBWks0VY4CK0fPqt+LKsiCnc1g7BIbCyXHz9wkqL0Utd7uT5SaUuxFxeYOU5VYjVzLozm6lXF/i6do3Ph7JxT3xc" +
-            "msvV6A2fw2/kAIsWUh0uSbWdy6hI2A1Ya0dgobJAvkzs8MxF7VYOioWaVlW8AZg5BaSqCCyfMrzG5HYBImD0QFdy4G3459DX/KlT" +
-            "a0wmufyz6cA6VgKQI3VOpskU2s0QJFSNUiZRHnD3x0+XyZKqL8apCKzJrOnAcgDr6q/uDIqTqkC3lmwYwOJLk61yRr4rcUKfbMsd" +
-            "R/49VkCVSlq3GcD6kiNM+JpDKhdY6kBaO3CVDkvpUGg8NwLLqBgDLKqnIY2ysQOrpeRIsiwwBdShmEZTAE1D9eEwObrQJZg2ACto" +
-            "KoUYDV5j5R5YZQSrJNfJ2K8N1owoxq/PCaxEo6rBZSZUZi2ZD30JS4o6Asacio6tmxzStuidZNkdsNTsFqziQpyXVYI1RTc4wwhW" +
-            "mvGvP7PS0OhZybdgySYV6ENMgoXmiTHAqnWWKiIJlixDDDXSgx8Xo9VKoxhoBX82gCdFxwHts/qKvILfgYUuO7AaAos6dAALCi1C" +
-            "B1aN9MuAmgGw4KrhsWxsKYT5LVh4IGeBfCyBhQct++SL7MwALPsYjZF/7kfFQv2u+ilC67EkEbAf7NYMUXiOB0sOAco7sFAKBcDi" +
-            "W8Va37jymhSrFXRj0hJYqHjZ8su4BLkV+nQDFmyaLdF9WbeSG+ADsDyfXToiSUq+gNyLlsBKy/TTEtCX8JdaMGmetwQWbCA81ToE" +
-            "fQ+sCSp9lccOqQ5DsWC/ARYUCzBZBGYPLGqpjeHZgUWRw28iWBypCKz3Yj5vCCwWwQosGZFiJQ7ihweRasgD7HQaLTMpFjkvgFW3" +
-            "0GsCK5bCDGuJSmGgUggJmpJYUYWAYuFdAkuVvP2NUbRMK4ClN2DVBBZKOYGV3QMLjj8rU8kKMmijlf7HSzZMVqzqwEJCCYdwEe6B" +
-            "1SmWz6BYM0sdJoBMjIgFAitxUClFgdlTLLS0dg+ARQU76GPHFv2q0AQWo1IIsE4lgYXncwQPWxPYL7LTBFWNDFjYPuyRViKQf9Lk" +
-            "FshjQZAjWK8QCrd2ZT22wI7jRuWSwGLXWs0b/obyrIV+vAFLzAEWFKssSVs7sJoNWDmBRRkpIlhOrhwghUR3ihVLIYQy7BTrg0+7" +
-            "UhjBGqONSsUOFfZhVfS1BJYSc4gmBOnSUik0v/iLnFAtl7eK9Xuzp1gRf89es/6L+cxHsLpzElRg56HtJoL1BFsXEED7NPJY2AG2" +
-            "UePn51jiYuaaR0pEsIoNWDdk3iWcqM/xZ0Y3/wRg4c/SJw2qkEeeHSsTswGrzBSpIllCbOAiWJ/ZnWL5Cq4XJsYDicBa7NhZwOso" +
-            "hVESCCyHTcy2FL60ex4LeaJdDnUYGkXF/6MtWDm8ISqdIrByjgRXafRY21LYa/ZLIcJ8dJp87viknwOsktJ8RPrtT2DAUyjiSQWT" +
-            "PjGlJ7sylmTeedOdqtjjokGqYVKvZgE6KUzSVB1YVDvdc1cWo5sGeoabGK+gWAUmydTMi4mhPE90fwvWYnbjqpMbn/dkctWBdbEB" +
-            "Syn5Gm+7Y5CNLFiAlXoBH7TnsWB3eNh6LJj0sDSQXOzdpwhUiSFShznVW3gstC/DY2Twckwey5LHonWKDYalHQWz2AvD4ZvaFE2f" +
-            "auXWYy0xaHZyhuli7VPXz5AyOY6Fj4ygSfCqCOAQbtETWPQWWkzZ5bV2EhpTNHGbXDEZOrCwSQ5TdDuCdR2hNaK/gNqibAuXNEp7" +
-            "qvrYFTKzUywFbY3GE/UqglX6DizIM3puJR1oTIMesqrgCz3k++b9kuTXRfOOedGxAsDCkq8bgmkBLxNtBhQFioX2fbgh+UAFgMxL" +
-            "DbAUQ6XNybxXMO/B9ljRcozRanzpzDtc+gnNgJMh3wdrQNmhQXqABTMCvRaBI2QyHg5gqVJaQaevsYmfBSdhpVi9OW4Yw4Y7yIHS" +
-            "CDmjuPM5lXE6zmJyRE9JTccNvW0p/H72BruRuoT3ZW0H1mTegSUbWSc/WCdb4WtsG2G0q0zYO+Y9vT3lQinEersyWGAA6zXylNVN" +
-            "7DCDori4C0bQLxph1qTa2G8BLEPqNgI/tC4pPAALaxlf6Dyi2xUCLNqgP4ODggzr0y1YfyQ1BFijFkGRlgwK5cuIkb3d7J8iDShe" +
-            "TDgEgcDCRrgDS00jWNjVN2gt/lrA0iJS2E56NUIEO7DsBiyVpRVr+UrX0OTXHVh5B5Yp2JWV51jCuhhjYwV1waY8uwvW3hY6lkIC" +
-            "K49gWcVXkDd0CLMRD67Aiw8+oNZM6VwuFwZgScwdzpq2tTE8vW3AYuRur+Ptlyyeiew0/uCV7h2RmpODj2QHzuEOnwa7o7cP7Wi8" +
-            "rBPU3fnV201QkA4fN7yrk3cz6D4iyoevZG9y6t4h3HZqb81fPnjy/vzt02D2YczH/lmsu5Mjtjkd3B2Q3jnH+pmvHVhpNyna/3/8" +
-            "0MP9/bkeHuPb8y8fAuuDQ2DFqRf/GiwU7t3J+zsF615guP6J7yX+4K/fxu0nt7jZId6etD0EFnfv/L90fp7r310SRXN/bd6TvQNg" +
-            "5Yf+j+f/4OLB/KevDt7/n/R/4fVP";
+            "7VlNiyRHeo5QiI45tDt0LHARsT+hhGHpgVDl3Pbm39Agg29LizlsFCpXZpGgvIyn8G0XZqv9L3wRViQFU3sQk9ddDFIUCaqbO4o8" +
+            "TJaVm+EnsmZmu2fGeL1IsAZlT3dFfWW8n8/zvDGE/HT9dP10/aXXR381lvzs9HBx/SPdn7akj/cnxOBB4J8lkpjGiv/5O+I37kex" +
+            "hT+zH9uPmL2mLReanV50c+aFTYkSHW3TNsmmrz+uMmGpVy3tUpscg034cr/SSpJWVLldsEASil8R9vktaUrX2O/dPLR/zFJmCe6u" +
+            "45YZEQ5u65nD8s51fs/hr7v7lj4aSRWqNglrkrqQpc5PWxVtwR3dSBBVBpIiuIFQ1pMz3g3rGOMPsM1VDLXHL3txNbIPmJ/QnhUX" +
+            "9GTAVVq0qk2dKnrWJ13i0teGJQ7OtqJnIWlVF1xa22a7FoIs+L50oQwWxrh0H5qysTPnDX502i2cWmK3mFdsaQn3cFtqj+VdH+89" +
+            "+W5x32F/LhDHAKdJ0qY+abXUItqCz3aSZ6rFxqiK4BjMYCxkcR1jzHNLJpqc6ovuJ+dXyebZJQ10Wzz43ZDjSbrpRJe0YhNYUD3u" +
+            "/7q8VCsl6XnIw00v+tSHo5vVleBZwhvvA35SlETa4PWj077VZj7XSX85YSUycT34RF1MMrMXY0Pvle29fPP8rXqfn/EiNKEK+wwm" +
+            "daqXSoloCwqmF8zCnDbBJmlLYQZdRmdTPJeE7RwZxVBHp0nz64tJcng6Ij6r8+0vhxyP/unwDU9Gc7FzdJcpqXWMzSPygFzMxwzl" +
+            "uS2PVSiQ5cXc68N+lVuVH1vTdaZbLPR8OgutxztmMZZaTkUYj+iuf+OTj0mmQ/D9XZfu5ZuVeYaa7N+8kDK2CYd6H2orFG6q+Iqv" +
+            "oi0omIov3ZnS89EcN53TzrTEHnxcx7phrSfnMXzRaTL7OoHh2xHC/5mFVXHTsTYChS+59zEdK3g8c6fEyDFx6XK38zyvrSRzYqRp" +
+            "qqUTu67Xc6mnUyHxGZ6ZqZbjRIovxZqIiwtyqOFrkr8gnTSKd0I3m+1azm4FkMN9bnXzQm3768/RISv9iZuF0pUwJYQ/OVxiF+K9" +
+            "pI4XK8GL/JbtM9hShyYTHZpkLaNLUtKgNZrWxHWMMesNejp71TP6OxWeZZ8+Qbgfuus5uYroodETKBJu0gw3KlYy9lsTGk/EOZl8" +
+            "4rxH+x2wvyZa6Nlt5vmhT9FTayF5JS6QLCCZEGrFevYtEQUnM4uUJrtQ9urLpO7FN+mhrqQO1TZwdE8yC6oJl9p/Vm/XY2OC81ex" +
+            "JsNQ5j97RD76ubMecTRwmm22Rb6xIXtpYcshHC2HT6wSRHxAACj/AdcnWg9ryiz9N00YHmLCPiTyUxGePnr4NVFk5HVCJrj/mURP" +
+            "UCe4TvyvLG6/EtLwQ2gD4U8+eSa9aVsK9N32U6LCWofMsO42qaas4jd0XxQZdVKsRPHP22VPAhH5MtP2MkJA2EVQOASBsjrs1zIN" +
+            "NXpDdUkXbo7hmTTmAI+1Tr2ZgCWT8PvYYpMJOWdIGuKo4TSt601ZA0oTG21JO88CfNoWmWDITwZ4Q9PKYU3KoYHp0tFsYAqk+Tn/" +
+            "V/GCqE1mZGpHsX8EeoL4NF8Dq5HLUGwrrWzohONfJM8vTNIa4qfAJpRrqGSaafqfv1rv13C2Is120xEv+Gabv/gU5JZmfGnt0D8P" +
+            "pvO2XSVoEX5zo03zjZj2R9T26kYu0upDfSG0vjyU/YUkXo80y27CLVI8v0ST0GyiEccpnCZhV4MMlFUu2oJCgOlE1Vub5hma+gzN" +
+            "fS4Ui2tyfWpg6ylySKhFmvesY8+12Fkt/u46kiErcuuJT/LV+TTpqEuWoX6aYGfa8XxcC6k6TYwAEVd8H/arJJPk5ePqMZwN22wW" +
+            "UGyG57u63D+0CtzNM3d9wlw41AqxvpC8qNALPV9PtW82+2KtphE0+NPxuHWBP4XD58CQKrxsCe0vOSy1SJQXPZwmoAeXem65i7ag" +
+            "crxGOe+gC/KMnjjpjAcW12R8auArQ23EyGuk+XEWMp4I48Z8uQxAdZqXDilUO9SIuoHnuDsZxIfiyycfAzKCJEhSB32Bzt7eoJtn" +
+            "x/1v93C2thr7Os1Kf3Cf/9ZBqmTcXo9OnBPW6I28CitWwknds0pKM3PNpuJriB2Wg9QXPmEVaRdnYgve/R5tFBKwkb9Cogzv4TRJ" +
+            "utQlHXfMcdiiQhGJmLfBqjp0wYKTMjjN4jqEoYHR04B8g5fg98cwkD3cSn/BLOqWdqh7HynjuLF8VWTgF2VOmM7z8uloUxTFigCd" +
+            "iGHlQMQtz3TXvGjg7M5JdEELLG0fuk9eeOGY5fbyfOAcipJAKPZhu4xOypTuV0i6n7l9XpHAl2Vd8a+AS3ugPGONqMMfgxfhBp63" +
+            "EyRKs1g8mZQJBAFrgV/RFsgdgA6ZIi3HAHVAbHBwuozrFG2HBo59DN8jzzkaWu7Zr/eFR+c+SnvoXkgklA/RoWX1xhotySXkoEAE" +
+            "S7s9/zSgWK0AKWjqdSTif2dWzmf10UsDkQnWngNL59LLrRFgNmbHZ4PGoCiJNXUN6sDPdrEXmm2BpGv/uNxnycY6v2d/+FLYzzOj" +
+            "lssj3YU+DPltQjdCoiRFBUX+WGvB8w4Rhy11cKKAT3FjDa8M6hdOH1xc48uxgWMfR98HnkNSNX3yeNMyO+i/FF9AT3gi047uds7I" +
+            "yD8UosahkT/+4rNwcAfHl5GIQcMg4m9BkVIfOqMiT0U+BJZq0YKd+ZdIg71g2aAx0K8V8ZHU4WTshVm9QTMPZW3pwRkQYYdaTSwQ" +
+            "uYxCMaRA9Dq7JuPzv/mXN0ScQ93l5S1Byg4Od2Yb+4qILyP5gpPYPxgzrOl2UNI//0U2jgjNo0DuyZo+f+hBNSBrELGcSKA/SBfv" +
+            "gHIRzEyOvdoED+Ez2l9DR5mWlZGIpyIS8R4U+VSaHqoDbb4SD1BhU8lROR2/QRocJzaKNWKQV2vmQEQ9NegFow+7iFgo66Mj0N3z" +
+            "xC4WvBURQ658JOKvOhK8g8NnZ90bIgYC5CVuhTqFLYRSpOVExBfkxEn0K62HNd0MSvpvG8sjEXP0Jr988PdkM56DTMCVE56JkUCR" +
+            "YnzK9GVrvGTbL4AtaBm09+V5ihCYefIQynmfiWqN8jr4tNkInaibFRHVttjeIOWBYtZa8G1svDq7GoSsnh8PB7nQI2C8jr0gjY+0" +
+            "pKa68yNgxULYJGHPuIOGOxHxtwh8OxAx61KgBNA8PeyazW53iBGPtqQdhHxyBNhvRQ7ytSDiLEgVidgSjBIj1YlDKDMgQCRiNuKB" +
+            "lJCYBHxHRgCZZyyOBk2wUmFsglbbBKGj9vYINLheQLx3GBQQtVABaeH/0fG1KkKBm0IUBGivADDoErZx+P7RXg6gp+LAsYLQ0DwC" +
+            "dlOtNJJeh1WveoN5pQrcqZu8onEaGkWpEm6hu7sHEQCyDrtETZS0sZCD9wDLaEsawQmc0WBjm7HSnWFASlCXcR1npnPMd2CyR5Gm" +
+            "kGb6BJ5fLYBJY1h1DpD5GogZ4rwrRIv6go4NfE3OYr3HERKM1HNsgv0BQ8NErKB2Kl4GTGKQwUdgKYbRBZmr3IFGQufGAxHzW6jI" +
+            "zcuil/T7SMT1HqoKY1YR+K3mvahf5p5H2YjhU54j/CK8fK36CeRqB0FTOtWlGE7StgV+RVswDXhV9ekBG8expGUgRTS5i2u0hQcp" +
+            "Q0f507wIPH8O+Xcl6cGj5OGWp9+RKQs3XQKNBFrGcI3Zvno1thFHNKs60mM2hmRP8jgR86o3dJ+7BGCsLCRqpkkCtTqFeYCDtL8e" +
+            "1Dum0bXnwKcOxB2J2DeRiI1iL/AO6ZhvLJRyiY7EyHd2ge3Cf70ZH0DEvQGTQH0koBH8CuoGWzBgQwEJFzdGGWrwkGEDBINeMT5H" +
+            "JTIZJNnr8ezDVzNZEf9eE/a+s5HXi8sP33nL3h/V3/PthAn71rmPe52505P7hwH61UQMpfCjnPR88GrfbUzDJWHZux9585pQ7zh8" +
+            "//hJv2cDtazePqPydxzGk/uHAXiHHW/uT8Q/6DHbq8fHJ4fJexymr19j4Z1Y3PdFvu9Mzv7ircQneP6n0Jm3CiOe73TV/Yn4B73u" +
+            "ejj+Xz67eCcW9x1mf9aO8fRN3K0Kc/fdqNyn/5j9tZ44/5knqizc8YD7O7gQq0K/UyWT/+8n8QMN/h+u0U//efGDXP8N";
 
         public static void Init(GraphicsDevice dev)
         {

@@ -53,15 +53,15 @@ namespace ProjectTower.map
         }
 
         /// <summary>
-        /// Zones (triggers, water, arenas, bosses, areas) are markers, and platforms and rot wood
-        /// are drawn by MapEntityMgr.
+        /// Zones (triggers, water, arenas, bosses, sanctuaries, areas) are markers, and platforms
+        /// and rot wood are drawn by MapEntityMgr.
         /// </summary>
         private static bool IsDrawn(int flags)
         {
             switch (flags)
             {
                 case 9: case 10: case 24: case 28: case 33: case 83: case 84:
-                case 13: case 14: case 15: case 16: case 22: case 29: case 30:
+                case 11: case 13: case 14: case 15: case 16: case 22: case 29: case 30:
                 case 80: case 81: case 82: case 85: case 90: case 93:
                     return false;
             }
