@@ -60,7 +60,7 @@ namespace ProjectTower
             game = this;
             graphics = new GraphicsDeviceManager(this);
             Content = new PlaceholderContentManager(Services, "Content");
-            IsMouseVisible = true;
+            IsMouseVisible = false;
         }
 
         protected override void Initialize()
@@ -71,8 +71,10 @@ namespace ProjectTower
 
         protected override void LoadContent()
         {
+            GameConsole.Init();
             ConfigMgr.Read(GraphicsDevice);
             StorageJobMgr.Init();
+            SteamServiceMgr.Init();
 
             SpriteTools.sprite = new SpriteBatch(GraphicsDevice);
             nullTex = new Texture2D(GraphicsDevice, 1, 1);
@@ -114,6 +116,8 @@ namespace ProjectTower
             CharDefMgr.Init();
             CharTrigMgr.Init();
             CharMgr.Init();
+            PropCharMgr.Init();
+            Creeds.Init();
             CharEffects.Init(dev, Content);
             CharCapeVertexBufferDraw.Init(dev);
             CharClothVertexBufferDraw.Init(dev);
@@ -143,11 +147,11 @@ namespace ProjectTower
 
             Sound.Init(Content);
             Music.Init();
-            SteamServiceMgr.Init();
             ProjectTower.steam.ugc.UGCManager.Initialize();
             GameServicesMgr.Init();
 
             PlayerMgr.Init();
+            PlayerMgr.player[GameStateManager.mainPlayerIdx].Activate(0);
             charSaveList.InitFields();
             CharSequenceMgr.Init(dev, Content);
             Loader.loaded = true;
