@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using ProjectTower.character;
-using ProjectTower.config;
 using ProjectTower.gamestate;
 using ProjectTower.menu;
 using ProjectTower.player;
@@ -17,7 +16,7 @@ namespace ProjectTower.Tests
     {
         /// <summary>
         /// Starts the game the way the program does and lets it load; saves go to a scratch home
-        /// folder. The first player is returned without a character.
+        /// folder. Returns a new player without a character.
         /// </summary>
         static Player NewPlayer()
         {
@@ -27,9 +26,7 @@ namespace ProjectTower.Tests
                 new Game1();
             while (!Loader.loaded)
                 Game1.game.RunOneFrame();
-            Creeds.Init();
-            PlayerMgr.Init();
-            Player p = PlayerMgr.player[0];
+            Player p = new Player(0);
             p.charIdx = -1;
             return p;
         }
