@@ -15,12 +15,14 @@ namespace ProjectTower.Tests
     public class SaveTests
     {
         /// <summary>
-        /// Starts the game the way the program does and lets it load; saves go to a scratch home
-        /// folder. Returns a new player without a character.
+        /// Starts the game the way the program does and lets it load; saves go to the documents
+        /// folder of a scratch home. Returns a new player without a character.
         /// </summary>
         static Player NewPlayer()
         {
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), "savetests-home"));
+            string home = Path.Combine(Path.GetTempPath(), "savetests-home");
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             if (Game1.game == null)
                 new Game1();

@@ -38,6 +38,7 @@ namespace ProjectTower.player.dialog.levels
         {
             // Default list, used when no character or sanctuary is found during Init.
             item = new DialogMenuItem[] { new DialogMenuItem(LEVEL_UP, LocStrings.GetLocStr(308)), new DialogMenuItem(DONE, LocStrings.GetLocStr(309)) };
+            title = new System.Text.StringBuilder();
         }
 
         public void Init(Player p)
