@@ -95,7 +95,7 @@ namespace ProjectTower
         /// Loads everything the game needs behind the loading screens. The managers' own Init
         /// methods do the work; the order follows what each reads from the others.
         /// </summary>
-        void LoadGame()
+        internal void LoadGame()
         {
             GraphicsDevice dev = GraphicsDevice;
             Text.Init(dev);

@@ -36,11 +36,7 @@ namespace ProjectTower.Tests
         /// </summary>
         static Player StartedPlayer()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (Game1.game == null)
-                new Game1();
-            while (!Loader.loaded)
-                Game1.game.RunOneFrame();
+            TestGame.Start();
             GameStateManager.coopPlayerIdx = -1;
             return PlayerMgr.GetMainPlayer();
         }

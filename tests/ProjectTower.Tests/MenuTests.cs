@@ -20,11 +20,7 @@ namespace ProjectTower.Tests
         /// </summary>
         static Player StartAtTitle()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (Game1.game == null)
-                new Game1();
-            while (!Loader.loaded)
-                Game1.game.RunOneFrame();
+            TestGame.Start();
             GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
             return PlayerMgr.GetMainPlayer();
         }

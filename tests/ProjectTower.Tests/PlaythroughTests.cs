@@ -22,11 +22,7 @@ namespace ProjectTower.Tests
         [Fact]
         public void PlaybackWarpsTheHeroThroughTheFirstStep()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (Game1.game == null)
-                new Game1();
-            while (!Loader.loaded)
-                Game1.game.RunOneFrame();
+            TestGame.Start();
             Player p = PlayerMgr.GetMainPlayer();
             p.gamepadIdx = 0;
             Character c = CharMgr.character[0];
@@ -48,6 +44,9 @@ namespace ProjectTower.Tests
             Assert.Equal(1, DebugMgr.playthrough.curStep);
             Assert.Equal(DebugMgr.playthrough.sequence[0].location, c.loc);
             Assert.True(DebugMgr.playthrough.playing);
+
+            // Playback drives the hero's input: the other tests run with it off.
+            DebugMgr.playthroughActive = false;
         }
     }
 }

@@ -23,11 +23,7 @@ namespace ProjectTower.Tests
             string home = Path.Combine(Path.GetTempPath(), "savetests-home");
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (Game1.game == null)
-                new Game1();
-            while (!Loader.loaded)
-                Game1.game.RunOneFrame();
+            TestGame.Start();
             Player p = new Player(0);
             p.charIdx = -1;
             return p;

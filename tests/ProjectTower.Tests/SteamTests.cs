@@ -19,11 +19,7 @@ namespace ProjectTower.Tests
         /// </summary>
         static Player Started()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (Game1.game == null)
-                new Game1();
-            while (!Loader.loaded)
-                Game1.game.RunOneFrame();
+            TestGame.Start();
             Assert.True(SteamServiceMgr.steamInitialized);
             return PlayerMgr.GetMainPlayer();
         }
