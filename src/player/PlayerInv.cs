@@ -588,12 +588,14 @@ namespace ProjectTower.player
             }
             else
             {
+                // The frame that opens the inventory holds the same Escape that would close it.
+                if (alpha > 0f)
+                    UpdateInput(pickerWasActive);
                 alpha += Game1.frameTime * 10f;
                 if (alpha > 1f)
                     alpha = 1f;
                 if (p.keyL3Toggle)
                     showPercent = !showPercent;
-                UpdateInput(pickerWasActive);
             }
             p.stats.percentAlpha = MathHelper.Clamp(p.stats.percentAlpha + (showPercent ? 1f : -1f) * Game1.frameTime * 10f, 0f, 1f);
             for (int i = 0; i < catAlpha.Length; i++)

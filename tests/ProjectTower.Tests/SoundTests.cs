@@ -6,6 +6,8 @@ using AudioEdit.sfx;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Media;
+using ProjectTower.gamestate;
 using Xunit;
 
 namespace ProjectTower.Tests
@@ -56,6 +58,31 @@ namespace ProjectTower.Tests
             Assert.Equal(audio.Music.TOTAL_TRACKS, tracks.Count);
             foreach (string track in tracks)
                 Assert.True(music.GetCueIdx(track) > -1, "music cue " + track);
+        }
+
+        /// <summary>
+        /// In the game (state 1), once a minute of ambient time has passed, Music.Update picks an
+        /// ambient track and starts it through MediaPlayer from the shipped music bank.
+        /// </summary>
+        [Fact]
+        public void AmbientMusicStartsInGame()
+        {
+            TestGame.Start();
+            int state = GameStateManager.gameState;
+            float ambient = audio.Music.ambientFrame;
+            try
+            {
+                GameStateManager.gameState = 1;
+                audio.Music.ambientFrame = 61;
+                audio.Music.Update(0.016f, 0.016f);
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+            }
+            finally
+            {
+                MediaPlayer.Stop();
+                GameStateManager.gameState = state;
+                audio.Music.ambientFrame = ambient;
+            }
         }
     }
 }
