@@ -32,15 +32,23 @@ namespace ProjectTower.character
             /// <summary>
             /// Equips the catalog item called name (a category of -1 takes the one the catalog
             /// finds it in) and, for a player, adds it to the inventory; an empty or unknown name
-            /// empties the slot. notify is handed to PlayerInv.Add.
+            /// empties the slot. A name may carry a count as "name/count" ("waterpot/5"), as
+            /// drops do. notify is handed to PlayerInv.Add.
             /// </summary>
             public void SetAndAddToInventory(int category, string name, Character c, bool notify)
             {
+                int count = 1;
+                if (name != null && name.Contains("/"))
+                {
+                    string[] multi = name.Split('/');
+                    name = multi[0];
+                    count = Convert.ToInt32(multi[1]);
+                }
                 SetForNPC(category, name);
                 if (catalogIdx < 0 || c == null || c.playerIdx < 0) return;
                 InvLoot invLoot = new InvLoot();
                 invLoot.InitFromName(name);
-                invIdx = c.GetPlayer().playerInv.Add(invLoot, notify, 1);
+                invIdx = c.GetPlayer().playerInv.Add(invLoot, notify, count);
             }
 
             /// <summary>

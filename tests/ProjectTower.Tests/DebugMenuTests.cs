@@ -1,6 +1,5 @@
 using System;
 using LootEdit.loot;
-using MapEdit;
 using MonsterEdit.monsters;
 using ProjectTower.character;
 using ProjectTower.config;

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
+using MapEdit;
+using ProjectTower.map;
+using ProjectTower.gamestate;
 using ProjectTower.particles;
 using SheetEdit.TextureSheet;
 using Xunit;
@@ -43,6 +46,32 @@ namespace ProjectTower.Tests
             Assert.Equal(0, CountLive());
             // The splash's 0.5 to 0.6 s life sets the count, at 60 updates a second.
             Assert.InRange(steps, 30, 37);
+        }
+
+        /// <summary>
+        /// In the loaded world, the map's effect scan makes the waterfall over the shore pool
+        /// splash droplets (number 137) while it is on screen, as the game's update runs it.
+        /// </summary>
+        [Fact]
+        public void WaterfallOnScreenAddsSplashes()
+        {
+            TestGame.Start();
+            // Press start leaves one player, as in the game.
+            int coop = GameStateManager.coopPlayerIdx;
+            GameStateManager.coopPlayerIdx = -1;
+            Vector2 scroll = ScrollManager.scroll;
+            ScrollManager.scroll = new Vector2(384f, 14700f);
+            Game1.frameTime = 1f / 60f;
+            for (int i = 0; i < 10; i++)
+                MapMgr.map.mapUpdate.Update();
+            int splashes = 0;
+            foreach (ParticleManager.ParticleList list in ParticleManager.particleList)
+                foreach (Particle p in list.particle)
+                    if (p.exists && p.type == 137) splashes++;
+            ScrollManager.scroll = scroll;
+            GameStateManager.coopPlayerIdx = coop;
+            ParticleManager.Reset();
+            Assert.True(splashes > 0);
         }
 
         /// <summary>
