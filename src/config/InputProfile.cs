@@ -106,6 +106,12 @@ namespace ProjectTower.config
             // Without an assigned pad a default GamePadState is used, which reads as nothing
             // pressed. The gamepad loop below is also skipped in that case.
             GamePadState curGamepad = gamepadIdx >= 0 ? GamePad.GetState((PlayerIndex)gamepadIdx, GamePadDeadZone.None) : new GamePadState();
+            MouseState curMouse = Mouse.GetState();
+            msLeftButton = curMouse.LeftButton;
+            msRightButton = curMouse.RightButton;
+            msMiddleButton = curMouse.MiddleButton;
+            msXButton1 = curMouse.XButton1;
+            msXButton2 = curMouse.XButton2;
 
             // Reset key states
 

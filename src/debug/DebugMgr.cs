@@ -32,7 +32,7 @@ namespace ProjectTower.debug
         public static bool disableMapUpdates;
         public static bool disableMapDraw;
         public static bool disableParticleUpdates;
-        public static bool drawChars;
+        public static bool drawChars = true;
         public static bool jumpSeqMode;
         public static bool layerWorkMode;
         public static bool onePunch;

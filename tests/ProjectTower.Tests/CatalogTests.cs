@@ -141,5 +141,42 @@ namespace ProjectTower.Tests
             Assert.False(LootCatalog.CanSell(LootCatalog.category[key.category].loot[key.catalogIdx]));
             Assert.True(LootCatalog.CanSell(LootCatalog.category[0].loot[Find("sword").catalogIdx]));
         }
+
+        /// <summary>
+        /// Every weapon, shield and armor piece names a texture sheet the start loaded: the
+        /// character drawing indexes Textures.tex with it.
+        /// </summary>
+        [Fact]
+        public void EveryWornItemHasItsTextureSheet()
+        {
+            TestGame.Start();
+            for (int c = 0; c <= LootCatalog.CATEGORY_ARMOR; c++)
+            {
+                foreach (LootDef def in LootCatalog.category[c].loot)
+                {
+                    Assert.True(def.texIdx > -1, "no sheet for " + def.name);
+                    Assert.True(def.texIdx2 > -1, "no second sheet for " + def.name);
+                }
+            }
+        }
+
+        /// <summary>
+        /// What sanctuaries hand out and bring is in the catalogs: each creed's items, and the
+        /// merchant every offering brings.
+        /// </summary>
+        [Fact]
+        public void SanctuaryItemsAndMerchantsAreInTheCatalogs()
+        {
+            ReadShipped();
+            ProjectTower.config.Creeds.Init();
+            foreach (var creed in ProjectTower.config.Creeds.creedDef)
+                foreach (string s in creed.consumable)
+                    Find(s);
+            for (int type = 1; type <= 8; type++)
+            {
+                string name = ProjectTower.sanctuary.Sanctuary.GetSanctuaryCharMonsterIdx(type, 0);
+                Assert.True(MonsterCatalog.GetIdxFromString(name) > -1, "no monster " + name);
+            }
+        }
     }
 }

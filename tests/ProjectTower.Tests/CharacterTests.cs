@@ -159,5 +159,40 @@ namespace ProjectTower.Tests
                 }
             }
         }
+            /// <summary>
+        /// A new paladin (class 2) starts with "waterpot/5": the class's count suffix is split off,
+        /// so the waterpot is found in the catalog and stacks five in the inventory.
+        /// </summary>
+        [Fact]
+        public void NewGameGivesClassConsumablesTheirCount()
+        {
+            TestGame.Start();
+            Player p = PlayerMgr.GetMainPlayer();
+            ProjectTower.menu.levels.CreateCharacter create = (ProjectTower.menu.levels.CreateCharacter)p.menuMgr.menuLevel[3];
+            int startingClass = create.startingClass;
+            create.startingClass = 2;
+            NewGameManager.NewGame(p);
+            create.startingClass = startingClass;
+            Character c = CharMgr.GetPlayerCharacter(p);
+            Assert.True(c.equipment.consumable[0].catalogIdx > -1);
+            Assert.Equal(5, p.playerInv.inventory[c.equipment.consumable[0].invIdx].count);
+        }
+
+        /// <summary>
+        /// A boss the map marks ("boss dread") and that the new game parks in the reserve comes
+        /// back from it in its inactive animation, which its definition must hold.
+        /// </summary>
+        [Fact]
+        public void ReserveBossComesBackInactive()
+        {
+            TestGame.Start();
+            NewGameManager.NewGame(PlayerMgr.GetMainPlayer());
+            ProjectTower.map.ReserveEntities.ReserveChar[] reserve = ProjectTower.map.MapMgr.reserveEntities.reserveChar;
+            int r = Array.FindIndex(reserve, x => x.exists && x.boss);
+            Assert.True(r > -1);
+            reserve[r].InitToCharacter();
+            Character boss = Array.Find(CharMgr.character, x => x.exists && x.boss);
+            Assert.Equal("inactive", boss.anim.animName);
+        }
     }
 }

@@ -90,6 +90,68 @@ namespace ProjectTower.Tests
         }
 
         /// <summary>
+        /// Quit on the main menu, Yes on "Quit the game?": the game's own update counts the quit
+        /// down and asks the program to exit.
+        /// </summary>
+        [Fact]
+        public void QuitOnMainMenuAsksTheProgramToExit()
+        {
+            Player p = StartAtTitle();
+            SettleOn(p, MenuMgr.LEVEL_PRESSSTART);
+            Press(Keys.Enter);
+            p = PlayerMgr.GetMainPlayer();
+            SettleOn(p, MenuMgr.LEVEL_MAIN);
+            for (int i = 0; i < Main.EXIT; i++)
+                Press(Keys.Down);
+            Press(Keys.Enter);
+            SettleOn(p, MenuMgr.LEVEL_QUIT_YOU_SURE);
+            Press(Keys.Enter);
+            try
+            {
+                var step = new Microsoft.Xna.Framework.GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
+                // Storage jobs run on their own threads, so the frames are given real time.
+                for (int i = 0; i < 600 && !Game1.needsQuit; i++)
+                {
+                    ProjectTower.game.GameUpdate.Update(Game1.game, step);
+                    System.Threading.Thread.Sleep(16);
+                }
+                Assert.True(Game1.needsQuit);
+            }
+            finally
+            {
+                Game1.needsQuit = false;
+                GameStateManager.quitFrame = 0f;
+            }
+        }
+
+        /// <summary>
+        /// In game, the pause menu opens the audio settings, and cancel there leads back to the
+        /// pause menu rather than to the front end's options.
+        /// </summary>
+        [Fact]
+        public void PauseOpensSettingsAndCancelReturnsToPause()
+        {
+            Player p = StartAtTitle();
+            try
+            {
+                // The inventory's menu tab puts the player's menu on the pause level this way.
+                GameStateManager.gameState = GameStateManager.GAME_STATE_PLAYING;
+                p.menuMgr.curLev = MenuMgr.LEVEL_PAUSE;
+                p.menuMgr.transMode = MenuMgr.TRANS_NONE;
+                Press(Keys.Down);
+                Assert.Equal(Pause.AUDIO_SETTINGS, p.menuMgr.menuLevel[MenuMgr.LEVEL_PAUSE].selected);
+                Press(Keys.Enter);
+                SettleOn(p, MenuMgr.LEVEL_AUDIO);
+                Press(Keys.Escape);
+                SettleOn(p, MenuMgr.LEVEL_PAUSE);
+            }
+            finally
+            {
+                GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
+            }
+        }
+
+        /// <summary>
         /// A modal dialog holds the menu: the press that opened it does not close it, menu input
         /// is ignored while it shows, and accept closes it.
         /// </summary>
