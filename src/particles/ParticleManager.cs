@@ -80,6 +80,7 @@ namespace ProjectTower.particles
             }
 
             particleType = new BaseParticle[TOTAL_TYPES];
+            particleType[2] = new Wisp();
             particleType[3] = new BloodArc();
             particleType[5] = new Hit();
             particleType[9] = new Slash();
@@ -92,10 +93,13 @@ namespace ProjectTower.particles
             particleType[24] = new MagicSpell();
             particleType[25] = new BloodSpell();
             particleType[27] = new BloodBuild();
+            particleType[31] = new SanctuaryGlow();
+            particleType[32] = new SanctuaryBeam();
             particleType[36] = new HealAura();
             particleType[37] = new HealGlow();
             particleType[40] = new ElementalBit();
             particleType[41] = new ElementalDecay();
+            particleType[46] = new BodyFire();
             particleType[48] = new SwordRuneCircle();
             particleType[51] = new PoisonBarf();
             particleType[52] = new AxeLob();
@@ -105,8 +109,11 @@ namespace ProjectTower.particles
             particleType[59] = new SmashSpark();
             particleType[60] = new GrenadoHit();
             particleType[61] = new Dagger();
+            particleType[69] = new NovaBolt();
             particleType[70] = new SorcerorBolt();
             particleType[71] = new SorcerorTrail();
+            particleType[72] = new Sorcerory();
+            particleType[73] = new SorceryRune();
             particleType[74] = new SorceryRuneBolt();
             particleType[75] = new MegaSmashFarm();
             particleType[76] = new MegaSmashBit();
@@ -136,13 +143,14 @@ namespace ProjectTower.particles
             particleType[110] = new MuzzleFlash();
             particleType[111] = new BlunderRainFarm();
             particleType[112] = new Gold();
-            particleType[113] = new GoldGlow();
+            particleType[114] = new GoldGlow();
             particleType[115] = new PoisonFire();
             particleType[117] = new Bolt();
             particleType[116] = new LavaBarf();
             particleType[119] = new FlameBladeTrap();
+            particleType[121] = new Ash();
             particleType[122] = new BrainBit();
-            particleType[124] = new JumpGlow();
+            particleType[125] = new JumpGlow();
             particleType[126] = new Flintshot();
             particleType[127] = new HitNumber();
             particleType[128] = new MagicSpray();

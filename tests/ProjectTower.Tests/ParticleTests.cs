@@ -75,6 +75,34 @@ namespace ProjectTower.Tests
         }
 
         /// <summary>
+        /// Demon embers (46) whose aux the caller raises by 100, as CharRects does, shed their
+        /// floating ash (121) into the front additive list and never into the back one.
+        /// </summary>
+        [Fact]
+        public void RaisedEmbersShedAshInFront()
+        {
+            ParticleManager.Init();
+            Game1.frameTime = 1f / 60f;
+            for (int i = 0; i < 300; i++)
+            {
+                int p = ParticleManager.AddAdditiveParticle(46, new Vector2(100, 100), new Vector2(0, -100), 0.2f);
+                ParticleManager.particleList[5].particle[p].aux += 100;
+            }
+            int front = 0, back = 0;
+            for (int step = 0; step < 60; step++)
+            {
+                ParticleManager.UpdateParticles();
+                foreach (Particle q in ParticleManager.particleList[5].particle)
+                    if (q.exists && q.type == 121) front++;
+                foreach (Particle q in ParticleManager.particleList[2].particle)
+                    if (q.exists && q.type == 121) back++;
+            }
+            ParticleManager.Reset();
+            Assert.True(front > 0);
+            Assert.Equal(0, back);
+        }
+
+        /// <summary>
         /// A number with no particle class adds nothing, and a full list refuses the add; both
         /// report -1, which the callers check before using the index.
         /// </summary>
