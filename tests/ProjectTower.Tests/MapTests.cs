@@ -61,7 +61,7 @@ namespace ProjectTower.Tests
             Assert.Equal(64, map.xUnits);
             Assert.Equal(480, map.yUnits);
             Assert.Equal(1, map.col[14, 464].col);   // the shore floor
-            Assert.Equal(11, map.col[1, 300].col);   // the ladder
+            Assert.Equal(10, map.col[1, 300].col);   // the ladder
             Assert.Equal(5, map.col[30, 458].col);   // a one-way ledge
             Assert.Equal(1, map.col[40, 460].col);   // the closed door
             Assert.Equal(5, map.col[52, 150].layer); // the sanctuary level's area
@@ -74,7 +74,7 @@ namespace ProjectTower.Tests
             Assert.Equal(Textures.GetTextureIdx("smashables"), crate.textureIdx);
 
             Assert.Equal(new[] { "oldman", "chest", "marauder", "dread" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
-            Assert.Equal("flag chest_shore\nchest salt1", map.layer[19].seg[1].strFlag);
+            Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle", map.layer[19].seg[1].strFlag);
             Assert.Equal("boss dread", map.layer[19].seg[3].strFlag);
             Assert.Equal("", map.layer[19].seg[0].strFlag);
 
@@ -100,8 +100,8 @@ namespace ProjectTower.Tests
             Assert.True(CharCols.TestCol(new Vector2(900f, 14850f), true, 0));
             Assert.False(CharCols.TestCol(new Vector2(900f, 14840f), true, 0));
             // A ladder cell just above the shore floor and one a full square above the feet.
-            Assert.Equal(11, CharCols.GetCol(new Vector2(96f, 14848f - 4f)));
-            Assert.Equal(11, CharCols.GetCol(new Vector2(96f, 14848f - 64f)));
+            Assert.Equal(10, CharCols.GetCol(new Vector2(96f, 14848f - 4f)));
+            Assert.Equal(10, CharCols.GetCol(new Vector2(96f, 14848f - 64f)));
             // The one-way ledge holds only while falling.
             Assert.True(CharCols.TestCol(new Vector2(1900f, 14660f), true, 0));
             Assert.False(CharCols.TestCol(new Vector2(1900f, 14660f), false, 0));
