@@ -178,5 +178,20 @@ namespace ProjectTower.Tests
                 Assert.True(MonsterCatalog.GetIdxFromString(name) > -1, "no monster " + name);
             }
         }
+
+        /// <summary>
+        /// The shore chest is the type every chest path reads (MonsterTypes.Chest), and the
+        /// message bottle it holds is a consumable that opens the message writer (FLAGS_MSG_BOTTLE).
+        /// </summary>
+        [Fact]
+        public void ChestIsAChestAndHoldsAMessageBottle()
+        {
+            ReadShipped();
+
+            Assert.Equal((int)MonsterDef.MonsterTypes.Chest, MonsterCatalog.catalog[MonsterCatalog.GetIdxFromString("chest")].type);
+            InvLoot bottle = Find("msg_bottle");
+            Assert.Equal(4, bottle.category);
+            Assert.Equal(Consumables.FLAGS_MSG_BOTTLE, LootCatalog.category[bottle.category].loot[bottle.catalogIdx].flags);
+        }
     }
 }
