@@ -3,11 +3,14 @@ using System.IO;
 using MapEdit;
 using MapEdit.map;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using ProjectTower.character;
 using ProjectTower.director;
+using ProjectTower.gamestate;
 using ProjectTower.map;
 using ProjectTower.map.entities;
 using ProjectTower.map.triggers;
+using ProjectTower.player;
 using ProjectTower.texturesheet;
 using SheetEdit.TextureSheet;
 using Xunit;
@@ -105,6 +108,56 @@ namespace ProjectTower.Tests
             // The one-way ledge holds only while falling.
             Assert.True(CharCols.TestCol(new Vector2(1900f, 14660f), true, 0));
             Assert.False(CharCols.TestCol(new Vector2(1900f, 14660f), false, 0));
+        }
+
+        /// <summary>
+        /// The way from a new game's sanctuary level to the shore: dodge on the ladder slides the
+        /// hero down to its foot, where he steps off onto the shore floor; a running jump from
+        /// there catches the pool's far ledge and he pulls himself up onto the shore.
+        /// </summary>
+        [Fact]
+        public void HeroSlidesDownTheLadderAndClimbsOutOverThePool()
+        {
+            TestGame.Start();
+            Vector2 scroll = ScrollManager.scroll;
+            float zoom = ScrollManager.zoom;
+            int coop = GameStateManager.coopPlayerIdx;
+            Player p = PlayerMgr.GetMainPlayer();
+            NewGameManager.NewGame(p);
+            GameStateManager.gameState = GameStateManager.GAME_STATE_PLAYING;
+            GameStateManager.coopPlayerIdx = -1;   // as "Press start" leaves it
+            Character c = CharMgr.character[p.charIdx];
+            try
+            {
+                c.loc = new Vector2(130f, 14848f - 64f * 20f);
+                c.state = Character.STATE_AIR;
+                c.anim.SetAnimation("ladder");
+                TestGame.Frame(Keys.LeftShift);
+                Assert.Equal("slidedstart", c.anim.animName);
+                for (int i = 0; i < 600 && c.anim.animName != "idle"; i++)
+                    TestGame.Frame();
+                Assert.Equal(new Vector2(130f, 14848f), c.loc);
+                Assert.Equal(Character.STATE_GROUND, c.state);
+
+                bool grabbed = false;
+                for (int i = 0; i < 200; i++)
+                {
+                    TestGame.Frame(i < 2 ? new[] { Keys.D } : i < 24 ? new[] { Keys.D, Keys.Space } : i < 60 ? new[] { Keys.D } : new Keys[0]);
+                    grabbed |= c.anim.animName == "ledge";
+                }
+                Assert.True(grabbed);
+                Assert.Equal("idle", c.anim.animName);
+                Assert.Equal(14848f, c.loc.Y);
+                Assert.True(c.loc.X > 512f);
+            }
+            finally
+            {
+                GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
+                GameStateManager.coopPlayerIdx = coop;
+                ScrollManager.scroll = scroll;
+                ScrollManager.zoom = zoom;
+                ScrollManager.UpdateCannedValues();
+            }
         }
 
         /// <summary>

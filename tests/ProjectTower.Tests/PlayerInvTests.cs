@@ -11,18 +11,6 @@ namespace ProjectTower.Tests
     public class PlayerInvTests
     {
         /// <summary>
-        /// One playing frame as GameUpdate runs the characters and players, with these keys held.
-        /// </summary>
-        static void Frame(params Keys[] keys)
-        {
-            GameStateManager.activeFocus = true;
-            GlobalInputMgr.ks = new KeyboardState(keys);
-            Game1.frameTime = Game1.realTime = 1f / 60f;
-            ProjectTower.character.CharMgr.Update(Game1.frameTime);
-            PlayerMgr.Update();
-        }
-
-        /// <summary>
         /// In a new game Escape opens the inventory (the same press, which is also cancel, does
         /// not close it again), and the next Escape closes it.
         /// </summary>
@@ -37,11 +25,11 @@ namespace ProjectTower.Tests
             GameStateManager.gameState = GameStateManager.GAME_STATE_PLAYING;
             try
             {
-                Frame(Keys.Escape);
-                Frame();
+                TestGame.Frame(Keys.Escape);
+                TestGame.Frame();
                 Assert.True(p.playerInv.active);
-                Frame(Keys.Escape);
-                Frame();
+                TestGame.Frame(Keys.Escape);
+                TestGame.Frame();
                 Assert.False(p.playerInv.active);
             }
             finally

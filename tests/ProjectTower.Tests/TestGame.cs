@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Xna.Framework.Input;
 using ProjectTower.gamestate;
 
 namespace ProjectTower.Tests
@@ -20,6 +21,18 @@ namespace ProjectTower.Tests
             }
             Loader.loaded = false;
             Game1.game.LoadGame();
+        }
+
+        /// <summary>
+        /// One playing frame as GameUpdate runs the characters and players, with these keys held.
+        /// </summary>
+        public static void Frame(params Keys[] keys)
+        {
+            GameStateManager.activeFocus = true;
+            GlobalInputMgr.ks = new KeyboardState(keys);
+            Game1.frameTime = Game1.realTime = 1f / 60f;
+            ProjectTower.character.CharMgr.Update(Game1.frameTime);
+            ProjectTower.player.PlayerMgr.Update();
         }
     }
 }
