@@ -208,6 +208,7 @@ namespace ProjectTower
             GameDraw.backTarg = new RenderTarget2D(dev, width, height);
             GameDraw.auxTarg = new RenderTarget2D(dev, width, height);
             GameDraw.sceneTarg = new RenderTarget2D(dev, width, height);
+            BossToast.toastTarg = new RenderTarget2D(dev, width, height);
             MapBlood.CreateTarg(dev);
             SetCoopTargs();
         }

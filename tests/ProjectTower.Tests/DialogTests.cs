@@ -10,6 +10,7 @@ using ProjectTower.gamestate;
 using ProjectTower.npcs;
 using ProjectTower.player;
 using ProjectTower.player.dialog;
+using ProjectTower.player.dialog.levels;
 using Xunit;
 
 namespace ProjectTower.Tests
@@ -133,6 +134,63 @@ namespace ProjectTower.Tests
             Assert.Equal(DialogMenuMgr.LEVEL_STORE, p.dialog.menuMgr.transLevel);
             Assert.Equal(npc.GetNodeIdx("menu"), p.dialog.dialogCatNodeIdx);
             CharMgr.character[c].exists = false;
+        }
+
+        /// <summary>
+        /// Picks the named row of the store in the first category that lists it and presses
+        /// accept there, which opens the buy/sell confirmation.
+        /// </summary>
+        static void Pick(Player p, Storefront store, string name)
+        {
+            store.selCategory = -1;
+            do
+            {
+                store.selCategory++;
+                store.SetLootFromCategory(p);
+            } while ((store.selItem = Array.FindIndex(store.lootDef, l => l.name == name)) < 0);
+            p.keyAccept = true;
+            store.SelectedUpdate(p);
+            p.keyAccept = false;
+        }
+
+        /// <summary>
+        /// Oldman's store as its menus run it: a new hero sells the torch every hero starts with
+        /// for a tenth of its value (the first store opened is the sell store), then buys his
+        /// cheapest ware with that gold; a consumable asks for its count before the second yes.
+        /// </summary>
+        [Fact]
+        public void NewHeroSellsToOldmanThenBuysWithThatGold()
+        {
+            Player p = InGamePlayer();
+            NPCDialog npc = DialogMgr.dialogList[p.dialog.dialogCatIdx = DialogIdx("oldman")];
+            Storefront store = (Storefront)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_STORE];
+            BuyYouSure sure = (BuyYouSure)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_BUY_YOU_SURE];
+            float frameTime = Game1.frameTime;
+            try
+            {
+                Assert.Equal(0, p.gold);
+                NPCStore.DoStore(p, npc.nodeList[npc.GetNodeIdx("sell")].storeScript);
+                Pick(p, store, "torch");
+                sure.selected = 0;
+                sure.Select(p);
+                Assert.Equal(25, p.gold);
+                Assert.Equal(0, Count(p, "torch"));
+
+                NPCStore.DoStore(p, npc.nodeList[npc.GetNodeIdx("buy")].storeScript);
+                int daggers = Count(p, "throw_p_dagger");
+                Pick(p, store, "throw_p_dagger");
+                Game1.frameTime = 0.5f;
+                sure.Select(p);
+                sure.SelectedUpdate(p);
+                sure.SelectedUpdate(p);
+                sure.Select(p);
+                Assert.Equal(20, p.gold);
+                Assert.Equal(daggers + 1, Count(p, "throw_p_dagger"));
+            }
+            finally
+            {
+                Game1.frameTime = frameTime;
+            }
         }
 
         /// <summary>

@@ -118,15 +118,7 @@ namespace ProjectTower.Tests
         [Fact]
         public void HeroSlidesDownTheLadderAndClimbsOutOverThePool()
         {
-            TestGame.Start();
-            Vector2 scroll = ScrollManager.scroll;
-            float zoom = ScrollManager.zoom;
-            int coop = GameStateManager.coopPlayerIdx;
-            Player p = PlayerMgr.GetMainPlayer();
-            NewGameManager.NewGame(p);
-            GameStateManager.gameState = GameStateManager.GAME_STATE_PLAYING;
-            GameStateManager.coopPlayerIdx = -1;   // as "Press start" leaves it
-            Character c = CharMgr.character[p.charIdx];
+            Character c = TestGame.NewHeroPlaying();
             try
             {
                 c.loc = new Vector2(130f, 14848f - 64f * 20f);
@@ -152,11 +144,7 @@ namespace ProjectTower.Tests
             }
             finally
             {
-                GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
-                GameStateManager.coopPlayerIdx = coop;
-                ScrollManager.scroll = scroll;
-                ScrollManager.zoom = zoom;
-                ScrollManager.UpdateCannedValues();
+                TestGame.EndPlay();
             }
         }
 
@@ -198,6 +186,45 @@ namespace ProjectTower.Tests
             Assert.Equal(0, map.sequenceMgr.sequences[0].playState);
             Assert.Equal(1, map.col[40, 460].col);
             Assert.Equal(closed, door.loc);
+        }
+
+        /// <summary>
+        /// The boss arena: in a new game dread's "boss dread" line binds the shore's arena to the
+        /// flag "dread"; once the camera is near, the arena's scan links the boss and holds the hero
+        /// standing in it (not one outside); the boss's vanquish sets the flag "dread".
+        /// </summary>
+        [Fact]
+        public void DreadsArenaLinksTheBossAndItsVanquishSetsTheFlag()
+        {
+            TestGame.Start();
+            Player p = PlayerMgr.GetMainPlayer();
+            NewGameManager.NewGame(p);
+            Vector2 scroll = p.camMgr.scroll;
+            try
+            {
+                TriggerMgr t = MapMgr.map.triggerMgr;
+                int a = t.bossFlagToArenaIdx["boss dread"];
+                Assert.Equal("dread", t.arena[a].bossFlag[0]);
+                Vector2 inArena = new Vector2(3300f, 14838f);
+                Assert.Equal(-1, t.GetActiveArenaIdx(inArena));
+
+                p.camMgr.scroll = new Vector2(3300f, 14700f);
+                MapMgr.reserveEntities.Update();   // the boss waits in reserve until the camera nears
+                Game1.frameTime = 1f / 60f;
+                t.arena[a].Update();
+                Assert.Equal(a, t.GetActiveArenaIdx(inArena));
+                Assert.Equal(-1, t.GetActiveArenaIdx(new Vector2(2500f, 14838f)));
+                Character boss = CharMgr.character[t.GetArenaBossIdx(a, 0)];
+                Assert.Equal("dread", MonsterEdit.monsters.MonsterCatalog.catalog[boss.monsterIdx].name);
+
+                Assert.False(PlayerMgr.GetMainPlayerFlag("dread"));
+                t.VanquishBoss(boss.mapIdx);
+                Assert.True(PlayerMgr.GetMainPlayerFlag("dread"));
+            }
+            finally
+            {
+                p.camMgr.scroll = scroll;
+            }
         }
 
         /// <summary>

@@ -85,7 +85,8 @@ namespace ProjectTower.Tests
             Game1.frameTime = 1f / 60f;
             for (int i = 0; i < 300; i++)
             {
-                int p = ParticleManager.AddAdditiveParticle(46, new Vector2(100, 100), new Vector2(0, -100), 0.2f);
+                // On screen wherever the camera is: particles off screen end at once.
+                int p = ParticleManager.AddAdditiveParticle(46, MapEdit.ScrollManager.scroll, new Vector2(0, -100), 0.2f);
                 ParticleManager.particleList[5].particle[p].aux += 100;
             }
             int front = 0, back = 0;

@@ -78,5 +78,35 @@ namespace ProjectTower.Tests
                 SteamServiceMgr.stalled = false;
             }
         }
+
+        /// <summary>
+        /// Yes in the accept menu plays the hero's "bottle" animation; its trigger places the
+        /// written message as a bottle on the ground in front of the hero.
+        /// </summary>
+        [Fact]
+        public void BottleAnimationPlacesTheMessage()
+        {
+            Player p = Started();
+            int coop = GameStateManager.coopPlayerIdx;
+            NewGameManager.NewGame(p);
+            GameStateManager.gameState = GameStateManager.GAME_STATE_PLAYING;
+            GameStateManager.coopPlayerIdx = -1;
+            ProjectTower.character.Character c = ProjectTower.character.CharMgr.character[p.charIdx];
+            try
+            {
+                BottleMessageMgr.Init();
+                c.loc = new Vector2(900f, 14848f);
+                c.face = 1;
+                c.anim.SetAnimation("bottle");
+                for (int i = 0; i < 120 && c.anim.animName == "bottle"; i++)
+                    TestGame.Frame();
+                Assert.Contains(BottleMessageMgr.bottleMessage, b => b.active && b.loc.X > c.loc.X && b.loc.X < c.loc.X + 100f);
+            }
+            finally
+            {
+                GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
+                GameStateManager.coopPlayerIdx = coop;
+            }
+        }
     }
 }

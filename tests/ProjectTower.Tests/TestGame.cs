@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Microsoft.Xna.Framework.Input;
 using ProjectTower.gamestate;
+using MapEdit;
+using Microsoft.Xna.Framework;
 
 namespace ProjectTower.Tests
 {
@@ -33,6 +35,37 @@ namespace ProjectTower.Tests
             Game1.frameTime = Game1.realTime = 1f / 60f;
             ProjectTower.character.CharMgr.Update(Game1.frameTime);
             ProjectTower.player.PlayerMgr.Update();
+        }
+
+        static Vector2 savedScroll;
+        static float savedZoom;
+        static int savedCoop;
+
+        /// <summary>
+        /// Starts the game with a new hero playing, as "Press start" and "New game" leave it (keys
+        /// go to the main player); EndPlay puts back the shared state this and the frames change.
+        /// </summary>
+        public static ProjectTower.character.Character NewHeroPlaying()
+        {
+            Start();
+            savedScroll = ScrollManager.scroll;
+            savedZoom = ScrollManager.zoom;
+            savedCoop = GameStateManager.coopPlayerIdx;
+            ProjectTower.player.Player p = ProjectTower.player.PlayerMgr.GetMainPlayer();
+            NewGameManager.NewGame(p);
+            GameStateManager.gameState = GameStateManager.GAME_STATE_PLAYING;
+            GameStateManager.coopPlayerIdx = -1;
+            return ProjectTower.character.CharMgr.character[p.charIdx];
+        }
+
+        public static void EndPlay()
+        {
+            GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
+            GameStateManager.coopPlayerIdx = savedCoop;
+            ScrollManager.scroll = savedScroll;
+            ScrollManager.zoom = savedZoom;
+            ScrollManager.UpdateCannedValues();
+            ProjectTower.particles.ParticleManager.Reset();
         }
     }
 }

@@ -74,11 +74,12 @@ namespace MonsterEdit.monsters
         public const int GRIM = -1;
 
         /// <summary>
-        /// Horizontal reach in pixels for a reach step of 0 to 3.
+        /// Horizontal reach in pixels for a reach step of 0 to 3: 50 to 200, as far as charai's
+        /// plain reaches go (it treats a reach over 200 as a long one).
         /// </summary>
         public static float GetRange(int reach)
         {
-            return 150f * (reach + 1);
+            return 50f * (reach + 1);
         }
 
         public bool GetIdle(Character c)

@@ -47,13 +47,14 @@ namespace ProjectTower.player.dialog.levels
 		}
 
 		/// <summary>
-		/// Sell mode builds its categories from the player's inventory. buyCount is not reset here,
-		/// and it scales the sell price.
+		/// Sell mode builds its categories from the player's inventory. buyCount scales the sell
+		/// price, so it starts at 1 as in buy mode.
 		/// </summary>
 		public void InitSell(Player p, int returnLevel)
 		{
 			this.categories = LootEdit.loot.LootCatalog.GetCategories(p);
 			this.selCategory = 0;
+			this.buyCount = 1;
 			this.returnLevel = returnLevel;
 			this.page = 1;
 			this.SetSellLootFromCategory(p);
