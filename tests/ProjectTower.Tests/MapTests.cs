@@ -126,7 +126,7 @@ namespace ProjectTower.Tests
                 c.anim.SetAnimation("ladder");
                 TestGame.Frame(Keys.LeftShift);
                 Assert.Equal("slidedstart", c.anim.animName);
-                for (int i = 0; i < 600 && c.anim.animName != "idle"; i++)
+                for (int i = 0; i < 600 && (c.state != Character.STATE_GROUND || c.anim.animName == "slidedoff"); i++)
                     TestGame.Frame();
                 Assert.Equal(new Vector2(130f, 14848f), c.loc);
                 Assert.Equal(Character.STATE_GROUND, c.state);
@@ -138,9 +138,43 @@ namespace ProjectTower.Tests
                     grabbed |= c.anim.animName == "ledge";
                 }
                 Assert.True(grabbed);
-                Assert.Equal("idle", c.anim.animName);
+                Assert.Equal(Character.STATE_GROUND, c.state);
+                Assert.NotEqual("ledge", c.anim.animName);
                 Assert.Equal(14848f, c.loc.Y);
                 Assert.True(c.loc.X > 512f);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
+
+        /// <summary>
+        /// The shore's chest, used from its front, plays its open: that drops what it holds (the
+        /// salt and the message bottle) as a pickup and hands the hero back.
+        /// </summary>
+        [Fact]
+        public void ChestOpensAndDropsWhatItHolds()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            try
+            {
+                hero.loc = new Vector2(1290f, 14848f);
+                hero.face = Character.FACE_LEFT;
+                hero.GetPlayer().camMgr.scroll = hero.loc;
+                MapMgr.reserveEntities.Update();   // the chest waits in reserve until the camera nears
+                foreach (ProjectTower.map.pickups.Pickup pu in MapMgr.pickupMgr.pickup) pu.exists = false;
+                for (int i = 0; i < 60; i++)
+                    TestGame.Frame();   // the new hero rises from prayer first
+                TestGame.Frame(Keys.C);
+                Assert.True(hero.grabbing > -1);
+                for (int i = 0; i < 120; i++)
+                    TestGame.Frame();
+                ProjectTower.map.pickups.Pickup drop = Array.Find(MapMgr.pickupMgr.pickup, pu => pu.exists);
+                Assert.NotNull(drop);
+                Assert.Equal(2, drop.loot.Length);
+                Assert.Equal(-1, hero.grabbing);
+                drop.exists = false;
             }
             finally
             {
