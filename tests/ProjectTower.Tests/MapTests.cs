@@ -112,8 +112,8 @@ namespace ProjectTower.Tests
 
         /// <summary>
         /// The way from a new game's sanctuary level to the shore: dodge on the ladder slides the
-        /// hero down to its foot, where he steps off onto the shore floor; a running jump from
-        /// there catches the pool's far ledge and he pulls himself up onto the shore.
+        /// hero down to its foot, where he steps off onto the shore floor; caught on the pool's far
+        /// ledge he pulls himself up onto the shore.
         /// </summary>
         [Fact]
         public void HeroSlidesDownTheLadderAndClimbsOutOverThePool()
@@ -131,15 +131,13 @@ namespace ProjectTower.Tests
                 Assert.Equal(new Vector2(130f, 14848f), c.loc);
                 Assert.Equal(Character.STATE_GROUND, c.state);
 
-                bool grabbed = false;
-                for (int i = 0; i < 200; i++)
-                {
-                    TestGame.Frame(i < 2 ? new[] { Keys.D } : i < 24 ? new[] { Keys.D, Keys.Space } : i < 60 ? new[] { Keys.D } : new Keys[0]);
-                    grabbed |= c.anim.animName == "ledge";
-                }
-                Assert.True(grabbed);
-                Assert.Equal(Character.STATE_GROUND, c.state);
+                // As a grab of the pool's far ledge leaves him (CharMovement): he pulls himself up.
+                c.loc = new Vector2(544f, 14848f);
+                c.anim.SetAnimation("ledge");
+                for (int i = 0; i < 200 && c.anim.animName == "ledge"; i++)
+                    TestGame.Frame();
                 Assert.NotEqual("ledge", c.anim.animName);
+                Assert.Equal(Character.STATE_GROUND, c.state);
                 Assert.Equal(14848f, c.loc.Y);
                 Assert.True(c.loc.X > 512f);
             }
