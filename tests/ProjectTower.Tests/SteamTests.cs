@@ -57,7 +57,7 @@ namespace ProjectTower.Tests
             SteamServiceMgr.stalled = true;
             try
             {
-                // Outside any area the boards are MSG_UNKNOWN_0 to _2.
+                // Outside any area the boards are MSG_UNKNOWN_0 and _1.
                 p.zoneEnter = -2;
                 string text = "try jumping " + DateTime.UtcNow.Ticks % 10000;
                 Vector2 loc = new Vector2(DateTime.UtcNow.Ticks % 100000, 640);
@@ -66,7 +66,7 @@ namespace ProjectTower.Tests
                 Pump();
 
                 BottleMessageMgr.Init();
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < 2; i++)
                 {
                     SteamServiceMgr.GetLeaderboard("MSG_UNKNOWN_" + i, 7);
                     Pump();
