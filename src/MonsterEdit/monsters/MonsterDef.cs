@@ -104,7 +104,9 @@ namespace MonsterEdit.monsters
 
         public bool GetIdleOrRunning(Character c)
         {
-            return GetIdle(c) || GetRun(c) || GetRunStart(c) || GetRunEnd(c);
+            string n = c.anim.animName;
+            return GetIdle(c) || GetRun(c) || GetRunStart(c) || GetRunEnd(c) || n.StartsWith("walk") || n == "runwalk" ||
+                n.StartsWith("backup") || n.EndsWith("blockadv") || n.EndsWith("blockret") || n == blockAdvAnim || n == blockRetAnim;
         }
 
         /// <summary>

@@ -1,0 +1,61 @@
+using Microsoft.Xna.Framework.Input;
+using ProjectTower.character;
+using ProjectTower.gamestate;
+using ProjectTower.menu.levels;
+using ProjectTower.player;
+using Xunit;
+
+namespace ProjectTower.Tests
+{
+    [Collection("Game")]
+    public class InputTests
+    {
+        /// <summary>
+        /// A new cleric with no supplies, as the creation menu leaves one (class and supplies are
+        /// otherwise rolled): a shield to block with, a blessing on belt slot 0 and heal on slot 6.
+        /// </summary>
+        static Character NewCleric()
+        {
+            Player p = TestGame.NewHeroPlaying().GetPlayer();
+            CreateCharacter cc = (CreateCharacter)p.menuMgr.menuLevel[3];
+            cc.startingClass = ClassCatalog.CLASS_CLERIC;
+            cc.startingSupplies = SuppliesCatalog.SUPPLY_NONE;
+            NewGameManager.NewGame(p);
+            Character c = CharMgr.character[p.charIdx];
+            for (int i = 0; i < 60; i++)
+                TestGame.Frame();   // the new hero rises from prayer first
+            return c;
+        }
+
+        /// <summary>
+        /// A walk (as a half-pushed stick leaves the hero) stops when let go; LCtrl+D while
+        /// blocking steps forward, letting D go stands in the block and letting LCtrl go ends it.
+        /// </summary>
+        [Fact]
+        public void WalkStopsAndBlockStepMovesAndEnds()
+        {
+            Character c = NewCleric();
+            try
+            {
+                c.anim.SetAnimation("walk");
+                TestGame.Frame();
+                Assert.Equal("walkend", c.anim.animName);
+                for (int i = 0; i < 60 && !c.anim.animName.EndsWith("block"); i++)
+                    TestGame.Frame(Keys.LeftControl);
+                float x = c.loc.X;
+                for (int i = 0; i < 10; i++)
+                    TestGame.Frame(Keys.LeftControl, Keys.D);
+                Assert.EndsWith("blockadv", c.anim.animName);
+                Assert.True(c.loc.X > x + 10f);
+                TestGame.Frame(Keys.LeftControl);
+                Assert.EndsWith("block", c.anim.animName);
+                TestGame.Frame();
+                Assert.EndsWith("blockout", c.anim.animName);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
+    }
+}
