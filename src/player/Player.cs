@@ -1121,6 +1121,22 @@ namespace ProjectTower.player
 			if (GameStateManager.gameState == 1)
 			{
 				Character character = CharMgr.GetPlayerCharacter(this);
+				// Item left/right step the belt around its 12 slots (consumables 0-5, incantations
+				// 6-11) to the next filled one, as StartUseItem walks it; the inventory must be shut.
+				if ((character.keys.keyDpadLeft || character.keys.keyDpadRight) && !this.playerInv.active)
+				{
+					int sel = character.equipment.selectedUseRow == 0 ? character.equipment.selConsumable : character.equipment.selIncantation + 6;
+					for (int i = 0; i < 11; i++)
+					{
+						sel = (sel + (character.keys.keyDpadRight ? 1 : 11)) % 12;
+						if ((sel < 6 ? character.equipment.consumable[sel] : character.equipment.incantation[sel - 6]).catalogIdx > -1)
+						{
+							character.equipment.selectedUseRow = sel < 6 ? 0 : 1;
+							if (sel < 6) character.equipment.selConsumable = sel; else character.equipment.selIncantation = sel - 6;
+							break;
+						}
+					}
+				}
 				if (character.keys.keyToggleWeapon)
 				{
 					for (int i = 0; i < this.auxPickerFrame.Length; i++)

@@ -57,5 +57,32 @@ namespace ProjectTower.Tests
                 TestGame.EndPlay();
             }
         }
+
+        /// <summary>
+        /// E steps the belt's selection to the next filled slot round the 12 (consumables, then
+        /// incantations): from the blessing to heal, then round to the blessing; Q steps back.
+        /// </summary>
+        [Fact]
+        public void ItemKeysStepTheBelt()
+        {
+            Character c = NewCleric();
+            try
+            {
+                Assert.Equal(0, c.equipment.selectedUseRow);
+                TestGame.Frame(Keys.E);
+                Assert.Equal(1, c.equipment.selectedUseRow);
+                Assert.Equal(0, c.equipment.selIncantation);
+                TestGame.Frame();
+                TestGame.Frame(Keys.E);
+                Assert.Equal(0, c.equipment.selectedUseRow);
+                TestGame.Frame();
+                TestGame.Frame(Keys.Q);
+                Assert.Equal(1, c.equipment.selectedUseRow);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
     }
 }
