@@ -195,6 +195,7 @@ namespace ProjectTower.character
             keyDpadLeft = Press(m, config.InputProfile.KEY_ITEM_LEFT);
             keyDpadRight = Press(m, config.InputProfile.KEY_ITEM_RIGHT);
             keyHoldTorch = m[config.InputProfile.KEY_TORCH].pressed;
+            keyDpadDown = Press(m, config.InputProfile.KEY_TORCH);
 
             UpdateDebugCoopFollow();
             GamePadState gs = gamepadIdx >= 0 ? GamePad.GetState((PlayerIndex)gamepadIdx) : new GamePadState();

@@ -1,3 +1,4 @@
+using LootEdit.loot;
 using Microsoft.Xna.Framework.Input;
 using ProjectTower.character;
 using ProjectTower.gamestate;
@@ -51,6 +52,35 @@ namespace ProjectTower.Tests
                 Assert.EndsWith("block", c.anim.animName);
                 TestGame.Frame();
                 Assert.EndsWith("blockout", c.anim.animName);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
+
+        /// <summary>
+        /// With torches in the pack (as a pickup of them leaves it), R held through the raise puts
+        /// the torch in the offhand, and R again puts it away and gives the shield back.
+        /// </summary>
+        [Fact]
+        public void TorchKeyRaisesAndPutsAwayTheTorch()
+        {
+            Character c = NewCleric();
+            try
+            {
+                InvLoot torches = new InvLoot();
+                torches.InitFromName("torches");
+                c.GetPlayer().playerInv.Add(torches, true, 3);
+                int shield = c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx;
+                for (int i = 0; i < 40; i++)
+                    TestGame.Frame(Keys.R);   // held through the raise
+                int torch = System.Array.FindIndex(LootCatalog.category[0].loot, d => d.name == "torch");
+                Assert.Equal(torch + 128, c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx);
+                Assert.NotEqual("torch", c.anim.animName);
+                TestGame.Frame();
+                TestGame.Frame(Keys.R);
+                Assert.Equal(shield, c.equipment.loadout[c.equipment.loadoutIdx, 1].catalogIdx);
             }
             finally
             {
