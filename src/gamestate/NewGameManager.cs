@@ -544,6 +544,7 @@ namespace ProjectTower.gamestate
             ParticleManager.Reset();
 
             CharMgr.Reset();
+            gameservices.charSequence.CharSequenceMgr.Clear();
             SmashMgr.Reset();
             MapMgr.reserveEntities.Clear();
 
