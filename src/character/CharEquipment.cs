@@ -6,6 +6,7 @@ using LootEdit;
 using LootEdit.loot;
 using MonsterEdit.monsters;
 using ProjectTower.player;
+using ProjectTower.steam;
 
 namespace ProjectTower.character
 {
@@ -236,35 +237,42 @@ namespace ProjectTower.character
         }
 
         /// <summary>
-        /// The same values as Write, as one line of numbers separated by spaces.
+        /// What a ghost or pilgrim draws, in 32 characters so that it fits the 8 ints of a board
+        /// entry: the flags (active, loadoutIdx, twoHanded) with propCreed, the looks, then catalog
+        /// index and category of helm, armor, gloves, boots, the set in use and the offhand of the
+        /// other set. Each value is raised by one, so -1 is 0, in the digits of SteamDataConversion.
         /// </summary>
         public string SerializeToString()
         {
             StringBuilder s = new StringBuilder();
-            foreach (int v in GetInts()) s.Append(v).Append(' ');
-            s.Append(twoHanded[0] ? 1 : 0).Append(' ').Append(twoHanded[1] ? 1 : 0);
-            foreach (EquippedLoot e in AllSlots())
-            {
-                s.Append(' ').Append(e.invIdx).Append(' ').Append(e.catalogIdx).Append(' ').Append(e.category);
-            }
+            s.Append(SteamDataConversion.Int8ToString((active ? 1 : 0) + loadoutIdx * 2 + (twoHanded[0] ? 4 : 0) + (twoHanded[1] ? 8 : 0) + (propCreed + 1) * 16));
+            foreach (int v in new int[] { hair, hairColor, beard, beardColor, eyeColor, skinIdx, skinClass }) s.Append(SteamDataConversion.Int8ToString(v + 1));
+            foreach (EquippedLoot e in WornSlots())
+                s.Append(SteamDataConversion.Int16ToString(e.catalogIdx + 1)).Append(SteamDataConversion.Int8ToString(e.category + 1));
             return s.ToString();
         }
 
         public void InitFromString(string str)
         {
-            string[] s = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            int n = 0;
-            int[] v = GetInts();
-            for (int i = 0; i < v.Length; i++) v[i] = int.Parse(s[n++]);
-            SetInts(v);
-            twoHanded[0] = s[n++] == "1";
-            twoHanded[1] = s[n++] == "1";
-            foreach (EquippedLoot e in AllSlots())
+            int flags = SteamDataConversion.StringToInt8(str, 0);
+            loadoutIdx = (flags >> 1) & 1;
+            active = (flags & 1) != 0; twoHanded[0] = (flags & 4) != 0; twoHanded[1] = (flags & 8) != 0;
+            propCreed = (flags >> 4) - 1;
+            int[] v = new int[7];
+            for (int i = 0; i < v.Length; i++) v[i] = SteamDataConversion.StringToInt8(str, 1 + i) - 1;
+            hair = v[0]; hairColor = v[1]; beard = v[2]; beardColor = v[3]; eyeColor = v[4]; skinIdx = v[5]; skinClass = v[6];
+            foreach (EquippedLoot e in AllSlots()) e.Clear();
+            EquippedLoot[] worn = WornSlots();
+            for (int i = 0; i < worn.Length; i++)
             {
-                e.invIdx = int.Parse(s[n++]);
-                e.catalogIdx = int.Parse(s[n++]);
-                e.category = int.Parse(s[n++]);
+                worn[i].catalogIdx = SteamDataConversion.StringToInt16(str, 8 + i * 3) - 1;
+                worn[i].category = SteamDataConversion.StringToInt8(str, 10 + i * 3) - 1;
             }
+        }
+
+        private EquippedLoot[] WornSlots()
+        {
+            return new EquippedLoot[] { helm, armor, gloves, boots, loadout[loadoutIdx, 0], loadout[loadoutIdx, 1], loadout[loadoutIdx, 2], loadout[1 - loadoutIdx, 1] };
         }
 
         /// <summary>
