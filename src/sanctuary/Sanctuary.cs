@@ -5,6 +5,7 @@ using ProjectTower.character;
 using ProjectTower.config;
 using ProjectTower.player;
 using ProjectTower.settings;
+using ProjectTower.steam;
 
 namespace ProjectTower.sanctuary
 {
@@ -175,11 +176,28 @@ namespace ProjectTower.sanctuary
             }
         }
 
+        /// <summary>
+        /// The claim is sent to the SANCTUARY board: this sanctuary, its creed, the player's level
+        /// and devotion, then what the hero wears, so that other players see the hero here as a
+        /// pilgrim.
+        /// </summary>
         public void Claim(int creed, Player p)
         {
             SetCreed(creed);
             claimFrame = 0.01f;
             Achievements.AwardAchievement(Achievements.ACHIEVEMENT_SANCTUARY, p);
+            Character c = CharMgr.GetPlayerCharacter(p);
+            if (c == null)
+                return;
+            if (SteamServiceMgr.sanctuaryBuffer == null)
+                SteamServiceMgr.sanctuaryBuffer = new int[12];
+            int[] b = SteamServiceMgr.sanctuaryBuffer;
+            b[SteamServiceMgr.SANCTUARY_IDX] = ID;
+            b[SteamServiceMgr.SANCTUARY_CREED] = creed;
+            b[SteamServiceMgr.SANCTUARY_PLAYER_LEVEL] = p.stats.level;
+            b[SteamServiceMgr.SANCTUARY_DEVOTION] = p.creedLevel[creed];
+            SteamDataConversion.StringToIntArray(c.equipment.SerializeToString(), b, SteamServiceMgr.SANCTUARY_DATA_HEADER, 8);
+            SteamServiceMgr.GetLeaderboard("SANCTUARY", 13);
         }
 
         /// <summary>

@@ -159,7 +159,8 @@ namespace Steamworks
 		}
 
 		// Global takes the entries ranked nRangeStart to nRangeEnd; Friends takes the user's
-		// friends, the user included, and this service knows no friends but the user.
+		// friends, the user included, and this service has no friends list: every user on the
+		// board counts as one.
 		public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardDataRequest eLeaderboardDataRequest, int nRangeStart, int nRangeEnd)
 		{
 			lock (SteamAPI.sync)
@@ -170,8 +171,7 @@ namespace Steamworks
 				{
 					board[i].rank = i + 1;
 					if (eLeaderboardDataRequest == ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends
-						? board[i].id == SteamAPI.user.m_SteamID
-						: board[i].rank >= nRangeStart && board[i].rank <= nRangeEnd)
+						|| board[i].rank >= nRangeStart && board[i].rank <= nRangeEnd)
 						got.Add(board[i]);
 				}
 				downloads.Add(got);
