@@ -812,6 +812,14 @@ namespace ProjectTower.game
             {
                 DebugMgr.playthrough.Draw();
             }
+
+            for (int i = 0; i < player.PlayerMgr.player.Length; i++)
+            {
+                if (player.PlayerMgr.player[i].active)
+                {
+                    player.PlayerMgr.player[i].debug.Draw();
+                }
+            }
         }
     }
 }
