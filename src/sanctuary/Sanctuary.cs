@@ -186,9 +186,6 @@ namespace ProjectTower.sanctuary
             SetCreed(creed);
             claimFrame = 0.01f;
             Achievements.AwardAchievement(Achievements.ACHIEVEMENT_SANCTUARY, p);
-            Character c = CharMgr.GetPlayerCharacter(p);
-            if (c == null)
-                return;
             if (SteamServiceMgr.sanctuaryBuffer == null)
                 SteamServiceMgr.sanctuaryBuffer = new int[12];
             int[] b = SteamServiceMgr.sanctuaryBuffer;
@@ -196,7 +193,7 @@ namespace ProjectTower.sanctuary
             b[SteamServiceMgr.SANCTUARY_CREED] = creed;
             b[SteamServiceMgr.SANCTUARY_PLAYER_LEVEL] = p.stats.level;
             b[SteamServiceMgr.SANCTUARY_DEVOTION] = p.creedLevel[creed];
-            SteamDataConversion.StringToIntArray(c.equipment.SerializeToString(), b, SteamServiceMgr.SANCTUARY_DATA_HEADER, 8);
+            SteamDataConversion.StringToIntArray(CharMgr.GetPlayerCharacter(p).equipment.SerializeToString(), b, SteamServiceMgr.SANCTUARY_DATA_HEADER, 8);
             SteamServiceMgr.GetLeaderboard("SANCTUARY", 13);
         }
 
