@@ -62,7 +62,7 @@ namespace ProjectTower.Tests
             Map map = ReadShipped(path);
 
             Assert.Equal(64, map.xUnits);
-            Assert.Equal(480, map.yUnits);
+            Assert.Equal(1640, map.yUnits);
             Assert.Equal(1, map.col[14, 464].col);   // the shore floor
             Assert.Equal(10, map.col[1, 300].col);   // the ladder
             Assert.Equal(5, map.col[30, 458].col);   // a one-way ledge
@@ -76,7 +76,7 @@ namespace ProjectTower.Tests
             Assert.NotNull(crate);
             Assert.Equal(Textures.GetTextureIdx("smashables"), crate.textureIdx);
 
-            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
+            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread", "dark_gatekeeper" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
             Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle", map.layer[19].seg[1].strFlag);
             Assert.Equal("boss dread", map.layer[19].seg[3].strFlag);
             Assert.Equal("", map.layer[19].seg[0].strFlag);
