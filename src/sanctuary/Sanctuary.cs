@@ -74,11 +74,15 @@ namespace ProjectTower.sanctuary
             update = new SanctuaryUpdate(this);
         }
 
+        /// <summary>
+        /// The floor is the row beneath bottom (GetPilgrimLoc stands the merchants on it), so a
+        /// character standing there, its feet at (bottom + 1) * 32, is inside.
+        /// </summary>
         public bool Contains(Vector2 v)
         {
             int tX = (int)(v.X / 64f);
             int tY = (int)(v.Y / 32f);
-            return placed && tX >= left && tX <= right && tY >= top && tY <= bottom;
+            return placed && tX >= left && tX <= right && tY >= top && tY <= bottom + 1;
         }
 
         /// <summary>

@@ -76,8 +76,8 @@ namespace ProjectTower.Tests
             Assert.NotNull(crate);
             Assert.Equal(Textures.GetTextureIdx("smashables"), crate.textureIdx);
 
-            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
-            Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle", map.layer[19].seg[1].strFlag);
+            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread", "masterless", "dark_gatekeeper", "wisewoman", "nomad", "choppy", "shipcaptain" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
+            Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle\nchest statue_sellsword", map.layer[19].seg[1].strFlag);
             Assert.Equal("boss dread", map.layer[19].seg[3].strFlag);
             Assert.Equal("", map.layer[19].seg[0].strFlag);
 
@@ -85,7 +85,7 @@ namespace ProjectTower.Tests
             Assert.Equal(1, map.sequenceMgr.sequences[0].sequenceType);
             Assert.Equal(1f, map.sequenceMgr.sequences[0].duration);
             // The effect scan's chunks list the segments that lie in them.
-            Assert.Equal(new[] { 0, 1, 2 }, map.mapGrid.chunk[0, 9].layer[19]);
+            Assert.Equal(new[] { 0, 1, 2, 9 }, map.mapGrid.chunk[0, 9].layer[19]);
             Assert.Equal(new[] { 3 }, map.mapGrid.chunk[1, 9].layer[19]);
         }
 
@@ -149,7 +149,7 @@ namespace ProjectTower.Tests
 
         /// <summary>
         /// The shore's chest, used from its front, plays its open: that drops what it holds (the
-        /// salt and the message bottle) as a pickup and hands the hero back.
+        /// salt, the message bottle and the statue) as a pickup and hands the hero back.
         /// </summary>
         [Fact]
         public void ChestOpensAndDropsWhatItHolds()
@@ -170,7 +170,7 @@ namespace ProjectTower.Tests
                     TestGame.Frame();
                 ProjectTower.map.pickups.Pickup drop = Array.Find(MapMgr.pickupMgr.pickup, pu => pu.exists);
                 Assert.NotNull(drop);
-                Assert.Equal(2, drop.loot.Length);
+                Assert.Equal(3, drop.loot.Length);
                 Assert.Equal(-1, hero.grabbing);
                 drop.exists = false;
             }
