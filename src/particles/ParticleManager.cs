@@ -95,6 +95,7 @@ namespace ProjectTower.particles
             particleType[27] = new BloodBuild();
             particleType[31] = new SanctuaryGlow();
             particleType[32] = new SanctuaryBeam();
+            particleType[35] = new MagicAura();
             particleType[36] = new HealAura();
             particleType[37] = new HealGlow();
             particleType[40] = new ElementalBit();
@@ -150,6 +151,7 @@ namespace ProjectTower.particles
             particleType[119] = new FlameBladeTrap();
             particleType[121] = new Ash();
             particleType[122] = new BrainBit();
+            particleType[123] = new Egg();
             particleType[125] = new JumpGlow();
             particleType[126] = new Flintshot();
             particleType[127] = new HitNumber();

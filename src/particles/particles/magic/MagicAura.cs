@@ -68,7 +68,7 @@ namespace ProjectTower.particles.particles.magic
 
             // Spawns sparks only when frame * Framerate crosses a whole number, so roughly one
             // burst per nominal frame however frameTime varies; none spawn in the last second.
-            if (p.frame > 1 && (int)(p.frame * Core.Framerate) != (int)(oldFrame * Core.Framerate))
+            if (p.frame > 1 && (int)(p.frame * ConfigMgr.FRAMERATE_0_DEFAULT) != (int)(oldFrame * ConfigMgr.FRAMERATE_0_DEFAULT))
             {
                 // These wind and boss kinds use sprite 46 with flags -1, so the sparks are not
                 // tinted by the spell kind; all others pass p.flags through to sprite 22.
@@ -146,7 +146,7 @@ namespace ProjectTower.particles.particles.magic
                         // Cost is worked out before the GetCanCast check, but it is only spent
                         // when that check passes, so a caster who can't cast gets neither the cost
                         // nor the effect.
-                        float cost = LootEdit.loot.Magic.GetCost(player, (int)SpecialAttackKind.Magic, p.flags);
+                        float cost = LootEdit.loot.Magic.GetCost(player, LootEdit.loot.Magic.TYPE_ELEMENTAL_INCANTATION, p.flags);
                         
                         // The remaining steps read player.charIdx, so player must be non-null here
                         // even though the cases below test it again.
@@ -156,12 +156,12 @@ namespace ProjectTower.particles.particles.magic
                             CharMgr.character[p.owner].update.BurnStamina(cost, 0);
                             
                             // Expend Special Stamina
-                            cost = cost * LootEdit.loot.Magic.GetCharmAdjustedCost(CharMgr.character[player.charIdx], (int)SpecialAttackKind.Magic);
+                            cost = cost * LootEdit.loot.Magic.GetCharmAdjustedCost(CharMgr.character[player.charIdx], LootEdit.loot.Magic.TYPE_ELEMENTAL_INCANTATION);
                             // Ordinary stamina is charged the base cost; the special-stamina
                             // charge is that cost scaled by the charm ratio and then by the weight
                             // ratio, and half of the result goes to spCapDmg. Example: cost 10,
                             // ratios 1.2 and 0.5 give 6, so spCapDmg rises by 3.
-                            cost = cost * LootEdit.loot.Magic.GetWeightAdjustedRatio(CharMgr.character[player.charIdx], (int)SpecialAttackKind.Magic);
+                            cost = cost * LootEdit.loot.Magic.GetWeightAdjustedRatio(CharMgr.character[player.charIdx], LootEdit.loot.Magic.TYPE_ELEMENTAL_INCANTATION);
                             CharMgr.character[p.owner].spCapDmg += cost / 2;
                             
                             switch (p.flags)
@@ -169,19 +169,19 @@ namespace ProjectTower.particles.particles.magic
                                 case (int)MagicEffectKind.AttackMagic:
                                     if (player != null)
                                     {
-                                        CharMgr.character[p.owner].buffs.SetBuff((int)CharBuffs.MAGIC_BUFF, LootEdit.loot.Magic.GetScaledValue(CharBuffs.MAGIC_BUFF_AMT, player, (int)SpecialAttackKind.Magic));
+                                        CharMgr.character[p.owner].buffs.SetBuff(CharBuffs.CHAR_BUFF_FLAME, LootEdit.loot.Magic.GetScaledValue(CharBuffs.MAGIC_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_MAGIC));
                                     }
                                     break;
                                 case (int)MagicEffectKind.FireMagic:
                                     if (player != null)
                                     {
-                                        CharMgr.character[p.owner].buffs.SetBuff((int)CharBuffs.UPMAGIC_BUFF, LootEdit.loot.Magic.GetScaledValue(CharBuffs.UPMAGIC_BUFF_AMT, player, (int)SpecialAttackKind.Magic));
+                                        CharMgr.character[p.owner].buffs.SetBuff(CharBuffs.CHAR_BUFF_LIT, LootEdit.loot.Magic.GetScaledValue(CharBuffs.MAGIC_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_MAGIC));
                                     }
                                     break;
                                 case (int)MagicEffectKind.LightMagic:
                                     if (player != null)
                                     {
-                                        CharMgr.character[p.owner].buffs.SetBuff((int)CharBuffs.UPATK_BUFF, LootEdit.loot.Magic.GetScaledValue(CharBuffs.UPATK_BUFF_AMT, player, (int)SpecialAttackKind.Magic));
+                                        CharMgr.character[p.owner].buffs.SetBuff(CharBuffs.CHAR_BUFF_FROST, LootEdit.loot.Magic.GetScaledValue(CharBuffs.MAGIC_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_MAGIC));
                                     }
                                     break;
                                 case (int)MagicEffectKind.Earthquake:
@@ -189,7 +189,7 @@ namespace ProjectTower.particles.particles.magic
                                 case (int)MagicEffectKind.DarkMagic:
                                     if (player != null)
                                     {
-                                        CharMgr.character[p.owner].buffs.SetBuff((int)CharBuffs.DARKMAGIC_BUFF, LootEdit.loot.Magic.GetScaledValue(CharBuffs.DARKMAGIC_BUFF_AMT, player, (int)SpecialAttackKind.Magic));
+                                        CharMgr.character[p.owner].buffs.SetBuff(CharBuffs.CHAR_BUFF_DARK, LootEdit.loot.Magic.GetScaledValue(CharBuffs.MAGIC_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_MAGIC));
                                     }
                                     break;
                                 case (int)MagicEffectKind.DarkAoE:
@@ -201,7 +201,7 @@ namespace ProjectTower.particles.particles.magic
                                         for (int i = 1; i < 4; i++)
                                         {
                                             ParticleManager.AddNormalParticle(
-                                                (int) ParticleIndexList.LightAura,
+                                                82,
                                                 CharMgr.character[p.owner].loc + new Vector2(0, -60),
                                                 new Vector2((CharMgr.character[p.owner].face == 1 ? 1 : -1)*i*300, 0), 0, 0, 0,
                                                 p.owner);
@@ -212,14 +212,14 @@ namespace ProjectTower.particles.particles.magic
                                 case (int)MagicEffectKind.RestoreSP:
                                     if (player != null)
                                     {
-                                        CharMgr.character[p.owner].buffs.SetBuff((int)CharBuffs.RESTORE_SP,
-                                            LootEdit.loot.Magic.GetScaledValue(CharBuffs.RESTORE_SPTIME, player, (int)SpecialAttackKind.Magic));
+                                        CharMgr.character[p.owner].buffs.SetBuff(CharBuffs.CHAR_BUFF_HEAL_MANA,
+                                            LootEdit.loot.Magic.GetScaledValue(CharBuffs.ITEM_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_MAGIC));
                                     }
                                     break;
                                 case (int)MagicEffectKind.AttackMagicII:
                                     if (player != null)
                                     {
-                                        CharMgr.character[p.owner].buffs.SetBuff((int)CharBuffs.GREAT_MAGIC_BUFF, LootEdit.loot.Magic.GetScaledValue(CharBuffs.GREAT_MAGIC_BUFF_AMT, player, (int)SpecialAttackKind.Magic));
+                                        CharMgr.character[p.owner].buffs.SetBuff(CharBuffs.CHAR_BUFF_FLAME, LootEdit.loot.Magic.GetScaledValue(CharBuffs.GREAT_MAGIC_BUFF_AMT, player, LootEdit.loot.Magic.SCALE_MAGIC));
                                     }
                                     break;
                                 case (int)MagicEffectKind.ElementMagic_Fire:
@@ -236,7 +236,7 @@ namespace ProjectTower.particles.particles.magic
                                         CharMgr.character[p.owner].buffs.AddMagBalance(value, false);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_BalanceChange, 
+                                            182, 
                                             p.loc + new Vector2(0, -32), 
                                             Vector2.Zero, 
                                             0, 
@@ -257,7 +257,7 @@ namespace ProjectTower.particles.particles.magic
                                         CharMgr.character[p.owner].buffs.AddMagBalance(value, false);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_BalanceChange, 
+                                            182, 
                                             p.loc + new Vector2(0, -60), 
                                             Vector2.Zero, 
                                             0, 
@@ -285,7 +285,7 @@ namespace ProjectTower.particles.particles.magic
                                         CharMgr.character[p.owner].buffs.AddMagBalance(value, false);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_Earth,
+                                            104,
                                             new Vector2(p.loc.X, CharCols.GetGround(p.loc + new Vector2(0, -30))),
                                             Vector2.Zero,
                                             0, 
@@ -311,7 +311,7 @@ namespace ProjectTower.particles.particles.magic
                                         ClearFarm(p.flags, p.owner);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_Earth, 
+                                            104, 
                                             p.loc + new Vector2(0, -32), 
                                             Vector2.Zero, 
                                             0, 
@@ -336,7 +336,7 @@ namespace ProjectTower.particles.particles.magic
                                         CharMgr.character[p.owner].buffs.AddMagBalance(value, false);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int) ParticleIndexList.ElementMagic_BalanceChange, 
+                                            182, 
                                             p.loc + new Vector2(0, -32), 
                                             new Vector2(speed, 0), 
                                             0,
@@ -345,7 +345,7 @@ namespace ProjectTower.particles.particles.magic
                                             p.owner);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_BalanceChange, 
+                                            182, 
                                             p.loc + new Vector2(0, -32),
                                             new Vector2(-speed, 0), 
                                             0, 
@@ -370,7 +370,7 @@ namespace ProjectTower.particles.particles.magic
                                         CharMgr.character[p.owner].buffs.AddMagBalance(value, false);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_BalanceChange, 
+                                            182, 
                                             p.loc + new Vector2(0, -32),
                                             new Vector2(speed, 0), 
                                             0, 
@@ -379,7 +379,7 @@ namespace ProjectTower.particles.particles.magic
                                             p.owner);
 
                                         ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_BalanceChange,
+                                            182,
                                             p.loc + new Vector2(0, -32),
                                             new Vector2(-speed, 0), 
                                             0, 
@@ -392,7 +392,7 @@ namespace ProjectTower.particles.particles.magic
                                 // spawned.
                                 case (int)MagicEffectKind.ElementMagic_Null:
                                     ParticleManager.AddAdditiveParticle(
-                                        (int)ParticleIndexList.ElementMagic_BalanceChange,
+                                        182,
                                         p.loc + new Vector2(0, -32),
                                         new Vector2(0, 0), 
                                         0, 
@@ -424,7 +424,7 @@ namespace ProjectTower.particles.particles.magic
                                         // Spawned with the AttackMagicII kind, not
                                         // BossElementMagic.
                                         int bossAura = ParticleManager.AddAdditiveParticle(
-                                            (int)ParticleIndexList.ElementMagic_BossAura,
+                                            139,
                                             targetLoc,
                                             new Vector2(),
                                             0,
@@ -437,18 +437,18 @@ namespace ProjectTower.particles.particles.magic
                                             // Adds 0 s, .5 s and 1 s to the three icons' timers so
                                             // that they finish one after another. A -1 return
                                             // means no slot was free, and the offset is skipped.
-                                            ParticleManager.particleList[(int)ParticleType.additive].particle[bossAura].frame += i*.5f;
+                                            ParticleManager.particleList[5].particle[bossAura].frame += i*.5f;
                                         }
                                     }
                                     break;
                                 case (int)MagicEffectKind.BossRestoreSP:
                                     ParticleManager.AddNormalParticle(
-                                        (int)ParticleIndexList.LightAura,
+                                        82,
                                         CharMgr.character[p.owner].loc + new Vector2(0, -32),
                                         new Vector2(600, 0), 0, 0, 0,
                                         p.owner);
                                     ParticleManager.AddNormalParticle(
-                                        (int)ParticleIndexList.LightAura,
+                                        82,
                                         CharMgr.character[p.owner].loc + new Vector2(0, -32),
                                         new Vector2(-600, 0), 0, 0, 0,
                                         p.owner);
@@ -464,20 +464,20 @@ namespace ProjectTower.particles.particles.magic
                         {
                             case (int)MagicEffectKind.RestoreSP:
                                 ParticleManager.AddNormalParticle(
-                                    (int)ParticleIndexList.LightAura,
+                                    82,
                                     p.loc + new Vector2(0, -32),
                                     new Vector2(600, 0), 0, 0, 0,
                                     p.owner);
 
                                 ParticleManager.AddNormalParticle(
-                                    (int)ParticleIndexList.LightAura,
+                                    82,
                                     p.loc + new Vector2(0, -32),
                                     new Vector2(-600, 0), 0, 0, 0,
                                     p.owner);
                                 break;
                             case (int)MagicEffectKind.ElementMagic_Ether:
                                 ParticleManager.AddAdditiveParticle(
-                                    (int) ParticleIndexList.ElementMagic_BalanceChange,
+                                    182,
                                     p.loc + new Vector2(0, -32),
                                     new Vector2(0, 0), 
                                     0, 
@@ -509,7 +509,7 @@ namespace ProjectTower.particles.particles.magic
                                     // In this branch the icons keep the caster's own kind,
                                     // p.flags.
                                     int bossAura = ParticleManager.AddAdditiveParticle(
-                                        (int)ParticleIndexList.ElementMagic_BossAura,
+                                        139,
                                         targetLoc,
                                         new Vector2(),
                                         0,
@@ -519,19 +519,19 @@ namespace ProjectTower.particles.particles.magic
 
                                     if (bossAura > -1)
                                     {
-                                        ParticleManager.particleList[(int) ParticleType.additive].particle[bossAura].frame += i*.5f;
+                                        ParticleManager.particleList[5].particle[bossAura].frame += i*.5f;
                                     }
                                 }
                                 break;
                             case (int)MagicEffectKind.BossElementMagic:
                                 ParticleManager.AddNormalParticle(
-                                    (int)ParticleIndexList.LightAura,
+                                    82,
                                     p.loc + new Vector2(0, -32),
                                     new Vector2(600, 0), 0, 0, 0,
                                     p.owner);
 
                                 ParticleManager.AddNormalParticle(
-                                    (int)ParticleIndexList.LightAura,
+                                    82,
                                     p.loc + new Vector2(0, -32),
                                     new Vector2(-600, 0), 0, 0, 0,
                                     p.owner);
@@ -560,7 +560,7 @@ namespace ProjectTower.particles.particles.magic
             {
                 Particle p = ParticleManager.particleList[5].particle[i];
 
-                if (p.exists && p.type == (int)ParticleIndexList.ElementMagic_Earth &&
+                if (p.exists && p.type == 104 &&
                     p.flags == flag &&
                     p.owner == owner)
                 {
@@ -628,7 +628,7 @@ namespace ProjectTower.particles.particles.magic
             // second. A Gust aura starts with frame 4, which makes (2 - frame) negative and keeps
             // these layers hidden until frame drops below 2.
             ProjectTower.texturesheet.Textures.tex[gamestate.LogoDraw.logoTexIdx].Draw(
-                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), (int)ParticleTextureIndexList.magic_aura_circle,
+                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), 18,
                 new Vector2(1, 1)*MapEdit.ScrollManager.cannedDepth[0],
                 p.frame,
                 .2f + r*5, .2f + g*5, .2f + b*5,
@@ -644,7 +644,7 @@ namespace ProjectTower.particles.particles.magic
             }
 
             ProjectTower.texturesheet.Textures.tex[gamestate.LogoDraw.logoTexIdx].Draw(
-                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), (int)ParticleTextureIndexList.magic_aura_circle_hq,
+                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), 10,
                 new Vector2(1, 1) * MapEdit.ScrollManager.cannedDepth[0]*.2f,
                 -p.frame,
                 .2f + r*2, .2f + g*2, .2f + b*2,
@@ -659,7 +659,7 @@ namespace ProjectTower.particles.particles.magic
             }
 
             ProjectTower.texturesheet.Textures.tex[gamestate.LogoDraw.logoTexIdx].Draw(
-                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), (int)ParticleTextureIndexList.magic_aura_shell,
+                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), 11,
                 new Vector2(1, 1) * MapEdit.ScrollManager.cannedDepth[0] * (.3f + (2 - p.frame) * .01f),
                 p.frame * .5f,
                 .2f + r*2, .2f + g*2, .2f + b*2,
@@ -674,7 +674,7 @@ namespace ProjectTower.particles.particles.magic
             }
 
             ProjectTower.texturesheet.Textures.tex[gamestate.LogoDraw.logoTexIdx].Draw(
-                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), (int)ParticleTextureIndexList.magic_aura_pillar,
+                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), 14,
                 new Vector2(1, 1) * MapEdit.ScrollManager.cannedDepth[0] * .3f,
                 0,
                 r, g, b,
@@ -688,7 +688,7 @@ namespace ProjectTower.particles.particles.magic
                 alpha = 1;
             }
             ProjectTower.texturesheet.Textures.tex[gamestate.LogoDraw.logoTexIdx].Draw(
-                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), (int)ParticleTextureIndexList.magic_aura_stand,
+                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), 12,
                 new Vector2(1, 1) * MapEdit.ScrollManager.cannedDepth[0] * (.3f + (2 - p.frame) * .01f),
                 0,
                 .2f + r*5, .2f + g*5, .2f + b*5,
@@ -705,7 +705,7 @@ namespace ProjectTower.particles.particles.magic
             // A second stand layer, rotated .525 and fading in twice as slowly as the first, from
             // frame 2.
             ProjectTower.texturesheet.Textures.tex[gamestate.LogoDraw.logoTexIdx].Draw(
-                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), (int)ParticleTextureIndexList.magic_aura_stand,
+                MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0), 12,
                 new Vector2(1, 1) * MapEdit.ScrollManager.cannedDepth[0] * (.3f + (2 - p.frame) * .01f),
                 .525f,
                 .2f + r*5, .2f + g*5, .2f + b*5,
@@ -719,7 +719,7 @@ namespace ProjectTower.particles.particles.magic
             {
                 ProjectTower.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(
                     MapEdit.ScrollManager.GetScreenLoc(p.loc, 0),
-                    (int) ParticleTextureIndexList.magic_aura,
+                    0,
                     new Vector2(1, .2f)*MapEdit.ScrollManager.cannedDepth[0]*(4 - p.frame),
                     0,
                     r, g, b,
@@ -730,7 +730,7 @@ namespace ProjectTower.particles.particles.magic
             {
                 ProjectTower.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(
                     MapEdit.ScrollManager.GetScreenLoc(p.loc + new Vector2(0, -30), 0),
-                    (int) ParticleTextureIndexList.magic_aura,
+                    0,
                     new Vector2(1, 1)*MapEdit.ScrollManager.cannedDepth[0]*(4 - p.frame),
                     0,
                     r, g, b,
@@ -738,5 +738,24 @@ namespace ProjectTower.particles.particles.magic
                     );
             }
         }
+    }
+    /// <summary>
+    /// MagicAura's kinds are the spell flags (Magic.FLAGS_*) that its callers pass: the cast
+    /// script's incantation flags, 7 from the spell glow script and 9, 40, 43 and 44 from the boss
+    /// casts, as HealAura reads the same numbers. Kinds that no flag of this version names come
+    /// after FLAGS_MAX, where no spell reaches them.
+    /// </summary>
+    enum MagicEffectKind
+    {
+        FireMagic = LootEdit.loot.Magic.FLAGS_FIREBALL,
+        BossAttackMagic = LootEdit.loot.Magic.FLAGS_STORM,
+        AttackMagic = LootEdit.loot.Magic.FLAGS_BUFF_WEAPON,
+        AttackMagicII = LootEdit.loot.Magic.FLAGS_GREAT_BUFF_WEAPON,
+        Light = LootEdit.loot.Magic.FLAGS_LIGHT,
+        MagicBossParticles = LootEdit.loot.Magic.FLAGS_WITCH_SWARM,
+        BossRestoreSP = LootEdit.loot.Magic.FLAGS_STARS,
+        BossElementMagic = LootEdit.loot.Magic.FLAGS_STARFALL,
+        Gust = LootEdit.loot.Magic.FLAGS_MAX, GustII, Cyclone, Earthquake, LightMagic, DarkMagic, DarkAoE, RestoreSP,
+        ElementMagic_Fire, ElementMagic_Ice, ElementMagic_Earth, ElementMagic_Oxygen, ElementMagic_Aero, ElementMagic_Ether, ElementMagic_Null
     }
 }

@@ -54,12 +54,12 @@ namespace ProjectTower.particles.particles.proj {
 			// Bubbles spawn only in the first 0.1 of life, at most once per 1/60 step of frame;
 			// the size shrinks toward zero as frame nears 4.9.
 			if ((double) p.frame > 4.900000095367432 && (int) ((double) p.frame * 60.0) != (int) ((double) oldFrame * 60.0))
-				ParticleManager.AddNormalParticle((int)Enums.Particle.BUBBLE_SMALL, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
+				ParticleManager.AddNormalParticle(7, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
 			if (CharCols.TestCol(p.loc, false, 0.0f) || HitManager.CheckHit(p))
 			{
 				Sound.Play3DSound("firepot", p.loc, 0);
 				p.exists = false;
-				ParticleManager.AddNormalParticle((int)Enums.Particle.SPLASH, p.loc, new Vector2(0.0f, -300f), 0.0f, 0.0f, 0, p.owner);
+				ParticleManager.AddNormalParticle(146, p.loc, new Vector2(0.0f, -300f), 0.0f, 0.0f, 0, p.owner);
 				int idx = CharMgr.AddCharacter("betus", p.loc + new Vector2(0.0f, -10f), Rand.GetRandomInt(0, 2), -1, 1);
 				if (idx > -1)
 				{
