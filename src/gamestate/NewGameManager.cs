@@ -98,6 +98,7 @@ namespace ProjectTower.gamestate
             {
                 p.stats.classUnlocks[i] = ClassCatalog.startingClass[character.startingClass].startingSkill[i];
             }
+            p.stats.UpdateStats();
 
             // Equip loadout tools
             //When equipped in 2H hand, also automatically equip them in the left hand.

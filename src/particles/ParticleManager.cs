@@ -103,7 +103,9 @@ namespace ProjectTower.particles
             particleType[48] = new SwordRuneCircle();
             particleType[51] = new PoisonBarf();
             particleType[52] = new AxeLob();
+            particleType[53] = new Firepot();
             particleType[54] = new FlameTrail();
+            particleType[55] = new Grenado();
             particleType[56] = new GrenadoTrail();
             particleType[57] = new SparkFarm();
             particleType[59] = new SmashSpark();

@@ -6,6 +6,7 @@ using ProjectTower.audio;
 using ProjectTower.character;
 using ProjectTower.hud;
 using ProjectTower.menu;
+using ProjectTower.particles;
 using ProjectTower.player.dialog;
 
 namespace ProjectTower.player
@@ -388,8 +389,12 @@ namespace ProjectTower.player
         }
 
         /// <summary>
-        /// Called when a use animation reaches its use frame: the item in use is spent. A
-        /// healing potion or health shard restores values[1] hp.
+        /// Called when a use animation reaches its use frame: the item in use is spent and its
+        /// family's effect applied. Healing potions, shards, herbs and potatoes restore values[1]
+        /// hp, the stamina potion values[1] stamina, mana items values[1] mp, salt items give
+        /// values[1] salt, cure and thaw potions end their debuff, the cleansing cloth cleanses and
+        /// weapon buffs set their buff. Arrows, bolts and shot are ammunition and are not used
+        /// here.
         /// </summary>
         public void FireUseItem(Character c)
         {
@@ -397,23 +402,106 @@ namespace ProjectTower.player
             if (invIdx < 0 || inventory[invIdx] == null || inventory[invIdx].count <= 0)
                 return;
             LootDef def = LootCatalog.category[inventory[invIdx].category].loot[inventory[invIdx].catalogIdx];
-            if (inventory[invIdx].category == 4 && (def.flags == Consumables.FLAGS_POTION || def.flags == Consumables.FLAGS_HEALTH_SHARD))
+            if (inventory[invIdx].category == 4)
             {
-                c.hp += def.values[1];
-                if (c.hp > c.stats.GetMaxHP())
-                    c.hp = c.stats.GetMaxHP();
+                if (def.type != Consumables.TYPE_QUICK_USE)
+                    return;
+                switch (def.flags)
+                {
+                    case Consumables.FLAGS_POTION:
+                    case Consumables.FLAGS_HEALTH_SHARD:
+                    case Consumables.FLAGS_HEALING_HERBS:
+                    case Consumables.FLAGS_POTATO:
+                        c.AddHP(def.values[1]);
+                        break;
+                    case Consumables.FLAGS_POTION_STAMINA:
+                        c.AddSP(def.values[1]);
+                        break;
+                    case Consumables.FLAGS_MANA_MEAD:
+                    case Consumables.FLAGS_MANA_HERBS:
+                    case Consumables.FLAGS_MANA_CRYSTAL:
+                    case Consumables.FLAGS_MANA_CLOTH:
+                        c.AddMP(def.values[1]);
+                        break;
+                    case Consumables.FLAGS_POTION_CURE:
+                    case Consumables.FLAGS_ANTIDOTE:
+                        c.buffs.CleanseDebuff(CharBuffs.CHAR_DEBUFF_POISON);
+                        break;
+                    case Consumables.FLAGS_POTION_THAW:
+                        c.buffs.CleanseDebuff(CharBuffs.CHAR_DEBUFF_LIGHTNING);
+                        break;
+                    case Consumables.FLAGS_CLEANSING_CLOTH:
+                        c.buffs.Cleanse(false);
+                        break;
+                    case Consumables.FLAGS_BUFF_FIRE:
+                    case Consumables.FLAGS_BUFF_SANC_FIRE:
+                        c.buffs.SetBuff(CharBuffs.CHAR_BUFF_FLAME, CharBuffs.ITEM_BUFF_AMT);
+                        break;
+                    case Consumables.FLAGS_BUFF_LIT:
+                    case Consumables.FLAGS_BUFF_SANC_LIT:
+                        c.buffs.SetBuff(CharBuffs.CHAR_BUFF_LIT, CharBuffs.ITEM_BUFF_AMT);
+                        break;
+                    case Consumables.FLAGS_BUFF_POISON:
+                    case Consumables.FLAGS_BUFF_SANC_POISON:
+                        c.buffs.SetBuff(CharBuffs.CHAR_BUFF_POISON, CharBuffs.ITEM_BUFF_AMT);
+                        break;
+                    case Consumables.FLAGS_BUFF_FROST:
+                    case Consumables.FLAGS_BUFF_SANC_FROST:
+                        c.buffs.SetBuff(CharBuffs.CHAR_BUFF_FROST, CharBuffs.ITEM_BUFF_AMT);
+                        break;
+                    case Consumables.FLAGS_BUFF_HOLY:
+                    case Consumables.FLAGS_BUFF_SANC_HOLY:
+                        c.buffs.SetBuff(CharBuffs.CHAR_BUFF_HOLY, CharBuffs.ITEM_BUFF_AMT);
+                        break;
+                    case Consumables.FLAGS_BUFF_DARK:
+                    case Consumables.FLAGS_BUFF_SANC_DARK:
+                        c.buffs.SetBuff(CharBuffs.CHAR_BUFF_DARK, CharBuffs.ITEM_BUFF_AMT);
+                        break;
+                    default:
+                        if (def.flags >= Consumables.FLAGS_SALT_POUCH && def.flags <= Consumables.FLAGS_SALT_CHEST)
+                            c.AddSalt((int)def.values[1]);
+                        break;
+                }
             }
             RemoveConsumable(invIdx, c, false);
         }
 
         /// <summary>
-        /// A thrown item leaving the hand at loc with velocity traj: one is spent.
+        /// A thrown item leaving the hand at loc; traj is the steered aim (y up) times 10. One is
+        /// spent and launched as its projectile: the daggers and the rock fly as Dagger (61)
+        /// carrying their flag, the pots as Firepot, Grenado, BloodPot (174) and the
+        /// egg (123).
         /// </summary>
         public void FireUseItem(Character c, Vector2 loc, Vector2 traj)
         {
             int invIdx = GetUseInvIdx(c);
-            if (invIdx > -1 && inventory[invIdx] != null && inventory[invIdx].count > 0)
-                RemoveConsumable(invIdx, c, false);
+            if (invIdx < 0 || inventory[invIdx] == null || inventory[invIdx].count <= 0)
+                return;
+            LootDef def = LootCatalog.category[inventory[invIdx].category].loot[inventory[invIdx].catalogIdx];
+            Vector2 vel = traj * new Vector2(1f, -1f) * 120f;
+            switch (def.flags)
+            {
+                case Consumables.FLAG_DAGGER:
+                case Consumables.FLAG_POISON_DAGGER:
+                case Consumables.FLAG_FLAME_DAGGER:
+                case Consumables.FLAGS_WOOD_DAGGER:
+                case Consumables.FLAGS_ROCK:
+                    ParticleManager.AddNormalParticle(61, loc, vel, 0f, 0f, def.flags, c.ID);
+                    break;
+                case Consumables.FLAGS_FIREPOT:
+                    ParticleManager.AddNormalParticle(53, loc, vel, 0f, 0f, def.flags, c.ID);
+                    break;
+                case Consumables.FLAGS_GRENADA:
+                    ParticleManager.AddNormalParticle(55, loc, vel, 0f, 0f, def.flags, c.ID);
+                    break;
+                case Consumables.FLAGS_BLOOD_POT:
+                    ParticleManager.AddNormalParticle(174, loc, vel, 0f, 0f, def.flags, c.ID);
+                    break;
+                case Consumables.FLAGS_EGG_WRATH:
+                    ParticleManager.AddNormalParticle(123, loc, vel, 0f, 0f, def.flags, c.ID);
+                    break;
+            }
+            RemoveConsumable(invIdx, c, false);
         }
 
         /// <summary>
