@@ -457,9 +457,17 @@ namespace ProjectTower.player
                     case Consumables.FLAGS_BUFF_SANC_DARK:
                         c.buffs.SetBuff(CharBuffs.CHAR_BUFF_DARK, CharBuffs.ITEM_BUFF_AMT);
                         break;
-                    default:
-                        if (def.flags >= Consumables.FLAGS_SALT_POUCH && def.flags <= Consumables.FLAGS_SALT_CHEST)
-                            c.AddSalt((int)def.values[1]);
+                    case Consumables.FLAGS_SALT_POUCH:
+                    case Consumables.FLAGS_SALT_BUNDLE:
+                    case Consumables.FLAGS_SALT_BAG:
+                    case Consumables.FLAGS_SALT_SACK:
+                    case Consumables.FLAGS_SALT_SATCHEL:
+                    case Consumables.FLAGS_SALT_PACK:
+                    case Consumables.FLAGS_SALT_CASE:
+                    case Consumables.FLAGS_SALT_BOX:
+                    case Consumables.FLAGS_SALT_CRATE:
+                    case Consumables.FLAGS_SALT_CHEST:
+                        c.AddSalt((int)def.values[1]);
                         break;
                 }
             }
