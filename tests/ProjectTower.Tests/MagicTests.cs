@@ -1,9 +1,12 @@
-using LootEdit.loot;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using MonsterEdit.monsters;
 using ProjectTower.character;
 using ProjectTower.character.trigs.activators;
+using ProjectTower.gamestate;
+using ProjectTower.menu.levels;
 using ProjectTower.particles;
+using ProjectTower.player;
 using Xunit;
 
 namespace ProjectTower.Tests
@@ -12,37 +15,39 @@ namespace ProjectTower.Tests
     public class MagicTests
     {
         /// <summary>
-        /// An elemental incantation (type 1) that buffs the weapon, cast by the cast script while
-        /// the hero chants, spends its cost and leaves the hero's weapon buffed. The shipped
-        /// catalog holds no incantation of type 1 or 3, so one of its spells is made one here. God
-        /// mode, which a playthrough leaves on, would wipe the cost at once.
+        /// The shipped elemental incantation (type 1) that buffs the weapon, equipped by a new
+        /// Mage and cast with the use key: the hero chants, the cast script's aura spends its
+        /// cost and leaves the hero's weapon buffed. God mode, which a playthrough leaves on,
+        /// would wipe the cost at once.
         /// </summary>
         [Fact]
         public void ChantedIncantationBuffsTheWeaponAndSpendsItsCost()
         {
-            Character hero = TestGame.NewHeroPlaying();
+            TestGame.NewHeroPlaying();
+            Player p = PlayerMgr.GetMainPlayer();
+            ((CreateCharacter)p.menuMgr.menuLevel[3]).startingClass = ClassCatalog.CLASS_MAGE;
+            NewGameManager.NewGame(p);
+            Character hero = CharMgr.character[p.charIdx];
             bool godMode = ProjectTower.debug.DebugMgr.godMode;
             ProjectTower.debug.DebugMgr.godMode = false;
             try
             {
-                LootEdit.LootDef spell = LootCatalog.category[5].loot[1];
-                spell.type = Magic.TYPE_ELEMENTAL_INCANTATION;
-                spell.flags = Magic.FLAGS_BUFF_WEAPON;
-                hero.equipment.incantation[0].SetAndAddToInventory(5, spell.name, hero);
-                hero.equipment.useIncantation = 0;
-                hero.equipment.useUseRow = 1;
-                hero.anim.SetAnimation("chant");
-                xCharEdit.Character.KeyFrame cast = new xCharEdit.Character.KeyFrame();
-                cast.SetScriptLength(1);
-                cast.SetScript(0, "castspell");
-                hero.script.DoScript(cast, hero);
+                for (int i = 0; i < 60; i++)
+                    TestGame.Frame();   // the new hero rises from prayer first
+                hero.equipment.incantation[0].SetAndAddToInventory(5, "flame_weapon", hero);
+                hero.equipment.selectedUseRow = 1;
+                hero.equipment.selIncantation = 0;
                 float capDmg = hero.spCapDmg;
-                for (int i = 0; i < 30; i++)
+                TestGame.Frame(Keys.F);
+                Assert.Equal("chant", hero.anim.animName);
+                bool spent = false;
+                for (int i = 0; i < 120; i++)
                 {
                     TestGame.Frame();
                     ParticleManager.UpdateParticles();
+                    spent |= hero.spCapDmg > capDmg;
                 }
-                Assert.True(hero.spCapDmg > capDmg);
+                Assert.True(spent);
                 Assert.Equal(CharBuffs.CHAR_BUFF_FLAME, hero.buffs.GetMagicBuff());
             }
             finally
