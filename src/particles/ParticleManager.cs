@@ -112,6 +112,8 @@ namespace ProjectTower.particles
             particleType[59] = new SmashSpark();
             particleType[60] = new GrenadoHit();
             particleType[61] = new Dagger();
+            particleType[64] = new Waterpot();
+            particleType[65] = new WaterHit();
             particleType[69] = new NovaBolt();
             particleType[70] = new SorcerorBolt();
             particleType[71] = new SorcerorTrail();
@@ -174,6 +176,7 @@ namespace ProjectTower.particles
             particleType[144] = new GasBlastFarm();
             particleType[145] = new GasBlastBit();
             particleType[146] = new Splash();
+            particleType[147] = new RefractHolyWater();
             particleType[148] = new RefractSpray();
             particleType[149] = new BlueZapBuild();
             particleType[150] = new BlueZapZap();

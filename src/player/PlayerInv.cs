@@ -477,8 +477,8 @@ namespace ProjectTower.player
         /// <summary>
         /// A thrown item leaving the hand at loc; traj is the steered aim (y up) times 10. One is
         /// spent and launched as its projectile: the daggers and the rock fly as Dagger (61)
-        /// carrying their flag, the pots as Firepot, Grenado, BloodPot (174) and the
-        /// egg (123).
+        /// carrying their flag, the pots as Firepot, Grenado, Waterpot (64), BloodPot (174) and
+        /// the egg (123).
         /// </summary>
         public void FireUseItem(Character c, Vector2 loc, Vector2 traj)
         {
@@ -501,6 +501,9 @@ namespace ProjectTower.player
                     break;
                 case Consumables.FLAGS_GRENADA:
                     ParticleManager.AddNormalParticle(55, loc, vel, 0f, 0f, def.flags, c.ID);
+                    break;
+                case Consumables.FLAG_WATERPOT:
+                    ParticleManager.AddNormalParticle(64, loc, vel, 0f, 0f, def.flags, c.ID);
                     break;
                 case Consumables.FLAGS_BLOOD_POT:
                     ParticleManager.AddNormalParticle(174, loc, vel, 0f, 0f, def.flags, c.ID);

@@ -48,7 +48,7 @@ namespace ProjectTower.particles.particles.proj {
                 return;
 
 			if ((double)p.frame > 4.900000095367432 && (int)((double)p.frame * 60.0) != (int)((double)oldFrame * 60.0))
-				ParticleManager.AddNormalParticle((int)Enums.Particle.BUBBLE_SMALL, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
+				ParticleManager.AddNormalParticle(7, p.loc, p.traj * 0.01f, Rand.GetRandomFloat(0.5f, 1f) * (5f - p.frame) * 10f, 0f, 0, -1);
 			if (CharCols.TestCol(p.loc, false, 0.0f) || HitManager.CheckHit(p))
 			{
 				Sound.Play3DSound("waterpot", p.loc, 0);
@@ -60,7 +60,7 @@ namespace ProjectTower.particles.particles.proj {
 					// Every fragment gets a fresh upward speed of 100 to 800, whatever the pot's
 					// own vertical speed.
 					randTraj.Y = Rand.GetRandomFloat(-800f, -100f);
-					ParticleManager.AddNormalParticle((int)Enums.Particle.WATER_DROP, oldLoc, randTraj, 0.0f, 0.0f, -1, p.owner);
+					ParticleManager.AddNormalParticle(65, oldLoc, randTraj, 0.0f, 0.0f, -1, p.owner);
 				}
 				for (int i = 0; i < 24; ++i)
 				{
@@ -69,10 +69,10 @@ namespace ProjectTower.particles.particles.proj {
 					// Alternating layers place half the small bubbles behind the scene and half in
 					// front.
 					if (i % 2 == 0)
-						ParticleManager.AddBackAdditiveParticle((int)Enums.Particle.WATER_BUBBLE, oldLoc, randTraj, Rand.GetRandomFloat(0.25f, 1f), 0, -1, -1);
+						ParticleManager.AddBackAdditiveParticle(137, oldLoc, randTraj, Rand.GetRandomFloat(0.25f, 1f), 0, -1, -1);
 					else
-						ParticleManager.AddAdditiveParticle((int)Enums.Particle.WATER_BUBBLE, oldLoc, randTraj, Rand.GetRandomFloat(0.25f, 1f), 0, -1, -1);
-					ParticleManager.AddBackRefractParticle((int)Enums.Particle.WATER_BUBBLE_BIG, oldLoc, randTraj, Rand.GetRandomFloat(0.25f, 1f), 0.0f, -1, -1);
+						ParticleManager.AddAdditiveParticle(137, oldLoc, randTraj, Rand.GetRandomFloat(0.25f, 1f), 0, -1, -1);
+					ParticleManager.AddBackRefractParticle(147, oldLoc, randTraj, Rand.GetRandomFloat(0.25f, 1f), 0.0f, -1, -1);
 				}
 			}
 		}
