@@ -45,5 +45,37 @@ namespace ProjectTower.Tests
                 TestGame.EndPlay();
             }
         }
+
+        /// <summary>
+        /// A dead hero respawns and a priest drags him back (CharUpdateDeath.DraggingRevive); the
+        /// game runs, drawing each frame, until the respawn countdown is over: the priest has left
+        /// and the hero is free.
+        /// </summary>
+        [Fact]
+        public void RescuePriestLeavesAfterTheRespawn()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            Player p = PlayerMgr.GetMainPlayer();
+            try
+            {
+                hero.hp = 0f;
+                hero.dyingFrame = 5.5f;
+                ProjectTower.gamestate.GameStateManager.uberDeadFrame = 5f;
+                TestGame.Frame();
+                Assert.Equal("rescued", hero.anim.animName);
+                Character priest = CharMgr.character[hero.grabbedBy];
+
+                for (int i = 0; i < 3000 && p.respawnFrame > 0f; i++)
+                {
+                    Game1.game.RunOneFrame();
+                }
+                Assert.False(priest.exists);
+                Assert.Equal(-1, hero.grabbedBy);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
     }
 }
