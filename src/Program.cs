@@ -12,8 +12,17 @@ namespace ProjectTower
         static void Main()
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            using (Game1 game = new Game1())
-                game.Run();
+            try
+            {
+                using (Game1 game = new Game1())
+                    game.Run();
+            }
+            finally
+            {
+                // Steam's refresh thread keeps the process alive until it is cancelled.
+                ProjectTower.steam.SteamServiceMgr.Close();
+                ProjectTower.player.PlayerMgr.EndLogging();
+            }
         }
     }
 }

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using ProjectTower.character;
 using ProjectTower.map;
@@ -75,6 +79,70 @@ namespace ProjectTower.Tests
             finally
             {
                 TestGame.EndPlay();
+            }
+        }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr d);
+        [DllImport("libX11.so.6")] static extern int XQueryTree(IntPtr d, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out uint n);
+        [DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr d, IntPtr w, bool propagate, IntPtr mask, ref ClientMessage ev);
+        [DllImport("libX11.so.6")] static extern int XFlush(IntPtr d);
+
+        /// <summary>
+        /// An X11 ClientMessage event, padded to the size of XEvent.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Size = 192)]
+        struct ClientMessage
+        {
+            public int type; public IntPtr serial; public int sendEvent; public IntPtr display;
+            public IntPtr window; public IntPtr messageType; public int format; public IntPtr l0, l1;
+        }
+
+        static HashSet<IntPtr> TopWindows(IntPtr d)
+        {
+            HashSet<IntPtr> set = new HashSet<IntPtr>();
+            XQueryTree(d, XDefaultRootWindow(d), out _, out _, out IntPtr children, out uint n);
+            for (int i = 0; i < n; i++)
+                set.Add(Marshal.ReadIntPtr(children, i * IntPtr.Size));
+            return set;
+        }
+
+        /// <summary>
+        /// The program, started as a user starts it, ends its process once its window closes and
+        /// the game loop returns (as after Quit -> Yes): the Steam refresh thread is stopped.
+        /// </summary>
+        [Fact]
+        public void ProgramEndsWhenTheGameLoopReturns()
+        {
+            IntPtr d = XOpenDisplay(IntPtr.Zero);
+            Assert.NotEqual(IntPtr.Zero, d);
+            HashSet<IntPtr> before = TopWindows(d);
+            ProcessStartInfo psi = new ProcessStartInfo("dotnet", "ProjectTower.dll") { WorkingDirectory = AppContext.BaseDirectory };
+            using Process game = Process.Start(psi);
+            try
+            {
+                List<IntPtr> windows = new List<IntPtr>();
+                for (int i = 0; i < 600 && windows.Count == 0 && !game.HasExited; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    windows = new List<IntPtr>(TopWindows(d));
+                    windows.RemoveAll(before.Contains);
+                }
+                Assert.NotEmpty(windows);
+                System.Threading.Thread.Sleep(3000);
+                foreach (IntPtr w in windows)
+                {
+                    ClientMessage ev = new ClientMessage { type = 33, window = w, format = 32, messageType = XInternAtom(d, "WM_PROTOCOLS", false), l0 = XInternAtom(d, "WM_DELETE_WINDOW", false) };
+                    XSendEvent(d, w, false, IntPtr.Zero, ref ev);
+                }
+                XFlush(d);
+                Assert.True(game.WaitForExit(60000));
+            }
+            finally
+            {
+                if (!game.HasExited)
+                    game.Kill();
             }
         }
     }
