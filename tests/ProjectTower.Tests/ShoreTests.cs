@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using ProjectTower.character;
@@ -70,9 +69,7 @@ namespace ProjectTower.Tests
                 Character priest = CharMgr.character[hero.grabbedBy];
 
                 for (int i = 0; i < 3000 && p.respawnFrame > 0f; i++)
-                {
                     Game1.game.RunOneFrame();
-                }
                 Assert.False(priest.exists);
                 Assert.Equal(-1, hero.grabbedBy);
             }
@@ -88,6 +85,15 @@ namespace ProjectTower.Tests
         [DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
         [DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr d, IntPtr w, bool propagate, IntPtr mask, ref ClientMessage ev);
         [DllImport("libX11.so.6")] static extern int XFlush(IntPtr d);
+        [DllImport("libX11.so.6")] static extern IntPtr XSetErrorHandler(XErrorHandler handler);
+        [DllImport("libX11.so.6")] static extern IntPtr XSetErrorHandler(IntPtr handler);
+        delegate int XErrorHandler(IntPtr d, IntPtr ev);
+
+        /// <summary>
+        /// A window the game replaces while it starts must not end the test process with an X
+        /// error.
+        /// </summary>
+        static readonly XErrorHandler ignoreErrors = (d, ev) => 0;
 
         /// <summary>
         /// An X11 ClientMessage event, padded to the size of XEvent.
@@ -117,6 +123,7 @@ namespace ProjectTower.Tests
         {
             IntPtr d = XOpenDisplay(IntPtr.Zero);
             Assert.NotEqual(IntPtr.Zero, d);
+            IntPtr xErrors = XSetErrorHandler(ignoreErrors);
             HashSet<IntPtr> before = TopWindows(d);
             ProcessStartInfo psi = new ProcessStartInfo("dotnet", "ProjectTower.dll") { WorkingDirectory = AppContext.BaseDirectory };
             using Process game = Process.Start(psi);
@@ -131,6 +138,8 @@ namespace ProjectTower.Tests
                 }
                 Assert.NotEmpty(windows);
                 System.Threading.Thread.Sleep(3000);
+                windows = new List<IntPtr>(TopWindows(d));
+                windows.RemoveAll(before.Contains);
                 foreach (IntPtr w in windows)
                 {
                     ClientMessage ev = new ClientMessage { type = 33, window = w, format = 32, messageType = XInternAtom(d, "WM_PROTOCOLS", false), l0 = XInternAtom(d, "WM_DELETE_WINDOW", false) };
@@ -141,6 +150,7 @@ namespace ProjectTower.Tests
             }
             finally
             {
+                XSetErrorHandler(xErrors);
                 if (!game.HasExited)
                     game.Kill();
             }
