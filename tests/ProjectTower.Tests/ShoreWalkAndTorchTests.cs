@@ -8,7 +8,7 @@ using Xunit;
 namespace ProjectTower.Tests
 {
     [Collection("Game")]
-    public class QaTests
+    public class ShoreWalkAndTorchTests
     {
         /// <summary>
         /// A hero back on the shore (where a new hero respawns) walks to the chest without the
