@@ -76,7 +76,7 @@ namespace ProjectTower.Tests
             Assert.NotNull(crate);
             Assert.Equal(Textures.GetTextureIdx("smashables"), crate.textureIdx);
 
-            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread", "masterless", "dark_gatekeeper", "wisewoman", "nomad", "choppy", "shipcaptain", "memories" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
+            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread", "masterless", "dark_gatekeeper", "wisewoman", "nomad", "choppy", "shipcaptain", "memories", "chest" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
             Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle\nchest statue_sellsword\nchest torches", map.layer[19].seg[1].strFlag);
             Assert.Equal("boss dread", map.layer[19].seg[3].strFlag);
             Assert.Equal("", map.layer[19].seg[0].strFlag);
