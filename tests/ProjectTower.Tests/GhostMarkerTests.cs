@@ -6,6 +6,7 @@ using ProjectTower.gameservices.charSequence;
 using ProjectTower.particles;
 using ProjectTower.smash;
 using ProjectTower.steam;
+using ProjectTower.texturesheet;
 using Xunit;
 
 namespace ProjectTower.Tests
@@ -51,9 +52,16 @@ namespace ProjectTower.Tests
                 Smashable marker = SmashMgr.smashable[ghost.smashIdx];
                 Assert.Equal(8, marker.defIdx);
                 Assert.Equal(ghost.ID, marker.seqIdx);
-                // Drawn frames fade the marker in; only then can it be struck.
-                for (int i = 0; i < 90; i++)
-                    Game1.game.RunOneFrame();
+                // Frames drawn as the game draws the breakables fade the marker in; only then can it
+                // be struck. Other tests read the sheets without their art: the start's come back.
+                Textures.Init(Game1.game.Content, Game1.game.GraphicsDevice);
+                for (int i = 0; i < 70; i++)
+                {
+                    TestGame.Frame();
+                    SpriteTools.BeginAlpha();
+                    SmashMgr.Draw();
+                    SpriteTools.End();
+                }
                 Assert.Equal(CharSequence.PHASE_AWAITING_PLAY, ghost.phase);
 
                 c.loc = new Vector2(marker.loc.X - 80f, marker.loc.Y - 4f);
