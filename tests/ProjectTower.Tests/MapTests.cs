@@ -61,7 +61,7 @@ namespace ProjectTower.Tests
         {
             Map map = ReadShipped(path);
 
-            Assert.Equal(64, map.xUnits);
+            Assert.Equal(1560, map.xUnits);
             Assert.Equal(1640, map.yUnits);
             Assert.Equal(1, map.col[14, 464].col);   // the shore floor
             Assert.Equal(10, map.col[1, 300].col);   // the ladder
@@ -76,7 +76,7 @@ namespace ProjectTower.Tests
             Assert.NotNull(crate);
             Assert.Equal(Textures.GetTextureIdx("smashables"), crate.textureIdx);
 
-            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread", "masterless", "dark_gatekeeper", "wisewoman", "nomad", "choppy", "shipcaptain", "memories" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
+            Assert.Equal(new[] { "oldman", "chest", "marauder", "dread", "masterless", "dark_gatekeeper", "wisewoman", "nomad", "choppy", "shipcaptain", "memories", "boatman", "rightboatman" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
             Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle\nchest statue_sellsword\nchest torches", map.layer[19].seg[1].strFlag);
             Assert.Equal("boss dread", map.layer[19].seg[3].strFlag);
             Assert.Equal("", map.layer[19].seg[0].strFlag);
@@ -85,7 +85,7 @@ namespace ProjectTower.Tests
             Assert.Equal(1, map.sequenceMgr.sequences[0].sequenceType);
             Assert.Equal(1f, map.sequenceMgr.sequences[0].duration);
             // The effect scan's chunks list the segments that lie in them.
-            Assert.Equal(new[] { 0, 1, 2, 9 }, map.mapGrid.chunk[0, 9].layer[19]);
+            Assert.Equal(new[] { 0, 1, 2, 9, 11 }, map.mapGrid.chunk[0, 9].layer[19]);
             Assert.Equal(new[] { 3 }, map.mapGrid.chunk[1, 9].layer[19]);
         }
 
