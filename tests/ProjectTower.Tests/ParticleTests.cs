@@ -61,9 +61,14 @@ namespace ProjectTower.Tests
             GameStateManager.coopPlayerIdx = -1;
             Vector2 scroll = ScrollManager.scroll;
             ScrollManager.scroll = new Vector2(384f, 14700f);
+            // The camera's indoors share, left by whatever drew last, picks the layer scanned.
+            var cam = ProjectTower.player.PlayerMgr.GetMainPlayer().camMgr;
+            float indoors = cam.indoors;
+            cam.indoors = 0;
             Game1.frameTime = 1f / 60f;
             for (int i = 0; i < 10; i++)
                 MapMgr.map.mapUpdate.Update();
+            cam.indoors = indoors;
             int splashes = 0;
             foreach (ParticleManager.ParticleList list in ParticleManager.particleList)
                 foreach (Particle p in list.particle)
