@@ -77,7 +77,7 @@ namespace ProjectTower.Tests
             Assert.Equal(Textures.GetTextureIdx("smashables"), crate.textureIdx);
 
             Assert.Equal(new[] { "oldman", "chest", "marauder", "dread", "masterless", "dark_gatekeeper", "wisewoman", "nomad", "choppy", "shipcaptain", "memories" }, Array.ConvertAll(map.layer[19].seg, s => s.texture));
-            Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle\nchest statue_sellsword\nchest torches", map.layer[19].seg[1].strFlag);
+            Assert.Equal("flag chest_shore\nchest salt1\nchest msg_bottle\nchest statue_sellsword\nchest torches\nchest red_spark/2\nchest amber_flame", map.layer[19].seg[1].strFlag);
             Assert.Equal("boss dread", map.layer[19].seg[3].strFlag);
             Assert.Equal("", map.layer[19].seg[0].strFlag);
 
@@ -149,7 +149,8 @@ namespace ProjectTower.Tests
 
         /// <summary>
         /// The shore's chest, used from its front, plays its open: that drops what it holds (the
-        /// salt, the message bottle, the statue and the torches) as a pickup and hands the hero back.
+        /// salt, the message bottle, the statue, the torches, the sparks and the amber) as a pickup
+        /// and hands the hero back.
         /// </summary>
         [Fact]
         public void ChestOpensAndDropsWhatItHolds()
@@ -170,7 +171,7 @@ namespace ProjectTower.Tests
                     TestGame.Frame();
                 ProjectTower.map.pickups.Pickup drop = Array.Find(MapMgr.pickupMgr.pickup, pu => pu.exists);
                 Assert.NotNull(drop);
-                Assert.Equal(4, drop.loot.Length);
+                Assert.Equal(6, drop.loot.Length);
                 Assert.Equal(-1, hero.grabbing);
                 drop.exists = false;
             }
