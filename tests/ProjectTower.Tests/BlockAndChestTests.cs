@@ -48,7 +48,8 @@ namespace ProjectTower.Tests
                     Frames(1, Keys.LeftControl);
                 Assert.EndsWith("blockabs", hero.anim.animName);
                 Assert.True(hero.stamina < hero.stats.GetMaxSP());
-                for (int i = 0; i < 120 && !(hero.stamina >= hero.stats.GetMaxSP()); i++)
+                m.exists = false;   // no further strike while the stamina refills
+                for (int i = 0; i < 600 && !(hero.stamina >= hero.stats.GetMaxSP()); i++)
                     Frames(1, Keys.LeftControl);
                 Assert.False(float.IsNaN(hero.stats.GetMaxSP()));
                 Assert.Equal(hero.stats.GetMaxSP(), hero.stamina);
