@@ -46,9 +46,9 @@ namespace ProjectTower.Tests
         }
 
         /// <summary>
-        /// A hero who steps off the shore into the west pool lands on the boatman's skiff, asks to
-        /// sail east and is set down on the ground of the east shore at the crossing's fixed spot;
-        /// there the other boatman's skiff sails him west, to the ground of the pocket by the
+        /// A hero who drops into the west pool lands on the boatman's skiff, asks to sail east and
+        /// is set down on the ground of the east shore at the crossing's fixed spot; there he walks
+        /// onto the other boatman's skiff, which sails him west, to the ground of the pocket by the
         /// ladder under the shore.
         /// </summary>
         [Fact]
@@ -57,16 +57,49 @@ namespace ProjectTower.Tests
             Character hero = TestGame.NewHeroPlaying();
             try
             {
-                hero.loc = new Vector2(600f, 14848f);
+                hero.loc = new Vector2(300f, 14848f);
                 hero.GetPlayer().camMgr.scroll = hero.loc;
                 MapMgr.reserveEntities.Update();   // the boatman waits in reserve until the camera nears
                 for (int i = 0; i < 60; i++)
                     Frame();   // the new hero rises from prayer first
-                Sail(hero, Keys.A, h => h.loc.X < 360f, Platform.TYPE_SKIFF_LEFT, new Vector2(99384f, 14848f));
+                Sail(hero, Keys.A, h => h.loc.X < 190f, Platform.TYPE_SKIFF_LEFT, new Vector2(99384f, 14848f));
 
-                for (int i = 0; i < 120 && hero.platform == -1; i++)
+                for (int i = 0; i < 120 && hero.loc.X < 99700f; i++)
                     Frame(Keys.D);   // onto the east skiff, past the boatman: he turns back to him
-                Sail(hero, Keys.A, h => h.face == Character.FACE_LEFT && h.loc.X < 99560f, Platform.TYPE_SKIFF_RIGHT, new Vector2(1933f, 28896f));
+                Sail(hero, Keys.A, h => h.face == Character.FACE_LEFT && h.loc.X < 99720f, Platform.TYPE_SKIFF_RIGHT, new Vector2(1933f, 28896f));
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
+
+        /// <summary>
+        /// A hero on the floor by the ladder, not on the skiff, asks the boatman to sail east: the
+        /// dialog just closes and no skiff sails.
+        /// </summary>
+        [Fact]
+        public void AskingFromTheDockSailsNothing()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            try
+            {
+                Player p = hero.GetPlayer();
+                hero.loc = new Vector2(150f, 14848f);
+                p.camMgr.scroll = hero.loc;
+                MapMgr.reserveEntities.Update();
+                for (int i = 0; i < 60; i++)
+                    Frame();
+                Frame(Keys.A);   // turns to the boatman
+                Frame();
+                Frame(Keys.C);
+                Assert.True(p.dialog.active);
+                for (int i = 0; i < 200 && p.dialog.active; i++)
+                    Frame(i % 10 == 0 ? new[] { Keys.Space } : new Keys[0]);
+                Assert.False(p.dialog.active);
+                Assert.Equal(-1, hero.platform);
+                Assert.False(MapMgr.entityMgr.platform[0].active);
+                Assert.Equal(14848f, hero.loc.Y);
             }
             finally
             {

@@ -11,8 +11,9 @@ namespace ProjectTower.Tests
     {
         /// <summary>
         /// A new hero walks from the foot of the shore's ladder onto the boatman's docked skiff and
-        /// on to the chest, jumping onto the dock where its face stops him: he stands on the
-        /// shore's floor again, not at a height the rocking skiff gave him.
+        /// on to the chest, off the skiff's end into the pool and jumping onto the dock wherever its
+        /// face stops him: he stands on the shore's floor again, not at a height the rocking skiff
+        /// gave him.
         /// </summary>
         [Fact]
         public void HeroOffTheDockedSkiffStandsOnTheFloor()
@@ -27,7 +28,7 @@ namespace ProjectTower.Tests
                 float pX = 0f;
                 for (int i = 0; i < 400 && hero.loc.X < 1150f; i++)
                 {
-                    bool stopped = hero.platform > -1 && hero.loc.X == pX;
+                    bool stopped = rode && hero.platform == -1 && hero.loc.X == pX;
                     pX = hero.loc.X;
                     // the new hero rises from prayer first
                     TestGame.Frame(i < 60 ? new Keys[0] : stopped ? new[] { Keys.D, Keys.Space } : new[] { Keys.D });
