@@ -71,12 +71,7 @@ namespace ProjectTower.Tests
             Character hero = TestGame.NewHeroPlaying();
             try
             {
-                hero.loc = new Vector2(1290f, 14848f);
-                hero.face = Character.FACE_LEFT;
-                hero.GetPlayer().camMgr.scroll = hero.loc;
-                MapMgr.reserveEntities.Update();   // the chest waits in reserve until the camera nears
-                foreach (Pickup pu in MapMgr.pickupMgr.pickup) pu.exists = false;
-                Frames(60);
+                TestGame.StandAtShoreChest(hero);
                 TestGame.Frame(Keys.C);
                 Character chest = CharMgr.character[hero.grabbing];
                 float x = chest.loc.X;

@@ -158,13 +158,7 @@ namespace ProjectTower.Tests
             Character hero = TestGame.NewHeroPlaying();
             try
             {
-                hero.loc = new Vector2(1290f, 14848f);
-                hero.face = Character.FACE_LEFT;
-                hero.GetPlayer().camMgr.scroll = hero.loc;
-                MapMgr.reserveEntities.Update();   // the chest waits in reserve until the camera nears
-                foreach (ProjectTower.map.pickups.Pickup pu in MapMgr.pickupMgr.pickup) pu.exists = false;
-                for (int i = 0; i < 60; i++)
-                    TestGame.Frame();   // the new hero rises from prayer first
+                TestGame.StandAtShoreChest(hero);
                 TestGame.Frame(Keys.C);
                 Assert.True(hero.grabbing > -1);
                 for (int i = 0; i < 120; i++)

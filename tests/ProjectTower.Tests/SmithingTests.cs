@@ -96,12 +96,7 @@ namespace ProjectTower.Tests
             amber.InitFromName("amber_flame");
             while (Count(p, "amber_flame") > 0)
                 p.playerInv.UseMaterialDef(amber.category, amber.catalogIdx);   // a hero who chose other supplies
-            hero.loc = new Vector2(1290f, 14848f);
-            hero.face = Character.FACE_LEFT;
-            p.camMgr.scroll = hero.loc;
-            MapMgr.reserveEntities.Update();   // the chest waits in reserve until the camera nears
-            for (int i = 0; i < 60; i++)
-                TestGame.Frame();   // the new hero rises from prayer first
+            TestGame.StandAtShoreChest(hero);
             for (int i = 0; i < 300 && Count(p, "red_spark") == 0; i++)
                 TestGame.Frame(i % 20 == 0 ? new[] { Keys.C } : new Keys[0]);
             TestGame.Frame();   // use let go, or the menu reads it as cancel

@@ -58,6 +58,21 @@ namespace ProjectTower.Tests
             return ProjectTower.character.CharMgr.character[p.charIdx];
         }
 
+        /// <summary>
+        /// Puts the hero just right of the shore chest, facing it, with no pickup lying about, and
+        /// runs the frames in which a new hero rises from prayer.
+        /// </summary>
+        public static void StandAtShoreChest(ProjectTower.character.Character hero)
+        {
+            hero.loc = new Vector2(1290f, 14848f);
+            hero.face = ProjectTower.character.Character.FACE_LEFT;
+            hero.GetPlayer().camMgr.scroll = hero.loc;
+            ProjectTower.map.MapMgr.reserveEntities.Update();   // the chest waits in reserve until the camera nears
+            foreach (ProjectTower.map.pickups.Pickup pu in ProjectTower.map.MapMgr.pickupMgr.pickup) pu.exists = false;
+            for (int i = 0; i < 60; i++)
+                Frame();
+        }
+
         public static void EndPlay()
         {
             GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
