@@ -2684,7 +2684,7 @@ namespace ProjectTower.player
 								Vector2 v2 = rLoc + new Vector2(16, colStart + statOffset * info_line) * scale;
 
 								if(showStat){
-									Color colr = new Color(1, 1, 1, 1);
+									Color colr = new Color(1f, 1f, 1f, alpha);
 									
 									// Weapon rows ignore differences within ±0.01 when coloring;
 									// the other categories color any non-zero difference.
@@ -2955,7 +2955,7 @@ namespace ProjectTower.player
 								Vector2 v2 = rLoc + new Vector2(16, colStart + statOffset * info_line) * scale;
 								
 								if(showStat){
-									Color colr = new Color(1, 1, 1, 1);
+									Color colr = new Color(1f, 1f, 1f, alpha);
 									
 									if(slv > 0f)
 										colr = new Color(0.2f, 1, 0.2f, alpha);
@@ -3180,7 +3180,7 @@ namespace ProjectTower.player
 								Vector2 v2 = rLoc + new Vector2(16, colStart + statOffset * info_line) * scale;
 								
 								if(showStat){
-									Color colr = new Color(1, 1, 1, 1);
+									Color colr = new Color(1f, 1f, 1f, alpha);
 									
 									if(slv > 0f)
 										colr = new Color(0.2f, 1, 0.2f, alpha);
@@ -3296,7 +3296,7 @@ namespace ProjectTower.player
 							Vector2 v2 = rLoc + new Vector2(16, colStart + statOffset * info_line) * scale;
 							
 							if(showStat){
-								Color colr = new Color(1, 1, 1, 1);
+								Color colr = new Color(1f, 1f, 1f, alpha);
 								
 								if(slv > 0f)
 									colr = new Color(0.2f, 1, 0.2f, alpha);

@@ -263,7 +263,7 @@ namespace SkillTreeEdit.skilltree
                                 {
                                     SpriteTools.sprite.Draw(interfaceTex, GetScreenLoc(node.loc + new Vector2(32, 32)), new Rectangle(15 * 64, 1 * 64, 64, 64),
                                         new Color(0f, 0f, 0f, 1), 0, new Vector2(32, 32), zoom * 0.85f, SpriteEffects.None, 1f);
-                                    ProjectTower.hud.Text.DrawScore(pStats.treeUnlocks[nidx], GetScreenLoc(node.loc + new Vector2(26, 32)), new Color(1, 1, 1, 1), zoom * 1.1f, 1);
+                                    ProjectTower.hud.Text.DrawScore(pStats.treeUnlocks[nidx], GetScreenLoc(node.loc + new Vector2(26, 32)), new Color(1f, 1f, 1f, 1f), zoom * 1.1f, 1);
                                 }
                                 else
                                 {

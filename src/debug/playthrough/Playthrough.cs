@@ -1233,7 +1233,7 @@ namespace ProjectTower.debug.playthrough
                         {
                               if(i < console.Count)
                               {
-                                    Color col = i == 0 ? new Color(0.5f, 1, 0.5f, 1) : new Color(1, 1, 1, 1);
+                                    Color col = i == 0 ? new Color(0.5f, 1, 0.5f, 1) : new Color(1f, 1f, 1f, 1f);
                                     Text.DrawText(console[i], pos + new Vector2(0, i * 30), col, scale);
                               }
                         }
