@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using LootEdit.loot;
 using MapEdit;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MonsterEdit.monsters;
 using ProjectTower.character;
@@ -118,7 +119,8 @@ namespace ProjectTower.Tests
 
         /// <summary>
         /// A claimed sanctuary goes to the SANCTUARY board; the same entry from another user,
-        /// read back, brings that user's hero into the sanctuary as a pilgrim in its gear.
+        /// read back, brings that user's hero into the sanctuary as a pilgrim in its gear. He comes
+        /// at its left or right point: for every placed sanctuary both stand on its idol's floor.
         /// </summary>
         [Fact]
         public void AnotherUsersClaimBringsAPilgrim()
@@ -150,7 +152,14 @@ namespace ProjectTower.Tests
                 Assert.NotNull(pilgrim);
                 Assert.Equal(c.equipment.armor.catalogIdx, pilgrim.equipment.armor.catalogIdx);
                 Assert.Equal(c.equipment.loadout[c.equipment.loadoutIdx, 0].catalogIdx, pilgrim.equipment.loadout[pilgrim.equipment.loadoutIdx, 0].catalogIdx);
+                Assert.Contains(pilgrim.loc.X, new[] { s.left * 64f, s.right * 64f + 64f });
                 pilgrim.exists = false;
+                foreach (Sanctuary t in MapMgr.sanctuaryMgr.sanctuaries.Where(u => u.placed))
+                    foreach (float x in new[] { t.left * 64f, t.right * 64f + 64f })
+                    {
+                        float y = CharCols.GetGround(new Vector2(x, t.bottom * 32f - 64f));
+                        Assert.True(x >= 0 && x < MapMgr.map.xUnits * 64 && y == CharCols.GetGround(t.loc), "sanctuary " + t.ID + " at " + t.loc + ": pilgrim at " + x + "," + y);
+                    }
             }
             finally
             {
