@@ -558,8 +558,8 @@ namespace ProjectTower.player
         }
 
         /// <summary>
-        /// The item list a grid slot picks from. The third loadout column holds what the main hand
-        /// fires or casts: arrows, bolts, shot, spells, else a charm.
+        /// The item list a grid slot picks from. The third loadout column holds what the main hand,
+        /// else a weapon in the offhand, fires or casts: arrows, bolts, shot, spells, else a charm.
         /// </summary>
         int GetSlotCategory(Character c, int slot)
         {
@@ -575,14 +575,18 @@ namespace ProjectTower.player
                 case 8: return InvPicker.CATEGORY_SHIELD_OR_BULLETS;
                 case 6:
                 case 9:
-                    LootDef main = c.equipment.loadout[(slot - 4) / 3, 0].GetDef();
-                    switch (main == null ? -1 : main.type)
+                    for (int hand = 0; hand < 2; hand++)
                     {
-                        case 8: return InvPicker.CATEGORY_ARROWS;
-                        case 9: return InvPicker.CATEGORY_BOLTS;
-                        case 14: return InvPicker.CATEGORY_BULLETS;
-                        case 10:
-                        case 16: return InvPicker.CATEGORY_SPELLS;
+                        CharEquipment.EquippedLoot held = c.equipment.loadout[(slot - 4) / 3, hand];
+                        LootDef def = hand == 0 || held.category == 0 ? held.GetDef() : null;
+                        switch (def == null ? -1 : def.type)
+                        {
+                            case 8: return InvPicker.CATEGORY_ARROWS;
+                            case 9: return InvPicker.CATEGORY_BOLTS;
+                            case 14: return InvPicker.CATEGORY_BULLETS;
+                            case 10:
+                            case 16: return InvPicker.CATEGORY_SPELLS;
+                        }
                     }
                     return InvPicker.CATEGORY_CHARMS;
             }

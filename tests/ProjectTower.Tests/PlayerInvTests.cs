@@ -1,7 +1,9 @@
 using MapEdit;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using ProjectTower.character;
 using ProjectTower.gamestate;
+using ProjectTower.menu.levels;
 using ProjectTower.player;
 using Xunit;
 
@@ -38,6 +40,33 @@ namespace ProjectTower.Tests
                 ScrollManager.scroll = scroll;
                 ScrollManager.zoom = zoom;
                 ScrollManager.UpdateCannedValues();
+            }
+        }
+
+        /// <summary>
+        /// A new Mage's Fire (her offhand holds a wand) and a new Hunter's bolts (his offhand
+        /// holds a crossbow) are in the list their set 1 third slot opens.
+        /// </summary>
+        [Fact]
+        public void TheThirdSlotListsTheMagesFireAndTheHuntersBolts()
+        {
+            foreach (int startingClass in new[] { ClassCatalog.CLASS_MAGE, ClassCatalog.CLASS_HUNTER })
+            {
+                TestGame.NewHeroPlaying();
+                Player p = PlayerMgr.GetMainPlayer();
+                ((CreateCharacter)p.menuMgr.menuLevel[3]).startingClass = startingClass;
+                NewGameManager.NewGame(p);
+                Character hero = CharMgr.character[p.charIdx];
+                try
+                {
+                    TestGame.Frame(Keys.Escape);
+                    TestGame.Frame();
+                    p.playerInv.selItem = 6;
+                    p.keyQueueAccept = true;
+                    TestGame.Frame();
+                    Assert.Contains(hero.equipment.loadout[0, 2].invIdx, p.playerInv.invPicker.GetItemList());
+                }
+                finally { TestGame.EndPlay(); }
             }
         }
     }
