@@ -811,6 +811,8 @@ namespace ProjectTower.player
                             selItem = slot;
                             if (MouseMgr.isClick)
                                 p.keyQueueAccept = true;
+                            if (MouseMgr.isRightClick)
+                                p.keyQueueYOption = true;
                         }
                         InterfaceRender.DrawRect(cell, alpha * (slot == selItem ? 0.9f : 0.3f), slot == selItem && pickMode > 0 ? 2 : 1);
                         if (slot == selItem)
