@@ -147,7 +147,11 @@ namespace AudioEdit.sfx
             if (!idxSet)
                 SetIdx(sndMgr, sndBank);
 
-            return sndBank.bankSound[bankSndIdx[0]].category;
+            if (bankSndIdx[0] > -1)
+            {
+                return sndBank.bankSound[bankSndIdx[0]].category;
+            }
+            return -1;
         }
     }
 }
