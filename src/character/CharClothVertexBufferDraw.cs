@@ -12,7 +12,7 @@ using SheetEdit.TextureSheet;
 
 namespace ProjectTower.character {
     /// <summary>
-    /// Draws a cloth strip as a 2x6 grid of 12 nodes: indices 0-5 are one column, 6-11 the other.
+    /// Draws a cloth strip as a 3x4 grid of 12 nodes: indices 0-3, 4-7 and 8-11 are the three columns.
     /// Callers fill every node with SetNode before DrawCloth reads them.
     /// </summary>
     public class CharClothVertexBufferDraw {
@@ -77,6 +77,7 @@ namespace ProjectTower.character {
             // coordinates by half the screen size. This uses ScrollManager's size until
             // SetProjection is called.
             effect.Projection = Matrix.CreateOrthographic(ScrollManager.screenSize.X, ScrollManager.screenSize.Y, 1, 300);
+            screenSize = new Vector2(ScrollManager.screenSize.X, ScrollManager.screenSize.Y);
 
             vb = new VertexBuffer(dev, typeof(VertexPositionColorTexture), TOTAL_VERTICES, BufferUsage.None);
             
@@ -132,10 +133,11 @@ namespace ProjectTower.character {
 
             SpriteTools.End();
             for (int a = 0; a < TOTAL_VERTICES; a++) {
-                // U is 0 for nodes 0-5 and half the source width for nodes 6-11. V steps by a
-                // third of the height, so node 5 reaches 5/3 of the source rect height. Both are
+                // U is 0 for nodes 0-3, half the source width for nodes 4-7 and the full width for
+                // nodes 8-11. V steps by a third of the height, so the last node of each column
+                // reaches the full source rect height. Both are
                 // divided by the texture size to give 0-1 coordinates.
-                SetVertex(a, locs[a], new Vector2((float)(a / 6) / 2 * frontXs.srcRect.Width + frontXs.srcRect.X, (float)((a % 6) / 3.0f) * frontXs.srcRect.Height + frontXs.srcRect.Y) / new Vector2(xTex.texture.Width, xTex.texture.Height));
+                SetVertex(a, locs[a], new Vector2((float)(a / 4) / 2 * frontXs.srcRect.Width + frontXs.srcRect.X, (float)((a % 4) / 3.0f) * frontXs.srcRect.Height + frontXs.srcRect.Y) / new Vector2(xTex.texture.Width, xTex.texture.Height));
             }
             effect.Texture = xTex.texture;
 
@@ -147,7 +149,7 @@ namespace ProjectTower.character {
             }
 
             for (int a = 0; a < TOTAL_VERTICES; a++) {
-                SetVertex(a, locs[a], new Vector2((float)(a / 6) / 2 * backXs.srcRect.Width + backXs.srcRect.X, (float)((a % 6) / 3.0f) * backXs.srcRect.Height + backXs.srcRect.Y) / new Vector2(xTex.texture.Width, xTex.texture.Height));
+                SetVertex(a, locs[a], new Vector2((float)(a / 4) / 2 * backXs.srcRect.Width + backXs.srcRect.X, (float)((a % 4) / 3.0f) * backXs.srcRect.Height + backXs.srcRect.Y) / new Vector2(xTex.texture.Width, xTex.texture.Height));
             }
 
             foreach (EffectPass pass in effect.CurrentTechnique.Passes) {
