@@ -178,7 +178,7 @@ namespace ProjectTower.character {
             {
                 c.anim.key = 0;
             }
-            this.Update(cDef, 1 - c.face, mdef.scale, anim.keyFrame[c.anim.key].frameRef, -1);
+            this.Update(cDef, 1 - c.face, mdef.scale, Math.Max(0, anim.keyFrame[c.anim.key].frameRef), -1);
             for (int i = 0; i < total; i++)
             {
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(new Vector2(rect[i].Center.X, rect[i].Center.Y), 0), 
@@ -198,7 +198,7 @@ namespace ProjectTower.character {
             {
                 c.anim.key = 0;
             }
-            this.Update(cDef, 1 - c.face, mdef.scale, anim.keyFrame[c.anim.key].frameRef, -1);
+            this.Update(cDef, 1 - c.face, mdef.scale, Math.Max(0, anim.keyFrame[c.anim.key].frameRef), -1);
             switch (mdef.creature)
             {
                 case 2: //demon
@@ -316,7 +316,7 @@ namespace ProjectTower.character {
             {
                 key = 0;
             }
-            this.Update(cDef, 1 - c.face, mdef.scale, anim.keyFrame[key].frameRef, -1);
+            this.Update(cDef, 1 - c.face, mdef.scale, Math.Max(0, anim.keyFrame[key].frameRef), -1);
             int goodCount = 0;
             for (int i = 0; i < total; i++)
             {
@@ -584,7 +584,7 @@ namespace ProjectTower.character {
             {
                 c.anim.key = 0;
             }
-            this.Update(cDef, 1 - c.face, mdef.scale, anim.keyFrame[c.anim.key].frameRef, -1);
+            this.Update(cDef, 1 - c.face, mdef.scale, Math.Max(0, anim.keyFrame[c.anim.key].frameRef), -1);
             // The bounds start at the feet, so the burst centre always includes the character's
             // location even when every box sits above it.
             int minLeft = (int)c.loc.X;
