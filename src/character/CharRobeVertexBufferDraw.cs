@@ -146,13 +146,13 @@ namespace ProjectTower.character
                 hipMid);
 
             float angleHipLeft = Trig.GetAngle(
-                new Vector2(vertex[0].Position.X,//foot
-                   vertex[0].Position.Y),
-                kneeMid);
+                new Vector2(vertex[HIP_LEFT].Position.X,//hip
+                   vertex[HIP_LEFT].Position.Y),
+                hipMid * 2 - kneeMid);
             float angleHipRight = Trig.GetAngle(
-                new Vector2(vertex[1].Position.X,
-                   vertex[1].Position.Y),
-                kneeMid);
+                new Vector2(vertex[HIP_RIGHT].Position.X,
+                   vertex[HIP_RIGHT].Position.Y),
+                hipMid * 2 - kneeMid);
 
             // Wraps the angle difference into [-π, π] so pairs straddling the ±π seam still
             // compare the short way round. A positive result means the pair is in the wrong
