@@ -188,7 +188,7 @@ namespace ProjectTower.character
                     c.anim.animName == "sattack" || c.anim.animName == "sfatk")
                 {
                     int catIdx = c.equipment.loadout[c.equipment.loadoutIdx, c.update.lastAttackIdx + 1].catalogIdx;
-                    if (catIdx > -1)
+                    if (catIdx > -1 && catIdx < LootEdit.loot.LootCatalog.category[5].loot.Length)
                     {
                         int flags = LootEdit.loot.LootCatalog.category[5].loot[catIdx].flags;
                         if (flags >= 28 && flags <= 30)
