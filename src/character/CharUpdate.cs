@@ -4434,7 +4434,7 @@ namespace ProjectTower.character
 
 				bool gotIt = false;
 
-				for (int idx = 0; idx < CharMgr.character.Length; idx++)
+				for (int idx = 0; idx < CharMgr.character.Length && !gotIt; idx++)
 				{
 					if (CharMgr.character[idx].exists && CharMgr.character[idx].boss && idx != c.ID)
 					{
@@ -6130,6 +6130,11 @@ namespace ProjectTower.character
 					for (int idx = 0; idx < 10; idx++)
 					{
 						int testX = gX + Rand.GetRandomInt(-spread, spread);
+
+						if (testX < 0 || testX >= MapMgr.Map().xUnits)
+						{
+							continue;
+						}
 
 						if (Rand.CoinToss(0.5f))
 						{
