@@ -2063,6 +2063,7 @@ namespace ProjectTower.character
                                     TestVec.X *= 3f;
                             }
 
+                            isFirstCheckBoss = false;
                             if (c.boss)
                             {
                                 int charArenaIdx = ProjectTower.map.MapMgr.map.triggerMgr.GetArenaIdx(c);
