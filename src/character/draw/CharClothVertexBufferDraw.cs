@@ -5,8 +5,8 @@ using ProjectTower.director;
 
 namespace ProjectTower.character.draw {
 	/// <summary>
-	/// Cloth made of two columns of six nodes (0-5 and 6-11), drawn with a front texture and then a
-	/// back texture, using static shared state.
+	/// Cloth made of three rows of four nodes (0-3, 4-7 and 8-11), drawn with a front texture and
+	/// then a back texture, using static shared state.
 	/// </summary>
 	public class CharClothVertexBufferDraw {
 		private static Vector2[] locs;
@@ -63,6 +63,7 @@ namespace ProjectTower.character.draw {
 			effect.View = Matrix.CreateLookAt(new Vector3( 0.0f, 0.0f, 10.0f ), Vector3.Zero, Vector3.Up);
 			effect.World = Matrix.Identity;
 			effect.Projection = Matrix.CreateOrthographic(ScrollManager.screenSize.X, ScrollManager.screenSize.Y, 1f, 300f);
+			screenSize = ScrollManager.screenSize;
 			vb = new VertexBuffer(dev, typeof(VertexPositionColorTexture), TOTAL_VERTICES, BufferUsage.None);
 		}
 
@@ -97,9 +98,9 @@ namespace ProjectTower.character.draw {
 			SpriteTools.End();
 
 			for (int n = 0; n < TOTAL_VERTICES; n++) {
-				// U is 0 for nodes 0-5 and 0.5 for nodes 6-11 across the sprite rectangle; V steps
-				// by thirds, so node 5 samples at 5/3 of the height.
-				SetVertex(n, locs[n], new Vector2(n/6/2f * frontXs.srcRect.Width + frontXs.srcRect.X, n%6/3f * frontXs.srcRect.Height + frontXs.srcRect.Y) / new Vector2(xTex.texture.Width,xTex.texture.Height));
+				// U is 0, 0.5 and 1 for the rows 0-3, 4-7 and 8-11 across the sprite rectangle; V
+				// steps by thirds along each row of four nodes.
+				SetVertex(n, locs[n], new Vector2(n/4/2f * frontXs.srcRect.Width + frontXs.srcRect.X, n%4/3f * frontXs.srcRect.Height + frontXs.srcRect.Y) / new Vector2(xTex.texture.Width,xTex.texture.Height));
 			}
 
 			effect.Texture = xTex.texture;
@@ -110,7 +111,7 @@ namespace ProjectTower.character.draw {
 					frontIndices, 0, TOTAL_VERTICES, VertexPositionColorTexture.VertexDeclaration);
 			}
 			for (int n = 0; n < TOTAL_VERTICES; n++) {
-				SetVertex(n, locs[n], new Vector2(n/6/2f * backXs.srcRect.Width + backXs.srcRect.X, n%6/3f * backXs.srcRect.Height + backXs.srcRect.Y) / new Vector2(xTex.texture.Width,xTex.texture.Height));
+				SetVertex(n, locs[n], new Vector2(n/4/2f * backXs.srcRect.Width + backXs.srcRect.X, n%4/3f * backXs.srcRect.Height + backXs.srcRect.Y) / new Vector2(xTex.texture.Width,xTex.texture.Height));
 			}
 
 			foreach (EffectPass pass in effect.CurrentTechnique.Passes) {
