@@ -72,5 +72,47 @@ namespace ProjectTower.Tests
                 ConfigMgr.debug = debug;
             }
         }
+
+        /// <summary>
+        /// The player options page's "stress char" row fills the hero's equipment with random
+        /// indices, out-of-range ones too, on every draw; the hero keeps being drawn.
+        /// </summary>
+        [Fact]
+        public void StressCharModeKeepsDrawingTheHero()
+        {
+            TestGame.NewHeroPlaying();
+            int debug = ConfigMgr.debug;
+            ConfigMgr.debug = 1;
+            try
+            {
+                Player p = PlayerMgr.GetMainPlayer();
+                CharKeys k = CharMgr.GetPlayerCharacter(p).keys;
+                Press(p, v => k.keyDebugRight = v);
+                Press(p, v => k.keyDebugLeft = v);
+                Assert.Equal(0, p.debug.selCategory);
+                for (int i = 0; i < ProjectTower.player.debug.PlayerStuff.STRESS_CHAR_MODE; i++)
+                    Press(p, v => k.keyDebugDown = v);
+                Press(p, v => k.keyDebugClick = v);
+                Assert.True(ProjectTower.debug.DebugMgr.stressCharMode);
+                for (int i = 0; i < 10; i++)
+                    TestGame.Frame();
+                SpriteTools.BeginAlpha();
+                try
+                {
+                    for (int i = 0; i < 30; i++)
+                        CharMgr.Draw();
+                }
+                finally
+                {
+                    SpriteTools.End();
+                }
+            }
+            finally
+            {
+                ProjectTower.debug.DebugMgr.stressCharMode = false;
+                ConfigMgr.debug = debug;
+                TestGame.EndPlay();
+            }
+        }
     }
 }

@@ -1542,7 +1542,7 @@ namespace ProjectTower.character.draw
 
 						bool drawRender = false;
 						// Armour special 42 gives the same light buff.
-						if (c.equipment.armor.catalogIdx > -1
+						if (c.equipment.armor.catalogIdx > -1 && c.equipment.armor.catalogIdx < LootEdit.loot.LootCatalog.category[2].loot.Length
 						&& LootEdit.loot.LootCatalog.category[2].loot[c.equipment.armor.catalogIdx].special == 42)
 						{
 							c.buffs.SetBuff(19, 0.3f);
