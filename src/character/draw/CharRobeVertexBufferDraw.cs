@@ -88,8 +88,8 @@ namespace ProjectTower.character.draw {
 			float b = Trig.GetAngle( new Vector2(vertex[1].Position.X, vertex[1].Position.Y), kneeleft );
 			float d = Trig.GetAngle( new Vector2(vertex[2].Position.X, vertex[2].Position.Y), hipright );
 			float e = Trig.GetAngle( new Vector2(vertex[3].Position.X, vertex[3].Position.Y), hipright );
-			float f = Trig.GetAngle( new Vector2(vertex[0].Position.X, vertex[0].Position.Y), kneeleft );
-			float g = Trig.GetAngle( new Vector2(vertex[1].Position.X, vertex[1].Position.Y), kneeleft );
+			float f = Trig.GetAngle( new Vector2(vertex[5].Position.X, vertex[5].Position.Y), kneeleft );
+			float g = Trig.GetAngle( new Vector2(vertex[4].Position.X, vertex[4].Position.Y), kneeleft );
 			// Wraps the angle difference into -Pi..Pi so a pair straddling the angle seam is not
 			// misjudged; a positive result swaps the pair so winding stays consistent.
 			float h = a - b;
@@ -117,8 +117,8 @@ namespace ProjectTower.character.draw {
 				k -= MathHelper.TwoPi;
 			if (k < -MathHelper.Pi)
 				k += MathHelper.TwoPi;
-			// This swap of the hip pair is decided from the foot angles f and g, which equal a and
-			// b.
+			// This swap of the hip pair is decided from the hip angles f and g, taken toward the
+			// knee midpoint below them, so the pair is compared in reverse order.
 			if (k > 0) {
 				Vector2 tempLoc = new Vector2(vertex[4].Position.X, vertex[4].Position.Y);
 				vertex[4].Position = new Vector3(vertex[5].Position.X, vertex[5].Position.Y, 0);
