@@ -76,5 +76,31 @@ namespace ProjectTower.Tests
                 TestGame.EndPlay();
             }
         }
+
+        /// <summary>
+        /// A monster warping to the hero at the map's left edge tries columns on either side of
+        /// him; those left of the map are passed over, and it lands on the map or stays put.
+        /// </summary>
+        [Fact]
+        public void MonsterWarpingToTheHeroAtTheMapEdgeStaysOnTheMap()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            try
+            {
+                hero.loc = new Vector2(96f, 14848f);
+                Character m = CharMgr.character[CharMgr.AddCharacter("marauder", new Vector2(900f, 14848f), Character.FACE_LEFT, -1, 1)];
+                m.charAI.targetIdx = hero.ID;
+                for (int i = 0; i < 20; i++)
+                {
+                    m.update.Warp();
+                    Assert.InRange(m.loc.X, 0f, MapMgr.map.xUnits * 64f);
+                }
+                m.exists = false;
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
     }
 }

@@ -1944,6 +1944,10 @@ namespace ProjectTower.character.update
                     for (int i = 0; i < 10; i++)
                     {
                         int tryX = xU + Rand.GetRandomInt(-xRoom, xRoom);
+                        if (tryX < 0 || tryX >= MapMgr.map.xUnits)
+                        {
+                            continue;
+                        }
                         //Randomly try to search up or down for a matching layer.
                         if (Rand.CoinToss(.5f) == true)
                         {
@@ -1951,7 +1955,7 @@ namespace ProjectTower.character.update
                             {
                                 // A spot is valid where tile tryY is solid and the tile above is
                                 // empty, so the character can stand at its top. tryY > 0 keeps
-                                // tryY - 1 in range; tryX is not bounds-checked.
+                                // tryY - 1 in range; tryX is checked against the grid above.
                                 if (tryY < MapMgr.map.yUnits && tryY > 0 && MapMgr.map.col[tryX, tryY].col != 0 && MapMgr.map.col[tryX, tryY - 1].col == 0)
                                 {
                                     // Bosses may also accept the layer under the target's tile,
@@ -2036,9 +2040,9 @@ namespace ProjectTower.character.update
                 if (c.boss == true && c.charAI.targetIdx > -1)
                 {
                     Vector2 tLoc = CharMgr.character[c.charAI.targetIdx].loc;
-                    // This fallback treats the target's world location as grid units, so the
-                    // result lands far from the target.
-                    v = new Vector2((tLoc.X) * 64 + 32, (tLoc.Y) * 32 - 32);
+                    // This fallback converts the target's world location to its grid tile and
+                    // places the boss there.
+                    v = new Vector2(((int)tLoc.X / 64) * 64 + 32, ((int)tLoc.Y / 32) * 32 - 32);
                     v.Y = CharCols.GetGround(v);
                     GameLog.WriteLog("Boss default grid failure");
                 }
