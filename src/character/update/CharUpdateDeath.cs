@@ -42,7 +42,7 @@ namespace ProjectTower.character.update
                 // When another living boss (not this one) has an ai other than 32 and is listed in
                 // the same arena as this boss, doBossVanquish ends true and the vanquish below is
                 // skipped. The arena fight is not over while a partner boss is still standing.
-                for (int a = 0; a < CharMgr.character.Length; a++)
+                for (int a = 0; a < CharMgr.character.Length && !doBossVanquish; a++)
                 {
                     if (CharMgr.character[a].exists)
                     {
