@@ -435,7 +435,7 @@ namespace ProjectTower.director
 											float num12 = CharMgr.character[PlayerMgr.GetMainPlayer().charIdx].loc.X - character.loc.X;
 											if (Math.Abs((double)num12) > 850.0)
 											{
-												this.gScroll.X = this.gScroll.X + Math.Min(num12 * (0.2f + (Math.Abs(num12) - 850f) / 700f), 800f * num12 / Math.Abs(num12));
+												this.gScroll.X = this.gScroll.X + Math.Sign(num12) * Math.Min(Math.Abs(num12) * (0.2f + (Math.Abs(num12) - 850f) / 700f), 800f);
 											}
 										}
 									}
