@@ -102,6 +102,7 @@ namespace ProjectTower.game
                             MapEdit.ScrollManager.tL = MapEdit.ScrollManager.GetRealLoc(new Vector2(0, 0), 1);
                             MapEdit.ScrollManager.bR = MapEdit.ScrollManager.GetRealLoc(MapEdit.ScrollManager.screenSize, 1);
                             DrawGame(p2, splitScreenTarg[1], false, GraphicsDevice);
+                            GraphicsDevice.SetRenderTarget(null);
 
                             SpriteTools.BeginOpaque();
                             for (int i = 0; i < 2; i++)
