@@ -119,8 +119,9 @@ namespace ProjectTower.gameservices
                             }
                             else
                             {
-                                // Retry later, we're close to where it'll spawn
-                                state = STATE_AWAITING_RING;
+                                // Retry later, we're close to where it'll spawn; once the window
+                                // has ended the event goes back to inactive instead
+                                state = activeTime < activeWindow ? STATE_AWAITING_RING : STATE_INACTIVE;
                             }
                             break;
                         case "candle_tree":
