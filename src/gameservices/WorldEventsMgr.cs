@@ -576,9 +576,10 @@ namespace ProjectTower.gameservices
                     {
                         // Once the queue holds more than 16 items, off-screen props give up their
                         // slot reference so newer data can take the spot. The draw slot itself
-                        // keeps its pcIdx.
+                        // is freed for reuse.
                         if (propChar[i].pcdIdx > -1 && totalPropCharDataQueueItems > 16)
                         {
+                            propCharDraw[propChar[i].pcdIdx].pcIdx = -1;
                             propChar[i].pcdIdx = -1;
                         }
                     }
@@ -669,11 +670,11 @@ namespace ProjectTower.gameservices
                         {
                             WorldEventsMgr.EventSequence bodiesPit1Seq = WorldEventsMgr.eventSequence[WorldEventsMgr.EVENT_SEQ_BODIES_PIT_ON_1];
                             Sequence sequence = bodiesPit1Seq.GetSequence();
-                            // The second pit sequence is fetched without a null check, so a map
-                            // that names "bodiespit1" but has no "bodiespit2" sequence throws
-                            // here. The first pit only starts while the second is not playing
+                            // A missing second pit sequence counts as not playing. The first pit
+                            // only starts while the second is not playing
                             // (playState 1).
-                            if (WorldEventsMgr.eventSequence[WorldEventsMgr.EVENT_SEQ_BODIES_PIT_ON_2].GetSequence().playState != 1 && sequence != null )
+                            Sequence sequence2 = WorldEventsMgr.eventSequence[WorldEventsMgr.EVENT_SEQ_BODIES_PIT_ON_2].GetSequence();
+                            if ((sequence2 == null || sequence2.playState != 1) && sequence != null )
                             {
                                 if (bodiesPit1Seq.FarEnoughAway(p))
                                 {
