@@ -266,7 +266,7 @@ namespace ProjectTower.gameservices.charSequence
                                     return;
                                 }
                                 character.anim.anim = sequenceStep[step].anim;
-                                character.anim.animName = CharDefMgr.charDefList[MonsterCatalog.catalog[character.monsterIdx].defIdx].animation[character.anim.anim].name;
+                                character.anim.animName = CharDefMgr.charDefList[MonsterCatalog.catalog[character.monsterIdx].defIdx].animation[character.anim.anim]?.name;
                                 character.anim.key = 0;
                                 character.anim.frame = 0f;
                             }
@@ -415,6 +415,12 @@ namespace ProjectTower.gameservices.charSequence
                 {
                     character.anim.anim = 0;
                     character.anim.key = 0;
+                    animationFrame = charDef.animation[0];
+                    if (animationFrame == null)
+                    {
+                        SpriteTools.End();
+                        return;
+                    }
                 }
                 else if (character.anim.key >= animationFrame.keyFrame.Length)
                 {
