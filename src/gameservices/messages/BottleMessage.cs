@@ -202,11 +202,13 @@ namespace ProjectTower.gameservices.messages
         }
 
         /// <summary>
-        /// Only resets the count. Slot flags stay as they were, and AddMessage can reuse a slot
-        /// left active.
+        /// Resets the count and marks every slot inactive so AddMessage can reuse any of them.
         /// </summary>
         internal static void Clear()
         {
+            if (bottleMessage != null)
+                for (int i = 0; i < bottleMessage.Length; i++)
+                    bottleMessage[i].active = false;
             totalBottleMessages = 0;
         }
 
