@@ -302,6 +302,8 @@ namespace ProjectTower.gameservices.messages
                 messageWord[i] = runeMessage.messageWord[i];
             for (int i = 0; i < messageLetter.Length; i++)
                 messageLetter[i] = runeMessage.messageLetter[i];
+            for (int i = 0; i < messageStr.Length; i++)
+                messageStr[i] = runeMessage.messageStr[i] == null ? null : new StringBuilder(runeMessage.messageStr[i].ToString());
             messageCurrentWord = runeMessage.messageCurrentWord;
         }
 
@@ -350,7 +352,7 @@ namespace ProjectTower.gameservices.messages
             {
                 lineScale = 800*scale / totalWidth;
                 totalWidth = 0;
-                for (int i = 0; i < messageCurrentWord; i++)
+                for (int i = 0; i < (tL == 2 ? messageCurrentWord / 2 : messageCurrentWord); i++)
                 {
                     StringBuilder wordSB;
                     if (messageStr[i] != null)
