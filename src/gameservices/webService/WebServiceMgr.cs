@@ -36,15 +36,17 @@ namespace ProjectTower.gameservices.webService {
                 GameConsole.WriteLine("Getting response...");
                 // GetResponse throws for non-success status codes, so that path ends in the catch
                 // below.
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                GameConsole.WriteLine("Got response.");
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse()) {
+                    GameConsole.WriteLine("Got response.");
 
-                GameConsole.WriteLine(response.StatusCode.ToString());
-                GameConsole.WriteLine(response.Server);
+                    GameConsole.WriteLine(response.StatusCode.ToString());
+                    GameConsole.WriteLine(response.Server);
 
-                Stream s = response.GetResponseStream();
-                StreamReader reader = new StreamReader(s);
-                GameConsole.WriteLine(reader.ReadToEnd());
+                    using (Stream s = response.GetResponseStream())
+                    using (StreamReader reader = new StreamReader(s)) {
+                        GameConsole.WriteLine(reader.ReadToEnd());
+                    }
+                }
 
                 return "Ok!";
             } catch (Exception ex) {
