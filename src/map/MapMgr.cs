@@ -171,6 +171,10 @@ namespace ProjectTower.map
                         if (p.camMgr.layerTransitionFrame > 0)
                         {
                             int prevBackI = 0;
+                            if (p.camMgr.prevLayer == 25)
+                            {
+                                prevBackI = 1;
+                            }
                             if (p.camMgr.prevLayer == 26)
                             {
                                 prevBackI = 2;
@@ -1275,7 +1279,8 @@ namespace ProjectTower.map
                     }
 
                     // Recheck if it's still safe here.
-                    if (sanctuaryMgr.GetSanctuaryIn(c) > -1)
+                    sanctuaryIdx = sanctuaryMgr.GetSanctuaryIn(c);
+                    if (sanctuaryIdx > -1)
                     {
                         if (p.creedStanding[sanctuaryMgr.sanctuaries[sanctuaryIdx].creed] < 0)
                         {
