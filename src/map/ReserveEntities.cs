@@ -443,6 +443,7 @@ namespace ProjectTower.map
             private int state;
             public int npcStyle;
             public Vector2 origVec;
+            private bool fromCharacter;
 
             /// <summary>
             /// deadin stores the character's spawnin and is written back into spawnin on restore.
@@ -452,6 +453,7 @@ namespace ProjectTower.map
                 loc = c.loc;
                 monsterIdx = c.monsterIdx;
                 hp = c.hp;
+                fromCharacter = true;
                 exists = true;
                 face = c.face;
                 mapIdx = c.mapIdx;
@@ -533,7 +535,13 @@ namespace ProjectTower.map
                     {
                         CharMgr.character[idx].hp *= 2;
                     }
-                    // The boss override comes after the salt doubling, so a boss always restores
+                    // A character parked from play comes back with the hp it had, which already
+                    // carries the salt doubling.
+                    if (fromCharacter)
+                    {
+                        CharMgr.character[idx].hp = hp;
+                    }
+                    // The boss override comes after the stored hp, so a boss always restores
                     // at max hp.
                     if (boss) // use max hp for bosses so they have the proper hp bar effect
                     {
@@ -659,6 +667,7 @@ namespace ProjectTower.map
                 this.monsterIdx = monsterIdx;
                 MonsterDef monsterDef = MonsterCatalog.catalog[monsterIdx];
                 hp = monsterDef.hp;
+                fromCharacter = false;
                 exists = true;
                 switch (monsterDef.ai)
                 {

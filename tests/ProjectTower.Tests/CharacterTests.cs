@@ -194,5 +194,51 @@ namespace ProjectTower.Tests
             Character boss = Array.Find(CharMgr.character, x => x.exists && x.boss);
             Assert.Equal("inactive", boss.anim.animName);
         }
+
+        /// <summary>
+        /// On a second playthrough a map character that the new game parks in the reserve comes
+        /// back at the playthrough's full hp; a hurt marauder that is parked and brought back keeps
+        /// its hurt hp.
+        /// </summary>
+        [Fact]
+        public void ReserveCharacterComesBackAtFullHpAndAHurtOneKeepsItsDamage()
+        {
+            TestGame.Start();
+            Player p = PlayerMgr.GetMainPlayer();
+            NewGameManager.NewGame(p);
+            Vector2 scroll = p.camMgr.scroll;
+            int playthrough = GameStateManager.playthroughCount;
+            ProjectTower.map.ReserveEntities reserveEntities = ProjectTower.map.MapMgr.reserveEntities;
+            try
+            {
+                GameStateManager.playthroughCount = 1;
+                int r = Array.FindIndex(reserveEntities.reserveChar, x => x.exists && !x.boss && x.npcIdx == -1 && x.mapIdx > -1);
+                Assert.True(r > -1);
+                int mapIdx = reserveEntities.reserveChar[r].mapIdx;
+                Vector2 near = reserveEntities.reserveChar[r].loc;
+                p.camMgr.scroll = near;
+                reserveEntities.Update();
+                Character c = Array.Find(CharMgr.character, x => x.exists && x.mapIdx == mapIdx);
+                Assert.Equal(c.stats.GetMaxHP(), c.hp);
+
+                Vector2 loc = near + new Vector2(300f, 0f);
+                Character m = CharMgr.character[CharMgr.AddCharacter("marauder", loc, 0, -1, 1)];
+                m.hp = m.hp / 2;
+                float hurt = m.hp;
+                p.camMgr.scroll = near + new Vector2(3200f * 4, 0f);
+                reserveEntities.Update();
+                Assert.False(m.exists);
+                p.camMgr.scroll = near;
+                reserveEntities.Update();
+                m = Array.Find(CharMgr.character, x => x.exists && x.loc == loc && MonsterCatalog.catalog[x.monsterIdx].name == "marauder");
+                Assert.Equal(hurt, m.hp);
+                m.exists = false;
+            }
+            finally
+            {
+                GameStateManager.playthroughCount = playthrough;
+                p.camMgr.scroll = scroll;
+            }
+        }
     }
 }
