@@ -38,7 +38,7 @@ namespace ProjectTower.map.pickups
 		}
 
         public void CheckIsShared() {
-            this.isSharedDrop = true;
+            this.isSharedDrop = false;
             for (int i = 0; i < loot.Length; i++) {
                 LootDef lootDef = LootCatalog.category[loot[i].category].loot[loot[i].catalogIdx];
                 switch (loot[i].category) {
