@@ -154,7 +154,8 @@ namespace ProjectTower.map.triggers
                     {
                         for (int i = 0; i < CharMgr.maxChars; i++)
                         {
-                            if (CharMgr.character[i].boss)
+                            bool alreadyLinked = Enumerable.Range(0, this.bossCount).Any(k => !indicesToUse.Contains(k) && this.bossMapIdx[k] == CharMgr.character[i].mapIdx);
+                            if (CharMgr.character[i].boss && !alreadyLinked)
                             {
                                 string name = MonsterEdit.monsters.MonsterCatalog.catalog[CharMgr.character[i].monsterIdx].name;
 
@@ -169,6 +170,8 @@ namespace ProjectTower.map.triggers
                                     {
                                         CharMgr.character[i].mapIdx = this.bossMapIdx[idxj];
                                         ++activeBossCount;
+                                        indicesToUse.RemoveAt(j);
+                                        break;
                                     }
                                 }
                             }
