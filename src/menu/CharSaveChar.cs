@@ -42,8 +42,9 @@ namespace ProjectTower.menu
 		public void Read(BinaryReader reader)
 		{
             // Flags are reset on every read so a reused slot does not keep a previous character's
-            // challenge state; deadForever is not reset here.
+            // challenge or permanent-death state.
             challengeMode = false;
+            deadForever = false;
             exists = true;
 
             p.Read(reader, c.equipment);
