@@ -216,14 +216,14 @@ namespace ProjectTower.menu.levels
 			if (totalTextHeight > boxHeight)
 			{
 				float diffHeight = totalTextHeight - boxHeight;
-				if (p.playerInv.descScroll > diffHeight)
+				if (this.descScroll > diffHeight)
 				{
-					p.playerInv.descScroll = diffHeight;
+					this.descScroll = diffHeight;
 				}
 
 				// Scrollbar position runs from 0 to 1, e.g. a scroll of 30 over a 60 overflow
 				// gives 0.5; boxY stays -1 when the text fits, which hides the bar.
-				boxY = p.playerInv.descScroll / diffHeight;
+				boxY = this.descScroll / diffHeight;
 				barSize = boxHeight / totalTextHeight;
 			}
 
