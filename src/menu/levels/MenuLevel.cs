@@ -957,6 +957,7 @@ namespace ProjectTower.menu.levels
         public void ResetItemString(int index, string str)
         {
             item[index].str = new StringBuilder[] { new StringBuilder(str) };
+            item[index].selX = 0;
             // Resetting leaves a single label, so the item can no longer cycle choices.
             item[index].lockStr = new StringBuilder("\u0081" + str);
         }
