@@ -169,11 +169,12 @@ namespace ProjectTower.menu.levels.ugc
             }
 
             // The visible list band starts 30 px below the panel top and ends 60 px above its
-            // bottom. Update compares selScroll against this band to decide scrolling.
+            // bottom, or sooner where a row's top (16 px above its text) would pass the 320 px
+            // fade limit. Update compares selScroll against this band to decide scrolling.
             curRect = new Rectangle(dRect.X, 
                                     (int)(dRect.Y + 30 * scale), 
                                     dRect.Width, 
-                                    dRect.Height - (int)(90 * scale));
+                                    Math.Min(dRect.Height - (int)(90 * scale), (int)((320 - 16 - 30) * scale)));
 
             float txtScale = 0.55f;
 
@@ -210,7 +211,7 @@ namespace ProjectTower.menu.levels.ugc
 
                             // Hovering moves the keyboard highlight. A click also sets the
                             // selection and queues an accept, so Select toggles this row.
-                            if (MouseMgr.IsMouseInRect(p, outArea))
+                            if (yscale > 0 && MouseMgr.IsMouseInRect(p, outArea))
                             {
                                 lastSelected = i;
 
