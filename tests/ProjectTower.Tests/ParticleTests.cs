@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Xna.Framework;
 using MapEdit;
+using ProjectTower.character;
 using ProjectTower.map;
 using ProjectTower.gamestate;
 using ProjectTower.particles;
@@ -122,6 +123,32 @@ namespace ProjectTower.Tests
             for (int i = 0; i < ParticleManager.MAX_PARTICLES; i++)
                 Assert.Equal(i, ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One));
             Assert.Equal(-1, ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One));
+        }
+
+        /// <summary>
+        /// A star farm bit (105, flags 32) orbiting its caster while the front additive list is
+        /// full: its trail sparkle is refused and the bit orbits on.
+        /// </summary>
+        [Fact]
+        public void OrbitingStarBitGoesOnWhenTheListIsFull()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            try
+            {
+                Game1.frameTime = 1f / 60f;
+                int bit = ParticleManager.AddAdditiveParticle(105, hero.loc, Vector2.Zero, 0, 0, 32, hero.ID);
+                Assert.True(bit > -1);
+                while (ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One) > -1)
+                {
+                }
+                for (int i = 0; i < 3; i++)
+                    ParticleManager.UpdateParticles();
+                Assert.True(ParticleManager.particleList[5].particle[bit].exists);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
         }
 
         /// <summary>

@@ -126,8 +126,7 @@ namespace ProjectTower.particles.particles.magic
                     if (p.owner > -1)
                     {
                         // Zero trajectory means still orbiting. Init sets this for flag 32, and
-                        // launch changes traj only after normalizing it, so orbit continues until
-                        // the first steering update.
+                        // launch sets traj to a unit heading, so the next update steers instead.
                         if (p.traj.X == 0 && p.traj.Y == 0)
                         {
                             // Each bit orbits at 5 rad per frame unit. aux * 1.57 (about PI/2)
@@ -145,7 +144,7 @@ namespace ProjectTower.particles.particles.magic
                                     p.frame = 4;
                                     // From here aux is a character index, not an orbit slot.
                                     p.aux = targIdx;
-                                    p.traj.Normalize();
+                                    p.traj = new Vector2((float)System.Math.Cos(angle - 1.57f), (float)System.Math.Sin(angle - 1.57f));
                                     // Start heading is tangent to the orbit, so the bolt curves in
                                     // toward its target.
                                     p.rotation = angle - 1.57f;
@@ -180,9 +179,12 @@ namespace ProjectTower.particles.particles.magic
                         {
                             int starIdx = ParticleManager.AddAdditiveParticle(71, p.loc, Rand.GetRandomVec2(-10, 10, -100, -40), Rand.GetRandomFloat(0.25f, 0.5f), 0, -1, -1);
                             // Assumes the additive particles live in particleList[5]. The index is
-                            // used without a -1 check, unlike the AUX_STAR_FARM_TRAP branch below.
-                            ParticleManager.particleList[5].particle[starIdx].aux = 5;
-                            ParticleManager.particleList[5].particle[starIdx].rotation = Rand.GetRandomFloat(0, (float)(System.Math.PI * 2));
+                            // checked for -1, as in the AUX_STAR_FARM_TRAP branch below.
+                            if (starIdx > -1)
+                            {
+                                ParticleManager.particleList[5].particle[starIdx].aux = 5;
+                                ParticleManager.particleList[5].particle[starIdx].rotation = Rand.GetRandomFloat(0, (float)(System.Math.PI * 2));
+                            }
                         }
                         if (ProjectTower.hit.HitManager.CheckHit(p))
                         {
