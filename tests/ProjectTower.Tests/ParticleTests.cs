@@ -152,6 +152,29 @@ namespace ProjectTower.Tests
         }
 
         /// <summary>
+        /// A crossbow bolt (117) shot over the top of the map meets nothing, and is gone once its
+        /// 5 s life runs out.
+        /// </summary>
+        [Fact]
+        public void BoltThatMeetsNothingEndsWithItsLife()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            try
+            {
+                Game1.frameTime = 1f / 60f;
+                int bolt = ParticleManager.AddNormalParticle(117, new Vector2(hero.loc.X, -10000f), new Vector2(1200f, 0), 0, 0, 0, hero.ID);
+                Assert.True(bolt > -1);
+                for (int i = 0; i < 6 * 60; i++)
+                    ParticleManager.UpdateParticles();
+                Assert.False(ParticleManager.particleList[4].particle[bolt].exists);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
+
+        /// <summary>
         /// A second damage number from the same owner takes the running total and cuts the first
         /// to its fading tail; the new slot must not count as an older number.
         /// </summary>

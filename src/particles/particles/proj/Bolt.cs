@@ -48,6 +48,8 @@ namespace ProjectTower.particles.particles.proj
                 var prevLoc = p.loc;
                 p.loc += p.traj * frameTime;
                 p.frame -= frameTime;
+                if (p.frame <= 0f)
+                    p.exists = false;
                 if (p.aux == 0)
                 {
                     p.traj.Y += frameTime * 1000f;
