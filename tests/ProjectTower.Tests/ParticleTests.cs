@@ -175,6 +175,36 @@ namespace ProjectTower.Tests
         }
 
         /// <summary>
+        /// A bomb (55) thrown straight up at a ceiling, with open air below, stops rising there
+        /// and falls back instead of hanging under the ceiling.
+        /// </summary>
+        [Fact]
+        public void BombThrownUpAtACeilingFallsBack()
+        {
+            TestGame.Start();
+            Vector2 start = Vector2.Zero;
+            for (int x = 0; x < MapMgr.map.xUnits && start == Vector2.Zero; x++)
+            {
+                for (int y = 0; y + 11 < MapMgr.map.yUnits && start == Vector2.Zero; y++)
+                {
+                    bool fits = CharCols.TestCol(new Vector2(x * 64 + 32, y * 32 + 16));
+                    for (int k = 1; k <= 10 && fits; k++)
+                        fits = !CharCols.TestCol(new Vector2(x * 64 + 32, (y + k) * 32 + 16));
+                    if (fits)
+                        start = new Vector2(x * 64 + 32, (y + 1) * 32 + 16);
+                }
+            }
+            Assert.NotEqual(Vector2.Zero, start);
+            Game1.frameTime = 1f / 60f;
+            int bomb = ParticleManager.AddNormalParticle(55, start, new Vector2(0, -600f));
+            for (int i = 0; i < 30; i++)
+                ParticleManager.UpdateParticles();
+            float fall = ParticleManager.particleList[4].particle[bomb].loc.Y - start.Y;
+            ParticleManager.Reset();
+            Assert.True(fall > 50f);
+        }
+
+        /// <summary>
         /// A second damage number from the same owner takes the running total and cuts the first
         /// to its fading tail; the new slot must not count as an older number.
         /// </summary>

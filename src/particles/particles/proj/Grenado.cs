@@ -67,8 +67,8 @@ namespace ProjectTower.particles.particles.proj
 
                 if (CharCols.TestCol(p.loc))
                 {
-                    // Falling faster than 100 units/s bounces back at half speed. Slower impacts
-                    // settle the bomb for good.
+                    // Falling faster than 100 units/s bounces back at half speed. Slower downward
+                    // impacts settle the bomb for good; a ceiling hit stops the rise.
                     if (p.traj.Y > 100.0f)
                     {
                         p.loc.Y = oldLoc.Y;
@@ -79,7 +79,10 @@ namespace ProjectTower.particles.particles.proj
                     else
                     {
                         p.loc.Y = oldLoc.Y;
-                        p.aux = 0;
+                        if (p.traj.Y < 0)
+                            p.traj.Y = 0;
+                        else
+                            p.aux = 0;
                     }
                 }
                 
