@@ -527,12 +527,10 @@ namespace ProjectTower.player
 						break;
 					case 10:
 						if(lootDef.flags == 4){
-							// The cap passed here is the split count, not the softcap, unlike the
-							// other slots.
-							ret *= 1 + stats.GetCappedStat40(5, (float)PlayerStats.GetSplitStats(lootDef)) * lootDef.values[9] / (softcap * 0.8f);
+							ret *= 1 + stats.GetCappedStat40(5, softcap) * lootDef.values[9] / (softcap * 0.8f);
 						}
 						else if(elemental == ELEMENTAL_FROST){
-							ret *= 1 + stats.GetCappedStat40(5, (float)PlayerStats.GetSplitStats(lootDef)) * lootDef.values[9] / (softcap * 0.8f);
+							ret *= 1 + stats.GetCappedStat40(5, softcap) * lootDef.values[9] / (softcap * 0.8f);
 						}
 						break;
 					case 12:
