@@ -333,7 +333,7 @@ namespace ProjectTower.player
                             // The node's store script runs on reaching the last page, not at the
                             // very end; a missing category, node or script entry is caught and
                             // ignored.
-                            if (dialogTextIdx >= dialogStr.Length - 1 && dialogCatNodeIdx > -1)
+                            if ((dialogTextIdx == dialogStr.Length - 1 || dialogStr.Length == 1) && dialogCatNodeIdx > -1)
                             {
                                 try
                                 {
