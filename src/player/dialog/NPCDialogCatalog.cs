@@ -205,9 +205,10 @@ namespace ProjectTower.player.dialog
             {
                 if (node.precheckFlagStr[i] != "" && PlayerMgr.GetMainPlayerFlag(node.precheckFlagStr[i]) == true)
                 {
-                    nodeIdx = ndlg.GetNodeIdx(node.precheckFlagGoto[i]);
-                    if (nodeIdx > -1)
+                    int gotoIdx = ndlg.GetNodeIdx(node.precheckFlagGoto[i]);
+                    if (gotoIdx > -1)
                     {
+                        nodeIdx = gotoIdx;
                         node = ndlg.nodeList[nodeIdx];
                         i = -1;
                     }
