@@ -521,7 +521,7 @@ namespace ProjectTower.player.dialog.levels
                             int reqCount = lootDef[selItem].GetUpgradeMaterialCount(invLoot[selItem].upgrade);
                             // reqUpgradeLoot[0] is filled in a later update than the one that
                             // switches to page 3, and it can stay null if no material matched.
-                            if (p.salt >= reqSalt && p.playerInv.GetMaterialDefCount(reqUpgradeLoot[0].category, reqUpgradeLoot[0].catalogIdx) >= reqCount)
+                            if (reqUpgradeLoot != null && reqUpgradeLoot[0] != null && p.salt >= reqSalt && p.playerInv.GetMaterialDefCount(reqUpgradeLoot[0].category, reqUpgradeLoot[0].catalogIdx) >= reqCount)
                             {
                                 Sound.PlayAccept();
                                 // Menu level 15 is the upgrade confirmation screen, which receives
