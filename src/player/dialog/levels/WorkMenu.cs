@@ -244,7 +244,7 @@ namespace ProjectTower.player.dialog.levels
                             var wi = new WorkItem(q, idx) ;
                             idx++;
 
-                            string title = WorkTitle(s, wi);
+                            string title = wi.count > 0 ? WorkTitle(s, wi) : null;
 
                             if (!p.flags.Contains(title))
                             {
