@@ -418,7 +418,7 @@ public class RandomizerMgr
 				int index = monsterRand.Next(0, openArenas.Count - dragonSkip);
 				// Dragon is never put in the arena at the inquisitor's position in the list; any
 				// index at or past it moves up by one.
-				if (index >= inquisitorArena && boss == "dragon")
+				if (index >= openArenas.IndexOf("inquisitor") && boss == "dragon")
 				{
 					index++;
 				}
@@ -531,9 +531,9 @@ public class RandomizerMgr
 					{
 						if (lines[l].Contains("flag ") || lines[l].Contains("key_") || lines[l].Contains("rune_"))
 						{
-							// "flag " lines are kept as they are; key and rune lines get a line
-							// break first so they stay on their own lines.
-							if (!lines[l].Contains("flag "))
+							// Kept lines after the first get a line break first so they stay on
+							// their own lines.
+							if (newFlag != string.Empty)
 							{
 								newFlag += "\r\n";
 							}
@@ -770,7 +770,7 @@ public class RandomizerMgr
 			flyerSwaps[flyerSwaps.ElementAt(j).Key] = value;
 		}
 		int treeSeg = -1;
-		for (int k = 0; k < seg.Length; k++)
+		for (int k = 0; k < seg.Length && k < p.playerRandSegs.Length; k++)
 		{
 			if (p.playerRandSegs[k] == null)
 			{
