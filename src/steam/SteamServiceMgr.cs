@@ -253,7 +253,7 @@ namespace ProjectTower.steam {
 						return;
 					}
 				}
-				while (stalled) System.Threading.Thread.Sleep(100);
+				while (stalled) { if (needsCancel) return; System.Threading.Thread.Sleep(100); }
 				if (ProjectTower.gamestate.GameStateManager.gameState == 1) {
 					GetLeaderboard("MSG_" + GetLeaderboardAreaName(), 7);
 				}
@@ -264,7 +264,7 @@ namespace ProjectTower.steam {
 						return;
 					}
 				}
-				while (stalled) System.Threading.Thread.Sleep(100);
+				while (stalled) { if (needsCancel) return; System.Threading.Thread.Sleep(100); }
 				if (ProjectTower.gamestate.GameStateManager.gameState == 1) {
 					// This uses a shorter history window (50) than the initial request in Init.
 					SteamAPICall_t GlobalStatsRequest = SteamUserStats.RequestGlobalStats(50);
@@ -277,7 +277,7 @@ namespace ProjectTower.steam {
 						return;
 					}
 				}
-				while (stalled) System.Threading.Thread.Sleep(100);
+				while (stalled) { if (needsCancel) return; System.Threading.Thread.Sleep(100); }
 				if (ProjectTower.gamestate.GameStateManager.gameState == 1) {
 					GetLeaderboard("SANCTUARY", 15);
 				}
@@ -757,6 +757,7 @@ namespace ProjectTower.steam {
 			int idx							 = ProjectTower.map.MapMgr.map.triggerMgr.GetArenaIdx(c);
 			if (idx > -1) {
 				ProjectTower.map.triggers.Arena a		 = ProjectTower.map.MapMgr.map.triggerMgr.arena[idx];
+				if (a.segStrFlag == null) return;
 				ProjectTower.gamestate.GameConsole.WriteLine(a.segStrFlag);
 				if (a.segStrFlag.StartsWith("boss ")) {
 					string boss				 = a.segStrFlag.Substring("boss ".Length);
