@@ -153,9 +153,9 @@ namespace ProjectTower.storage
                 Thread.Sleep(Rand.GetRandomInt(10, 100));
             }
             StorageJobMgr.jobWorking = true;
-            // If the lock is not taken within 1000 ms, Process is skipped, yet the job is still
-            // marked complete below and busy is cleared.
-            if (Monitor.TryEnter(StorageJobMgr.jobSemaphore, 1000))
+            // Waits for the lock so Process always runs; the job is then marked complete below and
+            // busy is cleared.
+            Monitor.Enter(StorageJobMgr.jobSemaphore);
             {
                 try
                 {

@@ -109,6 +109,34 @@ namespace ProjectTower.Tests
         }
 
         /// <summary>
+        /// A save queued while an earlier job holds the storage lock for more than a second (a
+        /// slow disk) is still written once that job lets go.
+        /// </summary>
+        [Fact]
+        public void SaveJobQueuedBehindASlowJobIsStillWritten()
+        {
+            Player p = NewPlayer();
+            p.name = "Tester";
+            const int slot = 8;
+            Game1.charSaveList.InitFields();
+            string file = Path.Combine(StorageJob.OSSaveDir, CharSaveList.saveName[slot]);
+            File.Delete(file);
+
+            lock (StorageJobMgr.jobSemaphore)
+            {
+                StorageJobMgr.AddJob(StorageJob.JOB_WRITE_CHAR_SAVE, p.ID, slot, p, new CharEquipment(null));
+                while (StorageJobMgr.GetJobCount() > 0)
+                    StorageJobMgr.Update(0f);
+                System.Threading.Thread.Sleep(1500);
+            }
+            for (int i = 0; i < 100 && !File.Exists(file); i++)
+                System.Threading.Thread.Sleep(100);
+
+            Assert.True(File.Exists(file));
+            File.Delete(file);
+        }
+
+        /// <summary>
         /// From a knight's class nodes a neighbouring node is bought with a black pearl through
         /// the skill tree's confirm level, raising its stat, then refunded with a gray pearl,
         /// which gives the black pearl back.
