@@ -85,6 +85,11 @@ namespace xCharEdit.Character
         {
             Init(baseTex);
 
+            if (baseTexClothesIdx == null)
+            {
+                return; // No base texture yet, nothing to map into
+            }
+
             // Removing a texture resets that slot in every cell. A null texture when no name is
             // stored changes nothing.
             if (xTex == null && texName[idx] != null)
