@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Xna.Framework;
 using MapEdit;
+using ProjectTower.character;
 using ProjectTower.map;
 using ProjectTower.gamestate;
 using ProjectTower.particles;
@@ -122,6 +123,85 @@ namespace ProjectTower.Tests
             for (int i = 0; i < ParticleManager.MAX_PARTICLES; i++)
                 Assert.Equal(i, ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One));
             Assert.Equal(-1, ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One));
+        }
+
+        /// <summary>
+        /// A star farm bit (105, flags 32) orbiting its caster while the front additive list is
+        /// full: its trail sparkle is refused and the bit orbits on.
+        /// </summary>
+        [Fact]
+        public void OrbitingStarBitGoesOnWhenTheListIsFull()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            try
+            {
+                Game1.frameTime = 1f / 60f;
+                int bit = ParticleManager.AddAdditiveParticle(105, hero.loc, Vector2.Zero, 0, 0, 32, hero.ID);
+                Assert.True(bit > -1);
+                while (ParticleManager.AddAdditiveParticle(9, Vector2.Zero, Vector2.One) > -1)
+                {
+                }
+                for (int i = 0; i < 3; i++)
+                    ParticleManager.UpdateParticles();
+                Assert.True(ParticleManager.particleList[5].particle[bit].exists);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
+
+        /// <summary>
+        /// A crossbow bolt (117) shot over the top of the map meets nothing, and is gone once its
+        /// 5 s life runs out.
+        /// </summary>
+        [Fact]
+        public void BoltThatMeetsNothingEndsWithItsLife()
+        {
+            Character hero = TestGame.NewHeroPlaying();
+            try
+            {
+                Game1.frameTime = 1f / 60f;
+                int bolt = ParticleManager.AddNormalParticle(117, new Vector2(hero.loc.X, -10000f), new Vector2(1200f, 0), 0, 0, 0, hero.ID);
+                Assert.True(bolt > -1);
+                for (int i = 0; i < 6 * 60; i++)
+                    ParticleManager.UpdateParticles();
+                Assert.False(ParticleManager.particleList[4].particle[bolt].exists);
+            }
+            finally
+            {
+                TestGame.EndPlay();
+            }
+        }
+
+        /// <summary>
+        /// A bomb (55) thrown straight up at a ceiling, with open air below, stops rising there
+        /// and falls back instead of hanging under the ceiling.
+        /// </summary>
+        [Fact]
+        public void BombThrownUpAtACeilingFallsBack()
+        {
+            TestGame.Start();
+            Vector2 start = Vector2.Zero;
+            for (int x = 0; x < MapMgr.map.xUnits && start == Vector2.Zero; x++)
+            {
+                for (int y = 0; y + 11 < MapMgr.map.yUnits && start == Vector2.Zero; y++)
+                {
+                    bool fits = CharCols.TestCol(new Vector2(x * 64 + 32, y * 32 + 16));
+                    for (int k = 1; k <= 10 && fits; k++)
+                        fits = !CharCols.TestCol(new Vector2(x * 64 + 32, (y + k) * 32 + 16));
+                    if (fits)
+                        start = new Vector2(x * 64 + 32, (y + 1) * 32 + 16);
+                }
+            }
+            Assert.NotEqual(Vector2.Zero, start);
+            Game1.frameTime = 1f / 60f;
+            int bomb = ParticleManager.AddNormalParticle(55, start, new Vector2(0, -600f));
+            for (int i = 0; i < 30; i++)
+                ParticleManager.UpdateParticles();
+            float fall = ParticleManager.particleList[4].particle[bomb].loc.Y - start.Y;
+            ParticleManager.Reset();
+            Assert.True(fall > 50f);
         }
 
         /// <summary>
