@@ -76,12 +76,12 @@ namespace ProjectTower.director
 			}
 			// The previous arena index is kept so leaving an arena (entering from -1) can be
 			// detected at the end of the frame.
-			int num = this.latestArenaIdx;
-			int num2 = MapMgr.map.triggerMgr.GetActiveArenaIdx(playerCharacter);
-			this.latestArenaIdx = num2;
-			if (num2 > -1)
+			int prevArenaIdx = this.latestArenaIdx;
+			int arenaIdx = MapMgr.map.triggerMgr.GetActiveArenaIdx(playerCharacter);
+			this.latestArenaIdx = arenaIdx;
+			if (arenaIdx > -1)
 			{
-				MapMgr.map.triggerMgr.CheckArenaFlashingEnd(num2);
+				MapMgr.map.triggerMgr.CheckArenaFlashingEnd(arenaIdx);
 			}
 			int sanctuaryIn = MapMgr.sanctuaryMgr.GetSanctuaryIn(playerCharacter);
 			Vector2 keyLook = playerCharacter.keys.lookVec;
@@ -147,10 +147,10 @@ namespace ProjectTower.director
 				Player coopPlayer = PlayerMgr.GetCoopPlayer();
 				if (p.IsDarkMenuActive())
 				{
-					Character playerCharacter3 = CharMgr.GetPlayerCharacter(coopPlayer);
-					if (playerCharacter3.dyingFrame <= 1f)
+					Character coopCharacter = CharMgr.GetPlayerCharacter(coopPlayer);
+					if (coopCharacter.dyingFrame <= 1f)
 					{
-						layer = CharCols.GetLayer(playerCharacter3.loc + new Vector2(0f, -10f));
+						layer = CharCols.GetLayer(coopCharacter.loc + new Vector2(0f, -10f));
 						this.zoom = coopPlayer.camMgr.zoom;
 					}
 				}
@@ -159,29 +159,28 @@ namespace ProjectTower.director
 			{
 				this.boatInFrame -= Game1.frameTime * 0.5f;
 			}
-			Vector2 vector = default(Vector2);
+			Vector2 escapeLoc = default(Vector2);
 			// Scripted escape: the camera walks the escapeVec polyline. Speed is units/sec divided
 			// by segment length, so the first segment moves at 100/sec, the second at 500/sec and
 			// the rest at 2500/sec regardless of segment length.
 			if (p.namelessEndFrame > 0f && this.namelessEndNode < EndGameMgr.escapeVec.Length - 1)
 			{
-				Vector2 v = EndGameMgr.escapeVec[this.namelessEndNode] - EndGameMgr.escapeVec[this.namelessEndNode + 1];
-				float num3 = v.Length();
-				float num4 = 1f / num3;
-				float num5 = 2500f;
-				int num6 = this.namelessEndNode;
-				if (num6 != 0)
+				Vector2 segment = EndGameMgr.escapeVec[this.namelessEndNode] - EndGameMgr.escapeVec[this.namelessEndNode + 1];
+				float segmentLength = segment.Length();
+				float inverseSegmentLength = 1f / segmentLength;
+				float camSpeed = 2500f;
+				if (this.namelessEndNode != 0)
 				{
-					if (num6 == 1)
+					if (this.namelessEndNode == 1)
 					{
-						num5 = 500f;
+						camSpeed = 500f;
 					}
 				}
 				else
 				{
-					num5 = 100f;
+					camSpeed = 100f;
 				}
-				this.namelessCamFrame += Game1.frameTime * num5 * num4;
+				this.namelessCamFrame += Game1.frameTime * camSpeed * inverseSegmentLength;
 				if (this.namelessCamFrame >= 1f)
 				{
 					this.namelessCamFrame -= 1f;
@@ -194,8 +193,8 @@ namespace ProjectTower.director
 						this.namelessCamFrame = 1f;
 					}
 				}
-				vector = EndGameMgr.escapeVec[this.namelessEndNode] + (EndGameMgr.escapeVec[this.namelessEndNode + 1] - EndGameMgr.escapeVec[this.namelessEndNode]) * this.namelessCamFrame;
-				layer = CharCols.GetLayer(vector);
+				escapeLoc = EndGameMgr.escapeVec[this.namelessEndNode] + (EndGameMgr.escapeVec[this.namelessEndNode + 1] - EndGameMgr.escapeVec[this.namelessEndNode]) * this.namelessCamFrame;
+				layer = CharCols.GetLayer(escapeLoc);
 				this.indoors = LayerTintCatalog.layerTintData[this.curLayer].indoorf;
 			}
 			// Layer blending keeps only two layers. A new layer starts a fresh blend only when
@@ -216,8 +215,7 @@ namespace ProjectTower.director
 					this.layerTransitionFrame = 1f - this.layerTransitionFrame;
 				}
 			}
-			int num7 = this.curLayer;
-			if (num7 == 6 || num7 == 7)
+			if (this.curLayer == 6 || this.curLayer == 7)
 			{
 				this.ocean = true;
 			}
@@ -227,7 +225,7 @@ namespace ProjectTower.director
 			}
 			if (this.curLayer != this.prevLayer)
 			{
-				float num8 = Game1.frameTime;
+				float blendStep = Game1.frameTime;
 				// Blend rate: one second between layers with the same indoor flag, four seconds
 				// when layer 12 is involved, and a tenth of a second across an indoor/outdoor
 				// change.
@@ -235,18 +233,18 @@ namespace ProjectTower.director
 				{
 					if (this.curLayer == 12 || this.prevLayer == 12)
 					{
-						num8 = Game1.frameTime * 0.25f;
+						blendStep = Game1.frameTime * 0.25f;
 					}
 					else
 					{
-						num8 = Game1.frameTime;
+						blendStep = Game1.frameTime;
 					}
 				}
 				else
 				{
-					num8 = Game1.frameTime * 10f;
+					blendStep = Game1.frameTime * 10f;
 				}
-				this.layerTransitionFrame += num8;
+				this.layerTransitionFrame += blendStep;
 				if (this.layerTransitionFrame >= 1f)
 				{
 					this.layerTransitionFrame = 0f;
@@ -262,15 +260,15 @@ namespace ProjectTower.director
 			// over the first 200 units of fall; look and velocity lead are skipped.
 			if (playerCharacter.loc.Y > 52000f)
 			{
-				float num9 = playerCharacter.loc.Y - 52000f;
-				num9 /= 200f;
-				if (num9 > 0f)
+				float sinkFraction = playerCharacter.loc.Y - 52000f;
+				sinkFraction /= 200f;
+				if (sinkFraction > 0f)
 				{
-					if (num9 > 1f)
+					if (sinkFraction > 1f)
 					{
-						num9 = 1f;
+						sinkFraction = 1f;
 					}
-					this.gScroll = playerCharacter.loc + new Vector2(0f, num9 * 200f);
+					this.gScroll = playerCharacter.loc + new Vector2(0f, sinkFraction * 200f);
 				}
 			}
 			else
@@ -301,22 +299,22 @@ namespace ProjectTower.director
 			}
 			// Zoom target; more negative is further out. Each modifier below nudges in from -11,
 			// and mode-specific blocks later overwrite it outright.
-			float num10 = -11f;
+			float targetZoom = -11f;
 			if (playerCharacter.grabbing > -1)
 			{
-				num10 += 1f;
+				targetZoom += 1f;
 			}
 			if (playerCharacter.script.chargeVal > 0f)
 			{
-				num10 += playerCharacter.script.chargeVal;
+				targetZoom += playerCharacter.script.chargeVal;
 			}
 			if (playerCharacter.update.airJuggleFrame > 0f)
 			{
-				num10 += 2f;
+				targetZoom += 2f;
 			}
 			if (curLayer == 6)
 			{
-				num10 += 3f;
+				targetZoom += 3f;
 			}
 			if (playerCharacter.grabbing > -1)
 			{
@@ -326,28 +324,28 @@ namespace ProjectTower.director
 				if (type == 1 || type == 8 || type == 9)
 				{
 					this.gScroll = playerCharacter.loc + new Vector2(0f, -100f);
-					num10 += 1f;
+					targetZoom += 1f;
 					playerCharacter.traj.X = 0f;
 				}
 			}
 			if (p.endGameFrame > 0f)
 			{
-				num10 -= p.endGameFrame;
+				targetZoom -= p.endGameFrame;
 			}
 			int vidMode = ProjectTower.debug.DebugMgr.vidMode;
 			if (vidMode != 1 && vidMode != 2)
 			{
 				if (vidMode == 3)
 				{
-					num10 += 5f;
+					targetZoom += 5f;
 				}
 			}
 			else
 			{
-				num10 += 2f;
+				targetZoom += 2f;
 			}
 			// Outside an arena the boss darkening fades over one second and never goes below zero.
-			if (num2 < 0)
+			if (arenaIdx < 0)
 			{
 				this.bossDarkAlpha -= Game1.frameTime;
 				if (this.bossDarkAlpha < 0f)
@@ -355,31 +353,31 @@ namespace ProjectTower.director
 					this.bossDarkAlpha = 0f;
 				}
 			}
-			bool flag = false;
-			if (num2 > -1)
+			bool raiseCandles = false;
+			if (arenaIdx > -1)
 			{
 				// Arena framing box starts as 80 above to 50 below the character; if it is dying
 				// in co-op, the partner's box is used instead.
-				Vector2 vector2 = playerCharacter.loc + new Vector2(0f, -80f);
-				Vector2 vector3 = playerCharacter.loc + new Vector2(0f, 50f);
+				Vector2 boxMin = playerCharacter.loc + new Vector2(0f, -80f);
+				Vector2 boxMax = playerCharacter.loc + new Vector2(0f, 50f);
 				if (playerCharacter.dyingFrame > 0f && GameStateManager.coopPlayerIdx > -1)
 				{
-					Character playerCharacter4 = (p.ID == GameStateManager.mainPlayerIdx) ? CharMgr.GetPlayerCharacter(PlayerMgr.GetCoopPlayer()) : CharMgr.GetPlayerCharacter(PlayerMgr.GetMainPlayer());
-					if (playerCharacter4 != null)
+					Character partnerCharacter = (p.ID == GameStateManager.mainPlayerIdx) ? CharMgr.GetPlayerCharacter(PlayerMgr.GetCoopPlayer()) : CharMgr.GetPlayerCharacter(PlayerMgr.GetMainPlayer());
+					if (partnerCharacter != null)
 					{
-						vector2 = playerCharacter4.loc + new Vector2(0f, -80f);
-						vector3 = playerCharacter4.loc + new Vector2(0f, 50f);
+						boxMin = partnerCharacter.loc + new Vector2(0f, -80f);
+						boxMax = partnerCharacter.loc + new Vector2(0f, 50f);
 					}
 				}
-				if (MapMgr.map.triggerMgr.GetAnyArenaBossIdx(num2))
+				if (MapMgr.map.triggerMgr.GetAnyArenaBossIdx(arenaIdx))
 				{
-					Vector2 vector4 = default(Vector2);
-					int arenaBossCount = MapMgr.map.triggerMgr.GetArenaBossCount(num2);
-					int num11 = 0;
-					bool flag2 = true;
+					Vector2 bossMean = default(Vector2);
+					int arenaBossCount = MapMgr.map.triggerMgr.GetArenaBossCount(arenaIdx);
+					int framedBossCount = 0;
+					bool averageFraming = true;
 					for (int i = 0; i < arenaBossCount; i++)
 					{
-						int arenaBossIdx = MapMgr.map.triggerMgr.GetArenaBossIdx(num2, i);
+						int arenaBossIdx = MapMgr.map.triggerMgr.GetArenaBossIdx(arenaIdx, i);
 						if (arenaBossIdx > -1)
 						{
 							Character character = CharMgr.character[arenaBossIdx];
@@ -388,32 +386,32 @@ namespace ProjectTower.director
 							// drops them out.
 							if (character.dyingFrame <= 3f && character.boss)
 							{
-								if (loc.X < vector2.X)
+								if (loc.X < boxMin.X)
 								{
-									vector2.X = loc.X;
+									boxMin.X = loc.X;
 								}
-								if (loc.X > vector3.X)
+								if (loc.X > boxMax.X)
 								{
-									vector3.X = loc.X;
+									boxMax.X = loc.X;
 								}
-								if (loc.Y - character.rects.height - 100f < vector2.Y)
+								if (loc.Y - character.rects.height - 100f < boxMin.Y)
 								{
-									vector2.Y = loc.Y - character.rects.height - 100f;
+									boxMin.Y = loc.Y - character.rects.height - 100f;
 								}
-								if (loc.Y + 200f > vector3.Y)
+								if (loc.Y + 200f > boxMax.Y)
 								{
-									vector3.Y = loc.Y + 200f;
+									boxMax.Y = loc.Y + 200f;
 								}
 								if (MonsterCatalog.catalog[character.monsterIdx].giant)
 								{
 									// Giant ai 18 gets its own framing: centred on its X, halfway
 									// between the current target and 500 above it, offset 200
 									// further toward the side the camera is already on, with a
-									// fixed far zoom of -12. flag2 stops the averaged framing
+									// fixed far zoom of -12. Clearing averageFraming stops the averaged framing
 									// below from replacing this.
 									if (MonsterCatalog.catalog[character.monsterIdx].ai == 18)
 									{
-										flag2 = false;
+										averageFraming = false;
 										loc = character.loc + new Vector2(0f, -500f);
 										if (this.gScroll.Y > character.loc.Y - 500f)
 										{
@@ -425,17 +423,17 @@ namespace ProjectTower.director
 										}
 										this.gScroll.X = character.loc.X;
 										this.gScroll.Y = (loc.Y + this.gScroll.Y) / 2f;
-										num10 = -12f;
+										targetZoom = -12f;
 										// In randomized runs, when the main player is over 850
 										// units from this boss, the camera leans toward them,
 										// capped at 800 in that direction. At a distance of 1200:
 										// 1200*(0.2+0.5)=840, capped to 800.
 										if (PlayerMgr.GetMainPlayer().IsRandomized())
 										{
-											float num12 = CharMgr.character[PlayerMgr.GetMainPlayer().charIdx].loc.X - character.loc.X;
-											if (Math.Abs((double)num12) > 850.0)
+											float mainPlayerOffsetX = CharMgr.character[PlayerMgr.GetMainPlayer().charIdx].loc.X - character.loc.X;
+											if (Math.Abs(mainPlayerOffsetX) > 850f)
 											{
-												this.gScroll.X = this.gScroll.X + Math.Sign(num12) * Math.Min(Math.Abs(num12) * (0.2f + (Math.Abs(num12) - 850f) / 700f), 800f);
+												this.gScroll.X = this.gScroll.X + Math.Sign(mainPlayerOffsetX) * Math.Min(Math.Abs(mainPlayerOffsetX) * (0.2f + (Math.Abs(mainPlayerOffsetX) - 850f) / 700f), 800f);
 											}
 										}
 									}
@@ -444,72 +442,72 @@ namespace ProjectTower.director
 										loc.Y -= character.rects.height;
 									}
 								}
-								num11++;
-								vector4 += loc;
+								framedBossCount++;
+								bossMean += loc;
 							}
 						}
 					}
-					if (num11 > 0)
+					if (framedBossCount > 0)
 					{
-						// vector4 is the mean boss position, taking the adjusted loc for giants.
-						vector4 /= (float)num11;
-						if (flag2)
+						// bossMean is the mean boss position, taking the adjusted loc for giants.
+						bossMean /= (float)framedBossCount;
+						if (averageFraming)
 						{
 							// Co-op frames the box holding bosses and live players. The larger
 							// half-extent beyond 300 sets zoom: zero excess gives -8, and 400 or
 							// more gives -12.
 							if (GameStateManager.coopPlayerIdx > -1)
 							{
-								Character character2 = (p.ID == GameStateManager.mainPlayerIdx) ? CharMgr.GetPlayerCharacter(PlayerMgr.GetCoopPlayer()) : CharMgr.GetPlayerCharacter(PlayerMgr.GetMainPlayer());
-								if (character2 != null && character2.dyingFrame <= 0f)
+								Character partnerCharacter = (p.ID == GameStateManager.mainPlayerIdx) ? CharMgr.GetPlayerCharacter(PlayerMgr.GetCoopPlayer()) : CharMgr.GetPlayerCharacter(PlayerMgr.GetMainPlayer());
+								if (partnerCharacter != null && partnerCharacter.dyingFrame <= 0f)
 								{
-									if (character2.loc.X < vector2.X)
+									if (partnerCharacter.loc.X < boxMin.X)
 									{
-										vector2.X = character2.loc.X;
+										boxMin.X = partnerCharacter.loc.X;
 									}
-									if (character2.loc.X > vector3.X)
+									if (partnerCharacter.loc.X > boxMax.X)
 									{
-										vector3.X = character2.loc.X;
+										boxMax.X = partnerCharacter.loc.X;
 									}
-									if (character2.loc.Y - 80f < vector2.Y)
+									if (partnerCharacter.loc.Y - 80f < boxMin.Y)
 									{
-										vector2.Y = character2.loc.Y - 80f;
+										boxMin.Y = partnerCharacter.loc.Y - 80f;
 									}
-									if (character2.loc.Y + 50f > vector3.Y)
+									if (partnerCharacter.loc.Y + 50f > boxMax.Y)
 									{
-										vector3.Y = character2.loc.Y + 50f;
+										boxMax.Y = partnerCharacter.loc.Y + 50f;
 									}
 								}
-								this.gScroll = (vector2 + vector3) / 2f;
-								Vector2 v2 = (vector3 - vector2) / 2f;
-								if (v2.X < 0f)
+								this.gScroll = (boxMin + boxMax) / 2f;
+								Vector2 halfExtent = (boxMax - boxMin) / 2f;
+								if (halfExtent.X < 0f)
 								{
-									v2.X = -v2.X;
+									halfExtent.X = -halfExtent.X;
 								}
-								if (v2.Y < 0f)
+								if (halfExtent.Y < 0f)
 								{
-									v2.Y = -v2.Y;
+									halfExtent.Y = -halfExtent.Y;
 								}
 								// Example: box half-size 500x200 gives excess 200, so zoom -12+2 =
 								// -10.
-								float num13 = v2.X - 300f;
-								float num14 = v2.Y - 300f;
-								if (num14 < 0f)
+								float excess = halfExtent.X - 300f;
+								float excessY = halfExtent.Y - 300f;
+								if (excessY < 0f)
 								{
-									num14 = 0f;
+									excessY = 0f;
 								}
-								if (num13 < 0f)
+								if (excess < 0f)
 								{
-									num13 = 0f;
+									excess = 0f;
 								}
-								if (num14 > num13)
+								if (excessY > excess)
 								{
-									num13 = num14;
+									excess = excessY;
 								}
-								num10 = -12f;
-								if (num13 < 400f)
+								targetZoom = -12f;
+								if (excess < 400f)
 								{
-									num10 += (400f - num13) * 0.01f;
+									targetZoom += (400f - excess) * 0.01f;
 								}
 							}
 							else
@@ -517,35 +515,34 @@ namespace ProjectTower.director
 								// Solo uses the same excess rule on the distance from target to
 								// boss mean, then centres on a point weighted two-thirds toward
 								// the player.
-								Vector2 v3 = vector4 - this.gScroll;
-								if (v3.X < 0f)
+								Vector2 bossOffset = bossMean - this.gScroll;
+								if (bossOffset.X < 0f)
 								{
-									v3.X = -v3.X;
+									bossOffset.X = -bossOffset.X;
 								}
-								if (v3.Y < 0f)
+								if (bossOffset.Y < 0f)
 								{
-									v3.Y = -v3.Y;
+									bossOffset.Y = -bossOffset.Y;
 								}
-								float num15 = v3.X - 300f;
-								float num16 = v3.Y - 300f;
-								if (num16 < 0f)
+								float excess = bossOffset.X - 300f;
+								float excessY = bossOffset.Y - 300f;
+								if (excessY < 0f)
 								{
-									num16 = 0f;
+									excessY = 0f;
 								}
-								if (num15 < 0f)
+								if (excess < 0f)
 								{
-									num15 = 0f;
+									excess = 0f;
 								}
-								if (num16 > num15)
+								if (excessY > excess)
 								{
-									num15 = num16;
+									excess = excessY;
 								}
-								if (num15 < 400f)
+								if (excess < 400f)
 								{
-									num10 += (400f - num15) * 0.01f;
+									targetZoom += (400f - excess) * 0.01f;
 								}
-								Vector2 vector5 = (vector4 + playerCharacter.loc + playerCharacter.loc) / 3f;
-								this.gScroll = vector5;
+								this.gScroll = (bossMean + playerCharacter.loc + playerCharacter.loc) / 3f;
 							}
 						}
 					}
@@ -553,25 +550,25 @@ namespace ProjectTower.director
 				// Target is clamped inside the arena shrunk by 500 horizontally and 100
 				// vertically; the arena scale is presumed larger than that, otherwise the min/max
 				// bounds cross.
-				Vector2 vector6 = MapMgr.map.triggerMgr.GetArenaLoc(num2);
-				Vector2 arenaScale = MapMgr.map.triggerMgr.GetArenaScale(num2);
+				Vector2 arenaLoc = MapMgr.map.triggerMgr.GetArenaLoc(arenaIdx);
+				Vector2 arenaScale = MapMgr.map.triggerMgr.GetArenaScale(arenaIdx);
 				arenaScale.X -= 500f;
 				arenaScale.Y -= 100f;
-				if (this.gScroll.X < vector6.X - arenaScale.X)
+				if (this.gScroll.X < arenaLoc.X - arenaScale.X)
 				{
-					this.gScroll.X = vector6.X - arenaScale.X;
+					this.gScroll.X = arenaLoc.X - arenaScale.X;
 				}
-				if (this.gScroll.X > vector6.X + arenaScale.X)
+				if (this.gScroll.X > arenaLoc.X + arenaScale.X)
 				{
-					this.gScroll.X = vector6.X + arenaScale.X;
+					this.gScroll.X = arenaLoc.X + arenaScale.X;
 				}
-				if (this.gScroll.Y < vector6.Y - arenaScale.Y)
+				if (this.gScroll.Y < arenaLoc.Y - arenaScale.Y)
 				{
-					this.gScroll.Y = vector6.Y - arenaScale.Y;
+					this.gScroll.Y = arenaLoc.Y - arenaScale.Y;
 				}
-				if (this.gScroll.Y > vector6.Y + arenaScale.Y)
+				if (this.gScroll.Y > arenaLoc.Y + arenaScale.Y)
 				{
-					this.gScroll.Y = vector6.Y + arenaScale.Y;
+					this.gScroll.Y = arenaLoc.Y + arenaScale.Y;
 				}
 			}
 			else if (sanctuaryIn > -1)
@@ -579,30 +576,30 @@ namespace ProjectTower.director
 				bool shrine = MapMgr.sanctuaryMgr.sanctuaries[sanctuaryIn].shrine;
 				// Sanctuaries cap zoom-out at -8 and keep the target within 400 units
 				// horizontally; shrines centre fully, and a claim in progress raises candle light.
-				if (num10 < -8f)
+				if (targetZoom < -8f)
 				{
-					num10 = -8f;
+					targetZoom = -8f;
 				}
-				Vector2 vector7 = MapMgr.sanctuaryMgr.sanctuaries[sanctuaryIn].loc;
-				Vector2 vector8 = new Vector2(400f, 0f);
-				if (this.gScroll.X < vector7.X - vector8.X)
+				Vector2 sanctuaryLoc = MapMgr.sanctuaryMgr.sanctuaries[sanctuaryIn].loc;
+				Vector2 maxOffset = new Vector2(400f, 0f);
+				if (this.gScroll.X < sanctuaryLoc.X - maxOffset.X)
 				{
-					this.gScroll.X = vector7.X - vector8.X;
+					this.gScroll.X = sanctuaryLoc.X - maxOffset.X;
 				}
-				if (this.gScroll.X > vector7.X + vector8.X)
+				if (this.gScroll.X > sanctuaryLoc.X + maxOffset.X)
 				{
-					this.gScroll.X = vector7.X + vector8.X;
+					this.gScroll.X = sanctuaryLoc.X + maxOffset.X;
 				}
 				if (shrine)
 				{
-					this.gScroll.X = vector7.X;
+					this.gScroll.X = sanctuaryLoc.X;
 					if (MapMgr.sanctuaryMgr.sanctuaries[sanctuaryIn].claimFrame > 0f)
 					{
-						flag = true;
+						raiseCandles = true;
 					}
 				}
 			}
-			if (flag)
+			if (raiseCandles)
 			{
 				if (this.candleAlpha < 1f)
 				{
@@ -621,22 +618,22 @@ namespace ProjectTower.director
 					this.candleAlpha = 0f;
 				}
 			}
-			// num17 is the scroll easing rate per second; modes below set it from 1 (slow drift)
+			// easeRate is the scroll easing rate per second; modes below set it from 1 (slow drift)
 			// to 10 (near snap).
-			float num17 = 3f;
-			bool flag3 = false;
+			float easeRate = 3f;
+			bool scarecrowActive = false;
 			if (p != null)
 			{
 				if (GameStateManager.coopPlayerIdx > -1 && !coopMenuOpen && !GameStateManager.splitScreenCoopMode)
 				{
-					Character playerCharacter5 = CharMgr.GetPlayerCharacter(PlayerMgr.player[GameStateManager.coopPlayerIdx == p.ID ? GameStateManager.mainPlayerIdx : GameStateManager.coopPlayerIdx]);
+					Character partnerCharacter = CharMgr.GetPlayerCharacter(PlayerMgr.player[GameStateManager.coopPlayerIdx == p.ID ? GameStateManager.mainPlayerIdx : GameStateManager.coopPlayerIdx]);
 					// Execution of one co-op player by the other centres on both.
-					if (playerCharacter.grabbingExe == playerCharacter5.ID || playerCharacter5.grabbingExe == playerCharacter.ID)
+					if (playerCharacter.grabbingExe == partnerCharacter.ID || partnerCharacter.grabbingExe == playerCharacter.ID)
 					{
-						this.gScroll.X = (playerCharacter.loc.X + playerCharacter5.loc.X) / 2f;
+						this.gScroll.X = (playerCharacter.loc.X + partnerCharacter.loc.X) / 2f;
 						this.gScroll.Y = playerCharacter.loc.Y - 100f;
-						num10 = -6f;
-						num17 = 2f;
+						targetZoom = -6f;
+						easeRate = 2f;
 					}
 				}
 				else
@@ -645,8 +642,8 @@ namespace ProjectTower.director
 					{
 						this.gScroll.X = playerCharacter.loc.X + 60f;
 						this.gScroll.Y = playerCharacter.loc.Y - 100f;
-						num10 = -4f;
-						num17 = 10f;
+						targetZoom = -4f;
+						easeRate = 10f;
 					}
 					else if (p.dialog.active)
 					{
@@ -654,8 +651,8 @@ namespace ProjectTower.director
 						// side.
 						this.gScroll.X = playerCharacter.loc.X + ((float)playerCharacter.face - 0.5f) * 60f;
 						this.gScroll.Y = playerCharacter.loc.Y - 100f;
-						num10 = -5f;
-						num17 = 10f;
+						targetZoom = -5f;
+						easeRate = 10f;
 						if (p.dialog.menuMgr.active)
 						{
 							if (p.dialog.menuMgr.curLev == 12)
@@ -664,12 +661,12 @@ namespace ProjectTower.director
 							}
 							if (p.dialog.menuMgr.curLev == 14)
 							{
-								flag3 = this.ScareCrowCheck(p);
+								scarecrowActive = this.ScareCrowCheck(p);
 							}
 						}
 						else if (p.dialog.dialogCatIdx > -1)
 						{
-							flag3 = this.ScareCrowCheck(p);
+							scarecrowActive = this.ScareCrowCheck(p);
 						}
 						if (p.levelupFrame > 0f)
 						{
@@ -693,8 +690,8 @@ namespace ProjectTower.director
 						case "desec":
 							this.gScroll.X = playerCharacter.loc.X + ((float)playerCharacter.face - 0.5f) * 120f;
 							this.gScroll.Y = playerCharacter.loc.Y - 100f;
-							num10 = -5f;
-							num17 = 1f;
+							targetZoom = -5f;
+							easeRate = 1f;
 							break;
 						case "stomp":
 						case "shieldstomp":
@@ -705,8 +702,8 @@ namespace ProjectTower.director
 							{
 								this.gScroll.X = playerCharacter.loc.X + ((float)playerCharacter.face - 0.5f) * 40f;
 								this.gScroll.Y = playerCharacter.loc.Y - 100f;
-								num10 = -6f;
-								num17 = 2f;
+								targetZoom = -6f;
+								easeRate = 2f;
 							}
 							break;
 						}
@@ -716,16 +713,16 @@ namespace ProjectTower.director
 					if (p.runeGetFrame > 0f)
 					{
 						this.gScroll = playerCharacter.loc + new Vector2(0f, -40f);
-						num10 = -8f;
+						targetZoom = -8f;
 					}
 				}
 			}
 			// Scarecrow dialog jitters zoom each frame and ramps scarecrowfreak over four seconds,
 			// decaying over one.
-			if (flag3)
+			if (scarecrowActive)
 			{
 				this.gScroll.Y = this.gScroll.Y - 60f;
-				num10 += Rand.GetRandomFloat(-1f, 1f);
+				targetZoom += Rand.GetRandomFloat(-1f, 1f);
 				if (this.scarecrowfreak < 1f)
 				{
 					this.scarecrowfreak += Game1.frameTime * 0.25f;
@@ -749,63 +746,63 @@ namespace ProjectTower.director
 			{
 				if (GameStateManager.splitScreenCoopMode)
 				{
-					num10 -= 3f;
+					targetZoom -= 3f;
 				}
 				else
 				{
-					Player player = (GameStateManager.mainPlayerIdx == p.ID) ? PlayerMgr.GetCoopPlayer() : PlayerMgr.GetMainPlayer();
-					if (CharMgr.GetPlayerCharacter(player).dyingFrame <= 1f)
+					Player partnerPlayer = (GameStateManager.mainPlayerIdx == p.ID) ? PlayerMgr.GetCoopPlayer() : PlayerMgr.GetMainPlayer();
+					if (CharMgr.GetPlayerCharacter(partnerPlayer).dyingFrame <= 1f)
 					{
 						if (playerCharacter.dyingFrame > 1f)
 						{
-							this.gScroll = player.camMgr.gScroll;
+							this.gScroll = partnerPlayer.camMgr.gScroll;
 						}
 						else
 						{
-							this.gScroll = (this.gScroll + player.camMgr.gScroll) / 2f;
+							this.gScroll = (this.gScroll + partnerPlayer.camMgr.gScroll) / 2f;
 						}
 					}
 					// Offset of 400 screen units converted to world units at depth layer 0, so the
 					// dark menu half of the screen stays clear.
-					float num19 = 400f / ScrollManager.cannedDepth[0];
-					if (player.IsDarkMenuActive() && CharMgr.GetPlayerCharacter(this.player).dyingFrame < 1f)
+					float darkMenuOffset = 400f / ScrollManager.cannedDepth[0];
+					if (partnerPlayer.IsDarkMenuActive() && CharMgr.GetPlayerCharacter(this.player).dyingFrame < 1f)
 					{
-						this.gScroll = playerCharacter.loc + new Vector2(num19, -60f);
+						this.gScroll = playerCharacter.loc + new Vector2(darkMenuOffset, -60f);
 					}
-					else if (p.IsDarkMenuActive() && CharMgr.GetPlayerCharacter(player).dyingFrame < 1f)
+					else if (p.IsDarkMenuActive() && CharMgr.GetPlayerCharacter(partnerPlayer).dyingFrame < 1f)
 					{
-						this.gScroll = CharMgr.GetPlayerCharacter(player).loc + new Vector2(-num19, -60f);
+						this.gScroll = CharMgr.GetPlayerCharacter(partnerPlayer).loc + new Vector2(-darkMenuOffset, -60f);
 					}
-					else if (GameStateManager.mainPlayerIdx != p.ID || CharMgr.GetPlayerCharacter(player).dyingFrame <= 1f)
+					else if (GameStateManager.mainPlayerIdx != p.ID || CharMgr.GetPlayerCharacter(partnerPlayer).dyingFrame <= 1f)
 					{
-						Vector2 vector9 = PlayerMgr.GetMainPlayer().camMgr.scroll - PlayerMgr.GetCoopPlayer().camMgr.scroll;
-						if (vector9.X < 0f)
+						Vector2 scrollGap = PlayerMgr.GetMainPlayer().camMgr.scroll - PlayerMgr.GetCoopPlayer().camMgr.scroll;
+						if (scrollGap.X < 0f)
 						{
-							vector9.X = -vector9.X;
+							scrollGap.X = -scrollGap.X;
 						}
-						if (vector9.Y < 0f)
+						if (scrollGap.Y < 0f)
 						{
-							vector9.Y = -vector9.Y;
+							scrollGap.Y = -scrollGap.Y;
 						}
 						// Vertical gap scaled by 16:9 so both axes compare in screen width; beyond
 						// 300 each 100 units zooms out 1, floored at -15.
-						vector9.Y *= 1.7777778f;
-						if (vector9.Y > vector9.X)
+						scrollGap.Y *= 1.7777778f;
+						if (scrollGap.Y > scrollGap.X)
 						{
-							vector9.X = vector9.Y;
+							scrollGap.X = scrollGap.Y;
 						}
-						if (vector9.X > 300f)
+						if (scrollGap.X > 300f)
 						{
-							num10 -= (vector9.X - 300f) * 0.01f;
-							if (num10 < -15f)
+							targetZoom -= (scrollGap.X - 300f) * 0.01f;
+							if (targetZoom < -15f)
 							{
-								num10 = -15f;
+								targetZoom = -15f;
 							}
 						}
 					}
 					if (p.ID == GameStateManager.coopPlayerIdx)
 					{
-						if (player.dialog.active && player.dialog.menuMgr.curLev == 19)
+						if (partnerPlayer.dialog.active && partnerPlayer.dialog.menuMgr.curLev == 19)
 						{
 							this.gScroll = CharMgr.GetPlayerCharacter(PlayerMgr.GetMainPlayer()).loc + new Vector2(0f, -60f);
 						}
@@ -818,10 +815,10 @@ namespace ProjectTower.director
 			}
 			if (playerCharacter.anim.animName == "takehead")
 			{
-				num10 = -8f;
+				targetZoom = -8f;
 				if (playerCharacter.anim.key > 5)
 				{
-					num10 = -6f;
+					targetZoom = -6f;
 					this.gScroll = ScrollManager.GetRealLoc(playerCharacter.draw.drawCenter, 0f) + new Vector2(0f, -50f);
 				}
 				else
@@ -831,28 +828,27 @@ namespace ProjectTower.director
 			}
 			if (p.namelessEndFrame > 0f)
 			{
-				float num20 = 400f;
-				int num6 = this.namelessEndNode;
-				if (num6 != 0)
+				float shakeAmount = 400f;
+				if (this.namelessEndNode != 0)
 				{
-					if (num6 != 1)
+					if (this.namelessEndNode != 1)
 					{
-						num20 = 400f;
+						shakeAmount = 400f;
 					}
 					else
 					{
-						num20 = 40f;
+						shakeAmount = 40f;
 					}
 				}
 				else
 				{
-					num20 = 10f;
+					shakeAmount = 10f;
 				}
 				if (this.namelessEndNode > 0)
 				{
-					num10 = -10f;
+					targetZoom = -10f;
 				}
-				this.gScroll = vector + Rand.GetRandomVec2(-1f, 1f, -1f, 1f) * num20;
+				this.gScroll = escapeLoc + Rand.GetRandomVec2(-1f, 1f, -1f, 1f) * shakeAmount;
 			}
 			if (this.quake.quake > 0f)
 			{
@@ -866,53 +862,53 @@ namespace ProjectTower.director
 				this.gScroll += Rand.GetRandomVec2(-1f, 1f, -1f, 1f) * 1000000f * Game1.frameTime;
 			}
 			// Clamped to 1 so a long frame lands on the target instead of overshooting.
-			float num21 = Game1.frameTime * num17;
-			if (num21 > 1f)
+			float easeStep = Game1.frameTime * easeRate;
+			if (easeStep > 1f)
 			{
-				num21 = 1f;
+				easeStep = 1f;
 			}
-			this.scroll += (this.gScroll - this.scroll) * num21;
-			this.zoom += (num10 - this.zoom) * Game1.frameTime;
+			this.scroll += (this.gScroll - this.scroll) * easeStep;
+			this.zoom += (targetZoom - this.zoom) * Game1.frameTime;
 			// Landing from the boat snaps instead of easing.
 			if (playerCharacter.anim.animName == "ashore")
 			{
 				this.scroll = playerCharacter.loc + new Vector2(((playerCharacter.face == 1) ? 1f : -1f) * 200f, -100f);
-				this.zoom = num10;
+				this.zoom = targetZoom;
 			}
 			// Published before the map clamp because GetScreenLoc reads ScrollManager.scroll and
 			// zoom.
 			ScrollManager.scroll = this.scroll;
 			ScrollManager.zoom = this.zoom;
-			Vector2 screenLoc = ScrollManager.GetScreenLoc(new Vector2(0f, 0f), 0);
-			Vector2 screenLoc2 = ScrollManager.GetScreenLoc(new Vector2((float)(MapMgr.GetMap().xUnits * 64), (float)(MapMgr.GetMap().yUnits * 64)), 0);
+			Vector2 mapStartScreenLoc = ScrollManager.GetScreenLoc(new Vector2(0f, 0f), 0);
+			Vector2 mapEndScreenLoc = ScrollManager.GetScreenLoc(new Vector2((float)(MapMgr.GetMap().xUnits * 64), (float)(MapMgr.GetMap().yUnits * 64)), 0);
 			// Push scroll back so the map edges (units of 64) never show; screen offsets are
 			// converted through depth layer 0. Right and bottom are applied after left and top, so
 			// they win on maps smaller than the view.
-			if (screenLoc.X > 0f)
+			if (mapStartScreenLoc.X > 0f)
 			{
-				this.scroll.X = this.scroll.X + screenLoc.X / ScrollManager.cannedDepth[0];
+				this.scroll.X = this.scroll.X + mapStartScreenLoc.X / ScrollManager.cannedDepth[0];
 			}
-			if (screenLoc2.X < ScrollManager.screenSize.X)
+			if (mapEndScreenLoc.X < ScrollManager.screenSize.X)
 			{
-				this.scroll.X = this.scroll.X - (ScrollManager.screenSize.X - screenLoc2.X) / ScrollManager.cannedDepth[0];
+				this.scroll.X = this.scroll.X - (ScrollManager.screenSize.X - mapEndScreenLoc.X) / ScrollManager.cannedDepth[0];
 			}
 			// The top clamp is skipped in randomized runs unless the arena's first boss isn't ai
 			// 18, letting that fight go above the map.
-			if (screenLoc.Y > 0f && !PlayerMgr.GetMainPlayer().IsRandomized())
+			if (mapStartScreenLoc.Y > 0f && !PlayerMgr.GetMainPlayer().IsRandomized())
 			{
-				this.scroll.Y = this.scroll.Y + screenLoc.Y / ScrollManager.cannedDepth[0];
+				this.scroll.Y = this.scroll.Y + mapStartScreenLoc.Y / ScrollManager.cannedDepth[0];
 			}
-			else if (screenLoc.Y > 0f && PlayerMgr.GetMainPlayer().IsRandomized() && num2 > -1)
+			else if (mapStartScreenLoc.Y > 0f && PlayerMgr.GetMainPlayer().IsRandomized() && arenaIdx > -1)
 			{
-				int arenaBossIdx2 = MapMgr.map.triggerMgr.GetArenaBossIdx(num2, 0);
-				if (arenaBossIdx2 > -1 && MonsterCatalog.catalog[CharMgr.character[arenaBossIdx2].monsterIdx].ai != 18)
+				int firstBossIdx = MapMgr.map.triggerMgr.GetArenaBossIdx(arenaIdx, 0);
+				if (firstBossIdx > -1 && MonsterCatalog.catalog[CharMgr.character[firstBossIdx].monsterIdx].ai != 18)
 				{
-					this.scroll.Y = this.scroll.Y + screenLoc.Y / ScrollManager.cannedDepth[0];
+					this.scroll.Y = this.scroll.Y + mapStartScreenLoc.Y / ScrollManager.cannedDepth[0];
 				}
 			}
-			if (screenLoc2.Y < ScrollManager.screenSize.Y)
+			if (mapEndScreenLoc.Y < ScrollManager.screenSize.Y)
 			{
-				this.scroll.Y = this.scroll.Y - (ScrollManager.screenSize.Y - screenLoc2.Y) / ScrollManager.cannedDepth[0];
+				this.scroll.Y = this.scroll.Y - (ScrollManager.screenSize.Y - mapEndScreenLoc.Y) / ScrollManager.cannedDepth[0];
 			}
 			if (float.IsNaN(this.scroll.X))
 			{
@@ -925,7 +921,7 @@ namespace ProjectTower.director
 			// Title states use a fixed slow orbit and replace everything above.
 			if (GameStateManager.gameState == 0 || GameStateManager.gameState == 2)
 			{
-				this.scroll = new Vector2(-691f, 14857.99f) + new Vector2((float)Math.Cos((double)(LogoRender.frame * 0.1f)), (float)Math.Sin((double)(LogoRender.frame * 0.1f))) * new Vector2(700f, 10f) + new Vector2(0f, -100f);
+				this.scroll = new Vector2(-691f, 14857.99f) + new Vector2((float)Math.Cos(LogoRender.frame * 0.1f), (float)Math.Sin(LogoRender.frame * 0.1f)) * new Vector2(700f, 10f) + new Vector2(0f, -100f);
 				this.zoom = -10f;
 			}
 			ScrollManager.candleAlpha = this.candleAlpha;
@@ -955,26 +951,25 @@ namespace ProjectTower.director
 				}
 			}
 			ScrollManager.UpdateCannedValues();
-			Vector2 zero = Vector2.Zero;
-			ScrollManager.tL = ScrollManager.GetRealLoc(zero, 1f);
+			ScrollManager.tL = ScrollManager.GetRealLoc(Vector2.Zero, 1f);
 			ScrollManager.bR = ScrollManager.GetRealLoc(ScrollManager.screenSize, 1f);
 			this.tL = ScrollManager.tL;
 			this.bR = ScrollManager.bR;
 			// Arena entry this frame: the toast plays only if the partner isn't already in an
 			// arena, and a live partner outside is pulled in.
-			if (num == -1 && this.latestArenaIdx > -1)
+			if (prevArenaIdx == -1 && this.latestArenaIdx > -1)
 			{
-				int num22 = -1;
+				int partnerArenaIdx = -1;
 				if (GameStateManager.coopPlayerIdx > -1)
 				{
-					Player player2 = (PlayerMgr.GetMainPlayer().ID == p.ID) ? PlayerMgr.GetCoopPlayer() : PlayerMgr.GetMainPlayer();
-					if (player2 != null)
+					Player partnerPlayer = (PlayerMgr.GetMainPlayer().ID == p.ID) ? PlayerMgr.GetCoopPlayer() : PlayerMgr.GetMainPlayer();
+					if (partnerPlayer != null)
 					{
-						Character playerCharacter6 = CharMgr.GetPlayerCharacter(player2);
-						num22 = MapMgr.map.triggerMgr.GetActiveArenaIdx(playerCharacter6);
+						Character partnerCharacter = CharMgr.GetPlayerCharacter(partnerPlayer);
+						partnerArenaIdx = MapMgr.map.triggerMgr.GetActiveArenaIdx(partnerCharacter);
 					}
 				}
-				if (num22 < 0)
+				if (partnerArenaIdx < 0)
 				{
 					if (GameStateManager.coopPlayerIdx == p.ID)
 					{
@@ -986,10 +981,10 @@ namespace ProjectTower.director
 					}
 					if (GameStateManager.coopPlayerIdx > -1)
 					{
-						Character playerCharacter7 = CharMgr.GetPlayerCharacter((PlayerMgr.GetMainPlayer().ID == p.ID) ? PlayerMgr.GetCoopPlayer() : PlayerMgr.GetMainPlayer());
-						if (playerCharacter7.hp > 0f && MapMgr.map.triggerMgr.GetActiveArenaIdx(playerCharacter7) < 0)
+						Character partnerCharacter = CharMgr.GetPlayerCharacter((PlayerMgr.GetMainPlayer().ID == p.ID) ? PlayerMgr.GetCoopPlayer() : PlayerMgr.GetMainPlayer());
+						if (partnerCharacter.hp > 0f && MapMgr.map.triggerMgr.GetActiveArenaIdx(partnerCharacter) < 0)
 						{
-							PlayerMgr.MoveCoopCharToMainChar(playerCharacter7, playerCharacter);
+							PlayerMgr.MoveCoopCharToMainChar(partnerCharacter, playerCharacter);
 						}
 					}
 				}
