@@ -37,7 +37,7 @@ namespace ProjectTower.particles.particles.magic
             }
             // The frame value before this tick's decrement. Comparing it with the new value
             // detects threshold crossings that happen between ticks.
-            var num = p.frame;
+            var prevFrame = p.frame;
             p.frame -= frameTime;
             // Sparkles appear only during the first second, while frame is above 1, which is the
             // charge-up before the default trigger point.
@@ -46,7 +46,7 @@ namespace ProjectTower.particles.particles.magic
                 // Spawns sparkles only when the frame crosses a 1/30-second step. The rate stays
                 // about 30 per second whatever the tick length, and a long tick still spawns at
                 // most one pair.
-                if ((int)(p.frame * 30f) != (int)(num * 30f))
+                if ((int)(p.frame * 30f) != (int)(prevFrame * 30f))
                 {
                     var randomVec = Rand.GetRandomVec2(-80f, 80f, -100f, 0f);
                     ParticleManager.AddBackAdditiveParticle(32, p.loc + randomVec, Rand.GetRandomVec2(0f, 0f, -100f, 0f), 1f, 1.57079637f, 0, 0);
@@ -55,12 +55,12 @@ namespace ProjectTower.particles.particles.magic
                 }
             }
             // Flags 9 and 10 trigger early, at 1.65, and the rest trigger at 1.0.
-            var num2 = 1f;
+            var triggerFrame = 1f;
             switch (p.flags)
             {
                 case 9:
                 case 10:
-                    num2 = 1.65f;
+                    triggerFrame = 1.65f;
                     break;
             }
             // The co-op variant of these flags ends at once with no effect and no drawing. The
@@ -80,7 +80,7 @@ namespace ProjectTower.particles.particles.magic
             // Fires once per particle: the previous frame was at or above the threshold and the
             // current one is below. Lifetime runs 2 down to 0, so the threshold of 1 gives 1
             // second of build-up, and 1.65 fires after about 0.35 seconds.
-            if (p.frame < num2 && num >= num2)
+            if (p.frame < triggerFrame && prevFrame >= triggerFrame)
             {
                 if (p.aux == 1)
                 {
@@ -100,18 +100,18 @@ namespace ProjectTower.particles.particles.magic
                         case "chant":
                         case "fchant":
                         {
-                            var player2 = CharMgr.character[p.owner].GetPlayer();
-                            var num3 = LootEdit.loot.Magic.GetCost(player2, 5, p.flags);
+                            var casterPlayer = CharMgr.character[p.owner].GetPlayer();
+                            var cost = LootEdit.loot.Magic.GetCost(casterPlayer, 5, p.flags);
                             // Stamina is burned only when casting is allowed. The cost is then
                             // scaled by the charm and weight ratios, and half of it is added to
                             // spCapDmg, so that penalty is separate from the raw stamina burn.
                             if (CharMgr.character[p.owner].stats.GetCanCast())
                             {
-                                CharMgr.character[p.owner].update.BurnStamina(num3, 0f);
-                                num3 *= LootEdit.loot.Magic.GetCharmAdjustedCost(CharMgr.character[player2.charIdx], 5);
-                                num3 *= LootEdit.loot.Magic.GetWeightAdjustedRatio(CharMgr.character[player2.charIdx], 5);
-                                CharMgr.character[p.owner].spCapDmg += num3 / 2f;
-                                CastPrayer(p, player2);
+                                CharMgr.character[p.owner].update.BurnStamina(cost, 0f);
+                                cost *= LootEdit.loot.Magic.GetCharmAdjustedCost(CharMgr.character[casterPlayer.charIdx], 5);
+                                cost *= LootEdit.loot.Magic.GetWeightAdjustedRatio(CharMgr.character[casterPlayer.charIdx], 5);
+                                CharMgr.character[p.owner].spCapDmg += cost / 2f;
+                                CastPrayer(p, casterPlayer);
                             }
                             break;
                         }
@@ -123,11 +123,11 @@ namespace ProjectTower.particles.particles.magic
                             // targets are rebuilt.
                             if (p.flags == 91)
                             {
-                                var player3 = CharMgr.character[p.owner].GetPlayer();
-                                if (player3.ID == GameStateManager.coopPlayerIdx)
+                                var casterPlayer = CharMgr.character[p.owner].GetPlayer();
+                                if (casterPlayer.ID == GameStateManager.coopPlayerIdx)
                                 {
-                                    CharMgr.GetPlayerCharacter(player3).exists = false;
-                                    player3.Deactivate();
+                                    CharMgr.GetPlayerCharacter(casterPlayer).exists = false;
+                                    casterPlayer.Deactivate();
                                     GameStateManager.coopPlayerIdx = -1;
                                     Game1.SetCoopTargs();
                                 }
@@ -150,17 +150,16 @@ namespace ProjectTower.particles.particles.magic
         /// </summary>
         private void CastPrayer(Particle p, Player player)
         {
-            var num = -1;
+            var partnerIdx = -1;
             if (GameStateManager.coopPlayerIdx > -1)
             {
                 // When the caster is the co-op player, the partner is the main player, and the
                 // reverse.
-                var playerCharacter = CharMgr.GetPlayerCharacter((GameStateManager.coopPlayerIdx == player.ID) ? PlayerMgr.GetMainPlayer() : PlayerMgr.GetCoopPlayer());
-                const float num2 = 300f;
-                var vector = playerCharacter.loc - p.loc;
-                if (vector.LengthSquared() < num2 * num2)
+                var partnerCharacter = CharMgr.GetPlayerCharacter((GameStateManager.coopPlayerIdx == player.ID) ? PlayerMgr.GetMainPlayer() : PlayerMgr.GetCoopPlayer());
+                const float partnerRange = 300f;
+                if ((partnerCharacter.loc - p.loc).LengthSquared() < partnerRange * partnerRange)
                 {
-                    num = playerCharacter.ID;
+                    partnerIdx = partnerCharacter.ID;
                 }
             }
             switch (p.flags)
@@ -171,18 +170,18 @@ namespace ProjectTower.particles.particles.magic
                 case 42:
                     if (player != null && GameStateManager.coopPlayerIdx > -1)
                     {
-                        var player2 = (player.ID == GameStateManager.coopPlayerIdx) ? PlayerMgr.GetMainPlayer() : PlayerMgr.GetCoopPlayer();
-                        var playerCharacter2 = CharMgr.GetPlayerCharacter(player2);
-                        if (playerCharacter2.dyingFrame > 1f)
+                        var partnerPlayer = (player.ID == GameStateManager.coopPlayerIdx) ? PlayerMgr.GetMainPlayer() : PlayerMgr.GetCoopPlayer();
+                        var partnerCharacter = CharMgr.GetPlayerCharacter(partnerPlayer);
+                        if (partnerCharacter.dyingFrame > 1f)
                         {
                             var loc = CharMgr.character[p.owner].loc;
-                            playerCharacter2.update.death.Respawn(player2);
-                            playerCharacter2.loc = loc;
-                            playerCharacter2.loc.Y = CharCols.GetGround(loc);
-                            playerCharacter2.anim.SetAnimation("rescuedgetup");
-                            player2.camMgr.scroll = player.camMgr.scroll;
-                            player2.camMgr.zoom = player.camMgr.zoom;
-                            player2.camMgr.latestArenaIdx = player.camMgr.latestArenaIdx;
+                            partnerCharacter.update.death.Respawn(partnerPlayer);
+                            partnerCharacter.loc = loc;
+                            partnerCharacter.loc.Y = CharCols.GetGround(loc);
+                            partnerCharacter.anim.SetAnimation("rescuedgetup");
+                            partnerPlayer.camMgr.scroll = player.camMgr.scroll;
+                            partnerPlayer.camMgr.zoom = player.camMgr.zoom;
+                            partnerPlayer.camMgr.latestArenaIdx = player.camMgr.latestArenaIdx;
                             MapMgr.CreateMonsters(false, true);
                         }
                     }
@@ -193,23 +192,23 @@ namespace ProjectTower.particles.particles.magic
                 case 4:
                     if (player != null)
                     {
-                        var num3 = 100f;
-                        var num4 = 10f;
+                        var casterHeal = 100f;
+                        var casterWound = 10f;
                         if (config.GameModeMgr.IsGameEnhanced())
                         {
-                            num3 = CharMgr.character[p.owner].stats.GetSanctuaryMaxHP() * 0.25f + 50f;
-                            num4 = 5f;
+                            casterHeal = CharMgr.character[p.owner].stats.GetSanctuaryMaxHP() * 0.25f + 50f;
+                            casterWound = 5f;
                         }
-                        DoHeal(CharMgr.character[p.owner], player, 15, num3, num4);
-                        if (num > -1)
+                        DoHeal(CharMgr.character[p.owner], player, 15, casterHeal, casterWound);
+                        if (partnerIdx > -1)
                         {
-                            var num5 = 50f;
-                            const float num6 = 5f;
+                            var partnerHeal = 50f;
+                            const float partnerWound = 5f;
                             if (config.GameModeMgr.IsGameEnhanced())
                             {
-                                num5 = CharMgr.character[num].stats.GetSanctuaryMaxHP() * 0.25f + 50f;
+                                partnerHeal = CharMgr.character[partnerIdx].stats.GetSanctuaryMaxHP() * 0.25f + 50f;
                             }
-                            DoHeal(CharMgr.character[num], player, 15, num5, num6);
+                            DoHeal(CharMgr.character[partnerIdx], player, 15, partnerHeal, partnerWound);
                         }
                     }
                     break;
@@ -218,56 +217,56 @@ namespace ProjectTower.particles.particles.magic
                     if (player != null)
                     {
                         DoHeal(CharMgr.character[p.owner], player, -1, 0f, 50f);
-                        if (num > -1)
+                        if (partnerIdx > -1)
                         {
-                            DoHeal(CharMgr.character[num], player, -1, 0f, 50f);
+                            DoHeal(CharMgr.character[partnerIdx], player, -1, 0f, 50f);
                         }
                     }
                     break;
                 case 5:
                     if (player != null)
                     {
-                        var num7 = 200f;
-                        var num8 = 20f;
+                        var casterHeal = 200f;
+                        var casterWound = 20f;
                         if (config.GameModeMgr.IsGameEnhanced())
                         {
-                            num7 = CharMgr.character[p.owner].stats.GetSanctuaryMaxHP() * 0.3f + 75f;
-                            num8 = 10f;
+                            casterHeal = CharMgr.character[p.owner].stats.GetSanctuaryMaxHP() * 0.3f + 75f;
+                            casterWound = 10f;
                         }
-                        DoHeal(CharMgr.character[p.owner], player, 15, num7, num8);
-                        if (num > -1)
+                        DoHeal(CharMgr.character[p.owner], player, 15, casterHeal, casterWound);
+                        if (partnerIdx > -1)
                         {
-                            var num9 = 100f;
-                            const float num10 = 10f;
+                            var partnerHeal = 100f;
+                            const float partnerWound = 10f;
                             if (config.GameModeMgr.IsGameEnhanced())
                             {
-                                num9 = CharMgr.character[num].stats.GetSanctuaryMaxHP() * 0.3f + 75f;
+                                partnerHeal = CharMgr.character[partnerIdx].stats.GetSanctuaryMaxHP() * 0.3f + 75f;
                             }
-                            DoHeal(CharMgr.character[num], player, 15, num9, num10);
+                            DoHeal(CharMgr.character[partnerIdx], player, 15, partnerHeal, partnerWound);
                         }
                     }
                     break;
                 case 6:
                     if (player != null)
                     {
-                        var num11 = 300f;
-                        var num12 = 50f;
+                        var casterHeal = 300f;
+                        var casterWound = 50f;
                         if (config.GameModeMgr.IsGameEnhanced())
                         {
-                            num11 = CharMgr.character[p.owner].stats.GetSanctuaryMaxHP() * 0.4f + 100f;
-                            num12 = 15f;
+                            casterHeal = CharMgr.character[p.owner].stats.GetSanctuaryMaxHP() * 0.4f + 100f;
+                            casterWound = 15f;
                         }
-                        DoHeal(CharMgr.character[p.owner], player, 15, num11, num12);
-                        if (num > -1)
+                        DoHeal(CharMgr.character[p.owner], player, 15, casterHeal, casterWound);
+                        if (partnerIdx > -1)
                         {
-                            var num13 = 150f;
-                            var num14 = 50f;
+                            var partnerHeal = 150f;
+                            var partnerWound = 50f;
                             if (config.GameModeMgr.IsGameEnhanced())
                             {
-                                num13 = CharMgr.character[num].stats.GetSanctuaryMaxHP() * 0.4f + 100f;
-                                num14 = 15f;
+                                partnerHeal = CharMgr.character[partnerIdx].stats.GetSanctuaryMaxHP() * 0.4f + 100f;
+                                partnerWound = 15f;
                             }
-                            DoHeal(CharMgr.character[num], player, 15, num13, num14);
+                            DoHeal(CharMgr.character[partnerIdx], player, 15, partnerHeal, partnerWound);
                         }
                     }
                     break;
@@ -277,13 +276,13 @@ namespace ProjectTower.particles.particles.magic
                 case 34:
                     if (player != null)
                     {
-                        var num15 = false;
+                        var hadWillBuff = false;
                         if (CharMgr.character[p.owner].buffs.GetWillBuff() > 0f)
                         {
-                            num15 = true;
+                            hadWillBuff = true;
                         }
                         CharMgr.character[p.owner].buffs.SetBuff(21, 60f + LootEdit.loot.Magic.GetScaledValue(1f, player, LootEdit.loot.Magic.SCALE_WISDOM));
-                        if (config.GameModeMgr.IsGameEnhanced() && !num15)
+                        if (config.GameModeMgr.IsGameEnhanced() && !hadWillBuff)
                         {
                             CharMgr.character[p.owner].poise += CharMgr.character[p.owner].stats.GetMaxPoise() / 3f;
                         }
@@ -401,35 +400,35 @@ namespace ProjectTower.particles.particles.magic
             {
                 return;
             }
-            const float num = 1f;
-            const float num2 = 0.8f;
-            const float num3 = 0.5f;
+            const float baseRed = 1f;
+            const float baseGreen = 0.8f;
+            const float baseBlue = 0.5f;
             // The colour arguments use base * k + 0.2, so with k=5 the first ring is brightened
             // past 1 into an over-bright tint.
-            var num4 = (2f - p.frame) * 4f;
-            if (num4 > 1f)
+            var fadeIn = (2f - p.frame) * 4f;
+            if (fadeIn > 1f)
             {
-                num4 = 1f;
+                fadeIn = 1f;
             }
-            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 18, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0], p.frame, num * 5f + 0.2f, num2 * 5f + 0.2f, num3 * 5f + 0.2f, p.frame * 2f * num4);
-            num4 = (1.9f - p.frame) * 4f;
-            if (num4 > 1f)
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 18, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0], p.frame, baseRed * 5f + 0.2f, baseGreen * 5f + 0.2f, baseBlue * 5f + 0.2f, p.frame * 2f * fadeIn);
+            fadeIn = (1.9f - p.frame) * 4f;
+            if (fadeIn > 1f)
             {
-                num4 = 1f;
+                fadeIn = 1f;
             }
-            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 10, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.2f, -p.frame, num * 2f + 0.2f, num2 * 2f + 0.2f, num3 * 2f + 0.2f, p.frame * 2f * num4);
-            num4 = (1.8f - p.frame) * 4f;
-            if (num4 > 1f)
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 10, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * 0.2f, -p.frame, baseRed * 2f + 0.2f, baseGreen * 2f + 0.2f, baseBlue * 2f + 0.2f, p.frame * 2f * fadeIn);
+            fadeIn = (1.8f - p.frame) * 4f;
+            if (fadeIn > 1f)
             {
-                num4 = 1f;
+                fadeIn = 1f;
             }
-            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 11, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * (0.3f + (2f - p.frame) * 0.01f), p.frame * 0.5f, num * 2f + 0.2f, num2 * 2f + 0.2f, num3 * 2f + 0.2f, p.frame * 2f * num4);
-            num4 = (2f - p.frame) * 1f;
-            if (num4 > 1f)
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 11, new Vector2(1f, 1f) * ScrollManager.cannedDepth[0] * (0.3f + (2f - p.frame) * 0.01f), p.frame * 0.5f, baseRed * 2f + 0.2f, baseGreen * 2f + 0.2f, baseBlue * 2f + 0.2f, p.frame * 2f * fadeIn);
+            fadeIn = (2f - p.frame) * 1f;
+            if (fadeIn > 1f)
             {
-                num4 = 1f;
+                fadeIn = 1f;
             }
-            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 14, new Vector2(1f, 1f + (2f - p.frame) * 0.05f) * ScrollManager.cannedDepth[0] * 0.3f, 3.14159274f, num, num2, num3, p.frame * 2f * num4);
+            Textures.tex[LogoDraw.logoTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc + new Vector2(0f, -30f)), 14, new Vector2(1f, 1f + (2f - p.frame) * 0.05f) * ScrollManager.cannedDepth[0] * 0.3f, 3.14159274f, baseRed, baseGreen, baseBlue, p.frame * 2f * fadeIn);
             // When the caster is in state 0, the base glow is drawn flattened to 0.2 height at the
             // feet. Otherwise it is drawn full height, 30 units up.
             if (CharMgr.character[p.owner].state == 0)
