@@ -242,13 +242,13 @@ namespace ProjectTower.gamestate
                 {
                     if (lines[i].StartsWith("-"))
                     {
-                        Credits.creditLine[i] = new Credits.CreditLine(lines[i].Substring(1), 2);
+                        Credits.creditLine[i] = new Credits.CreditLine(lines[i].Substring(1), Credits.CreditLine.TYPE_SUB_HEADING);
                     }
                     else
                     {
                         if (lines[i].StartsWith("+"))
                         {
-                            Credits.creditLine[i] = new Credits.CreditLine(lines[i].Substring(1), 1);
+                            Credits.creditLine[i] = new Credits.CreditLine(lines[i].Substring(1), Credits.CreditLine.TYPE_HEADING);
                         }
                         else
                         {
@@ -273,7 +273,7 @@ namespace ProjectTower.gamestate
                     // Moves the character to the respawn point that Init set for the new
                     // playthrough.
                     CharMgr.GetPlayerCharacter(PlayerMgr.GetMainPlayer()).loc = PlayerMgr.GetMainPlayer().respawnLoc;
-                    GameStateManager.gameState = 2;
+                    GameStateManager.gameState = GameStateManager.GAME_STATE_MENU_INTRO;
                     GameStateManager.uberDeadFrame = 0f;
                     GameStateManager.upsideDown = false;
                     GameStateManager.vanquishedFrame = 0f;
@@ -296,7 +296,7 @@ namespace ProjectTower.gamestate
             {
                 Credits.InitData();
             }
-            GameStateManager.gameState = 4;
+            GameStateManager.gameState = GameStateManager.GAME_STATE_CREDITS;
             Credits.maxScroll = -1f;
             Credits.outFrame = 0f;
             // The Y value is only a starting point; the next line snaps it to the ground below.
@@ -305,27 +305,27 @@ namespace ProjectTower.gamestate
             PlayerMgr.GetMainPlayer().sanctuaryRespawnLoc = PlayerMgr.GetMainPlayer().respawnLoc;
             Character playerCharacter = CharMgr.GetPlayerCharacter(PlayerMgr.GetMainPlayer());
             // Playthrough count stops at 7.
-            if (PlayerMgr.GetMainPlayer().playthroughNumber < 7)
+            if (PlayerMgr.GetMainPlayer().playthroughNumber < GameStateManager.MAX_PLAYTHROUGHS)
             {
                 PlayerMgr.GetMainPlayer().playthroughNumber++;
             }
             // Only flags starting with "#wi#_" are kept; every other flag is cleared.
-            List<string> list = new List<string>();
+            List<string> keptFlags = new List<string>();
             using (List<string>.Enumerator enumerator = PlayerMgr.GetMainPlayer().flags.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    string current = enumerator.Current;
-                    if (current.StartsWith("#wi#_"))
+                    string flag = enumerator.Current;
+                    if (flag.StartsWith("#wi#_"))
                     {
-                        list.Add(current);
+                        keptFlags.Add(flag);
                     }
                 }
             }
             PlayerMgr.GetMainPlayer().flags.Clear();
-            foreach (string current2 in list)
+            foreach (string flag in keptFlags)
             {
-                PlayerMgr.GetMainPlayer().flags.Add(current2);
+                PlayerMgr.GetMainPlayer().flags.Add(flag);
             }
             // Runs after the clear so the challenge flags are added back onto the reduced set.
             PlayerMgr.GetMainPlayer().challenge.SetChallengeFlags();
@@ -363,76 +363,75 @@ namespace ProjectTower.gamestate
             SpriteTools.BeginAdditive();
             // Scrolling starts after 3 seconds at 100 units a second; at frame 5 the offset is
             // 200.
-            float num = (Credits.frame - 3f) * 100f;
-            if (num < 0f)
+            float scrollOffset = (Credits.frame - 3f) * 100f;
+            if (scrollOffset < 0f)
             {
-                num = 0f;
+                scrollOffset = 0f;
             }
             // Once the end is reached, the offset stays fixed at the value stored when scrolling
             // stopped.
-            if (Credits.maxScroll > -1f && num > Credits.maxScroll)
+            if (Credits.maxScroll > -1f && scrollOffset > Credits.maxScroll)
             {
-                num = Credits.maxScroll;
+                scrollOffset = Credits.maxScroll;
             }
-            float num2 = 48f * hdFactor;
+            float rowHeight = 48f * hdFactor;
             for (int i = 0; i < Credits.creditLine.Length; i++)
             {
                 if (Credits.creditLine[i].name != null)
                 {
-                    float num3 = num;
+                    float lineOffset = scrollOffset;
                     // Clamps the offset again for the final lines only.
-                    if (i > Credits.creditLine.Length - 3 && Credits.maxScroll > -1f && num3 > Credits.maxScroll)
+                    if (i > Credits.creditLine.Length - 3 && Credits.maxScroll > -1f && lineOffset > Credits.maxScroll)
                     {
-                        num3 = Credits.maxScroll;
+                        lineOffset = Credits.maxScroll;
                     }
                     // Row i starts i*48*hd below screen centre and moves up as the offset grows.
-                    Vector2 vector = new Vector2(ScrollManager.screenSize.X / 2f, i * num2 - num3 * hdFactor + ScrollManager.screenSize.Y / 2f);
+                    Vector2 lineLoc = new Vector2(ScrollManager.screenSize.X / 2f, i * rowHeight - lineOffset * hdFactor + ScrollManager.screenSize.Y / 2f);
                     // Only lines inside a band 100*hd from the top and bottom edges are drawn.
-                    if (vector.Y > 100f * hdFactor && vector.Y < ScrollManager.screenSize.Y - 100f * hdFactor)
+                    if (lineLoc.Y > 100f * hdFactor && lineLoc.Y < ScrollManager.screenSize.Y - 100f * hdFactor)
                     {
-                        float num4 = 1f;
-                        if (vector.Y < 200f * hdFactor)
+                        float alpha = 1f;
+                        if (lineLoc.Y < 200f * hdFactor)
                         {
                             // The alpha ramps from 0 to 1 across the 100*hd strip next to each
                             // edge. At y = 150 with hd 1 the alpha is 0.5.
-                            num4 = (vector.Y - 100f * hdFactor) / (100f * hdFactor);
+                            alpha = (lineLoc.Y - 100f * hdFactor) / (100f * hdFactor);
                         }
-                        if (vector.Y > ScrollManager.screenSize.Y - 200f * hdFactor)
+                        if (lineLoc.Y > ScrollManager.screenSize.Y - 200f * hdFactor)
                         {
-                            num4 = (ScrollManager.screenSize.Y - 100f * hdFactor - vector.Y) / (100f * hdFactor);
+                            alpha = (ScrollManager.screenSize.Y - 100f * hdFactor - lineLoc.Y) / (100f * hdFactor);
                         }
                         if (Credits.outFrame > 3f)
                         {
                             // Between outFrame 3 and 6 the alpha scales from 1 down to 0; at 4.5
                             // it is half.
-                            num4 *= (6f - Credits.outFrame) / 3f;
-                            if (num4 < 0f)
+                            alpha *= (6f - Credits.outFrame) / 3f;
+                            if (alpha < 0f)
                             {
-                                num4 = 0f;
+                                alpha = 0f;
                             }
                         }
-                        Color color = new Color(1f, 1f, 1f, num4);
+                        Color color = new Color(1f, 1f, 1f, alpha);
                         // Headings are drawn grey and sub-headings pale yellow; normal lines keep
                         // white.
-                        int num5 = Credits.creditLine[i].type;
-                        if (num5 != 1)
+                        if (Credits.creditLine[i].type != Credits.CreditLine.TYPE_HEADING)
                         {
-                            if (num5 == 2)
+                            if (Credits.creditLine[i].type == Credits.CreditLine.TYPE_SUB_HEADING)
                             {
-                                color = new Color(1f, 1f, 0.7f, num4);
+                                color = new Color(1f, 1f, 0.7f, alpha);
                             }
                         }
                         else
                         {
-                            color = new Color(0.7f, 0.7f, 0.7f, num4);
+                            color = new Color(0.7f, 0.7f, 0.7f, alpha);
                         }
-                        Text.DrawText(Credits.creditLine[i].name, vector, color, 0.55f * hdFactor, 1);
+                        Text.DrawText(Credits.creditLine[i].name, lineLoc, color, 0.55f * hdFactor, 1);
                     }
                     // Checks the last entry outside the visibility test, so the end is detected
                     // even if that line isn't drawn.
-                    if (i == Credits.creditLine.Length - 1 && vector.Y < ScrollManager.screenSize.Y / 2f)
+                    if (i == Credits.creditLine.Length - 1 && lineLoc.Y < ScrollManager.screenSize.Y / 2f)
                     {
-                        Credits.maxScroll = num;
+                        Credits.maxScroll = scrollOffset;
                     }
                 }
             }
@@ -467,7 +466,7 @@ namespace ProjectTower.gamestate
             public CreditLine(string name)
             {
                 this.name = new StringBuilder(name);
-                this.type = 0;
+                this.type = Credits.CreditLine.TYPE_NORMAL;
             }
 
             public CreditLine(string name, int type)
