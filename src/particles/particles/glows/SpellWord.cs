@@ -31,21 +31,21 @@ namespace ProjectTower.particles.particles.glows
         public override void Update(Particle p, float frameTime)
         {
             p.size += frameTime;
-            var frame = p.frame;
+            var prevFrame = p.frame;
             // The word only circles after 0.1 of age, so the first tick keeps the traj given at
             // spawn.
             if (p.frame > 1.25f && p.size > 0.1f)
             {
                 // Each glyph index flags sets an offset of 1/16 of a turn around the circle.
-                var num2 = (p.flags/16f + p.frame*0.25f)*6.2831855f;
+                var orbitAngle = (p.flags/16f + p.frame*0.25f)*6.2831855f;
                 // The orbit centre is 500 to the facing side of the owner and 200 up, with radius
                 // 240.
-                var vector = CharMgr.character[p.owner].loc + new Vector2((CharMgr.character[p.owner].face * 2f - 1f)*500f, -200f) + new Vector2((float)Math.Cos(num2), (float)Math.Sin(num2))*240f-p.loc;
-                p.traj += (vector - p.traj)*frameTime*100f;
+                var toOrbitPoint = CharMgr.character[p.owner].loc + new Vector2((CharMgr.character[p.owner].face * 2f - 1f)*500f, -200f) + new Vector2((float)Math.Cos(orbitAngle), (float)Math.Sin(orbitAngle))*240f-p.loc;
+                p.traj += (toOrbitPoint - p.traj)*frameTime*100f;
                 // In the last 0.25 before launch the traj snaps to the exact orbit target.
                 if (p.frame < 1.5f)
                 {
-                    p.traj = vector;
+                    p.traj = toOrbitPoint;
                 }
             }
             base.Update(p, frameTime);
@@ -55,7 +55,7 @@ namespace ProjectTower.particles.particles.glows
             }
             // Aim happens once at the 1.25 crossing, and only when the owner has a target; without
             // one it keeps its orbit traj.
-            if (frame > 1.25f && p.frame <= 1.25f && CharMgr.character[p.owner].charAI.targetIdx > -1)
+            if (prevFrame > 1.25f && p.frame <= 1.25f && CharMgr.character[p.owner].charAI.targetIdx > -1)
             {
                 // The aim point is up to 100 above the target's loc.
                 p.traj = CharMgr.character[CharMgr.character[p.owner].charAI.targetIdx].loc + Rand.GetRandomVec2(0f, 0f,-100f, 0f)- p.loc;
@@ -71,38 +71,38 @@ namespace ProjectTower.particles.particles.glows
         }
         public override void Draw(Particle p, float brite)
         {
-            float num = 1f;
-            var num2 = p.frame*2f;
-            var num3 = 1f;
-            var num4 = 1f;
-            if (num2 > 1f)
+            float sizeScale = 1f;
+            var alpha = p.frame*2f;
+            var stretchX = 1f;
+            var stretchY = 1f;
+            if (alpha > 1f)
             {
-                num2 = 1f;
+                alpha = 1f;
             }
             // While young it fades in and shrinks from double size to normal.
             if (p.size < 0.5f)
             {
-                num2 *= p.size/0.5f;
-                num += (0.5f - p.size)*4f;
+                alpha *= p.size/0.5f;
+                sizeScale += (0.5f - p.size)*4f;
             }
             if (p.size < 0.3f)
             {
-                num3 += (0.3f - p.size)*10f;
+                stretchX += (0.3f - p.size)*10f;
             }
             // After launch it is stretched long and thin, with a brief height pulse just after
             // 1.25.
             if (p.frame < 1.25f)
             {
-                num3 = 2f;
-                num4 = 0.5f;
+                stretchX = 2f;
+                stretchY = 0.5f;
                 if (p.frame > 1.2f)
                 {
-                    num4 += (p.frame - 1.2f)*40f;
+                    stretchY += (p.frame - 1.2f)*40f;
                 }
-                num3 += 1.25f - p.frame;
+                stretchX += 1.25f - p.frame;
             }
             // Glyph cells are 128 square, 4 per row, starting at 512,320 on the text texture.
-            SpriteTools.sprite.Draw(Text.texture, MapEdit.ScrollManager.GetScreenLoc(p.loc, 0), new Rectangle(512 + p.flags%4*128, 320+p.flags/4*128, 128, 128), new Color(1f, 0.8f, 0.5f, num2), p.rotation, new Vector2(64f, 64f), new Vector2(num3, num4)*MapEdit.ScrollManager.cannedDepth[0]*0.5f*num, SpriteEffects.None, 1f);
+            SpriteTools.sprite.Draw(Text.texture, MapEdit.ScrollManager.GetScreenLoc(p.loc, 0), new Rectangle(512 + p.flags%4*128, 320+p.flags/4*128, 128, 128), new Color(1f, 0.8f, 0.5f, alpha), p.rotation, new Vector2(64f, 64f), new Vector2(stretchX, stretchY)*MapEdit.ScrollManager.cannedDepth[0]*0.5f*sizeScale, SpriteEffects.None, 1f);
             base.Draw(p, brite);
         }
     }
