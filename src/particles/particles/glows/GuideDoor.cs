@@ -28,48 +28,48 @@ namespace ProjectTower.particles.particles.glows
         {
             // The frame from before base.Update is kept so threshold crossings can be caught
             // exactly once per tick.
-            var frame = p.frame;
+            var prevFrame = p.frame;
             base.Update(p, frameTime);
             if (!p.exists)
             {
                 return;
             }
             // Both door sounds fire on the single tick where frame crosses 3.
-            if (frame > 3f && p.frame <= 3f)
+            if (prevFrame > 3f && p.frame <= 3f)
             {
                 Sound.Play3DSound("door", p.loc, 0);
             }
-            if (frame > 3f && p.frame <= 3f)
+            if (prevFrame > 3f && p.frame <= 3f)
             {
                 Sound.Play3DSound("doorclick", p.loc, 0);
             }
             // Sparks spawn once per 1/60 step of frame, however long a real tick is.
-            if ((int) (frame*60f) != (int) (p.frame*60f))
+            if ((int) (prevFrame*60f) != (int) (p.frame*60f))
             {
                 for (var j = 0; j < 2; j++)
                 {
                     // The horizontal spread grows as the door opens, e.g. frame 4.95 gives 25 and
                     // frame 4.9 or less reaches the cap of 50.
-                    var num = (5f - p.frame)*500f;
-                    if (num > 50f)
+                    var spreadX = (5f - p.frame)*500f;
+                    if (spreadX > 50f)
                     {
-                        num = 50f;
+                        spreadX = 50f;
                     }
                     // j picks the left or right edge, so the sparks mirror each other.
-                    num *= (j == 0) ? -1f : 1f;
-                    ParticleManager.AddBackAdditiveParticle(171, p.loc + new Vector2(0f, -170f) + Rand.GetRandomVec2(0f, num, 0f, 0f), default(Vector2), Rand.GetRandomFloat(0.1f, 0.5f), 0f, -1, -1);
+                    spreadX *= (j == 0) ? -1f : 1f;
+                    ParticleManager.AddBackAdditiveParticle(171, p.loc + new Vector2(0f, -170f) + Rand.GetRandomVec2(0f, spreadX, 0f, 0f), default(Vector2), Rand.GetRandomFloat(0.1f, 0.5f), 0f, -1, -1);
                     if (p.frame < 4.9f)
                     {
                         for (var k = 0; k < 2; k++)
                         {
                             // The vertical spread runs down the door edge and is capped at its
                             // height of 170.
-                            var num2 = (4.9f - p.frame)*500f;
-                            if (num2 > 170f)
+                            var spreadY = (4.9f - p.frame)*500f;
+                            if (spreadY > 170f)
                             {
-                                num2 = 170f;
+                                spreadY = 170f;
                             }
-                            ParticleManager.AddBackAdditiveParticle(171, p.loc + new Vector2(num, -170f) + Rand.GetRandomVec2(0f, 0f, 0f, num2), default(Vector2), Rand.GetRandomFloat(0.1f, 0.5f), 0f, -1, -1);
+                            ParticleManager.AddBackAdditiveParticle(171, p.loc + new Vector2(spreadX, -170f) + Rand.GetRandomVec2(0f, 0f, 0f, spreadY), default(Vector2), Rand.GetRandomFloat(0.1f, 0.5f), 0f, -1, -1);
                         }
                     }
                 }
@@ -93,22 +93,22 @@ namespace ProjectTower.particles.particles.glows
                     // The black fill covers the 100 by 170 opening, with its top-left corner 170
                     // above loc.
                     SpriteTools.sprite.Draw(Game1.nullTex, screenLoc, new Rectangle(0, 0, 1, 1), color, 0f, default(Vector2), scale, SpriteEffects.None, 1f);
-                    var num = 1f;
-                    var vector = new Vector2(1f, 1f)*MapEdit.ScrollManager.cannedDepth[0];
+                    var brightness = 1f;
+                    var spriteScale = new Vector2(1f, 1f)*MapEdit.ScrollManager.cannedDepth[0];
                     if (p.frame < 3f)
                     {
                         // At most 1.7 is used, which keeps sin rising, so the door narrows and
                         // darkens steadily.
-                        var num2 = 3f - p.frame;
-                        if (num2 > 1.7f)
+                        var closePhase = 3f - p.frame;
+                        if (closePhase > 1.7f)
                         {
-                            num2 = 1.7f;
+                            closePhase = 1.7f;
                         }
-                        var num3 = (float) Math.Sin(num2);
-                        vector.X -= num3;
-                        num -= num3;
+                        var closeAmount = (float) Math.Sin(closePhase);
+                        spriteScale.X -= closeAmount;
+                        brightness -= closeAmount;
                     }
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(screenLoc, 161, vector, 0f, num, num, num, 1f);
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(screenLoc, 161, spriteScale, 0f, brightness, brightness, brightness, 1f);
                 }
                 // The white overlay fades in over 4.4 to 4.0, holds to 3.5, then fades out by 3.
                 if (p.frame > 4f)
