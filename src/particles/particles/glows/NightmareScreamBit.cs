@@ -22,14 +22,14 @@ namespace ProjectTower.particles.particles.glows
         }
         public override void Update(Particle p, float frameTime)
         {
-            var num = p.frame;
+            var prevFrame = p.frame;
             base.Update(p,frameTime);
             if(!p.exists)
             {
                 return;
             }
             // The velocity halves each time frame crosses a 0.1 step.
-            if((int)(p.frame*10f)!=(int)(num*10f))
+            if((int)(p.frame*10f)!=(int)(prevFrame*10f))
             {
                 p.traj *= 0.5f;
             }
@@ -45,43 +45,42 @@ namespace ProjectTower.particles.particles.glows
         {
             // The streak stretches with remaining frame, e.g. frame 0.5 gives width 2.5.
             var scale = new Vector2(p.frame*4f+0.5f,0.5f);
-            float num = 1f;
-            float num2 = 1f;
-            float num3 = 1f;
-            var vector = p.loc;
-            int aux = p.aux;
+            float red = 1f;
+            float green = 1f;
+            float blue = 1f;
+            var drawLoc = p.loc;
             // 0 is refract: red and blue are zeroed, the sprite is made taller and jittered up to
             // 100 per axis.
-            if(aux!=0)
+            if(p.aux!=REFRACT)
             {
-                if(aux!=1)
+                if(p.aux!=SUBTRACT)
                 {
                     // 2 is additive: a warm tint with a very thin streak.
-                    if(aux==2)
+                    if(p.aux==ADD)
                     {
-                        num = 0.5f;
-                        num2 = 0.45f;
-                        num3 = 0.4f;
+                        red = 0.5f;
+                        green = 0.45f;
+                        blue = 0.4f;
                         scale.Y = 0.1f;
                     }
                 }
                 else
                 {
-                    num = 0.5f;
-                    num2 = 0.5f;
-                    num3 = 0.5f;
+                    red = 0.5f;
+                    green = 0.5f;
+                    blue = 0.5f;
                 }
             }
             else
             {
-                num = 0f;
-                num3 = 0f;
+                red = 0f;
+                blue = 0f;
                 scale.Y *= 2f;
-                vector += Rand.GetRandomVec2(-1f,1f,-1f,1f)*100f;
+                drawLoc += Rand.GetRandomVec2(-1f,1f,-1f,1f)*100f;
             }
-            var screenLoc = MapEdit.ScrollManager.GetScreenLoc(vector, 0);
+            var screenLoc = MapEdit.ScrollManager.GetScreenLoc(drawLoc, 0);
             // Opacity is frame*6, so it starts at 3 when frame is 0.5.
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(screenLoc, p.flags, scale*MapEdit.ScrollManager.cannedDepth[0], p.rotation, num, num2, num3, p.frame*6f);
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(screenLoc, p.flags, scale*MapEdit.ScrollManager.cannedDepth[0], p.rotation, red, green, blue, p.frame*6f);
             base.Draw(p, brite);
         }
     }
