@@ -24,32 +24,31 @@ namespace ProjectTower.particles.particles.glows
         }
         public override void Update(Particle p, float frameTime)
         {
-            var num = p.frame;
+            var prevFrame = p.frame;
             base.Update(p, frameTime);
             if (!p.exists)
             {
                 return;
             }
-            if ((int) (p.frame*10f) != (int) (num*10f))
+            if ((int) (p.frame*10f) != (int) (prevFrame*10f))
             {
                 // A hit check runs once per 0.1 step of frame rather than every tick.
                 HitManager.CheckHit(p);
             }
-            if ((int)(p.frame * 60f) != (int)(num * 60f))
+            if ((int)(p.frame * 60f) != (int)(prevFrame * 60f))
             {
-                var num2 = 0.025f;
-                var randomFloat = Rand.GetRandomFloat(0f, 6.2831855f);
+                var startFraction = 0.025f;
+                var angle = Rand.GetRandomFloat(0f, 6.2831855f);
                 // Each streak flies out at 2500 in a random direction, starting 62.5 (2500*0.025)
                 // from the centre.
-                var vector = new Vector2((float)Math.Cos(randomFloat), (float)Math.Sin(randomFloat)) * 2500f;
-                // The flags 0, 1 and 2 match REFRACT, SUBTRACT and ADD in NightmareScreamBit.
-                ParticleManager.AddBackRefractParticle(155, p.loc + vector * num2, vector, 1f, randomFloat, 0, p.owner);
-                randomFloat = Rand.GetRandomFloat(0f, 6.2831855f);
-                vector = new Vector2((float)Math.Cos(randomFloat), (float)Math.Sin(randomFloat)) * 2500f;
-                ParticleManager.AddSubtractiveParticle(155, p.loc + vector * num2, vector, 1f, randomFloat, 1, p.owner);
-                randomFloat = Rand.GetRandomFloat(0f, 6.2831855f);
-                vector = new Vector2((float)Math.Cos(randomFloat), (float)Math.Sin(randomFloat)) * 2500f;
-                ParticleManager.AddBackAdditiveParticle(155, p.loc + vector * num2, vector, 1f, randomFloat, 2, p.owner);
+                var streakTraj = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * 2500f;
+                ParticleManager.AddBackRefractParticle(155, p.loc + streakTraj * startFraction, streakTraj, 1f, angle, NightmareScreamBit.REFRACT, p.owner);
+                angle = Rand.GetRandomFloat(0f, 6.2831855f);
+                streakTraj = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * 2500f;
+                ParticleManager.AddSubtractiveParticle(155, p.loc + streakTraj * startFraction, streakTraj, 1f, angle, NightmareScreamBit.SUBTRACT, p.owner);
+                angle = Rand.GetRandomFloat(0f, 6.2831855f);
+                streakTraj = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * 2500f;
+                ParticleManager.AddBackAdditiveParticle(155, p.loc + streakTraj * startFraction, streakTraj, 1f, angle, NightmareScreamBit.ADD, p.owner);
             }
             // The shake is refreshed every tick, so it lasts as long as the particle.
             QuakeManager.SetQuake(0.25f, p.loc);
