@@ -25,7 +25,7 @@ namespace ProjectTower.particles.particles.glows
         }
         public override void Update(Particle p, float frameTime)
         {
-            var frame = p.frame;
+            var prevFrame = p.frame;
             // rDir is used as a fade-in from 0 to 1 over the first 0.1 seconds.
             if (p.rDir < 1f)
             {
@@ -43,31 +43,31 @@ namespace ProjectTower.particles.particles.glows
             }
 
             // Speed halves each time frame crosses a 1/7 step.
-            if ((int) (p.frame*7f) != (int) (frame*7f))
+            if ((int) (p.frame*7f) != (int) (prevFrame*7f))
             {
                 p.traj *= 0.5f;
             }
         }
         public override void Draw(Particle p, float brite)
         {
-            var num = p.rDir;
-            num *= p.frame;
-            float num2 = 0.3f;
-            float num3 = 1f;
+            var alpha = p.rDir;
+            alpha *= p.frame;
+            float green = 0.3f;
+            float blue = 1f;
             // aux 0 or 1 gives pure red, 10 gives white, and anything else gives magenta with a
             // little green.
             if (p.aux <= 1)
             {
-                num2 = 0f;
-                num3 = 0f;
+                green = 0f;
+                blue = 0f;
             }
             if(p.aux==10)
             {
-                num2 = 1f;
-                num3 = 1f;
+                green = 1f;
+                blue = 1f;
             }
             // While rDir is below 0.5, a white flash rises to full by 0.1 then fades out by 0.5.
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc, 0), p.flags, new Vector2(1f, 0.1f) * p.size * MapEdit.ScrollManager.cannedDepth[0], p.rotation, 1f, num2, num3, num * 2f);if (p.rDir < 0.5f)
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc, 0), p.flags, new Vector2(1f, 0.1f) * p.size * MapEdit.ScrollManager.cannedDepth[0], p.rotation, 1f, green, blue, alpha * 2f);if (p.rDir < 0.5f)
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc, 0), 0, new Vector2(1.2f, 0.4f)*p.size * MapEdit.ScrollManager.cannedDepth[0], p.rotation, 1f, 1f, 1f,
                     (p.rDir < 0.1f) ? (p.rDir/0.1f) : ((.5f-p.rDir)/0.4f));
             base.Draw(p, brite);
