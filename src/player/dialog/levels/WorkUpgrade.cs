@@ -39,9 +39,9 @@ namespace ProjectTower.player.dialog.levels
 					loot = new InvLoot();
 					if (s.Contains('/'))
 					{
-						string[] array = s.Split('/');
-						loot.InitFromName(array[0]);
-						loot.count = System.Convert.ToInt32(array[1]);
+						string[] parts = s.Split('/');
+						loot.InitFromName(parts[0]);
+						loot.count = System.Convert.ToInt32(parts[1]);
 					}
 					else
 					{
@@ -83,7 +83,7 @@ namespace ProjectTower.player.dialog.levels
 		public WorkUpgrade()
 		{
 			hijackDraw = (hijackUpdate = true);
-			showParent = 17;
+			showParent = DialogMenuMgr.LEVEL_WORK;
 		}
 
 		/// <summary>
@@ -92,25 +92,25 @@ namespace ProjectTower.player.dialog.levels
 		/// </summary>
 		public void Init(Player p)
 		{
-			page = 0;
+			page = PAGE_LIST;
 			List<UpgradeItem> list = new List<UpgradeItem>();
 			global::ProjectTower.character.Character playerCharacter = CharMgr.GetPlayerCharacter(p);
 			if (playerCharacter != null)
 			{
-				int num = MapMgr.sanctuaryMgr.GetSanctuaryIn(playerCharacter);
-				if (num > -1)
+				int sanctuaryIn = MapMgr.sanctuaryMgr.GetSanctuaryIn(playerCharacter);
+				if (sanctuaryIn > -1)
 				{
-					int creed = MapMgr.sanctuaryMgr.sanctuaries[num].creed;
+					int creed = MapMgr.sanctuaryMgr.sanctuaries[sanctuaryIn].creed;
 					for (int i = 0; i < Creeds.creedDef[creed].consumable.Length; i++)
 					{
-						string text = Creeds.creedDef[creed].consumable[i];
+						string entry = Creeds.creedDef[creed].consumable[i];
 						// In enhanced mode any entry mentioning cleansing_cloth becomes the plain
 						// name, which also drops a "/count" suffix so the count becomes 1.
-						if (GameModeMgr.IsGameEnhanced() && text.Contains("cleansing_cloth"))
+						if (GameModeMgr.IsGameEnhanced() && entry.Contains("cleansing_cloth"))
 						{
-							text = "cleansing_cloth";
+							entry = "cleansing_cloth";
 						}
-						list.Add(new UpgradeItem(text));
+						list.Add(new UpgradeItem(entry));
 					}
 				}
 			}
@@ -127,7 +127,7 @@ namespace ProjectTower.player.dialog.levels
 			}
 			if (CharMgr.GetPlayerCharacter(p) != null)
 			{
-				if (p.dialog.menuMgr.transMode == 0)
+				if (p.dialog.menuMgr.transMode == DialogMenuMgr.TRANS_NONE)
 				{
 					if (p.keyXInfo && selItem < upgradeItem.Length)
 					{
@@ -135,14 +135,14 @@ namespace ProjectTower.player.dialog.levels
 						// Toggles between list (0) and details (1); the description is wrapped
 						// only when entering details, at 36 characters wide.
 						page = 1 - page;
-						if (page == 1)
+						if (page == PAGE_DETAILS)
 						{
 							InvLoot loot = upgradeItem[selItem].loot;
 							description = WordWrap.Wrap(p, LootCatalog.category[loot.category].loot[loot.catalogIdx].desc[Game1.language], 36, 3);
 							descScroll = 0f;
 						}
 					}
-					if (page == 0)
+					if (page == PAGE_LIST)
 					{
 						if (p.keyUp)
 						{
@@ -176,10 +176,10 @@ namespace ProjectTower.player.dialog.levels
 						// fewer than 7 lines the limit is negative and the next check pulls it
 						// back to 0.
 						descScroll -= p.keyRAnalog.Y * Game1.frameTime * 100f;
-						float num = description.Length * 32 - 220;
-						if (descScroll > num)
+						float maxDescScroll = description.Length * 32 - 220;
+						if (descScroll > maxDescScroll)
 						{
-							descScroll = num;
+							descScroll = maxDescScroll;
 						}
 						if (descScroll < 0f)
 						{
@@ -191,20 +191,20 @@ namespace ProjectTower.player.dialog.levels
 					if (p.keyBCancel)
 					{
 						Sound.PlayCancel();
-						if (page == 0)
+						if (page == PAGE_LIST)
 						{
-							p.dialog.menuMgr.DoLevelTrans(17);
+							p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_WORK);
 						}
 						else
 						{
-							page = 0;
+							page = PAGE_LIST;
 						}
 					}
 					if (p.keyAccept && selItem < upgradeItem.Length)
 					{
 						Sound.PlayConfirm();
-						((AcceptWork)p.dialog.menuMgr.menuLevel[18]).Init(p);
-						p.dialog.menuMgr.DoLevelTrans(18);
+						((AcceptWork)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_ACCEPT_WORK]).Init(p);
+						p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_ACCEPT_WORK);
 					}
 				}
 				// Each row's highlight fades in or out at 10 per second, clamped to 0..1, so a
@@ -232,26 +232,27 @@ namespace ProjectTower.player.dialog.levels
 					}
 				}
 				// Rows are 80 units tall. The scroll eases toward keeping one row above the
-				// selection visible (num3) and one row below it within the 260-unit window (num5);
-				// e.g. selItem 5 gives 400, top bound 320 and bottom bound 400 - 260 + 80 = 220.
-				float num2 = selItem * 80;
-				float num3 = ((selItem > 0) ? (num2 - 80f) : num2);
-				if (scroll > num3)
+				// selection visible (topBound) and one row below it within the 260-unit window
+				// (bottomBound); e.g. selItem 5 gives 400, top bound 320 and bottom bound
+				// 400 - 260 + 80 = 220.
+				float selY = selItem * 80;
+				float topBound = ((selItem > 0) ? (selY - 80f) : selY);
+				if (scroll > topBound)
 				{
-					scroll -= (scroll - num3) * Game1.frameTime * 10f;
-					if (scroll < num3)
+					scroll -= (scroll - topBound) * Game1.frameTime * 10f;
+					if (scroll < topBound)
 					{
-						scroll = num3;
+						scroll = topBound;
 					}
 				}
-				float num4 = 260f;
-				float num5 = ((selItem < upgradeItem.Length - 1) ? (num2 - num4 + 80f) : (num2 - num4));
-				if (scroll < num5)
+				float windowHeight = 260f;
+				float bottomBound = ((selItem < upgradeItem.Length - 1) ? (selY - windowHeight + 80f) : (selY - windowHeight));
+				if (scroll < bottomBound)
 				{
-					scroll += (num5 - scroll) * Game1.frameTime * 10f;
-					if (scroll > num5)
+					scroll += (bottomBound - scroll) * Game1.frameTime * 10f;
+					if (scroll > bottomBound)
 					{
-						scroll = num5;
+						scroll = bottomBound;
 					}
 				}
 			}
@@ -276,22 +277,21 @@ namespace ProjectTower.player.dialog.levels
 			rectangle.X += (int)(100f * scale);
 			rectangle.Width -= (int)(100f * scale);
 			InterfaceRender.DrawRect(rectangle, alpha * 0.7f);
-			Sanctuary sanctuary = MapMgr.sanctuaryMgr.sanctuaries[sanctuaryIn];
 			for (int i = 0; i < upgradeItem.Length; i++)
 			{
-				Vector2 vector = new Vector2((float)rectangle.X + 32f * scale, (float)rectangle.Y + 32f * scale + (float)i * 80f * scale - scroll * scale);
-				float num = 1f;
+				Vector2 rowPos = new Vector2(rectangle.X + 32f * scale, rectangle.Y + 32f * scale + i * 80f * scale - scroll * scale);
+				float rowAlpha = 1f;
 				// Rows past the top (y + 32) or bottom (y + 320) of the list area fade by 0.1 per
 				// pixel beyond the edge, and are skipped once fully faded.
-				if (vector.Y < (float)rectangle.Y + 32f * scale)
+				if (rowPos.Y < rectangle.Y + 32f * scale)
 				{
-					num -= ((float)rectangle.Y + 32f * scale - vector.Y) * 0.1f;
+					rowAlpha -= (rectangle.Y + 32f * scale - rowPos.Y) * 0.1f;
 				}
-				if (vector.Y > (float)rectangle.Y + 320f * scale)
+				if (rowPos.Y > rectangle.Y + 320f * scale)
 				{
-					num -= (vector.Y - ((float)rectangle.Y + 320f * scale)) * 0.1f;
+					rowAlpha -= (rowPos.Y - (rectangle.Y + 320f * scale)) * 0.1f;
 				}
-				Rectangle r = new Rectangle((int)(vector.X - 16f * scale), (int)(vector.Y - 16f * scale), (int)(388f * scale), (int)(80f * scale));
+				Rectangle r = new Rectangle((int)(rowPos.X - 16f * scale), (int)(rowPos.Y - 16f * scale), (int)(388f * scale), (int)(80f * scale));
 				// Hovering selects a row even while it is faded out; a click queues an accept for
 				// the next update rather than acting during Draw.
 				if (MouseMgr.IsMouseInRect(p, r))
@@ -302,32 +302,32 @@ namespace ProjectTower.player.dialog.levels
 						p.keyQueueAccept = true;
 					}
 				}
-				if (!(num > 0f))
+				if (!(rowAlpha > 0f))
 				{
 					continue;
 				}
-				InterfaceRender.DrawRect(r, 0.2f * alpha * num, 1);
-				InterfaceRender.DrawRect(new Rectangle((int)(vector.X - 16f * scale), (int)(vector.Y - 16f * scale), (int)(388f * scale), (int)(40f * scale)), 0.2f * alpha * num, 1);
+				InterfaceRender.DrawRect(r, 0.2f * alpha * rowAlpha, 1);
+				InterfaceRender.DrawRect(new Rectangle((int)(rowPos.X - 16f * scale), (int)(rowPos.Y - 16f * scale), (int)(388f * scale), (int)(40f * scale)), 0.2f * alpha * rowAlpha, 1);
 				if (upgradeItem[i].alpha > 0f)
 				{
-					InterfaceRender.DrawRect(new Rectangle((int)(vector.X - 16f * scale), (int)(vector.Y - 16f * scale), (int)(388f * scale), (int)(80f * scale)), alpha * num * upgradeItem[i].alpha, 1);
-					InterfaceRender.DrawRect(new Rectangle((int)(vector.X - 16f * scale), (int)(vector.Y - 16f * scale), (int)(388f * scale), (int)(80f * scale)), alpha * num * upgradeItem[i].alpha * 0.5f, 0);
+					InterfaceRender.DrawRect(new Rectangle((int)(rowPos.X - 16f * scale), (int)(rowPos.Y - 16f * scale), (int)(388f * scale), (int)(80f * scale)), alpha * rowAlpha * upgradeItem[i].alpha, 1);
+					InterfaceRender.DrawRect(new Rectangle((int)(rowPos.X - 16f * scale), (int)(rowPos.Y - 16f * scale), (int)(388f * scale), (int)(80f * scale)), alpha * rowAlpha * upgradeItem[i].alpha * 0.5f, 0);
 				}
-				InterfaceRender.DrawRect(new Rectangle((int)(vector.X - 12f * scale), (int)(vector.Y - 12f * scale), (int)(72f * scale), (int)(72f * scale)), alpha * num * 0.5f, 2);
-				InterfaceRender.DrawItem(vector + new Vector2(24f, 24f) * scale, upgradeItem[i].loot, alpha * num, 0.7f * scale, p, playerCharacter, drawX: false, upgradeItem[i].loot.count);
-				Text.DrawText(upgradeItem[i].title, vector + new Vector2(74f, 4f) * scale, new Color(1f, 1f, 1f, alpha * num), 0.5f * scale, 0);
+				InterfaceRender.DrawRect(new Rectangle((int)(rowPos.X - 12f * scale), (int)(rowPos.Y - 12f * scale), (int)(72f * scale), (int)(72f * scale)), alpha * rowAlpha * 0.5f, 2);
+				InterfaceRender.DrawItem(rowPos + new Vector2(24f, 24f) * scale, upgradeItem[i].loot, alpha * rowAlpha, 0.7f * scale, p, playerCharacter, drawX: false, upgradeItem[i].loot.count);
+				Text.DrawText(upgradeItem[i].title, rowPos + new Vector2(74f, 4f) * scale, new Color(1f, 1f, 1f, alpha * rowAlpha), 0.5f * scale, 0);
 			}
-			if (page != 1)
+			if (page != PAGE_DETAILS)
 			{
 				return;
 			}
 			// The details page draws a second, more opaque panel over the list instead of
 			// replacing it.
 			InterfaceRender.DrawRect(rectangle, alpha * 0.9f);
-			Vector2 vector2 = new Vector2(rectangle.X, rectangle.Y) + new Vector2(32f, 32f) * scale;
-			InterfaceRender.DrawRect(new Rectangle((int)(vector2.X - 12f * scale), (int)(vector2.Y - 12f * scale), (int)(72f * scale), (int)(72f * scale)), alpha * 0.5f, 2);
-			InterfaceRender.DrawItem(vector2 + new Vector2(24f, 24f) * scale, upgradeItem[selItem].loot, alpha, 0.7f * scale, p, playerCharacter, drawX: false, upgradeItem[selItem].loot.count);
-			Text.DrawText(upgradeItem[selItem].title, vector2 + new Vector2(74f, 4f) * scale, new Color(1f, 1f, 1f, alpha), 0.5f * scale, 0);
+			Vector2 detailPos = new Vector2(rectangle.X, rectangle.Y) + new Vector2(32f, 32f) * scale;
+			InterfaceRender.DrawRect(new Rectangle((int)(detailPos.X - 12f * scale), (int)(detailPos.Y - 12f * scale), (int)(72f * scale), (int)(72f * scale)), alpha * 0.5f, 2);
+			InterfaceRender.DrawItem(detailPos + new Vector2(24f, 24f) * scale, upgradeItem[selItem].loot, alpha, 0.7f * scale, p, playerCharacter, drawX: false, upgradeItem[selItem].loot.count);
+			Text.DrawText(upgradeItem[selItem].title, detailPos + new Vector2(74f, 4f) * scale, new Color(1f, 1f, 1f, alpha), 0.5f * scale, 0);
 			if (description == null)
 			{
 				return;
@@ -336,45 +336,45 @@ namespace ProjectTower.player.dialog.levels
 			{
 				// Lines fade over 20 units at the top (fully hidden at -20) and between 210 and
 				// 230 at the bottom, matching the 220-unit window.
-				float num2 = (float)i * 32f - descScroll;
-				Vector2 pos = new Vector2(rectangle.X, rectangle.Y) + new Vector2(32f, 118f + (float)i * 32f - descScroll * scale) * scale;
-				float num3 = 1f;
-				if (num2 < 0f)
+				float lineY = i * 32f - descScroll;
+				Vector2 pos = new Vector2(rectangle.X, rectangle.Y) + new Vector2(32f, 118f + i * 32f - descScroll * scale) * scale;
+				float lineAlpha = 1f;
+				if (lineY < 0f)
 				{
-					num3 = (num2 + 20f) / 20f;
-					if (num3 < 0f)
+					lineAlpha = (lineY + 20f) / 20f;
+					if (lineAlpha < 0f)
 					{
-						num3 = 0f;
+						lineAlpha = 0f;
 					}
 				}
-				if (num2 > 210f)
+				if (lineY > 210f)
 				{
-					num3 = (230f - num2) / 20f;
-					if (num3 < 0f)
+					lineAlpha = (230f - lineY) / 20f;
+					if (lineAlpha < 0f)
 					{
-						num3 = 0f;
+						lineAlpha = 0f;
 					}
 				}
-				Text.DrawText(description[i], pos, new Color(1f, 1f, 1f, alpha * num3), 0.55f * scale, 0, rectangle.Width * 0.8f);
+				Text.DrawText(description[i], pos, new Color(1f, 1f, 1f, alpha * lineAlpha), 0.55f * scale, 0, rectangle.Width * 0.8f);
 			}
-			float num4 = -1f;
-			float num5 = 1f;
+			float scrollFrac = -1f;
+			float thumbFrac = 1f;
 			// The scrollbar shows only when text overflows; the thumb length is the visible
 			// fraction, e.g. 10 lines give 220/320 ≈ 0.69 of 250.
-			float num6 = (float)description.Length * 32f - 220f;
-			if (num6 > 0f)
+			float maxScroll = description.Length * 32f - 220f;
+			if (maxScroll > 0f)
 			{
-				num4 = descScroll / num6;
-				num5 = 220f / ((float)description.Length * 32f);
+				scrollFrac = descScroll / maxScroll;
+				thumbFrac = 220f / (description.Length * 32f);
 			}
 			else
 			{
 				p.playerInv.descScroll = 0f;
 			}
-			if (num4 > -1f)
+			if (scrollFrac > -1f)
 			{
-				InterfaceRender.DrawRect(new Rectangle((int)(vector2.X + 372f * scale), (int)(vector2.Y + 72f * scale), (int)(4f * scale), (int)(250f * scale)), 0.5f, 1);
-				InterfaceRender.DrawRect(new Rectangle((int)(vector2.X + 368f * scale), (int)(vector2.Y + 72f * scale + (250f - 250f * num5) * num4 * scale), (int)(12f * scale), (int)(250f * num5 * scale)), 1f, 1);
+				InterfaceRender.DrawRect(new Rectangle((int)(detailPos.X + 372f * scale), (int)(detailPos.Y + 72f * scale), (int)(4f * scale), (int)(250f * scale)), 0.5f, 1);
+				InterfaceRender.DrawRect(new Rectangle((int)(detailPos.X + 368f * scale), (int)(detailPos.Y + 72f * scale + (250f - 250f * thumbFrac) * scrollFrac * scale), (int)(12f * scale), (int)(250f * thumbFrac * scale)), 1f, 1);
 			}
 		}
 
