@@ -43,7 +43,7 @@ namespace ProjectTower.player.dialog.levels
 			this.page = 1;
 			this.returnLevel = returnLevel;
 			this.SetBuyLootFromCategory(p);
-			this.storeMode = 0;
+			this.storeMode = STORE_MODE_BUY;
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace ProjectTower.player.dialog.levels
 			this.returnLevel = returnLevel;
 			this.page = 1;
 			this.SetSellLootFromCategory(p);
-			this.storeMode = 1;
+			this.storeMode = STORE_MODE_SELL;
 		}
 
 		/// <summary>
@@ -67,36 +67,36 @@ namespace ProjectTower.player.dialog.levels
 		/// </summary>
 		public void SetBuyLootFromCategory(Player p)
 		{
-			List<LootEdit.LootDef> list = new List<LootEdit.LootDef>();
-			List<InvLoot> list2 = new List<InvLoot>();
+			List<LootEdit.LootDef> lootDefList = new List<LootEdit.LootDef>();
+			List<InvLoot> invLootList = new List<InvLoot>();
 			for (int i = 0; i < this.loot.Length; i++)
 			{
-				int num = this.categories[this.selCategory];
-				for (int j = 0; j < LootEdit.loot.LootCatalog.category[num].loot.Length; j++)
+				int category = this.categories[this.selCategory];
+				for (int j = 0; j < LootEdit.loot.LootCatalog.category[category].loot.Length; j++)
 				{
-					if (LootEdit.loot.LootCatalog.category[num].loot[j].name == this.loot[i])
+					if (LootEdit.loot.LootCatalog.category[category].loot[j].name == this.loot[i])
 					{
-						bool flag = false;
-						LootEdit.LootDef lootDef = new LootEdit.LootDef(LootEdit.loot.LootCatalog.category[num].loot[j]);
+						bool alreadyHas = false;
+						LootEdit.LootDef lootDef = new LootEdit.LootDef(LootEdit.loot.LootCatalog.category[category].loot[j]);
 						// For category 5 the item is left out if the player already has it.
 						if (lootDef.category == 5)
 						{
-							flag = Magic.GetPlayerAlreadyHas(p, lootDef, j);
+							alreadyHas = Magic.GetPlayerAlreadyHas(p, lootDef, j);
 						}
-						if (!flag)
+						if (!alreadyHas)
 						{
 							lootDef.titleStr = new StringBuilder(lootDef.title[(int)Game1.language]);
 							InvLoot invLoot = new InvLoot();
 							invLoot.InitFromName(lootDef.name);
-							lootDef.durability = LootEdit.loot.LootCatalog.category[num].loot[j].durability;
-							list.Add(lootDef);
-							list2.Add(invLoot);
+							lootDef.durability = LootEdit.loot.LootCatalog.category[category].loot[j].durability;
+							lootDefList.Add(lootDef);
+							invLootList.Add(invLoot);
 						}
 					}
 				}
 			}
-			this.lootDef = list.ToArray();
-			this.invLoot = list2.ToArray();
+			this.lootDef = lootDefList.ToArray();
+			this.invLoot = invLootList.ToArray();
 			// itemAlpha must be resized together with lootDef, because the fade loop in
 			// SelectedUpdate indexes it per item.
 			this.itemAlpha = new float[this.lootDef.Length];
@@ -108,9 +108,9 @@ namespace ProjectTower.player.dialog.levels
 		/// </summary>
 		public void SetSellLootFromCategory(Player p)
 		{
-			List<LootEdit.LootDef> list = new List<LootEdit.LootDef>();
-			List<InvLoot> list2 = new List<InvLoot>();
-			List<int> list3 = new List<int>();
+			List<LootEdit.LootDef> lootDefList = new List<LootEdit.LootDef>();
+			List<InvLoot> invLootList = new List<InvLoot>();
+			List<int> sellIdxList = new List<int>();
 			Character playerCharacter = CharMgr.GetPlayerCharacter(p);
 			for (int i = 0; i < p.playerInv.inventory.Length; i++)
 			{
@@ -118,37 +118,37 @@ namespace ProjectTower.player.dialog.levels
 				if (invLoot != null && invLoot.category == this.categories[this.selCategory])
 				{
 					LootEdit.LootDef lootDef = new LootEdit.LootDef(LootEdit.loot.LootCatalog.category[invLoot.category].loot[invLoot.catalogIdx]);
-					bool flag = LootEdit.loot.LootCatalog.CanSell(lootDef);
+					bool canSell = LootEdit.loot.LootCatalog.CanSell(lootDef);
 					// Equipped items, sanctuary creed consumables, category 1 type 4 items and
 					// items with no value are always hidden from sale.
 					if (playerCharacter.equipment.IsEquippedLoot(i))
 					{
-						flag = false;
+						canSell = false;
 					}
 					if (invLoot.sanctuaryConsumableCreed > 0)
 					{
-						flag = false;
+						canSell = false;
 					}
 					if (invLoot.category == 1 && lootDef.type == 4)
 					{
-						flag = false;
+						canSell = false;
 					}
 					if (lootDef.value <= 0f)
 					{
-						flag = false;
+						canSell = false;
 					}
-					InvLoot invLoot2 = new InvLoot(invLoot);
-					if (flag)
+					InvLoot invLootCopy = new InvLoot(invLoot);
+					if (canSell)
 					{
-						list.Add(lootDef);
-						list2.Add(invLoot2);
-						list3.Add(i);
+						lootDefList.Add(lootDef);
+						invLootList.Add(invLootCopy);
+						sellIdxList.Add(i);
 					}
 				}
 			}
-			this.lootDef = list.ToArray();
-			this.invLoot = list2.ToArray();
-			this.sellInvIdx = list3.ToArray();
+			this.lootDef = lootDefList.ToArray();
+			this.invLoot = invLootList.ToArray();
+			this.sellInvIdx = sellIdxList.ToArray();
 			this.itemAlpha = new float[this.lootDef.Length];
 		}
 
@@ -185,20 +185,20 @@ namespace ProjectTower.player.dialog.levels
 				// inside a window of about 4 tabs.
 				if (this.categories.Length > 3)
 				{
-					if ((float)this.selCategory > this.catScroll + 3f)
+					if (this.selCategory > this.catScroll + 3f)
 					{
 						this.catScroll += Game1.frameTime * 20f;
-						if (this.catScroll > (float)this.selCategory - 3f)
+						if (this.catScroll > this.selCategory - 3f)
 						{
-							this.catScroll = (float)this.selCategory - 3f;
+							this.catScroll = this.selCategory - 3f;
 						}
 					}
-					if ((float)this.selCategory < this.catScroll)
+					if (this.selCategory < this.catScroll)
 					{
 						this.catScroll -= Game1.frameTime * 20f;
-						if (this.catScroll < (float)this.selCategory)
+						if (this.catScroll < this.selCategory)
 						{
-							this.catScroll = (float)this.selCategory;
+							this.catScroll = this.selCategory;
 						}
 					}
 				}
@@ -259,10 +259,9 @@ namespace ProjectTower.player.dialog.levels
 				}
 				if (p.keyXInfo)
 				{
-					int num = this.page;
-					if (num != 1)
+					if (this.page != 1)
 					{
-						if (num == 2)
+						if (this.page == 2)
 						{
 							this.page = 1;
 						}
@@ -286,19 +285,19 @@ namespace ProjectTower.player.dialog.levels
 				{
 					switch (this.storeMode)
 					{
-					case 0:
+					case STORE_MODE_BUY:
 						if (this.selItem < this.lootDef.Length)
 						{
 							// Buying checks gold first and then room, and only after both passes
 							// does it open the confirm level at menuLevel[1].
-							if (p.gold < this.lootDef[this.selItem].value * (float)this.buyCount)
+							if (p.gold < this.lootDef[this.selItem].value * this.buyCount)
 							{
 								Sound.PlayCancel();
 							}
 							else if (p.playerInv.HasRoom(this.invLoot[this.selItem], this.buyCount))
 							{
-								((BuyYouSure)p.dialog.menuMgr.menuLevel[1]).InitBuy(p, this.lootDef[this.selItem], this.invLoot[this.selItem], (int)this.lootDef[this.selItem].value * this.buyCount, this.storeMode);
-								p.dialog.menuMgr.DoLevelTrans(1);
+								((BuyYouSure)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_BUY_YOU_SURE]).InitBuy(p, this.lootDef[this.selItem], this.invLoot[this.selItem], (int)this.lootDef[this.selItem].value * this.buyCount, this.storeMode);
+								p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_BUY_YOU_SURE);
 								Sound.PlayAccept();
 							}
 							else
@@ -307,11 +306,11 @@ namespace ProjectTower.player.dialog.levels
 							}
 						}
 						break;
-					case 1:
+					case STORE_MODE_SELL:
 						if (this.selItem < this.lootDef.Length && this.selItem < this.invLoot.Length && this.selItem < this.sellInvIdx.Length)
 						{
-							((BuyYouSure)p.dialog.menuMgr.menuLevel[1]).InitSell(p, this.lootDef[this.selItem], this.invLoot[this.selItem], this.sellInvIdx[this.selItem], Math.Max(1, (int)(this.lootDef[this.selItem].value * (float)this.buyCount * 0.1f)), this.storeMode);
-							p.dialog.menuMgr.DoLevelTrans(1);
+							((BuyYouSure)p.dialog.menuMgr.menuLevel[DialogMenuMgr.LEVEL_BUY_YOU_SURE]).InitSell(p, this.lootDef[this.selItem], this.invLoot[this.selItem], this.sellInvIdx[this.selItem], Math.Max(1, (int)(this.lootDef[this.selItem].value * this.buyCount * SELL_RATE)), this.storeMode);
+							p.dialog.menuMgr.DoLevelTrans(DialogMenuMgr.LEVEL_BUY_YOU_SURE);
 							Sound.PlayAccept();
 						}
 						else
@@ -345,42 +344,42 @@ namespace ProjectTower.player.dialog.levels
 				}
 				// Each grid row is 56 px high. The view is kept so that one row above the
 				// selection stays visible.
-				float num2 = (float)(this.selItem / 4 * 56);
-				float num3;
+				float selRowY = this.selItem / 4 * 56;
+				float topBound;
 				if (this.selItem / 4 > 0)
 				{
-					num3 = num2 - 56f;
+					topBound = selRowY - 56f;
 				}
 				else
 				{
-					num3 = num2;
+					topBound = selRowY;
 				}
-				if (this.scroll > num3)
+				if (this.scroll > topBound)
 				{
-					this.scroll -= (this.scroll - num3) * Game1.frameTime * 10f;
-					if (this.scroll < num3)
+					this.scroll -= (this.scroll - topBound) * Game1.frameTime * 10f;
+					if (this.scroll < topBound)
 					{
-						this.scroll = num3;
+						this.scroll = topBound;
 					}
 				}
 				// 280 px is the visible height of the list. The lower bound keeps one row below
 				// the selection visible, except on the last row.
-				float num4 = 280f;
-				float num5;
+				float viewHeight = 280f;
+				float bottomBound;
 				if (this.selItem / 4 < (this.lootDef.Length - 1) / 4 + 1)
 				{
-					num5 = num2 - num4 + 56f;
+					bottomBound = selRowY - viewHeight + 56f;
 				}
 				else
 				{
-					num5 = num2 - num4;
+					bottomBound = selRowY - viewHeight;
 				}
-				if (this.scroll < num5)
+				if (this.scroll < bottomBound)
 				{
-					this.scroll += (num5 - this.scroll) * Game1.frameTime * 10f;
-					if (this.scroll > num5)
+					this.scroll += (bottomBound - this.scroll) * Game1.frameTime * 10f;
+					if (this.scroll > bottomBound)
 					{
-						this.scroll = num5;
+						this.scroll = bottomBound;
 					}
 				}
 			}
@@ -388,7 +387,7 @@ namespace ProjectTower.player.dialog.levels
 
 		public void SetLootFromCategory(Player p)
 		{
-			if (this.storeMode == 0)
+			if (this.storeMode == STORE_MODE_BUY)
 			{
 				this.SetBuyLootFromCategory(p);
 				return;
@@ -405,19 +404,19 @@ namespace ProjectTower.player.dialog.levels
 				{
 					Rectangle rect = new Rectangle((int)(ScrollManager.screenSize.X / 2f + this.alpha * 10f), (int)(ScrollManager.screenSize.Y / 2f - 200f * scale), 520, 370);
 					rect = DialogMenuLevel.CoopAdjustRect(rect, p, 0);
-					rect.Width = (int)((float)rect.Width * scale);
-					rect.Height = (int)((float)rect.Height * scale);
-					InterfaceRender.DrawRect(new Rectangle(rect.X, (int)((float)rect.Bottom + 5f * scale), rect.Width, (int)(50f * scale)), this.alpha);
+					rect.Width = (int)(rect.Width * scale);
+					rect.Height = (int)(rect.Height * scale);
+					InterfaceRender.DrawRect(new Rectangle(rect.X, (int)(rect.Bottom + 5f * scale), rect.Width, (int)(50f * scale)), this.alpha);
 					// Page 0 shows a different footer prompt than the buy or sell prompt.
 					if (this.page == 0)
 					{
-						Text.DrawText(InvPicker.strs[79], new Vector2((float)rect.X + 20f * scale, (float)rect.Bottom + 30f * scale), new Color(1f, 1f, 1f, this.alpha), 0.45f * scale, 0, p, 1);
+						Text.DrawText(InvPicker.strs[79], new Vector2(rect.X + 20f * scale, rect.Bottom + 30f * scale), new Color(1f, 1f, 1f, this.alpha), 0.45f * scale, 0, p, 1);
 					}
 					else
 					{
-						Text.DrawText((this.storeMode == 0) ? InvPicker.strs[95] : InvPicker.strs[148], new Vector2((float)rect.X + 20f * scale, (float)rect.Bottom + 30f * scale), new Color(1f, 1f, 1f, this.alpha), 0.45f * scale, 0, p, 1);
+						Text.DrawText((this.storeMode == STORE_MODE_BUY) ? InvPicker.strs[95] : InvPicker.strs[148], new Vector2(rect.X + 20f * scale, rect.Bottom + 30f * scale), new Color(1f, 1f, 1f, this.alpha), 0.45f * scale, 0, p, 1);
 					}
-					Text.DrawText(InvPicker.strs[82], new Vector2((float)rect.X + 240f * scale, (float)rect.Bottom + 30f * scale), new Color(1f, 1f, 1f, this.alpha), 0.45f * scale, 0, p, 1);
+					Text.DrawText(InvPicker.strs[82], new Vector2(rect.X + 240f * scale, rect.Bottom + 30f * scale), new Color(1f, 1f, 1f, this.alpha), 0.45f * scale, 0, p, 1);
 					InvPicker.DrawList(rect, this.alpha, p, this.lootDef, this.invLoot, this.scroll, this.itemAlpha, null, scale);
 					if (this.page > 0 && this.lootDef.Length != 0 && this.selItem > -1 && this.selItem < this.lootDef.Length)
 					{
@@ -460,7 +459,7 @@ namespace ProjectTower.player.dialog.levels
 
 		public const int STORE_MODE_SELL = 1;
 
-		public int storeMode = 0;
+		public int storeMode = STORE_MODE_BUY;
 
 		private float catScroll;
 	}
