@@ -88,8 +88,7 @@ namespace ProjectTower.gameservices.charSequence
                 }
             }
             sequenceString = "";
-            int num2 = 0;
-            for (int k = 0; k < 4; k++)
+            for (int k = 0; k < STEP_PAIRS; k++)
             {
                 for (int j = STEP_RANGE_MIN[k]; j < STEP_RANGE_MAX[k]; j++)
                 {
@@ -97,14 +96,9 @@ namespace ProjectTower.gameservices.charSequence
                     // order of index: step 83 first and step 0 last. Deserialize reads them back
                     // front to back, so the four ranges come back with their contents reversed.
                     sequenceString = sequenceStep[j].DataToString() + sequenceString;
-                    num2++;
                 }
             }
             equipmentString = CharMgr.character[charRecordIdx].equipment.SerializeToString();
-            int requiredIntArraySize = SteamDataConversion.GetRequiredIntArraySize(equipmentString);
-            // Both size results are left unused. The buffer layout below uses the fixed lengths
-            // EQUIP_LEN and SEQUENCE_LEN.
-            int num5 = SteamDataConversion.GetRequiredIntArraySize(sequenceString);
             if (SteamServiceMgr.sequenceBuffer == null)
             {
                 // The buffer has 51 ints: 2 for the death position, 8 for equipment (EQUIP_LEN)
@@ -115,14 +109,14 @@ namespace ProjectTower.gameservices.charSequence
             // location. It falls outside every replay window, so it is only used for placement.
             SteamServiceMgr.sequenceBuffer[0] = (int)sequenceStep[89].loc.X;
             SteamServiceMgr.sequenceBuffer[1] = (int)sequenceStep[89].loc.Y;
-            SteamDataConversion.StringToIntArray(equipmentString, SteamServiceMgr.sequenceBuffer, 2, 8);
-            SteamDataConversion.StringToIntArray(sequenceString, SteamServiceMgr.sequenceBuffer, 10, 41);
+            SteamDataConversion.StringToIntArray(equipmentString, SteamServiceMgr.sequenceBuffer, 2, EQUIP_LEN);
+            SteamDataConversion.StringToIntArray(sequenceString, SteamServiceMgr.sequenceBuffer, 10, SEQUENCE_LEN);
         }
 
         public void Update()
         {
-            int num;
-            float num2;
+            int prevStep;
+            float prevFrame;
             switch (phase)
             {
                 case PHASE_BACKGROUND_RECORDING:
@@ -145,7 +139,7 @@ namespace ProjectTower.gameservices.charSequence
                     if (DebugMgr.jumpSeqMode && CharMgr.character[charRecordIdx].keys.keyJump)
                     {
                         Serialize();
-                        phase = 3;
+                        phase = PHASE_PLAYING;
                         step = 0;
                         Deserialize();
                         frame = 0f;
@@ -158,10 +152,9 @@ namespace ProjectTower.gameservices.charSequence
                 // leaderboard request takes its data from the sequence buffer that SetDying
                 // filled.
                 case PHASE_AWAITING_SEND:
-                    phase = 0;
+                    phase = PHASE_OFF;
                     if (CharMgr.character[charRecordIdx].playerIdx > -1)
                     {
-                        _ = PlayerMgr.player[CharMgr.character[charRecordIdx].playerIdx];
                         SteamServiceMgr.GetLeaderboard("SEQ_" + SteamServiceMgr.GetLeaderboardAreaName(), 1);
                     }
                     frame = 0f;
@@ -172,7 +165,7 @@ namespace ProjectTower.gameservices.charSequence
                     // free, out of the four that can draw at once.
                     if (smashIdx == -1 && CharSequenceMgr.GetAvailableRenderer())
                     {
-                        phase = 3;
+                        phase = PHASE_PLAYING;
                         step = 0;
                         frame = 0f;
                         return;
@@ -181,8 +174,8 @@ namespace ProjectTower.gameservices.charSequence
 
                 case PHASE_PLAYING:
                     {
-                        num = step;
-                        num2 = frame;
+                        prevStep = step;
+                        prevFrame = frame;
                         frame += Game1.frameTime;
                         // Each replay step lasts 0.25 s, five times slower than it was recorded
                         // (0.05 s).
@@ -191,67 +184,65 @@ namespace ProjectTower.gameservices.charSequence
                             step++;
                             frame -= 0.25f;
                         }
-                        int num6 = 0;
+                        int window = 0;
                         // When a window's end is reached, playback jumps to the start of the next
                         // window. For example, step 4 becomes 30, and 35 becomes 70.
-                        while (num6 < STEP_RANGE_MAX.Length)
+                        while (window < STEP_RANGE_MAX.Length)
                         {
-                            if (STEP_RANGE_MAX[num6] == step && num6 != STEP_RANGE_MAX.Length - 1)
+                            if (STEP_RANGE_MAX[window] == step && window != STEP_RANGE_MAX.Length - 1)
                             {
-                                step = STEP_RANGE_MIN[num6 + 1];
+                                step = STEP_RANGE_MIN[window + 1];
                             }
-                            num6++;
+                            window++;
                         }
                         // Reaching the end of the last window (84) ends playback.
                         if (step >= STEP_RANGE_MAX[3])
                         {
-                            phase = 0;
+                            phase = PHASE_OFF;
                             return;
                         }
                         if (step >= TOTAL_STEPS - 1)
                         {
                             step = TOTAL_STEPS - 2;
-                            phase = 0;
+                            phase = PHASE_OFF;
                         }
-                        // num7 is the step to interpolate toward. At the last step of a window it
-                        // stays on the same step, so nothing is blended across the gap between
+                        // nextStep is the step to interpolate toward. At the last step of a window
+                        // it stays on the same step, so nothing is blended across the gap between
                         // windows.
-                        int num7 = step + 1;
+                        int nextStep = step + 1;
                         for (int k = 0; k < STEP_RANGE_MAX.Length; k++)
                         {
-                            if (STEP_RANGE_MAX[k] == num7)
+                            if (STEP_RANGE_MAX[k] == nextStep)
                             {
-                                num7--;
+                                nextStep--;
                             }
                         }
                         // t runs from 0 to 1 over the 0.25 s step and blends the position between
                         // the two snapshots.
                         float t = frame / 0.25f;
-                        int state = sequenceStep[num7].state;
-                        _ = sequenceStep[step].state;
-                        character.loc = sequenceStep[step].loc + ((sequenceStep[num7].loc - sequenceStep[step].loc) * t);
+                        character.loc = sequenceStep[step].loc + ((sequenceStep[nextStep].loc - sequenceStep[step].loc) * t);
                         character.anim.UpdateEyesAndMouth(Game1.frameTime);
                         if (character.draw.charCloth != null)
                         {
                             character.draw.updateCape = true;
-                            for (int num9 = 0; num9 < character.draw.charCloth.Length; num9++)
+                            for (int clothIdx = 0; clothIdx < character.draw.charCloth.Length; clothIdx++)
                             {
                                 // State 0 lets the cloth settle on the character's current Y. Any
                                 // other state sets groundY to 0.
                                 if (sequenceStep[step].state == 0)
                                 {
-                                    character.draw.charCloth[num9].groundY = character.loc.Y;
+                                    character.draw.charCloth[clothIdx].groundY = character.loc.Y;
                                 }
                                 else
                                 {
-                                    character.draw.charCloth[num9].groundY = 0f;
+                                    character.draw.charCloth[clothIdx].groundY = 0f;
                                 }
-                                character.draw.charCloth[num9].Update();
+                                character.draw.charCloth[clothIdx].Update();
                             }
                         }
                         // Facing and animation change only when the step changes. On a change the
                         // animation restarts from key 0.
-                        if (step != num)
+                        if (step != prevStep)
                         {
                             character.face = sequenceStep[step].face;
                             if (sequenceStep[step].anim != character.anim.anim)
@@ -262,7 +253,7 @@ namespace ProjectTower.gameservices.charSequence
                                 if (sequenceStep[step].anim < 0 || sequenceStep[step].anim >= CharDefMgr.charDefList[MonsterCatalog.catalog[character.monsterIdx].defIdx].animation.Length)
                                 {
                                     Console.WriteLine("Sequence animation out of range");
-                                    phase = 0;
+                                    phase = PHASE_OFF;
                                     return;
                                 }
                                 character.anim.anim = sequenceStep[step].anim;
@@ -273,7 +264,7 @@ namespace ProjectTower.gameservices.charSequence
                         }
                         // Particles spawn each time frame crosses a 1/30 s boundary, so at most
                         // one pair spawns per update.
-                        if ((int)(num2 * 30f) != (int)(frame * 30f))
+                        if ((int)(prevFrame * 30f) != (int)(frame * 30f))
                         {
                             ParticleManager.AddSubtractiveParticle(15, character.loc + Rand.GetRandomVec2(-30f, 30f, -80f, -10f), Rand.GetRandomVec2(-50f, 50f, -200f, 0f), Rand.GetRandomFloat(0.125f, 0.25f));
                             ParticleManager.AddAdditiveParticle(38, character.loc + Rand.GetRandomVec2(-30f, 30f, -80f, -10f), Rand.GetRandomVec2(-50f, 50f, -200f, 0f), Rand.GetRandomFloat(0.125f, 1f));
@@ -289,7 +280,7 @@ namespace ProjectTower.gameservices.charSequence
                         }
                         if (frame >= 4.5f)
                         {
-                            phase = 0;
+                            phase = PHASE_OFF;
                         }
                         break;
                     }
@@ -303,15 +294,15 @@ namespace ProjectTower.gameservices.charSequence
         {
             if (SteamServiceMgr.sequenceBuffer != null)
             {
-                equipmentString = SteamDataConversion.IntArrayToString(SteamServiceMgr.sequenceBuffer, 2, 8);
-                sequenceString = SteamDataConversion.IntArrayToString(SteamServiceMgr.sequenceBuffer, 10, 41);
-                int num = 0;
-                for (int j = 0; j < 4; j++)
+                equipmentString = SteamDataConversion.IntArrayToString(SteamServiceMgr.sequenceBuffer, 2, EQUIP_LEN);
+                sequenceString = SteamDataConversion.IntArrayToString(SteamServiceMgr.sequenceBuffer, 10, SEQUENCE_LEN);
+                int recordIdx = 0;
+                for (int j = 0; j < STEP_PAIRS; j++)
                 {
                     for (int i = STEP_RANGE_MIN[j]; i < STEP_RANGE_MAX[j]; i++)
                     {
-                        sequenceStep[i].StringToData(sequenceString, num);
-                        num++;
+                        sequenceStep[i].StringToData(sequenceString, recordIdx);
+                        recordIdx++;
                     }
                 }
                 character.equipment.InitFromString(equipmentString);
@@ -335,36 +326,24 @@ namespace ProjectTower.gameservices.charSequence
             }
             Vector2 screenLoc = MapEdit.ScrollManager.GetScreenLoc(character.loc);
             float depth = MapEdit.ScrollManager.cannedDepth[0];
-            float num4 = 1f;
+            float alpha = 1f;
             // The first step of a window fades in over 0.25 s (alpha = frame/0.25). The last step
             // fades out (alpha = 1 − frame/0.25), so each window blends in and out.
             for (int j = 0; j < STEP_RANGE_MIN.Length; j++)
             {
                 if (step == STEP_RANGE_MIN[j])
                 {
-                    num4 = frame / 0.25f;
+                    alpha = frame / 0.25f;
                 }
             }
             for (int k = 0; k < STEP_RANGE_MAX.Length; k++)
             {
                 if (step == STEP_RANGE_MAX[k] - 1)
                 {
-                    num4 = 1f - (frame / 0.25f);
+                    alpha = 1f - (frame / 0.25f);
                 }
             }
-            _ = MapEdit.ScrollManager.GetScreenLoc(character.loc + new Vector2(0f, -50f));
-            int num5 = step + 1;
-            for (int l = 0; l < STEP_RANGE_MAX.Length; l++)
-            {
-                if (STEP_RANGE_MAX[l] == num5)
-                {
-                    num5--;
-                }
-            }
-            float num7 = step / 4f;
-            float num6 = num5 / 4f;
-            _ = (frame - num7) / (num6 - num7);
-            charDrawEffect.Parameters["a"].SetValue(num4);
+            charDrawEffect.Parameters["a"].SetValue(alpha);
             SpriteTools.End();
             SpriteTools.BeginAlpha(charDrawEffect);
             // The origin (128,192) lines up the feet drawn at that point in Prepare's 256×256
@@ -372,7 +351,7 @@ namespace ProjectTower.gameservices.charSequence
             SpriteTools.sprite.Draw(rTarg,
                                     screenLoc,
                                     new Rectangle(0, 0, rTarg.Width, rTarg.Height),
-                                    new Color(1f, 1f, 1f, num4),
+                                    new Color(1f, 1f, 1f, alpha),
                                     0f,
                                     new Vector2(128f, upsideDown ? 64f : 192f),
                                     depth,
@@ -407,7 +386,7 @@ namespace ProjectTower.gameservices.charSequence
             if (frame > 0f)
             {
                 xCharEdit.Character.CharDef charDef = CharDefMgr.charDefList[MonsterCatalog.catalog[character.monsterIdx].defIdx];
-                float num = 1f;
+                float scale = 1f;
                 Vector2 loc = new Vector2(128f, 192f);
                 int frameRef = 0;
                 xCharEdit.Character.Animation animationFrame = charDef.animation[character.anim.anim];
@@ -441,17 +420,17 @@ namespace ProjectTower.gameservices.charSequence
                     }
                     // A lerped key blends toward the next key frame and wraps to key 0 after the
                     // last one.
-                    int frameRef1 = character.anim.key + 1;
-                    if (frameRef1 >= animationFrame.keyFrame.Length)
+                    int nextKey = character.anim.key + 1;
+                    if (nextKey >= animationFrame.keyFrame.Length)
                     {
-                        frameRef1 = 0;
+                        nextKey = 0;
                     }
                     character.draw.Draw(charDef,
                                         loc,
                                         1 - character.face,
-                                        num,
+                                        scale,
                                         frameRef,
-                                        animationFrame.keyFrame[frameRef1].frameRef, false, -1, false, false, false);
+                                        animationFrame.keyFrame[nextKey].frameRef, false, -1, false, false, false);
                 }
                 else
                 {
@@ -460,7 +439,7 @@ namespace ProjectTower.gameservices.charSequence
                     {
                         frameRef = 0;
                     }
-                    character.draw.Draw(charDef, loc, 1 - character.face, num, frameRef, -1, false, -1, false, false, false);
+                    character.draw.Draw(charDef, loc, 1 - character.face, scale, frameRef, -1, false, -1, false, false, false);
                 }
             }
             SpriteTools.End();
@@ -479,18 +458,18 @@ namespace ProjectTower.gameservices.charSequence
         {
             smashIdx = -1;
             Deserialize();
-            phase = 5;
-            bool flag = false;
+            phase = PHASE_AWAITING_PLAY;
+            bool placed = false;
             for (int i = 0; i < sequenceStep.Length; i++)
             {
                 int layer = CharCols.GetLayer(sequenceStep[i].loc + new Vector2(0f, -4f));
-                bool flag2 = true;
+                bool layerAllowed = true;
                 // Layers 2, 6 and 7 are not used for placing the marker.
                 if (layer == 2 || layer == 6 || layer == 7)
                 {
-                    flag2 = false;
+                    layerAllowed = false;
                 }
-                if (flag2 && CharCols.TestCol(sequenceStep[i].loc + new Vector2(0f, 4f), true))
+                if (layerAllowed && CharCols.TestCol(sequenceStep[i].loc + new Vector2(0f, 4f), true))
                 {
                     int col = CharCols.GetCol(sequenceStep[i].loc + new Vector2(0f, 4f));
                     // Collision values 90–97 are not used for the marker.
@@ -516,18 +495,18 @@ namespace ProjectTower.gameservices.charSequence
                             SmashMgr.smashable[smashIdx].seqIdx = ID;
                             SmashMgr.smashable[smashIdx].drawAlpha = 0f;
                         }
-                        flag = true;
+                        placed = true;
                         break;
                     }
                 }
-                if (flag)
+                if (placed)
                 {
                     break;
                 }
             }
-            if (!flag)
+            if (!placed)
             {
-                phase = 0;
+                phase = PHASE_OFF;
             }
         }
 
@@ -554,14 +533,14 @@ namespace ProjectTower.gameservices.charSequence
             /// </summary>
             public void StringToData(string s, int idx)
             {
-                loc.X = SteamDataConversion.StringToInt24(s, idx * 9);
-                loc.Y = SteamDataConversion.StringToInt24(s, idx * 9 + 3);
-                int num = SteamDataConversion.StringToInt8(s, idx * 9 + 6);
-                state = num / 10;
-                face = num % 10;
+                loc.X = SteamDataConversion.StringToInt24(s, idx * TOTAL_CHARS);
+                loc.Y = SteamDataConversion.StringToInt24(s, idx * TOTAL_CHARS + 3);
+                int flags = SteamDataConversion.StringToInt8(s, idx * TOTAL_CHARS + 6);
+                state = flags / 10;
+                face = flags % 10;
                 upsideDown = face / 2 == 1;
                 face = face % 2;
-                anim = SteamDataConversion.StringToInt16(s, idx * 9 + 7);
+                anim = SteamDataConversion.StringToInt16(s, idx * TOTAL_CHARS + 7);
                 if (anim < 0)
                 {
                     anim = 0;
