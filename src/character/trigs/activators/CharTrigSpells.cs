@@ -30,13 +30,13 @@ namespace ProjectTower.character.trigs.activators
 							{
 								// Number of projectiles spawned by the generic path at the end.
 								// Some flags raise it.
-								int num = 1;
-								float num2 = c.equipment.GetSpellCost(c, c.update.lastAttackIdx);
+								int projectileCount = 1;
+								float cost = c.equipment.GetSpellCost(c, c.update.lastAttackIdx);
 								bool canCast = c.stats.GetCanCast();
 								switch (lootDef.flags)
 								{
 									case 0:
-										num = 2;
+										projectileCount = 2;
 										if (canCast)
 										{
 											Sound.Play3DSound("zbomb", location, 0);
@@ -44,7 +44,7 @@ namespace ProjectTower.character.trigs.activators
 										}
 										break;
 									case 1:
-										num = 5;
+										projectileCount = 5;
 										if (canCast)
 										{
 											Sound.Play3DSound("zexplode", location, 0);
@@ -92,7 +92,7 @@ namespace ProjectTower.character.trigs.activators
 												if (c.anim.animName == "xwand")
 												{
 													c.buffs.AddMagBalance(-2f, false);
-													num = 3;
+													projectileCount = 3;
 												}
 												else if (c.script.magicAutoCount < 11)
 												{
@@ -100,16 +100,16 @@ namespace ProjectTower.character.trigs.activators
 													c.script.magicAutoCount++;
 													c.anim.key -= 3;
 													c.anim.frame = 40f;
-													LootDef lootDef2 = null;
+													LootDef weaponDef = null;
 													if (CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 0].catalogIdx > -1 && CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 0].catalogIdx < LootCatalog.category[0].loot.Length)
 													{
-														lootDef2 = LootCatalog.category[0].loot[CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 0].catalogIdx];
+														weaponDef = LootCatalog.category[0].loot[CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 0].catalogIdx];
 													}
 													else if (CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 1].catalogIdx > 128 && CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 1].invIdx > -1)
 													{
-														lootDef2 = LootCatalog.category[0].loot[CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 1].catalogIdx - 128];
+														weaponDef = LootCatalog.category[0].loot[CharMgr.character[c.ID].equipment.loadout[CharMgr.character[c.ID].equipment.loadoutIdx, 1].catalogIdx - 128];
 													}
-													if (lootDef2 != null && lootDef2.flags == 20)
+													if (weaponDef != null && weaponDef.flags == 20)
 													{
 														c.anim.frame = 44f;
 													}
@@ -135,7 +135,7 @@ namespace ProjectTower.character.trigs.activators
 												if (c.anim.animName == "xwand")
 												{
 													c.buffs.AddMagBalance(2f, false);
-													num = 3;
+													projectileCount = 3;
 												}
 												else if (c.script.magicAutoCount < 11)
 												{
@@ -190,29 +190,29 @@ namespace ProjectTower.character.trigs.activators
 								if (canCast)
 								{
 									c.trigs.torsoAngle = c.trigs.torsoGoalAngle;
-									c.update.BurnStamina(num2, 0f);
+									c.update.BurnStamina(cost, 0f);
 									// Stamina is burned at full cost. Only the weight-adjusted
 									// cost feeds spCapDmg, at half rate.
-									num2 *= Magic.GetWeightAdjustedRatio(c, 0);
-									c.spCapDmg += num2 / 2f;
+									cost *= Magic.GetWeightAdjustedRatio(c, 0);
+									c.spCapDmg += cost / 2f;
 									if (c.playerIdx > -1)
 									{
-										float num3 = c.GetPlayer().stats.GetSP();
+										float sp = c.GetPlayer().stats.GetSP();
 										// Clamps the cap damage so remaining SP never falls below
 										// the cast minimum.
-										if (num3 - c.spCapDmg < c.stats.GetCastMin())
+										if (sp - c.spCapDmg < c.stats.GetCastMin())
 										{
-											c.spCapDmg = num3 - c.stats.GetCastMin();
+											c.spCapDmg = sp - c.stats.GetCastMin();
 										}
 									}
 									if (lootDef.flags == 31 || lootDef.flags == 38)
 									{
-										float num4 = Trig.GetAngle(straj, default(Vector2)) + 3.14159274f;
+										float reverseAngle = Trig.GetAngle(straj, default(Vector2)) + MathHelper.Pi;
 										for (int i = 0; i < 8; i++)
 										{
-											float num5 = num4 + Rand.GetRandomFloat(-1f, 1f);
-											ParticleManager.AddAdditiveParticle(128, location, straj, num4, num5, lootDef.flags, c.ID);
-											ParticleManager.AddBackAdditiveParticle(128, location, straj, num4, num5, lootDef.flags, c.ID);
+											float spreadAngle = reverseAngle + Rand.GetRandomFloat(-1f, 1f);
+											ParticleManager.AddAdditiveParticle(128, location, straj, reverseAngle, spreadAngle, lootDef.flags, c.ID);
+											ParticleManager.AddBackAdditiveParticle(128, location, straj, reverseAngle, spreadAngle, lootDef.flags, c.ID);
 										}
 									}
 									// Flag 30 is a continuous flame stream. Each new flame
@@ -224,14 +224,14 @@ namespace ProjectTower.character.trigs.activators
 											c.update.hitSwipeFrame = 0f;
 											c.update.hitSwipeCount = 0;
 										}
-										Vector2 vector = straj * 1000f;
-										int num6 = ParticleManager.AddAdditiveParticle(78, location, vector, 1f, 0f, -1, c.ID);
+										Vector2 flameTraj = straj * 1000f;
+										int flame = ParticleManager.AddAdditiveParticle(78, location, flameTraj, 1f, 0f, -1, c.ID);
 										for (int j = 0; j < 3; j++)
 										{
-											Vector2 randomVec = vector + Rand.GetRandomVec2(-1f, 1f, -1f, 1f) * new Vector2(400f, 400f);
+											Vector2 randomVec = flameTraj + Rand.GetRandomVec2(-1f, 1f, -1f, 1f) * new Vector2(400f, 400f);
 											ParticleManager.AddAdditiveParticle(80, location, randomVec, Rand.GetRandomFloat(0f, 1f), Trig.GetAngle(default(Vector2), randomVec), -1, c.ID);
 										}
-										if (num6 > -1)
+										if (flame > -1)
 										{
 											// A midpoint particle is inserted between the new
 											// flame and the previous one, averaging their location
@@ -240,27 +240,27 @@ namespace ProjectTower.character.trigs.activators
 											// first particle of a stream.
 											if (lastFlame > -1)
 											{
-												int num7 = ParticleManager.AddAdditiveParticle(78, (ParticleManager.particleList[5].particle[num6].loc + ParticleManager.particleList[5].particle[lastFlame].loc) / 2f, (ParticleManager.particleList[5].particle[num6].traj + ParticleManager.particleList[5].particle[lastFlame].traj) / 2f, 1f, 0f, -1, c.ID);
-												ParticleManager.particleList[5].particle[num6].aux = num7;
-												if (num7 > -1)
+												int midFlame = ParticleManager.AddAdditiveParticle(78, (ParticleManager.particleList[5].particle[flame].loc + ParticleManager.particleList[5].particle[lastFlame].loc) / 2f, (ParticleManager.particleList[5].particle[flame].traj + ParticleManager.particleList[5].particle[lastFlame].traj) / 2f, 1f, 0f, -1, c.ID);
+												ParticleManager.particleList[5].particle[flame].aux = midFlame;
+												if (midFlame > -1)
 												{
-													ParticleManager.particleList[5].particle[num7].aux = lastFlame;
+													ParticleManager.particleList[5].particle[midFlame].aux = lastFlame;
 												}
 											}
 											else
 											{
-												ParticleManager.particleList[5].particle[num6].aux = lastFlame;
+												ParticleManager.particleList[5].particle[flame].aux = lastFlame;
 												Sound.Play3DSound("dragonflame", location, 0);
 											}
 										}
 										// Stores the new flame index for the next trigger call.
 										// This is -1 if the spawn failed, which restarts the
 										// chain.
-										lastFlame = num6;
+										lastFlame = flame;
 										c.trigs.lastFlame = lastFlame;
 										return true;
 									}
-									for (int k = 0; k < num; k++)
+									for (int k = 0; k < projectileCount; k++)
 									{
 										ParticleManager.AddAdditiveParticle(24, location, straj * 500f, 0f, 0f, lootDef.flags, c.ID);
 									}
@@ -270,9 +270,9 @@ namespace ProjectTower.character.trigs.activators
 							}
 						case 2:
 							{
-								int num8 = 1;
-								float num9 = c.equipment.GetSpellCost(c, c.update.lastAttackIdx);
-								bool canCast2 = c.stats.GetCanCast();
+								int projectileCount = 1;
+								float cost = c.equipment.GetSpellCost(c, c.update.lastAttackIdx);
+								bool canCast = c.stats.GetCanCast();
 								int flags = lootDef.flags;
 								if (flags != 0)
 								{
@@ -280,7 +280,7 @@ namespace ProjectTower.character.trigs.activators
 									{
 										if (flags == 41) 
 										{
-											if (canCast2)
+											if (canCast)
 											{
 												Sound.Play3DSound("darkzap", location, 0);
 											}
@@ -288,7 +288,7 @@ namespace ProjectTower.character.trigs.activators
 									}
 									else
 									{
-										if (canCast2)
+										if (canCast)
 										{
 											Sound.Play3DSound("darkzap", location, 0);
 										}
@@ -296,33 +296,33 @@ namespace ProjectTower.character.trigs.activators
 								}
 								else
 								{
-									if (canCast2)
+									if (canCast)
 									{
 										Sound.Play3DSound("darkspray", location, 0);
-										num8 = 3;
+										projectileCount = 3;
 									}
 								}
-								if (canCast2)
+								if (canCast)
 								{
 									c.trigs.torsoAngle = c.trigs.torsoGoalAngle;
-									c.update.BurnStamina(num9, 0f);
-									float num10 = c.stats.GetWeightPerc(null);
+									c.update.BurnStamina(cost, 0f);
+									float weightFactor = c.stats.GetWeightPerc(null);
 									// Weight percentage maps to a cost factor between 0.45 and 1.
 									// For example, 50% weight gives 0.725.
-									num10 = num10 * 0.55f + 0.45f;
-									num9 *= num10;
-									c.spCapDmg += num9 / 2f;
+									weightFactor = weightFactor * 0.55f + 0.45f;
+									cost *= weightFactor;
+									c.spCapDmg += cost / 2f;
 									// Every successful dark cast sets buff 26 for 10.
 									c.buffs.SetBuff(26, 10f);
 									if (c.playerIdx > -1)
 									{
-										float num11 = c.GetPlayer().stats.GetSP();
-										if (num11 - c.spCapDmg < c.stats.GetCastMin())
+										float sp = c.GetPlayer().stats.GetSP();
+										if (sp - c.spCapDmg < c.stats.GetCastMin())
 										{
-											c.spCapDmg = num11 - c.stats.GetCastMin();
+											c.spCapDmg = sp - c.stats.GetCastMin();
 										}
 									}
-									for (int l = 0; l < num8; l++)
+									for (int l = 0; l < projectileCount; l++)
 									{
 										if (lootDef.flags == 41)
 										{
