@@ -46,10 +46,10 @@ namespace ProjectTower.character.trigs.activators
 						straj.Normalize();
 						// The Y flip turns straj into screen space. It is passed as the reference
 						// direction to GetValidProjTraj below.
-						Vector2 v = straj * new Vector2(1f, -1f);
+						Vector2 screenTraj = straj * new Vector2(1f, -1f);
 						// Default flag value passed to the spawned particle. AI shooters override
 						// it per trigger, players override it from their ammo's flags.
-						int num = 10;
+						int particleFlags = 10;
 						if (c.playerIdx == -1)
 						{
 							switch (trig)
@@ -57,45 +57,45 @@ namespace ProjectTower.character.trigs.activators
 								case 109:
 								case 145:
 								case 150:
-									num = 14;
+									particleFlags = 14;
 									break;
 								case 144:
 								case 149:
-									num = 12;
+									particleFlags = 12;
 									break;
 								case 167:
-									num = 6;
+									particleFlags = 6;
 									break;
 							}
 							// Monsters of catalog type 5 or 6 keep the animation's direction
 							// instead of aiming at their target.
 							if (c.charAI.targetIdx > -1 && MonsterCatalog.catalog[c.monsterIdx].type != 5 && MonsterCatalog.catalog[c.monsterIdx].type != 6)
 							{
-								Vector2 vector = CharMgr.character[c.charAI.targetIdx].loc - c.loc;
+								Vector2 toTarget = CharMgr.character[c.charAI.targetIdx].loc - c.loc;
 								if (CharMgr.character[c.charAI.targetIdx].buffs.GetUpsideDown())
 								{
 									// An upside-down target is aimed 60 units lower in Y than its
 									// location.
-									vector.Y += 60f;
+									toTarget.Y += 60f;
 								}
-								vector.Normalize();
-								// Normalizing a zero vector (shooter on top of target) yields NaN.
+								toTarget.Normalize();
+								// Normalizing a zero toTarget (shooter on top of target) yields NaN.
 								// NaN components are zeroed so the shot never carries NaN into the
 								// trajectory.
-								if (float.IsNaN(vector.X))
+								if (float.IsNaN(toTarget.X))
 								{
-									vector.X = 0f;
+									toTarget.X = 0f;
 								}
-								if (float.IsNaN(vector.Y))
+								if (float.IsNaN(toTarget.Y))
 								{
-									vector.Y = 0f;
+									toTarget.Y = 0f;
 								}
 								// Adds a small random upward-only jitter of up to 0.05 to the AI
 								// aim.
-								vector.Y += Rand.GetRandomFloat(-0.05f, 0f);
-								straj = vector;
+								toTarget.Y += Rand.GetRandomFloat(-0.05f, 0f);
+								straj = toTarget;
 							}
-							straj = c.trigs.GetValidProjTraj(v, straj);
+							straj = c.trigs.GetValidProjTraj(screenTraj, straj);
 						}
 						else
 						{
@@ -104,18 +104,18 @@ namespace ProjectTower.character.trigs.activators
 							{
 								// Ammo slot defaults to the slot after the last attack index. A
 								// mainhand of type 18 with no offhand always draws from slot 1.
-								int num2 = c.update.lastAttackIdx + 1;
-								LootDef lootDef;
-								LootDef lootDef2;
-								if (c.GetMainhandWeapon(out lootDef) && lootDef.type == 18 && !c.GetOffhandWeapon(out lootDef2))
+								int ammoSlot = c.update.lastAttackIdx + 1;
+								LootDef mainhandDef;
+								LootDef offhandDef;
+								if (c.GetMainhandWeapon(out mainhandDef) && mainhandDef.type == 18 && !c.GetOffhandWeapon(out offhandDef))
 								{
-									num2 = 1;
+									ammoSlot = 1;
 								}
 								// Ammo is consumed only when the slot holds category-4 loot with a
 								// valid inventory entry.
-								if (c.equipment.loadout[c.equipment.loadoutIdx, num2].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, num2].invIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, num2].category == 4)
+								if (c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].catalogIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].invIdx > -1 && c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].category == 4)
 								{
-									InvLoot invLoot = player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, num2].invIdx];
+									InvLoot invLoot = player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].invIdx];
 									// Guards the catalog lookup against an out-of-range catalog
 									// index.
 									if (invLoot != null && invLoot.catalogIdx < LootCatalog.category[4].loot.Length)
@@ -126,38 +126,38 @@ namespace ProjectTower.character.trigs.activators
 										switch (flags)
 										{
 											case 11:
-												num = 11;
+												particleFlags = 11;
 												break;
 											case 12:
-												num = 12;
+												particleFlags = 12;
 												break;
 											case 13:
-												num = 13;
+												particleFlags = 13;
 												break;
 											case 14:
-												num = 14;
+												particleFlags = 14;
 												break;
 											case 15:
-												num = 15;
+												particleFlags = 15;
 												break;
 											case 16:
-												num = 17;
+												particleFlags = 17;
 												break;
 											case 17:
-												num = 17;
+												particleFlags = 17;
 												break;
 										}
 										if (!DebugMgr.unlimitedAmmo)
 										{
-											player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, num2].invIdx].count--;
+											player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].invIdx].count--;
 											// When the stack reaches zero, the inventory slot and
 											// the loadout reference are both cleared. This stops
 											// the next shot from reading a dead entry.
-											if (player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, num2].invIdx].count <= 0)
+											if (player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].invIdx].count <= 0)
 											{
-												player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, num2].invIdx] = null;
-												c.equipment.loadout[c.equipment.loadoutIdx, num2].invIdx = -1;
-												c.equipment.loadout[c.equipment.loadoutIdx, num2].catalogIdx = -1;
+												player.playerInv.inventory[c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].invIdx] = null;
+												c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].invIdx = -1;
+												c.equipment.loadout[c.equipment.loadoutIdx, ammoSlot].catalogIdx = -1;
 											}
 										}
 									}
@@ -185,50 +185,50 @@ namespace ProjectTower.character.trigs.activators
 							}
 							straj = c.trigs.GetSteeredSTraj(c) * new Vector2(1f, -1f);
 						}
-						int num3 = -1;
+						int projectile = -1;
 						switch (trig)
 						{
 							case 148:
 							case 149:
 							case 150:
-								num3 = ParticleManager.AddNormalParticle(117, location, straj * 1200f, 0f, part.rotation, num, c.ID);
+								projectile = ParticleManager.AddNormalParticle(117, location, straj * 1200f, 0f, part.rotation, particleFlags, c.ID);
 								break;
 							case 163:
 								// Blunderbuss spread of 15 pellets. Each angle deviates by up to
-								// 0.48 rad. Speed shrinks with the deviation: at randomFloat2 =
-								// 0.5, num6 = 0.5, so speed ranges 437 to 1750.
+								// 0.48 rad. Speed shrinks with the deviation: at deviation =
+								// 0.5, speedFactor = 0.5, so speed ranges 437 to 1750.
 								for (int i = 0; i < 15; i++)
 								{
 									Vector2 randomVec = straj * 1500f + Rand.GetRandomVec2(-1f, 1f, -1f, 1f) * 500f;
-									float num4 = Trig.GetAngle(straj, default(Vector2));
-									float randomFloat2 = Rand.GetRandomFloat(-1f, 1f) * 0.8f;
-									num4 += randomFloat2 * 0.6f;
-									float num6 = 1f - ((randomFloat2 < 0f) ? (-randomFloat2) : randomFloat2);
-									int num5;
-						        	num5 = ParticleManager.AddAdditiveParticle(110, location, 
-								        new Vector2((float)Math.Cos(num4), (float)Math.Sin(num4)) * Rand.GetRandomFloat(num6 / 4f, num6) * 3500f, 
+									float pelletAngle = Trig.GetAngle(straj, default(Vector2));
+									float deviation = Rand.GetRandomFloat(-1f, 1f) * 0.8f;
+									pelletAngle += deviation * 0.6f;
+									float speedFactor = 1f - ((deviation < 0f) ? (-deviation) : deviation);
+									int pellet;
+						        	pellet = ParticleManager.AddAdditiveParticle(110, location, 
+								        new Vector2((float)Math.Cos(pelletAngle), (float)Math.Sin(pelletAngle)) * Rand.GetRandomFloat(speedFactor / 4f, speedFactor) * 3500f, 
 										Rand.GetRandomFloat(0.35f, 0.8f),
-								        num4, num, c.ID);
+								        pelletAngle, particleFlags, c.ID);
 									// Additive particle indices refer to particleList[5]. The
 									// index is checked because -1 means no particle was spawned.
-									if (num5 > -1)
+									if (pellet > -1)
 						        	{
-								        ParticleManager.particleList[5].particle[num5].grounded = true;
+								        ParticleManager.particleList[5].particle[pellet].grounded = true;
 						        	}
 								}
 								
-								num3 = ParticleManager.AddNormalParticle(126, location, straj * 1200f, 0f, part.rotation, num, c.ID);
+								projectile = ParticleManager.AddNormalParticle(126, location, straj * 1200f, 0f, part.rotation, particleFlags, c.ID);
 								break;
 							case 167:
-								num3 = ParticleManager.AddAdditiveParticle(11, location, straj * 1600f, 0f, part.rotation, num, c.ID);
+								projectile = ParticleManager.AddAdditiveParticle(11, location, straj * 1600f, 0f, part.rotation, particleFlags, c.ID);
 								break;
 							default:
-								num3 = ParticleManager.AddNormalParticle(11, location, straj * 1200f, 0f, part.rotation, num, c.ID);
+								projectile = ParticleManager.AddNormalParticle(11, location, straj * 1200f, 0f, part.rotation, particleFlags, c.ID);
 								break;
 						}
 						// The torso snaps to its goal angle only when the projectile actually
 						// spawned.
-						if (num3 > -1)
+						if (projectile > -1)
 						{
 							c.trigs.torsoAngle = c.trigs.torsoGoalAngle;
 						}
