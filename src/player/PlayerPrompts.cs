@@ -65,10 +65,9 @@ public class PlayerPrompts
 	public PlayerPrompts (Player p)
 	{
 		this.p = p;
-		// Array size and loop bounds use the literal 5, which must stay equal to TOTAL_PROMPTS;
-		// each Prompt is built with its own slot index.
-		this.prompt = new Prompt[5];
-		for (int i = 0; i < 5; i++) {
+		// Each Prompt is built with its own slot index.
+		this.prompt = new Prompt[TOTAL_PROMPTS];
+		for (int i = 0; i < TOTAL_PROMPTS; i++) {
 			this.prompt [i] = new Prompt (i);
 		}
 	}
@@ -76,7 +75,7 @@ public class PlayerPrompts
 	public void Update ()
 	{
 		// Clearing first means a prompt stays lit only while its condition still holds this frame.
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < TOTAL_PROMPTS; i++) {
 			this.prompt [i].active = false;
 		}
 		Character playerCharacter = CharMgr.GetPlayerCharacter (this.p);
@@ -95,7 +94,7 @@ public class PlayerPrompts
 		}
 		// Update runs even on inactive prompts, presumably so their alpha can fade out; Draw skips
 		// any prompt whose alpha is 0.
-		for (int k = 0; k < 5; k++) {
+		for (int k = 0; k < TOTAL_PROMPTS; k++) {
 			this.prompt [k].Update ();
 		}
 	}
@@ -110,14 +109,14 @@ public class PlayerPrompts
 		this.promptPoint = this.GetCharacterInteraction ();
 		// These three interaction kinds all reuse prompt 0 with message 1, placed 140 units above
 		// the target.
-		if (this.promptPoint.X == 2 || this.promptPoint.X == 4 || this.promptPoint.X == 5) {
+		if (this.promptPoint.X == PROMPT_TYPE_EXE || this.promptPoint.X == PROMPT_TYPE_STOMP || this.promptPoint.X == PROMPT_TYPE_EXTRACT) {
 			this.prompt [0].active = true;
-			Character character = CharMgr.character [this.promptPoint.Y];
+			Character target = CharMgr.character [this.promptPoint.Y];
 			this.prompt [0].msgIdx = 1;
-			this.prompt [0].loc = character.loc + new Vector2 (0f, -140f);
+			this.prompt [0].loc = target.loc + new Vector2 (0f, -140f);
 		} else {
 			int door = this.GetDoor ();
-			bool flag = false;
+			bool doorShown = false;
 			if (door > -1) {
 				int triggerType = MapMgr.map.triggerMgr.GetTriggerType (door);
 				// Trigger type 3 never gets a door prompt, and then checking falls through to the
@@ -125,31 +124,31 @@ public class PlayerPrompts
 				if (triggerType != 3) {
 					this.prompt [2].active = true;
 					this.prompt [2].msgIdx = triggerType;
-					flag = true;
+					doorShown = true;
 				}
 			}
-			if (flag) {
+			if (doorShown) {
 				return;
 			}
-			if (this.promptPoint.X == 0) {
+			if (this.promptPoint.X == PROMPT_TYPE_SWITCH) {
 				this.prompt [0].active = true;
-				Character character2 = CharMgr.character [this.promptPoint.Y];
-				if (MonsterCatalog.catalog [character2.monsterIdx].flags == 3) {
+				Character target = CharMgr.character [this.promptPoint.Y];
+				if (MonsterCatalog.catalog [target.monsterIdx].flags == 3) {
 					this.prompt [0].msgIdx = 3;
-					this.prompt [0].loc = character2.loc + new Vector2 (0f, -120f);
+					this.prompt [0].loc = target.loc + new Vector2 (0f, -120f);
 				} else {
 					this.prompt [0].msgIdx = 1;
-					this.prompt [0].loc = character2.loc + new Vector2 (0f, -100f);
+					this.prompt [0].loc = target.loc + new Vector2 (0f, -100f);
 				}
-			} else if (this.promptPoint.X == 1) {
-				Character character3 = CharMgr.character [this.promptPoint.Y];
-				if (MonsterCatalog.catalog [character3.monsterIdx].flags == 4) {
+			} else if (this.promptPoint.X == PROMPT_TYPE_CHEST) {
+				Character target = CharMgr.character [this.promptPoint.Y];
+				if (MonsterCatalog.catalog [target.monsterIdx].flags == 4) {
 					this.prompt [1].active = true;
-					this.prompt [1].loc = character3.loc + new Vector2 (0f, -85f);
+					this.prompt [1].loc = target.loc + new Vector2 (0f, -85f);
 				} else {
 					this.prompt [0].active = true;
 					this.prompt [0].msgIdx = 0;
-					this.prompt [0].loc = character3.loc + new Vector2 (0f, -100f);
+					this.prompt [0].loc = target.loc + new Vector2 (0f, -100f);
 				}
 			} else {
 				int pickup = MapMgr.pickupMgr.GetPickup (this.p);
@@ -159,16 +158,16 @@ public class PlayerPrompts
 				} else {
 					int sanctuaryIn = MapMgr.sanctuaryMgr.GetSanctuaryIn (c);
 					if (sanctuaryIn > -1) {
-						int num = this.GetSanctuaryClaim (sanctuaryIn);
+						int claim = this.GetSanctuaryClaim (sanctuaryIn);
 						// GetSanctuaryClaim encodes two cases: values 0 to 999 are a plain
 						// sanctuary index, and 1000 or more mean index plus 1000 (1003 is
 						// sanctuary 3), reached by subtracting below.
-						if (num > -1 && num < 1000) {
+						if (claim > -1 && claim < 1000) {
 							this.prompt [3].active = true;
 							this.prompt [3].msgIdx = 1;
-							// The location uses sanctuaryIn while the shrine test uses num; for
+							// The location uses sanctuaryIn while the shrine test uses claim; for
 							// the creed branches the prompt keeps whatever loc it already had.
-							if (MapMgr.sanctuaryMgr.sanctuaries [num].shrine) {
+							if (MapMgr.sanctuaryMgr.sanctuaries [claim].shrine) {
 								this.prompt [3].loc = MapMgr.sanctuaryMgr.sanctuaries [sanctuaryIn].loc + new Vector2 (0f, -30f);
 								this.prompt [3].msgIdx = 5;
 								return;
@@ -179,14 +178,14 @@ public class PlayerPrompts
 								this.prompt [3].msgIdx = 2;
 								return;
 							}
-						} else if (num >= 1000) {
-							num -= 1000;
-							if (!MapMgr.sanctuaryMgr.sanctuaries [num].shrine && this.p.creedLevel [MapMgr.sanctuaryMgr.sanctuaries [num].creed] <= 0) {
+						} else if (claim >= 1000) {
+							claim -= 1000;
+							if (!MapMgr.sanctuaryMgr.sanctuaries [claim].shrine && this.p.creedLevel [MapMgr.sanctuaryMgr.sanctuaries [claim].creed] <= 0) {
 								int equippedCreedusable = this.p.playerInv.GetEquippedCreedusable ();
 								// Offered only at a non-shrine sanctuary whose creed the player
 								// has no level in, with one of the two creedusable items 58 or 85
 								// equipped, and once desecrationFrame has run out.
-								if (equippedCreedusable > -1 && (equippedCreedusable == 58 || equippedCreedusable == 85) && MapMgr.sanctuaryMgr.sanctuaries [num].desecrationFrame <= 0f) {
+								if (equippedCreedusable > -1 && (equippedCreedusable == 58 || equippedCreedusable == 85) && MapMgr.sanctuaryMgr.sanctuaries [claim].desecrationFrame <= 0f) {
 									this.prompt [3].active = true;
 									this.prompt [3].msgIdx = 4;
 									return;
@@ -221,7 +220,7 @@ public class PlayerPrompts
 					}
 					// The NPC talk prompt takes priority over a bottle message; a bottle is only
 					// looked for when this fails.
-					if (!this.p.dialog.active && this.promptPoint.X == 3) {
+					if (!this.p.dialog.active && this.promptPoint.X == PROMPT_TYPE_NPC) {
 						this.prompt [4].active = true;
 						this.prompt [4].msgIdx = 5;
 						this.prompt [4].loc = CharMgr.character [this.promptPoint.Y].loc + new Vector2 (0f, -140f);
@@ -298,8 +297,8 @@ public class PlayerPrompts
 		if (playerCharacter.state != 0) {
 			return new Point (-1, -1);
 		}
-		// Reach in world units; finish and stomp use a wider 180 through num2.
-		float num = 120f;
+		// Reach in world units; finish and stomp use a wider 180 through finishReach.
+		float reach = 120f;
 		for (int i = 0; i < CharMgr.maxChars; i++) {
 			Character character = CharMgr.character [i];
 			if (character.exists) {
@@ -309,7 +308,7 @@ public class PlayerPrompts
 				// that character.
 				case 2:
 				{
-					Point point = this.CheckOpenChest (playerCharacter, character, monsterDef, num, i);
+					Point point = this.CheckOpenChest (playerCharacter, character, monsterDef, reach, i);
 					if (point.X > -1 && point.Y > -1) {
 						return point;
 					}
@@ -318,34 +317,34 @@ public class PlayerPrompts
 				case 3:
 					// Vertical window runs from 64 above to 32 below the target's origin.
 					if (playerCharacter.loc.Y < character.loc.Y + 32f && playerCharacter.loc.Y > character.loc.Y - 64f) {
-						bool flag = false;
+						bool canUse = false;
 						// With flag 3 the player must face the target and hold rune 0. Otherwise
 						// the target must face the player, with no player facing required.
 						if (monsterDef.flags == 3) {
 							if (this.p.runes [0]) {
 								if (playerCharacter.loc.X < character.loc.X) {
-									if (playerCharacter.face == 1 && playerCharacter.loc.X > character.loc.X - num) {
-										flag = true;
+									if (playerCharacter.face == 1 && playerCharacter.loc.X > character.loc.X - reach) {
+										canUse = true;
 									}
-								} else if (playerCharacter.face == 0 && playerCharacter.loc.X < character.loc.X + num) {
-									flag = true;
+								} else if (playerCharacter.face == 0 && playerCharacter.loc.X < character.loc.X + reach) {
+									canUse = true;
 								}
 							}
 						} else if (playerCharacter.loc.X < character.loc.X) {
-							if (character.face == 1 && character.loc.X < playerCharacter.loc.X + num) {
-								flag = true;
+							if (character.face == 1 && character.loc.X < playerCharacter.loc.X + reach) {
+								canUse = true;
 							}
-						} else if (character.face == 0 && character.loc.X > playerCharacter.loc.X - num) {
-							flag = true;
+						} else if (character.face == 0 && character.loc.X > playerCharacter.loc.X - reach) {
+							canUse = true;
 						}
-						if (flag) {
+						if (canUse) {
 							if (character.anim.animName == "open") {
-								return new Point (0, i);
+								return new Point (PROMPT_TYPE_SWITCH, i);
 							}
 							// The earlier flag-3 branch already needs runes[0], so this needs no
 							// open animation.
 							if (MonsterCatalog.catalog [character.monsterIdx].flags == 3) {
-								return new Point (0, i);
+								return new Point (PROMPT_TYPE_SWITCH, i);
 							}
 						}
 					}
@@ -353,68 +352,68 @@ public class PlayerPrompts
 				}
 				if (monsterDef.type == 8) {
 					if (!(character.anim.animName != "chest")) {
-						Point point = this.CheckOpenChest (playerCharacter, character, monsterDef, num, i);
+						Point point = this.CheckOpenChest (playerCharacter, character, monsterDef, reach, i);
 						if (point.X > -1 && point.Y > -1) {
 							return point;
 						}
 					}
 				} else if (monsterDef.type != 2 && monsterDef.type != 3 && monsterDef.type != 5 && monsterDef.type != 6 && monsterDef.type != 4) {
-					bool flag2 = false;
+					bool onBlockingPlatform = false;
 					if (playerCharacter != null && playerCharacter.platform > -1 && MapMgr.entityMgr.platform [playerCharacter.platform].active) {
 						int type = MapMgr.entityMgr.platform [playerCharacter.platform].type;
 						// Unsigned trick: true only for platform types 4 and 5. Riding one of
 						// these blocks talking to NPCs but not finishing enemies.
 						if ((uint)(type - 4) <= 1u) {
-							flag2 = true;
+							onBlockingPlatform = true;
 						}
 					}
 					// Talking needs a non-ethereal NPC with npcStanding of 0 or more, within 10
 					// units vertically, within reach, with the player facing it.
-					if (!flag2 && character.npcIdx > -1 && !character.ethereal && this.p.npcStanding [character.npcIdx] >= 0 && playerCharacter.loc.Y < character.loc.Y + 10f && playerCharacter.loc.Y > character.loc.Y - 10f && ((playerCharacter.loc.X < character.loc.X && playerCharacter.loc.X > character.loc.X - num && playerCharacter.face == 1) || (playerCharacter.loc.X > character.loc.X && playerCharacter.loc.X < character.loc.X + num && playerCharacter.face == 0))) {
-						return new Point (3, i);
+					if (!onBlockingPlatform && character.npcIdx > -1 && !character.ethereal && this.p.npcStanding [character.npcIdx] >= 0 && playerCharacter.loc.Y < character.loc.Y + 10f && playerCharacter.loc.Y > character.loc.Y - 10f && ((playerCharacter.loc.X < character.loc.X && playerCharacter.loc.X > character.loc.X - reach && playerCharacter.face == 1) || (playerCharacter.loc.X > character.loc.X && playerCharacter.loc.X < character.loc.X + reach && playerCharacter.face == 0))) {
+						return new Point (PROMPT_TYPE_NPC, i);
 					}
 					if (playerCharacter.loc.Y < character.loc.Y + 32f && playerCharacter.loc.Y > character.loc.Y - 64f) {
-						float num2 = 180f;
+						float finishReach = 180f;
 						// Type 9 characters in their die animation are offered extract, which is
 						// checked before stagger/downed.
 						if (MonsterCatalog.catalog [character.monsterIdx].type == 9 && character.anim.animName == "die") {
-							bool flag3 = false;
+							bool canExtract = false;
 							if (playerCharacter.loc.X < character.loc.X) {
-								if (playerCharacter.face == 1 && playerCharacter.loc.X > character.loc.X - num) {
-									flag3 = true;
+								if (playerCharacter.face == 1 && playerCharacter.loc.X > character.loc.X - reach) {
+									canExtract = true;
 								}
-							} else if (playerCharacter.face == 0 && playerCharacter.loc.X < character.loc.X + num) {
-								flag3 = true;
+							} else if (playerCharacter.face == 0 && playerCharacter.loc.X < character.loc.X + reach) {
+								canExtract = true;
 							}
-							if (flag3) {
-								return new Point (5, i);
+							if (canExtract) {
+								return new Point (PROMPT_TYPE_EXTRACT, i);
 							}
 						}
 						if (character.anim.animName == "stagger" || (character.anim.animName == "downed" && character.update.canStomp)) {
 							// Never offered against the player's own team.
 							if (!HitTeam.GetSameTeam (character, playerCharacter)) {
-								bool flag4 = false;
+								bool canFinish = false;
 								if (playerCharacter.loc.X < character.loc.X) {
-									if (playerCharacter.face == 1 && playerCharacter.loc.X > character.loc.X - num2) {
-										flag4 = true;
+									if (playerCharacter.face == 1 && playerCharacter.loc.X > character.loc.X - finishReach) {
+										canFinish = true;
 									}
-								} else if (playerCharacter.face == 0 && playerCharacter.loc.X < character.loc.X + num2) {
-									flag4 = true;
+								} else if (playerCharacter.face == 0 && playerCharacter.loc.X < character.loc.X + finishReach) {
+									canFinish = true;
 								}
-								if (flag4) {
+								if (canFinish) {
 									if (character.update.canStomp) {
-										return new Point (4, i);
+										return new Point (PROMPT_TYPE_STOMP, i);
 									}
 									// A stomp is preferred when possible. Otherwise the finisher
 									// is withheld when the slot 0 weapon has loot type 8, 11 or
 									// 21; an empty slot always allows it.
 									if (playerCharacter.equipment.loadout [playerCharacter.equipment.loadoutIdx, 0].catalogIdx > -1) {
-										int type2 = LootCatalog.category [0].loot [playerCharacter.equipment.loadout [playerCharacter.equipment.loadoutIdx, 0].catalogIdx].type;
-										if (type2 != 8 && type2 != 11 && type2 != 21) {
-											return new Point (2, i);
+										int weaponType = LootCatalog.category [0].loot [playerCharacter.equipment.loadout [playerCharacter.equipment.loadoutIdx, 0].catalogIdx].type;
+										if (weaponType != 8 && weaponType != 11 && weaponType != 21) {
+											return new Point (PROMPT_TYPE_EXE, i);
 										}
 									} else {
-										return new Point (2, i);
+										return new Point (PROMPT_TYPE_EXE, i);
 									}
 								}
 							}
@@ -433,25 +432,25 @@ public class PlayerPrompts
 	/// </summary>
 	private Point CheckOpenChest (Character c, Character other, MonsterDef mDef, float w, int i)
 	{
-		int num = 1;
-		int num2 = 0;
+		int faceFromLeft = 1;
+		int faceFromRight = 0;
 		if (mDef.type == 8) {
-			num = 0;
-			num2 = 1;
+			faceFromLeft = 0;
+			faceFromRight = 1;
 		}
 		if (c.loc.Y < other.loc.Y + 32f && c.loc.Y > other.loc.Y - 64f) {
-			bool flag = false;
+			bool canOpen = false;
 			if (c.loc.X < other.loc.X) {
-				if ((other.face == num || mDef.flags == 4) && other.loc.X < c.loc.X + w) {
-					flag = true;
+				if ((other.face == faceFromLeft || mDef.flags == 4) && other.loc.X < c.loc.X + w) {
+					canOpen = true;
 				}
-			} else if (other.face == num2 || mDef.flags == 4) {
+			} else if (other.face == faceFromRight || mDef.flags == 4) {
 				if (other.loc.X > c.loc.X - w) {
-					flag = true;
+					canOpen = true;
 				}
 			}
-			if (flag && other.anim.animName == "chest") {
-				return new Point (1, i);
+			if (canOpen && other.anim.animName == "chest") {
+				return new Point (PROMPT_TYPE_CHEST, i);
 			}
 		}
 		return new Point (-1, -1);
@@ -462,23 +461,23 @@ public class PlayerPrompts
 		if (this.messageFrame > 0f) {
 			if (this.message != null) {
 				float hdFactor = MapEdit.ScrollManager.GetHdFactor ();
-				float num = 1f;
+				float msgAlpha = 1f;
 				// Message alpha over its 3 s life: rises from 0 to 1 during the first 0.5 s (frame
 				// 3 to 2.5), holds, then falls during the last 0.5 s. For example, at frame 2.75
 				// alpha is (3 - 2.75) * 2 = 0.5.
 				if (this.messageFrame < 0.5f) {
-					num = this.messageFrame * 2f;
+					msgAlpha = this.messageFrame * 2f;
 				} else if (this.messageFrame < 2.5f) {
-					num = 1f;
+					msgAlpha = 1f;
 				} else {
-					num = (3f - this.messageFrame) * 2f;
+					msgAlpha = (3f - this.messageFrame) * 2f;
 				}
 				Rectangle textRect = Prompt.GetTextRect (this.p, this.message);
 				// The box is raised 100 units, scaled by the HD factor so the gap stays the same
 				// at any resolution.
 				textRect.Y -= (int)(100f * hdFactor);
-				ProjectTower.hud.InterfaceRender.DrawRect (textRect, num * 0.7f, 4);
-				ProjectTower.hud.Text.DrawText (this.message, new Vector2 ((float)textRect.Center.X, (float)textRect.Center.Y), new Color (1f, 1f, 1f, num), 0.55f * hdFactor, 1, this.p, 2);
+				ProjectTower.hud.InterfaceRender.DrawRect (textRect, msgAlpha * 0.7f, 4);
+				ProjectTower.hud.Text.DrawText (this.message, new Vector2 (textRect.Center.X, textRect.Center.Y), new Color (1f, 1f, 1f, msgAlpha), 0.55f * hdFactor, 1, this.p, 2);
 			}
 		}
 		for (int i = 0; i < this.prompt.Length; i++) {
