@@ -58,97 +58,96 @@ namespace ProjectTower.player.debug
 
 		public override void Fire(Character c, Player p)
 		{
-			int num = this.selItem;
-			switch (num)
+			switch (this.selItem)
 			{
-			case 0:
+			case SHOW_FPS:
 				DebugMgr.showFPS = !DebugMgr.showFPS;
 				if (DebugMgr.showFPS)
 				{
-					this.item[0] = new StringBuilder("show FPS: on");
+					this.item[SHOW_FPS] = new StringBuilder("show FPS: on");
 					return;
 				}
-				this.item[0] = new StringBuilder("show FPS: off");
+				this.item[SHOW_FPS] = new StringBuilder("show FPS: off");
 				return;
-			case 1:
+			case PARTICLE_STATS:
 				DebugMgr.particleStats = !DebugMgr.particleStats;
 				if (DebugMgr.particleStats)
 				{
-					this.item[1] = new StringBuilder("particle stats: on");
+					this.item[PARTICLE_STATS] = new StringBuilder("particle stats: on");
 					return;
 				}
-				this.item[1] = new StringBuilder("particle stats: off");
+				this.item[PARTICLE_STATS] = new StringBuilder("particle stats: off");
 				return;
-			case 2:
+			case SIMPLE_DRAW:
 				DebugMgr.simpleDraw = !DebugMgr.simpleDraw;
 				if (DebugMgr.simpleDraw)
 				{
-					this.item[2] = new StringBuilder("simple draw: on");
+					this.item[SIMPLE_DRAW] = new StringBuilder("simple draw: on");
 					return;
 				}
-				this.item[2] = new StringBuilder("simple draw: off");
+				this.item[SIMPLE_DRAW] = new StringBuilder("simple draw: off");
 				return;
-			case 3:
+			case PERF:
 				DebugMgr.perfMode = !DebugMgr.perfMode;
 				if (DebugMgr.perfMode)
 				{
-					this.item[3] = new StringBuilder("perf: on");
+					this.item[PERF] = new StringBuilder("perf: on");
 					return;
 				}
-				this.item[3] = new StringBuilder("perf: off");
+				this.item[PERF] = new StringBuilder("perf: off");
 				return;
-			case 4:
+			case DISABLE_CHAR_UPDATES:
 				DebugMgr.disableCharUpdates = !DebugMgr.disableCharUpdates;
 				if (DebugMgr.disableCharUpdates)
 				{
-					this.item[4] = new StringBuilder("disable char updates: on");
+					this.item[DISABLE_CHAR_UPDATES] = new StringBuilder("disable char updates: on");
 					return;
 				}
-				this.item[4] = new StringBuilder("disable char updates: off");
+				this.item[DISABLE_CHAR_UPDATES] = new StringBuilder("disable char updates: off");
 				return;
-			case 5:
+			case DISABLE_MAP_UPDATES:
 				DebugMgr.disableMapUpdates = !DebugMgr.disableMapUpdates;
 				if (DebugMgr.disableMapUpdates)
 				{
-					this.item[5] = new StringBuilder("disable map updates: on");
+					this.item[DISABLE_MAP_UPDATES] = new StringBuilder("disable map updates: on");
 					return;
 				}
-				this.item[5] = new StringBuilder("disable map updates: off");
+				this.item[DISABLE_MAP_UPDATES] = new StringBuilder("disable map updates: off");
 				return;
-			case 6:
+			case DISABLE_PARTICLE_UPDATES:
 				DebugMgr.disableParticleUpdates = !DebugMgr.disableParticleUpdates;
 				if (DebugMgr.disableParticleUpdates)
 				{
-					this.item[6] = new StringBuilder("disable particle updates: on");
+					this.item[DISABLE_PARTICLE_UPDATES] = new StringBuilder("disable particle updates: on");
 					return;
 				}
-				this.item[6] = new StringBuilder("disable particle updates: off");
+				this.item[DISABLE_PARTICLE_UPDATES] = new StringBuilder("disable particle updates: off");
 				return;
-			case 7:
+			case DISABLE_CHAR_DRAW:
 				DebugMgr.disableCharDraw = !DebugMgr.disableCharDraw;
 				if (DebugMgr.disableCharDraw)
 				{
-					this.item[7] = new StringBuilder("disable char draw: on");
+					this.item[DISABLE_CHAR_DRAW] = new StringBuilder("disable char draw: on");
 					return;
 				}
-				this.item[7] = new StringBuilder("disable char draw: off");
+				this.item[DISABLE_CHAR_DRAW] = new StringBuilder("disable char draw: off");
 				return;
-			case 8:
+			case DISABLE_MAP_DRAW:
 				DebugMgr.disableMapDraw = !DebugMgr.disableMapDraw;
 				if (DebugMgr.disableMapDraw)
 				{
-					this.item[8] = new StringBuilder("disable map draw: on");
+					this.item[DISABLE_MAP_DRAW] = new StringBuilder("disable map draw: on");
 					return;
 				}
-				this.item[8] = new StringBuilder("disable map draw: off");
+				this.item[DISABLE_MAP_DRAW] = new StringBuilder("disable map draw: off");
 				return;
-			case 9:
+			case START_MUSIC:
 			{
 				// Setting the ambient frame to 61 is what this entry uses to start the music.
 				Music.ambientFrame = 61f;
 				return;
 			}
-			case 10:
+			case MUSIC_VOL:
 			{
 				// The volume steps by 10 and wraps from 100 to 0.
 				Music.debugMasterVol += 10;
@@ -156,53 +155,53 @@ namespace ProjectTower.player.debug
 				{
 					Music.debugMasterVol = 0;
 				}
-				this.item[10] = new StringBuilder("music vol: " + Music.debugMasterVol.ToString() + "%");
+				this.item[MUSIC_VOL] = new StringBuilder("music vol: " + Music.debugMasterVol.ToString() + "%");
 				return;
 			}
-			case 11:
+			case LIST_PARTICLES:
 				DebugMgr.listParticles = !DebugMgr.listParticles;
 				if (DebugMgr.listParticles)
 				{
-					this.item[11] = new StringBuilder("list particles: on");
+					this.item[LIST_PARTICLES] = new StringBuilder("list particles: on");
 					return;
 				}
-				this.item[11] = new StringBuilder("list particles: off");
+				this.item[LIST_PARTICLES] = new StringBuilder("list particles: off");
 				return;
-			case 12:
+			case WONKY_FPS:
 				DebugMgr.wonkyFPS = !DebugMgr.wonkyFPS;
 				if (DebugMgr.wonkyFPS)
 				{
-					this.item[12] = new StringBuilder("wonky FPS: on");
+					this.item[WONKY_FPS] = new StringBuilder("wonky FPS: on");
 					return;
 				}
-				this.item[12] = new StringBuilder("wonky FPS: off");
+				this.item[WONKY_FPS] = new StringBuilder("wonky FPS: off");
 				return;
-			case 13:
+			case VERBOSE_RESERVE:
 				DebugMgr.verboseReserve = !DebugMgr.verboseReserve;
 				if (DebugMgr.verboseReserve)
 				{
-					this.item[13] = new StringBuilder("verbose reserve: on");
+					this.item[VERBOSE_RESERVE] = new StringBuilder("verbose reserve: on");
 					return;
 				}
-				this.item[13] = new StringBuilder("verbose reserve: off");
+				this.item[VERBOSE_RESERVE] = new StringBuilder("verbose reserve: off");
 				return;
-			case 14:
+			case RELOAD_CHARS:
 			{
 				// Reloads a character only when the source file under chars/short has the same
 				// name and is newer than the copy in character/data.
-				string[] files = Directory.GetFiles("../../../../../../chars/short/");
-				string[] files2 = Directory.GetFiles("character/data/");
-				foreach (string text in files2)
+				string[] sourceFiles = Directory.GetFiles("../../../../../../chars/short/");
+				string[] dataFiles = Directory.GetFiles("character/data/");
+				foreach (string dataFile in dataFiles)
 				{
-					foreach (string text2 in files)
+					foreach (string sourceFile in sourceFiles)
 					{
-						if (Path.GetFileNameWithoutExtension(text) == Path.GetFileNameWithoutExtension(text2) && File.GetLastWriteTimeUtc(text).Ticks < File.GetLastWriteTimeUtc(text2).Ticks)
+						if (Path.GetFileNameWithoutExtension(dataFile) == Path.GetFileNameWithoutExtension(sourceFile) && File.GetLastWriteTimeUtc(dataFile).Ticks < File.GetLastWriteTimeUtc(sourceFile).Ticks)
 						{
 							foreach (xCharEdit.Character.CharDef charDef in CharDefMgr.charDefList)
 							{
-								if (Path.GetFileNameWithoutExtension(charDef.path) == Path.GetFileNameWithoutExtension(text))
+								if (Path.GetFileNameWithoutExtension(charDef.path) == Path.GetFileNameWithoutExtension(dataFile))
 								{
-									charDef.path = text2;
+									charDef.path = sourceFile;
 									charDef.ReadShort(true);
 								}
 							}
@@ -227,7 +226,7 @@ namespace ProjectTower.player.debug
 				}
 				return;
 			}
-			case 15:
+			case RELOAD_MAP:
 			{
 				// Reloads the fortress map and rebuilds the player's state much like a new game.
 				// The character is then put back at the position it had before the reload.
@@ -250,8 +249,8 @@ namespace ProjectTower.player.debug
 						MapMgr.pickupMgr.pickup[m].exists = false;
 					}
 					MapBlood.Reset();
-					int num2 = CharMgr.AddCharacter("hero", new Vector2(700f, -700f), 1, p.ID, 0);
-					Character character = CharMgr.character[num2];
+					int charIdx = CharMgr.AddCharacter("hero", new Vector2(700f, -700f), 1, p.ID, 0);
+					Character character = CharMgr.character[charIdx];
 					// The save load waits at most 1 s for the lock. If the lock is not taken, the
 					// equipment is not loaded.
 					if (Monitor.TryEnter(Game1.charSaveList.charSaveSemaphore, 1000))
@@ -308,30 +307,30 @@ namespace ProjectTower.player.debug
 					// the reload was fired.
 					character.loc = loc;
 					p.camMgr.scroll = character.loc;
-					BinaryReader binaryReader2 = new BinaryReader(File.Open("../../../../../../dialog/enhanced/dialog.zdx", FileMode.Open, FileAccess.Read));
-					DialogMgr.Read(binaryReader2, false);
-					binaryReader2.Close();
+					BinaryReader dialogReader = new BinaryReader(File.Open("../../../../../../dialog/enhanced/dialog.zdx", FileMode.Open, FileAccess.Read));
+					DialogMgr.Read(dialogReader, false);
+					dialogReader.Close();
 					return;
 				}
 				break;
 			}
-			case 16:
+			case JUMP_SEQ_MODE:
 				DebugMgr.jumpSeqMode = !DebugMgr.jumpSeqMode;
 				if (DebugMgr.jumpSeqMode)
 				{
-					this.item[16] = new StringBuilder("jump seq mode: on");
+					this.item[JUMP_SEQ_MODE] = new StringBuilder("jump seq mode: on");
 					return;
 				}
-				this.item[16] = new StringBuilder("jump seq mode: off");
+				this.item[JUMP_SEQ_MODE] = new StringBuilder("jump seq mode: off");
 				return;
-			case 17:
+			case BOTTLES_BEYOND_BOUNDS:
 				DebugMgr.showBottlesBeyondBounds = !DebugMgr.showBottlesBeyondBounds;
 				if (DebugMgr.showBottlesBeyondBounds)
 				{
-					this.item[17] = new StringBuilder("bottles beyond bounds: on");
+					this.item[BOTTLES_BEYOND_BOUNDS] = new StringBuilder("bottles beyond bounds: on");
 					return;
 				}
-				this.item[17] = new StringBuilder("bottles beyond bounds: off");
+				this.item[BOTTLES_BEYOND_BOUNDS] = new StringBuilder("bottles beyond bounds: off");
 				return;
 			default:
 				return;
