@@ -51,31 +51,31 @@ namespace ProjectTower.character {
         {
             // Only total is reset here; rect is left untouched.
             this.total = 0;
-            MonsterDef mdef = MonsterCatalog.catalog[(int)this.c.monsterIdx];
+            MonsterDef mdef = MonsterCatalog.catalog[this.c.monsterIdx];
             CharDef cDef = CharDefMgr.charDefList[mdef.defIdx];
-            float scale = (float)mdef.scale;
+            float scale = mdef.scale;
             float yMin = 0f;
             XTexture xTex = Textures.tex[this.c.draw.texIdx];
             Frame f = cDef.frame[0];
-            for (int i = 0; i < (int)f.parts; i++)
+            for (int i = 0; i < f.parts; i++)
             {
                 Part part = f.GetPart(i);
-                if ((int)part.idx > -1)
+                if (part.idx > -1)
                 {
-                    if ((int)part.idx < 256)
+                    if (part.idx < 256)
                     {
-                        XSprite xSpr = xTex.GetCell((int)part.idx);
+                        XSprite xSpr = xTex.GetCell(part.idx);
 
-                        Vector2 vector = new Vector2(part.location.X * scale, part.location.Y * scale);
-                        Vector2 vector2 = part.scaling * scale;
+                        Vector2 partLoc = new Vector2(part.location.X * scale, part.location.Y * scale);
+                        Vector2 partScale = part.scaling * scale;
                         // The half-size of the square box is taken here, so that the top edge is
                         // subtracted from the part's Y. For example, part Y -40 with size 48 gives
                         // a top of -64, and height becomes 64.
-                        int num2 = (int)((float)(xSpr.srcRect.Width + xSpr.srcRect.Height) / 2f * ((vector2.X + vector2.Y) / 2f)) / 2;
-                        float num = vector.Y - ((float)num2 * 0.5f);
-                        if (num < yMin)
+                        int boxSize = (int)((xSpr.srcRect.Width + xSpr.srcRect.Height) / 2f * ((partScale.X + partScale.Y) / 2f)) / 2;
+                        float top = partLoc.Y - (boxSize * 0.5f);
+                        if (top < yMin)
                         {
-                            yMin = num;
+                            yMin = top;
                         }
                     }
                 }
@@ -90,7 +90,7 @@ namespace ProjectTower.character {
         {
             for (int i = 0; i < this.total; i++)
             {
-                SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((float)rect[i].X, (float)rect[i].Y), 0), new Rectangle(0, 0, 1, 1), new Color(1f, 0f, 0f, 1f), 0f, default(Vector2), new Vector2((float)rect[i].Width, (float)rect[i].Height) * ScrollManager.cannedDepth[0], default(SpriteEffects), 1f);
+                SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(rect[i].X, rect[i].Y), 0), new Rectangle(0, 0, 1, 1), new Color(1f, 0f, 0f, 1f), 0f, default(Vector2), new Vector2(rect[i].Width, rect[i].Height) * ScrollManager.cannedDepth[0], default(SpriteEffects), 1f);
             }
         }
         /// <summary>
@@ -115,7 +115,7 @@ namespace ProjectTower.character {
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(new Vector2(rect[i].Center.X, rect[i].Center.Y), 0), 0,
                     new Vector2(1, 1) * ScrollManager.cannedDepth[0] * size * 0.01f, 0, 1, 1, 1, c.dyingFrame * 0.15f); 
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(new Vector2(rect[i].Center.X, rect[i].Center.Y), 0), 
-                    (int)164, new Vector2(0.1f + f * 0.15f, 0.03f + f * 0.4f) * ScrollManager.cannedDepth[0] * size * 0.1f, Trig.GetAngle(avgDyingCenter, new Vector2(rect[i].Center.X, rect[i].Center.Y)) + (float)Math.PI, 1, 1, 1, c.dyingFrame * 0.5f);
+                    164, new Vector2(0.1f + f * 0.15f, 0.03f + f * 0.4f) * ScrollManager.cannedDepth[0] * size * 0.1f, Trig.GetAngle(avgDyingCenter, new Vector2(rect[i].Center.X, rect[i].Center.Y)) + (float)Math.PI, 1, 1, 1, c.dyingFrame * 0.5f);
             }
             SpriteTools.End();
         }
@@ -126,11 +126,11 @@ namespace ProjectTower.character {
         /// </summary>
         public void Update()
         {
-            MonsterDef mdef = MonsterCatalog.catalog[(int)this.c.monsterIdx];
+            MonsterDef mdef = MonsterCatalog.catalog[this.c.monsterIdx];
             CharDef cDef = CharDefMgr.charDefList[mdef.defIdx];
             float scale = mdef.scale;
             int frameIdx = 0;
-            Animation anim = cDef.animation[(int)this.c.anim.anim];
+            Animation anim = cDef.animation[this.c.anim.anim];
             if (c.anim.key < 0 || c.anim.key >= anim.keyFrame.Length)
             {
                 c.anim.key = 0;
@@ -152,7 +152,7 @@ namespace ProjectTower.character {
                 int nextFrameIdx = anim.keyFrame[nextKey].frameRef;
                 // The face flag is inverted here because the inner Update mirrors parts when its
                 // face argument is 0.
-                this.Update(cDef, 1 - (int)this.c.face, scale, frameIdx, nextFrameIdx);
+                this.Update(cDef, 1 - this.c.face, scale, frameIdx, nextFrameIdx);
             }
             else
             {
@@ -161,7 +161,7 @@ namespace ProjectTower.character {
                 {
                     frameIdx = 0;
                 }
-                this.Update(cDef, 1 - (int)this.c.face, scale, frameIdx, -1);
+                this.Update(cDef, 1 - this.c.face, scale, frameIdx, -1);
             }
         }
         /// <summary>
@@ -644,16 +644,16 @@ namespace ProjectTower.character {
             XTexture xTex = Textures.tex[this.c.draw.texIdx];
             Frame f = cDef.frame[frameIdx];
             Vector2 bodyLoc = this.c.loc;
-            for (int i = 0; i < (int)f.parts; i++)
+            for (int i = 0; i < f.parts; i++)
             {
                 Part part = f.GetPart(i);
                 // Only part indices 0 to 255 refer to sprite cells. Negative indices are empty
                 // slots.
-                if ((int)part.idx > -1)
+                if (part.idx > -1)
                 {
-                    if ((int)part.idx < 256)
+                    if (part.idx < 256)
                     {
-                        XSprite xSpr = xTex.GetCell((int)part.idx);
+                        XSprite xSpr = xTex.GetCell(part.idx);
                         // Parts whose sprite cell carries one of these flags are effects, not
                         // body, and never produce a hit box.
                         switch (xSpr.flags)
@@ -688,7 +688,7 @@ namespace ProjectTower.character {
                                     {
                                         float rotation = part.rotation;
                                         Vector2 location = new Vector2(part.location.X * scale, part.location.Y * scale) + bodyLoc;
-                                        Vector2 vector = part.scaling * scale;
+                                        Vector2 partScale = part.scaling * scale;
                                         // Facing 0 mirrors the part about the body: rotation is
                                         // negated and X is reflected. For example, a part at x =
                                         // 10 with scale 2 ends up at bodyLoc.X - 20 instead of +
@@ -740,10 +740,10 @@ namespace ProjectTower.character {
                                                 }
                                                 location = Frame.LerpLoc(startLoc, endLoc, lerp) * scale + bodyLoc;
                                                 rotation = Frame.LerpRotation(startRotation, endRotation, lerp);
-                                                vector = Frame.LerpScale(part.scaling, part2.scaling, lerp) * scale;
+                                                partScale = Frame.LerpScale(part.scaling, part2.scaling, lerp) * scale;
                                             }
                                         }
-                                        Vector2 halfSize = new Vector2((float)xSpr.srcRect.Width, (float)xSpr.srcRect.Height) / 2;
+                                        Vector2 halfSize = new Vector2(xSpr.srcRect.Width, xSpr.srcRect.Height) / 2;
                                         Vector2 oVec = xSpr.origin;
                                         oVec.X -= xSpr.srcRect.X;
                                         oVec.Y -= xSpr.srcRect.Y;
@@ -752,7 +752,7 @@ namespace ProjectTower.character {
                                         // the box size, and its X is mirrored when the part is
                                         // drawn flipped.
                                         Vector2 center = halfSize - oVec;
-                                        center *= vector;
+                                        center *= partScale;
                                         center *= 0.5f;
                                         if (hflip)
                                         {
@@ -767,7 +767,7 @@ namespace ProjectTower.character {
                                         // the sprite's width and height times the mean scale. For
                                         // example, a 64x32 cell at scale (2,2) gives (96 / 2 * 2)
                                         // / 2 = 48.
-                                        int newSize = (int)((float)(xSpr.srcRect.Width + xSpr.srcRect.Height) / 2f * ((vector.X + vector.Y) / 2f)) / 2;
+                                        int newSize = (int)((xSpr.srcRect.Width + xSpr.srcRect.Height) / 2f * ((partScale.X + partScale.Y) / 2f)) / 2;
                                         // The rectangle is centred on the rotated part centre. The
                                         // array holds 32 entries, so a frame may add at most 32
                                         // counted parts.
@@ -796,7 +796,7 @@ namespace ProjectTower.character {
             // stays at the zero it was reset to above.
             if (this.total > 0)
             {
-                giantTarget /= (float)this.total;
+                giantTarget /= this.total;
             }
         }
         /// <summary>
