@@ -507,31 +507,31 @@ namespace ProjectTower.character
             // Stress mode writes random indexes from -100 to 999 into every equipment slot each
             // frame, including out-of-range ones.
             if(c.equipment.active && DebugMgr.stressCharMode) {
-                c.equipment.helm.catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
-                c.equipment.armor.catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
-                c.equipment.boots.catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
-                c.equipment.gloves.catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
+                c.equipment.helm.catalogIdx = Rand.GetRandomInt(-100, 1000);
+                c.equipment.armor.catalogIdx = Rand.GetRandomInt(-100, 1000);
+                c.equipment.boots.catalogIdx = Rand.GetRandomInt(-100, 1000);
+                c.equipment.gloves.catalogIdx = Rand.GetRandomInt(-100, 1000);
                 for(int i = 0; i < c.equipment.consumable.Length; i++) {
-                    c.equipment.consumable[i].catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
+                    c.equipment.consumable[i].catalogIdx = Rand.GetRandomInt(-100, 1000);
                 }
                 for(int i = 0; i < c.equipment.ring.Length; i++) {
-                    c.equipment.ring[i].catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
+                    c.equipment.ring[i].catalogIdx = Rand.GetRandomInt(-100, 1000);
                 }
                 for(int i = 0; i < c.equipment.incantation.Length; i++) {
-                    c.equipment.incantation[i].catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
+                    c.equipment.incantation[i].catalogIdx = Rand.GetRandomInt(-100, 1000);
                 }
                 for(int i = 0; i < 2; i++) {
                     for(int j = 0; j < 3; j++) {
-                        c.equipment.loadout[i, j].catalogIdx = (int)Rand.GetRandomInt(-100, 1000);
+                        c.equipment.loadout[i, j].catalogIdx = Rand.GetRandomInt(-100, 1000);
                     }
                 }
 
-                c.equipment.hair = (int)Rand.GetRandomInt(-100, 1000);
-                c.equipment.hairColor = (int)Rand.GetRandomInt(-100, 1000);
-                c.equipment.eyeColor = (int)Rand.GetRandomInt(-100, 1000);
+                c.equipment.hair = Rand.GetRandomInt(-100, 1000);
+                c.equipment.hairColor = Rand.GetRandomInt(-100, 1000);
+                c.equipment.eyeColor = Rand.GetRandomInt(-100, 1000);
 
-                c.equipment.beard = (int)Rand.GetRandomInt(-100, 1000);
-                c.equipment.beardColor = (int)Rand.GetRandomInt(-100, 1000);
+                c.equipment.beard = Rand.GetRandomInt(-100, 1000);
+                c.equipment.beardColor = Rand.GetRandomInt(-100, 1000);
             }
 
             if(DebugMgr.showCol && MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].giant) { c.rects.Draw(); }
@@ -1622,8 +1622,8 @@ namespace ProjectTower.character
                                                 }
 
                                                 if(texture != null && texture.IsLoaded()) {
-                                                    int num1 = texture.GetCellCount();
-                                                    for(int j2 = 0; j2 < num1; j2++) {
+                                                    int cellCount = texture.GetCellCount();
+                                                    for(int j2 = 0; j2 < cellCount; j2++) {
                                                         TextureSheet.XSprite cell = texture.GetCell(j2);
                                                         if(cell == null) { break; }
 
@@ -1723,8 +1723,8 @@ namespace ProjectTower.character
                                     }
 
                                     if(texture != null && texture.IsLoaded() == true) {
-                                        int num1 = texture.GetCellCount();
-                                        for(int j2 = 0; j2 < num1; j2++) {
+                                        int cellCount = texture.GetCellCount();
+                                        for(int j2 = 0; j2 < cellCount; j2++) {
                                             TextureSheet.XSprite cell = texture.GetCell(j2);
                                             if(cell == null) { break; }
                                             int testVar = p.idx;
