@@ -1724,24 +1724,24 @@ namespace ProjectTower.player
 					
 					if(alpha >= 1f && active){
 						
-						int str1 = STRING_EQUIP;
+						int strConfirm = STRING_EQUIP;
 						int strSort = STRING_SORT_ITEMS;
 						if(category == CATEGORY_MENU){
-							str1 = STRING_SELECT;
+							strConfirm = STRING_SELECT;
 							if(p.menuMgr.curLev == 25){
 								// Menu level 25 hides the select prompt, and the close prompt
 								// moves to the left position.
-								str1 = -1;
+								strConfirm = -1;
 								
 							}
 						}
 						
-						if(str1 > -1){
-							Text.DrawText(strs[str1], new Vector2(dRect.X + 20f * scale * delta, dRect.Bottom + 30f * scale * delta), new Color(1f, 1f, 1f, alpha), 0.45f * scale, 0, p, 1);
+						if(strConfirm > -1){
+							Text.DrawText(strs[strConfirm], new Vector2(dRect.X + 20f * scale * delta, dRect.Bottom + 30f * scale * delta), new Color(1f, 1f, 1f, alpha), 0.45f * scale, 0, p, 1);
 
 						}
 						
-						int str2 = page == PAGE_STATS ? STRING_DESCRIPTION : STRING_INFO;
+						int strInfo = page == PAGE_STATS ? STRING_DESCRIPTION : STRING_INFO;
 						
 						// These categories show the description prompt only on the list page. The
 						// next group never shows a second prompt, and so never shows the sort
@@ -1758,9 +1758,9 @@ namespace ProjectTower.player
 							case CATEGORY_MAGIC:
 							case CATEGORY_ALL_RINGS:
 								
-								str2 = STRING_DESCRIPTION;
+								strInfo = STRING_DESCRIPTION;
 								if(page > PAGE_LIST)
-									str2 = -1;
+									strInfo = -1;
 								
 								break;
 							
@@ -1768,15 +1768,15 @@ namespace ProjectTower.player
 							case CATEGORY_INCANTATIONS:
 							case CATEGORY_CHARMS:
 							case CATEGORY_MENU:
-								str2 = -1;
+								strInfo = -1;
 								
 								break;
 						}
 						
-						if(str2 > -1){
+						if(strInfo > -1){
 							
 							
-							Text.DrawText(strs[str2], new Vector2(dRect.X + 190f * scale * delta, dRect.Bottom + 30f * scale * delta), new Color(1f, 1f, 1f, alpha), 0.45f * scale, 0, 160f * scale, p, 1);
+							Text.DrawText(strs[strInfo], new Vector2(dRect.X + 190f * scale * delta, dRect.Bottom + 30f * scale * delta), new Color(1f, 1f, 1f, alpha), 0.45f * scale, 0, 160f * scale, p, 1);
 							
 							Rectangle sortRect = new Rectangle((int)(dRect.X + 260f * scale * delta), (int)(dRect.Bottom + -37f * scale * delta), (int)(100f * scale * delta), (int)(32f * scale * delta));
 							InterfaceRender.DrawRect(sortRect, 0.4f * alpha, 1);
@@ -1801,7 +1801,7 @@ namespace ProjectTower.player
 							
 						}
 						
-						Text.DrawText(strs[STRING_CLOSE], new Vector2(dRect.X + (((str1==-1) ? 20f : 360f) * scale * delta), dRect.Bottom + 30f * scale * delta), new Color(1f, 1f, 1f, alpha), 0.45f * scale, 0, p, 1);
+						Text.DrawText(strs[STRING_CLOSE], new Vector2(dRect.X + (((strConfirm==-1) ? 20f : 360f) * scale * delta), dRect.Bottom + 30f * scale * delta), new Color(1f, 1f, 1f, alpha), 0.45f * scale, 0, p, 1);
 						
 					}
 					
@@ -2404,7 +2404,7 @@ namespace ProjectTower.player
 							// visible rows stay packed. Row 11 has no case and never shows.
 							for(int i=0;i<13;i++){
 								int str = 17;
-								int str2 = -1;
+								int strClassType = -1;
 								float cv = 0;
 								float scv = 0f;
 								
@@ -2418,9 +2418,9 @@ namespace ProjectTower.player
 										// Weapon class text is STRING_REQ_WEAP_TYPE_DAGGER + type.
 										// Type 21 would land on the fifth unused string and is
 										// shown as whip instead.
-										str2 = lootDef.type + STRING_REQ_WEAP_TYPE_DAGGER;
-										if(str2 == STRING_REQ_WEAP_TYPE_UNUSED_5)
-											str2 = STRING_REQ_WEAP_TYPE_WHIP;
+										strClassType = lootDef.type + STRING_REQ_WEAP_TYPE_DAGGER;
+										if(strClassType == STRING_REQ_WEAP_TYPE_UNUSED_5)
+											strClassType = STRING_REQ_WEAP_TYPE_WHIP;
 										
 										cv = lootDef.values[5];
 										slv = 0f;
@@ -2436,12 +2436,12 @@ namespace ProjectTower.player
 									
 									case 1:
 										str = STRING_CLASS;
-										str2 = STRING_MAGIC_CLASS;
+										strClassType = STRING_MAGIC_CLASS;
 										switch(lootDef.flags){
 											
 											case 4:
 											case 5:
-												str2 = STRING_PRAYER_CLASS;
+												strClassType = STRING_PRAYER_CLASS;
 												break;
 										}
 										cv = lootDef.values[6];
@@ -2693,12 +2693,12 @@ namespace ProjectTower.player
 									if(slv < -0.01f)
 										colr = new Color(1, 0.2f, 0.2f, alpha);
 									
-									if(str2 > -1){
+									if(strClassType > -1){
 										Text.DrawText(strs[str], v2, colr, txtSz * scale, 0);
 										v2.X += (Text.GetStringSpace(strs[str], txtSz * 0.8f, p, 0) * scale + 8f * scale);
 										Text.DrawScore((int)cv, v2, colr, txtSz * scale, 0);
 										v2.X += 18 * scale;
-										Text.DrawText(strs[str2], v2, colr, txtSz * scale, 0, 180f * scale);
+										Text.DrawText(strs[strClassType], v2, colr, txtSz * scale, 0, 180f * scale);
 									} else {
 										
 										Text.DrawText(strs[str], v2, new Color(1f, 1f, 1f, alpha * 0.8f), txtSz * scale, 0, 140f * scale);
@@ -2823,7 +2823,7 @@ namespace ProjectTower.player
 							
 							for(int i=0;i<14;i++){
 								int str = 0;
-								int str2 = -1;
+								int strClassType = -1;
 								float cv = 0f;
 								int slft = -1;
 								
@@ -2835,9 +2835,9 @@ namespace ProjectTower.player
 										// Shield class text is STRING_SHIELD_BUCKLER + type. Type
 										// 5 would land on STRING_LIGHT_ARMOR and uses the
 										// round-shield string instead.
-										str2 = lootDef.type + STRING_SHIELD_BUCKLER;
+										strClassType = lootDef.type + STRING_SHIELD_BUCKLER;
 										if(lootDef.type == 5)
-											str2 = STRING_SHIELD_ROUND;
+											strClassType = STRING_SHIELD_ROUND;
 										cv = lootDef.values[9];
 										 
 										slv = 0f;
@@ -2851,7 +2851,7 @@ namespace ProjectTower.player
 									
 									case 1:
 										str = STRING_CLASS;
-										str2 = STRING_MAGIC_CLASS;
+										strClassType = STRING_MAGIC_CLASS;
 										
 										cv = lootDef.values[10];
 										
@@ -2963,12 +2963,12 @@ namespace ProjectTower.player
 										colr = new Color(1, 0.2f, 0.2f, alpha);
 								
 									
-									if(str2 > -1){
+									if(strClassType > -1){
 										Text.DrawText(strs[str], v2, colr, txtSz * scale, 0);
 										v2.X += (Text.GetStringSpace(strs[str], txtSz * 0.8f, p, 0) * scale + 8f * scale);
 										Text.DrawScore((int)cv, v2, colr, txtSz * scale, 0);
 										v2.X += 18 * scale;
-										Text.DrawText(strs[str2], v2, colr, txtSz * scale, 0, 180f * scale);
+										Text.DrawText(strs[strClassType], v2, colr, txtSz * scale, 0, 180f * scale);
 									} else {
 										
 										Text.DrawText(strs[str], v2, new Color(1f, 1f, 1f, alpha * 0.8f), txtSz * scale, 0, 140f * scale);
@@ -3060,7 +3060,7 @@ namespace ProjectTower.player
 							
 							for(int i=0;i<13;i++){
 								int str = 9;
-								int str2 = -1;
+								int strClassType = -1;
 								float cv = 0;
 								int slft = -1;
 								
@@ -3069,12 +3069,12 @@ namespace ProjectTower.player
 								switch(i){
 									case 0:
 										str = STRING_CLASS;
-										str2 = STRING_ARMOR;
+										strClassType = STRING_ARMOR;
 										// Armor with values[7] ≤ 0 counts as light armor and is
 										// checked against itemClass[28]. Heavier armor is checked
 										// against itemClass[16].
 										if(lootDef.values[7] <= 0f)
-											str2 = STRING_LIGHT_ARMOR;
+											strClassType = STRING_LIGHT_ARMOR;
 										
 										cv = lootDef.values[8];
 										 
@@ -3093,7 +3093,7 @@ namespace ProjectTower.player
 									
 									case 1:
 										str = STRING_CLASS;
-										str2 = STRING_MAGIC_CLASS;
+										strClassType = STRING_MAGIC_CLASS;
 										
 										cv = lootDef.values[9];
 										
@@ -3188,12 +3188,12 @@ namespace ProjectTower.player
 										colr = new Color(1, 0.2f, 0.2f, alpha);
 								
 									
-									if(str2 > -1){
+									if(strClassType > -1){
 										Text.DrawText(strs[str], v2, colr, txtSz * scale, 0);
 										v2.X += (Text.GetStringSpace(strs[str], txtSz * 0.8f, p, 0) * scale + 8f * scale);
 										Text.DrawScore((int)cv, v2, colr, txtSz * scale, 0);
 										v2.X += 18 * scale;
-										Text.DrawText(strs[str2], v2, colr, txtSz * scale, 0, 180f * scale);
+										Text.DrawText(strs[strClassType], v2, colr, txtSz * scale, 0, 180f * scale);
 									} else {
 										
 										Text.DrawText(strs[str], v2, new Color(1f, 1f, 1f, alpha * 0.8f), txtSz * scale, 0, 140f * scale);
@@ -3249,18 +3249,18 @@ namespace ProjectTower.player
 							
 							slv = 0f;
 							
-							int str2 = -1;
+							int strClassType = -1;
 							bool showStat = true;
 							
 							switch(i){
 								case 0:
 									str = STRING_CLASS;
-									str2 = STRING_MAGIC_CLASS;
+									strClassType = STRING_MAGIC_CLASS;
 									
 									// Spell class reads "prayer" for types 4 and 5 and "magic"
 									// otherwise.
 									if(lootDef.type == 5 || lootDef.type == 4)
-										str2 = STRING_PRAYER_CLASS;
+										strClassType = STRING_PRAYER_CLASS;
 									
 									cv = lootDef.values[0];
 									
@@ -3272,7 +3272,7 @@ namespace ProjectTower.player
 								
 								case 1:
 									str = STRING_CLASS;
-									str2 = STRING_MAGIC_CLASS;
+									strClassType = STRING_MAGIC_CLASS;
 									
 									cv = lootDef.values[1];
 									
@@ -3303,12 +3303,12 @@ namespace ProjectTower.player
 								if(slv < 0f)
 									colr = new Color(1, 0.2f, 0.2f, alpha);
 								
-								if(str2 > -1){
+								if(strClassType > -1){
 									Text.DrawText(strs[str], v2, colr, txtSz * scale, 0);
 									v2.X += (Text.GetStringSpace(strs[str], txtSz * 0.8f, p, 0) * scale + 8f * scale);
 									Text.DrawScore((int)cv, v2, colr, txtSz * scale, 0);
 									v2.X += 18 * scale;
-									Text.DrawText(strs[str2], v2, colr, txtSz * scale, 0);
+									Text.DrawText(strs[strClassType], v2, colr, txtSz * scale, 0);
 								} else {
 									
 									Text.DrawText(strs[str], v2, new Color(1f, 1f, 1f, alpha * 0.8f), txtSz * scale, 0, 160f * scale);
