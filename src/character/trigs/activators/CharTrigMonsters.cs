@@ -511,25 +511,25 @@ namespace ProjectTower.character.trigs.activators
                     // target's as in case 182.
                     if(c.charAI.targetIdx>-1 && MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].type!= 5 && MonsterEdit.monsters.MonsterCatalog.catalog[c.monsterIdx].type != 6)
                     {
-                        Vector2 vector21 = (CharMgr.character[c.charAI.targetIdx].loc - c.loc);
+                        Vector2 toTarget = (CharMgr.character[c.charAI.targetIdx].loc - c.loc);
                         if(CharMgr.character[c.charAI.targetIdx].buffs.GetUpsideDown())
                         {
                             // A target with the upside-down buff is aimed 60 units lower, at Y +
                             // 60.
-                            vector21.Y+=60;
+                            toTarget.Y+=60;
                         }
-                        vector21.Normalize();
+                        toTarget.Normalize();
                         // When the shooter stands exactly on the target, Normalize gives NaN.
                         // Clearing it to zero keeps NaN out of the projectile.
-                        if (float.IsNaN(vector21.X))
+                        if (float.IsNaN(toTarget.X))
                         {
-                            vector21.X = 0;
+                            toTarget.X = 0;
                         }
-                        if (float.IsNaN(vector21.Y))
+                        if (float.IsNaN(toTarget.Y))
                         {
-                            vector21.Y = 0;
+                            toTarget.Y = 0;
                         }
-                        straj = vector21;
+                        straj = toTarget;
                     }
                     // The flipped animation direction and the aimed straj are handed to
                     // GetValidProjTraj, which picks the final heading.
