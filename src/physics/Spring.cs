@@ -47,24 +47,24 @@ namespace ProjectTower.physics
             {
                 this.mass2.vel.Y = 0f;
             }
-            Vector2 vector = this.mass1.pos - this.mass2.pos;
-            float num = vector.Length();
+            Vector2 offset = this.mass1.pos - this.mass2.pos;
+            float distance = offset.Length();
             // The distance is capped at 100, which bounds the stretch term.
-            if (num > 100f)
+            if (distance > 100f)
             {
-                num = 100f;
+                distance = 100f;
             }
-            Vector2 vector2 = default(Vector2);
+            Vector2 force = default(Vector2);
             // The spring only pulls when stretched and pushes nothing when compressed, so the rope
             // acts like a string. The zero check guards the division.
-            if (num > this.springLength && num != 0f)
+            if (distance > this.springLength && distance != 0f)
             {
-                vector2 += vector / num * (num - this.springLength) * -this.springConstant;
+                force += offset / distance * (distance - this.springLength) * -this.springConstant;
             }
             // Damping on relative velocity applies even when the spring is slack.
-            vector2 += -(this.mass1.vel - this.mass2.vel) * this.frictionConstant;
-            this.mass1.ApplyForce(vector2);
-            this.mass2.ApplyForce(-vector2);
+            force += -(this.mass1.vel - this.mass2.vel) * this.frictionConstant;
+            this.mass1.ApplyForce(force);
+            this.mass2.ApplyForce(-force);
             // When mass2 has the smaller Y and its force points toward negative Y, that component
             // becomes 1. Forces added afterwards still count.
             if (this.mass2.pos.Y < this.mass1.pos.Y && this.mass2.force.Y < 0f)
