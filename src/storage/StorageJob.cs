@@ -298,27 +298,27 @@ namespace ProjectTower.storage
                 case JOB_WRITE_DELETE_CHAR:
                     {
                         // Delete keeps the slot file and only writes 0 as its first int.
-                        bool flag = job == JOB_WRITE_DELETE_CHAR;
+                        bool isDelete = job == JOB_WRITE_DELETE_CHAR;
                         GameStateManager.Saving();
                         if (!Directory.Exists(OSSaveDir))
                         {
                             Directory.CreateDirectory(OSSaveDir);
                         }
                         BinaryWriter binaryWriter = new BinaryWriter(File.Open(Path.Combine(OSSaveDir, CharSaveList.saveName[dataIdx]), FileMode.OpenOrCreate, FileAccess.Write));
-                        bool flag2 = File.Exists(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]));
+                        bool randExists = File.Exists(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]));
                         BinaryWriter binaryWriter2 = null;
                         // Delete jobs may carry no player, hence the null check. A randomizer file
                         // is created only when missing, and an existing one is never rewritten
                         // here.
-                        if (storagePlayer != null && storagePlayer.IsRandomized() && !flag2)
+                        if (storagePlayer != null && storagePlayer.IsRandomized() && !randExists)
                         {
                             binaryWriter2 = new BinaryWriter(File.Open(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]), FileMode.OpenOrCreate, FileAccess.Write));
                         }
-                        if (flag)
+                        if (isDelete)
                         {
                             binaryWriter.Write(0);
                             // Deleting a slot also removes its randomizer file.
-                            if (flag2)
+                            if (randExists)
                             {
                                 File.Delete(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]));
                             }
