@@ -68,7 +68,7 @@ namespace ProjectTower.character {
 			if (c.dyingFrame>0) { return; }
 			if (c.spawnin>0)    { return; }
 
-			if (c.charAI.job == 3 && c.charAI.attackType == 7) { return; }
+			if (c.charAI.job == CharAI.JOB_ATTACK && c.charAI.attackType == CharAI.ATTACK_RUN_AWAY) { return; }
 
 			MonsterDef mon = MonsterCatalog.catalog[c.monsterIdx];
 			if (mon.type == 2) { return; }

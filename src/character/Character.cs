@@ -345,9 +345,8 @@ namespace ProjectTower.character
                     return;
                 }
             }
-            // A state of 1 is STATE_AIR. The jump force p is applied upward, and downward when the
-            // character is upside down.
-            state = 1;
+            // The jump force p is applied upward, and downward when the character is upside down.
+            state = STATE_AIR;
             traj.Y = -p;
             if (buffs.GetUpsideDown()) traj.Y = -traj.Y;
         }
@@ -529,7 +528,7 @@ namespace ProjectTower.character
             {
                 traj.X = (keys.keyRightRun ? 1 : -1) * runSpeed;
             }
-            state = 1;
+            state = STATE_AIR;
             if (buffs.GetUpsideDown()) traj.Y = -traj.Y;
 
             // An AI with a target replaces the whole trajectory with a lob toward it, including

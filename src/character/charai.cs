@@ -1183,7 +1183,7 @@ namespace ProjectTower.character
                                 c.loc = hoverTarg;
                                 c.anim.SetAnimation("land");
                                 c.state = 0;
-                                attackType = 0;
+                                attackType = ATTACK_IDLE;
                                 attackFrame = -1;
                             }
                             else

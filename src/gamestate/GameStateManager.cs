@@ -116,7 +116,7 @@ namespace ProjectTower.gamestate {
 		/// This is true only for ID 0 while playing with a co-op player on that gamepad.
 		/// </summary>
 		public static bool IsGamepadUsedByCoopPlayer(int ID, int gamepadIdx) {
-			if (ID == 0 && gameState == 1 && coopPlayerIdx > -1 && global::ProjectTower.player.PlayerMgr.GetCoopPlayer(
+			if (ID == 0 && gameState == GAME_STATE_PLAYING && coopPlayerIdx > -1 && global::ProjectTower.player.PlayerMgr.GetCoopPlayer(
 			).gamepadIdx == gamepadIdx) {
 				return true;
 			} else {
@@ -339,7 +339,7 @@ namespace ProjectTower.gamestate {
 					global::ProjectTower.player.Player playerAlias5 = global::ProjectTower.player.PlayerMgr.GetMainPlayer(
 					);
 					global::ProjectTower.Game1.charSaveList.Init(playerAlias5);
-					gameState = 2;
+					gameState = GAME_STATE_MENU_INTRO;
 					uberDeadFrame = 0f;
 					upsideDown = false;
 					vanquishedFrame = 0f;

@@ -489,7 +489,7 @@ namespace ProjectTower.player
 		/// position in the unsorted list.
 		/// </summary>
 		private void CreateList(ProjectTower.player.InvLoot selLoot){
-			page = 1;
+			page = PAGE_STATS;
 			items = new List<int>();
 			for(int i=0;i<p.playerInv.inventory.Length;i++){
 				if(p.playerInv.inventory[i] != null){
@@ -1975,8 +1975,8 @@ namespace ProjectTower.player
 				
 				if(showLootDef || showInvLoot){
 					// Shop and compare lists leave 40 pixels at the top for a header, except
-					// category 14, which has none.
-					if(category != 14){
+					// the offerings list, which has none.
+					if(category != CATEGORY_OFFERINGS){
 						itemLoc.Y += 40f * scale * delta;
 					}
 				}

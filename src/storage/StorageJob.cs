@@ -79,8 +79,8 @@ namespace ProjectTower.storage
         }
 
         /// <summary>
-        /// These ids are stored in job and switched on in Process. Only 0 is checked in Init for a
-        /// player and equipment.
+        /// These ids are stored in job and switched on in Process. Only JOB_WRITE_CHAR_SAVE is
+        /// checked in Init for a player and equipment.
         /// </summary>
         public const int JOB_WRITE_CHAR_SAVE = 0;
         public const int JOB_WRITE_CONFIG  = 1;
@@ -125,7 +125,7 @@ namespace ProjectTower.storage
             {
                 this.storageCharEquipment = null;
             }
-            if (job == 0)
+            if (job == JOB_WRITE_CHAR_SAVE)
             {
                 // This is only logged, and the job is still created.
                 if (storagePlayer == null || storageCharEquipment == null)

@@ -15,7 +15,7 @@ namespace ProjectTower.Tests
 
         /// <summary>
         /// The studio logo and rating screens pass on their timers; the save warning holds until
-        /// the game has loaded, then hands over to game state 2.
+        /// the game has loaded, then hands over to the menu intro.
         /// </summary>
         [Fact]
         public void LoadingScreensHoldUntilLoadedThenHandOver()
@@ -30,7 +30,7 @@ namespace ProjectTower.Tests
 
             Loader.loaded = true;
             Step(2);
-            Assert.Equal(2, GameStateManager.gameState);
+            Assert.Equal(GameStateManager.GAME_STATE_MENU_INTRO, GameStateManager.gameState);
         }
     }
 }

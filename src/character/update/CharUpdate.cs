@@ -230,7 +230,7 @@ namespace ProjectTower.character.update
             if (airJuggleFrame > 0)
             {
                 airJuggleFrame -= Game1.frameTime;
-                if (c.state == 1)
+                if (c.state == Character.STATE_AIR)
                 {
                     c.traj = (airJuggleVec - c.loc) * 100;
                 }
@@ -414,7 +414,7 @@ namespace ProjectTower.character.update
                 if (DebugMgr.noClip == true)
                 {
                     lastGroundedLoc = c.loc; //Undo anything it did to death's door
-                    c.state = 1;
+                    c.state = Character.STATE_AIR;
                     c.traj = new Vector2();
                     GamePadState gamepad = GamePad.GetState((Microsoft.Xna.Framework.PlayerIndex)c.GetPlayer().gamepadIdx);
                     if (gamepad.Buttons.RightStick == ButtonState.Pressed)

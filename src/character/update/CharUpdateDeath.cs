@@ -208,7 +208,7 @@ namespace ProjectTower.character.update
             // position. The creed loadout below is applied to whichever sanctuary the character
             // now stands in.
             MapMgr.CheckSafeSanctuary(c, p);
-            c.state = 0;
+            c.state = Character.STATE_GROUND;
             c.anim.SetAnimation("prayout");
             c.dyingFrame = 0;
             int idx = MapMgr.sanctuaryMgr.GetSanctuaryIn(c);
@@ -476,7 +476,7 @@ namespace ProjectTower.character.update
                     {
                         if (MapMgr.sanctuaryMgr.sanctuaries[closestIdx].loc.X > c.loc.X)
                         {
-                            c.face = 1;
+                            c.face = Character.FACE_RIGHT;
                         }
                         else
                         {
@@ -497,7 +497,7 @@ namespace ProjectTower.character.update
                     }
                     if (f)
                     {
-                        c.face = 1;
+                        c.face = Character.FACE_RIGHT;
                         c.loc.X = MapMgr.sanctuaryMgr.sanctuaries[sanctIn].loc.X + offset;
                     }
                     else

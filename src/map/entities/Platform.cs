@@ -73,17 +73,17 @@ namespace ProjectTower.map.entities
             switch (flags)
             {
                 case 10:
-                    this.type = 1;
+                    this.type = TYPE_HORIZONTAL;
                     break;
 
                 case 9:
-                    this.type = 0;
+                    this.type = TYPE_VERTICAL;
                     break;
                 case 84:
-                    this.type = 4;
+                    this.type = TYPE_SKIFF_LEFT;
                     break;
                 case 83:
-                    this.type = 5;
+                    this.type = TYPE_SKIFF_RIGHT;
                     break;
             }
             switch (this.type)
@@ -151,8 +151,8 @@ namespace ProjectTower.map.entities
                         return false;
                     }
                 // A skiff starts at rest, and origLoc is where it returns to after each crossing.
-                case 4:
-                case 5:
+                case TYPE_SKIFF_LEFT:
+                case TYPE_SKIFF_RIGHT:
                     this.origLoc = seg.loc;
                     this.mode = 5;
                     this.active = false;
@@ -268,8 +268,8 @@ namespace ProjectTower.map.entities
                         this.segLoc = seg.loc;
                         return;
                     }
-                case 4:
-                case 5:
+                case TYPE_SKIFF_LEFT:
+                case TYPE_SKIFF_RIGHT:
                     {
                         // The skiff rocks with map.delta, by up to ±0.06 rad. The same angle tilts
                         // the rider's height in UpdateCharacter and is used when drawing.
@@ -333,7 +333,7 @@ namespace ProjectTower.map.entities
                         this.segLoc = seg.loc;
                         return;
                     }
-                case 3:
+                case TYPE_WHEEL:
                     {
                         this.pSegLoc = seg.loc;
                         this.pRotation = this.rotation;
@@ -377,7 +377,7 @@ namespace ProjectTower.map.entities
                         this.segLoc = seg.loc;
                         return;
                     }
-                case 2:
+                case TYPE_SPIN:
                     {
                         this.pSegLoc = seg.loc;
                         Seg baseSeg = map.layer[this.spinBaseLayerIdx].seg[this.spinBaseSegIdx];

@@ -116,7 +116,7 @@ namespace ProjectTower.map.triggers
                 // Candle trees are skipped because they carry no sequence. A trigger whose
                 // sequence name is already a player flag is disabled, and nothing here re-enables
                 // it.
-                if (this.type != 6 && MapMgr.map.sequenceMgr.sequences[this.seq].name == p.flags[i])
+                if (this.type != TYPE_CANDLE_TREE && MapMgr.map.sequenceMgr.sequences[this.seq].name == p.flags[i])
                 {
                     firable = false;
                 }

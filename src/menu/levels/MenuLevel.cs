@@ -151,9 +151,8 @@ namespace ProjectTower.menu.levels
                 SelectedUpdate(p);
             }
 
-            // Input is read only when this level is current and no transition is running
-            // (transMode 0).
-            if (p.menuMgr.curLev == ID && p.menuMgr.transMode == 0)
+            // Input is read only when this level is current and no transition is running.
+            if (p.menuMgr.curLev == ID && p.menuMgr.transMode == MenuMgr.TRANS_NONE)
             {
 
                 int pid;

@@ -67,7 +67,7 @@ namespace ProjectTower.menu.levels
 				isMouseOver = true;
 				if (MouseMgr.isClick)
 				{
-					selected = 0;
+					selected = NAME;
 				}
 			}
 			InterfaceRender.DrawRect(textButton, alpha * (0.5f + item[0].sel * 0.5f) + ((isMouseOver)?(0.5f):(0)), 1);
@@ -79,7 +79,7 @@ namespace ProjectTower.menu.levels
 			Vector2 namePos = new Vector2(textField.X + 4.0f * hdFactor, textField.Y + textHeightOffset + 17 * hdFactor);
 			Text.DrawText(NameBuffer, namePos, new Color(1.0f, 1.0f, 1.0f, alpha*(item[0].sel * 0.5f + 0.5f)), 0.55f*hdFactor, 
 			0, 184*hdFactor, p, 0);
-			if (selected == 0)
+			if (selected == NAME)
 			{
 				// The underscore cursor is shown only while there is room for another character,
 				// both by count (16) and by drawn width.

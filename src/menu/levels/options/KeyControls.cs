@@ -104,9 +104,9 @@ namespace ProjectTower.menu.levels.options
                     p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_KEY_MAPPING);
                     break;
                 case BACK:
-                    // Leaving by Back or Cancel saves the config, then returns to menu level 32.
+                    // Leaving by Back or Cancel saves the config, then returns to the game options.
                     ConfigMgr.Write();
-                    p.menuMgr.DoLevelTrans(32);
+                    p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_GAME_OPTIONS);
                     break;
             }
 
@@ -116,7 +116,7 @@ namespace ProjectTower.menu.levels.options
         public override void Cancel(Player p, int o)
         {
             ConfigMgr.Write();
-            p.menuMgr.DoLevelTrans(32);
+            p.menuMgr.DoLevelTrans(MenuMgr.LEVEL_GAME_OPTIONS);
 
             base.Cancel(p, o);
         }

@@ -127,9 +127,8 @@ namespace ProjectTower.particles.particles.proj
         public override void Draw(Particle p, float brite)
         {
             float r = 1, g = 1, b = 1;
-            // 96 is TYPE_POT, drawn with a magenta tint. A second overlay of sprite 0 is also
-            // drawn for it.
-            if (p.flags == 96)
+            // A pot is drawn with a magenta tint and a second overlay of sprite 0.
+            if (p.flags == TYPE_POT)
             {
                 g = 0.5f;
             }

@@ -28,7 +28,7 @@ namespace ProjectTower.particles.particles.proj
             p.frame = 5.0f;
 
             p.rotation = (float)Math.PI / 2;
-            p.aux = 1;
+            p.aux = AUX_LIT;
 
             if (traj.X < 0)
             {

@@ -28,7 +28,7 @@ namespace ProjectTower.player.dialog.levels
         {
             hijackDraw = true;
             hijackUpdate = true;
-            showParent = 4;
+            showParent = DialogMenuMgr.LEVEL_ICON_MAIN;
             item = new DialogMenuItem[0];
             lootDef = new LootEdit.LootDef[0];
             invLoot = new InvLoot[0];

@@ -151,7 +151,7 @@ namespace ProjectTower.player.dialog.levels
 
                                     switch (inv.category)
                                     {
-                                        case 0:
+                                        case LootEdit.loot.LootCatalog.CATEGORY_WEAPON:
                                             // In the upgrade list, category 0 items of torch type
                                             // and category 1 items of belt type are excluded.
                                             if (LootEdit.loot.LootCatalog.category[inv.category].loot[inv.catalogIdx].type == LootEdit.loot.WeaponInv.TYPE_TORCH)
@@ -159,7 +159,7 @@ namespace ProjectTower.player.dialog.levels
                                                 flag = false;
                                             }
                                             break;
-                                        case 1:
+                                        case LootEdit.loot.LootCatalog.CATEGORY_RELIC:
                                             if (LootEdit.loot.LootCatalog.category[inv.category].loot[inv.catalogIdx].type == LootEdit.loot.ArmorInv.TYPE_BELT)
                                             {
                                                 flag = false;
