@@ -154,7 +154,7 @@ namespace ProjectTower.character
                     this.magBalance = 0;
             }
 
-            this.c.draw.weaponElemType = (int) this.GetMagicBuff();
+            this.c.draw.weaponElemType = this.GetMagicBuff();
             if (this.c.draw.weaponElemType > 0)
             {
                 float val = this.GetMagicBuffFrame(this.c.draw.weaponElemType);

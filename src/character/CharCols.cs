@@ -151,7 +151,7 @@ namespace ProjectTower.character {
 																	c.traj.X -= Game1.frameTime*800;
 																}
 															}
-															c.traj.X += (float)ds*force*Game1.frameTime*8;
+															c.traj.X += ds*force*Game1.frameTime*8;
 
 															if (c.traj.X >  500) { c.traj.X =  500; }
 															if (c.traj.X < -500) { c.traj.X = -500; }

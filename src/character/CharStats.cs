@@ -73,7 +73,7 @@ namespace ProjectTower.character
             Player player = this.c.GetPlayer();
             if (player != null)
             {
-                return (float)player.stats.GetHP();
+                return player.stats.GetHP();
             }
 
             return 100.0f;
@@ -291,7 +291,7 @@ namespace ProjectTower.character
                     case CharStats.DEF_BLUNT:
                     case CharStats.DEF_BLADED:
                     case CharStats.DEF_POISON:
-                        def += (float)this.c.buffs.GetPhysDefBuff(23);
+                        def += this.c.buffs.GetPhysDefBuff(23);
                         // Golden buff adds DEFENSE_FACTOR (200) on both branches. That is enough
                         // on its own to halve physical damage in GetAdjustedDamage.
                         if (this.c.buffs.GetGoldenBuff())
@@ -310,7 +310,7 @@ namespace ProjectTower.character
                     case CharStats.DEF_LIT:
                     case CharStats.DEF_HOLY:
                     case CharStats.DEF_DARK:
-                        def += (float)this.c.buffs.GetPhysDefBuff(24);
+                        def += this.c.buffs.GetPhysDefBuff(24);
                         if (this.c.buffs.GetGoldenBuff())
                         {
                             def += 100f;
@@ -613,7 +613,7 @@ namespace ProjectTower.character
                     case CharStats.DEF_BLUNT:
                     case CharStats.DEF_BLADED:
                     case CharStats.DEF_POISON:
-                        def += (float)this.c.buffs.GetPhysDefBuff(23);
+                        def += this.c.buffs.GetPhysDefBuff(23);
                         if (this.c.buffs.GetGoldenBuff())
                         {
                             if (GameModeMgr.IsGameEnhanced() && stat != CharStats.DEF_POISON)
@@ -630,7 +630,7 @@ namespace ProjectTower.character
                     case CharStats.DEF_LIT:
                     case CharStats.DEF_HOLY:
                     case CharStats.DEF_DARK:
-                        def += (float)this.c.buffs.GetPhysDefBuff(24);
+                        def += this.c.buffs.GetPhysDefBuff(24);
                         if (this.c.buffs.GetGoldenBuff())
                         {
                             def += 100.0f;
@@ -759,7 +759,7 @@ namespace ProjectTower.character
                     case CharStats.DEF_BLUNT:
                     case CharStats.DEF_BLADED:
                     case CharStats.DEF_POISON:
-                        def += (float)this.c.buffs.GetPhysDefBuff(23);
+                        def += this.c.buffs.GetPhysDefBuff(23);
                         if (this.c.buffs.GetGoldenBuff())
                         {
                             if (GameModeMgr.IsGameEnhanced() && stat != CharStats.DEF_POISON)
@@ -776,7 +776,7 @@ namespace ProjectTower.character
                     case CharStats.DEF_LIT:
                     case CharStats.DEF_HOLY:
                     case CharStats.DEF_DARK:
-                        def += (float)this.c.buffs.GetPhysDefBuff(24);
+                        def += this.c.buffs.GetPhysDefBuff(24);
                         if (this.c.buffs.GetGoldenBuff())
                         {
                             def += 100.0f;
@@ -1057,7 +1057,7 @@ namespace ProjectTower.character
             Player player = this.c.GetPlayer();
             if (player != null)
             {
-                return (float)player.stats.GetSP();
+                return player.stats.GetSP();
             }
             return 100.0f;
         }
@@ -1112,7 +1112,7 @@ namespace ProjectTower.character
                 return maxSP - this.c.spCapDmg / reduce;
             }
             MonsterDef catalogEntry = MonsterCatalog.catalog[this.c.monsterIdx];
-            return (float)catalogEntry.stamina;
+            return catalogEntry.stamina;
         }
 
         public float GetMaxMP()
@@ -1123,7 +1123,7 @@ namespace ProjectTower.character
             }
             MonsterDef catalogEntry = MonsterCatalog.catalog[this.c.monsterIdx];
             // Monsters use their stamina value as max MP as well.
-            return (float)catalogEntry.stamina;
+            return catalogEntry.stamina;
         }
 
         /// <summary>

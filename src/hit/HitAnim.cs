@@ -63,7 +63,7 @@ namespace ProjectTower.hit
 						if( mDef.hover )
 							c.anim.SetAnimation("hit");
 					}
-					else if (mDef.type != (int)MonsterDef.NPC)
+					else if (mDef.type != MonsterDef.NPC)
 					{
 						if (mimic)
 							c.anim.SetAnimation("chesthit");

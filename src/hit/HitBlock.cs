@@ -55,7 +55,7 @@ namespace ProjectTower.hit
 						case 246:
 							// These projectile kinds wear a guard at twice the normal rate; the
 							// groups below use 1.8, 5 and 10.
-							poiseVal = (float)(poiseVal * 2.0f);
+							poiseVal = poiseVal * 2.0f;
 							break;
 						case 205:
 						case 207:
@@ -66,14 +66,14 @@ namespace ProjectTower.hit
 						case 212:
 						case 213:
 						case 214:
-							poiseVal = (float)(poiseVal * 1.8f);
+							poiseVal = poiseVal * 1.8f;
 							break;
 						case 134: 
 						case 247: 
-                            poiseVal = (float)(poiseVal * 5.0f);
+                            poiseVal = poiseVal * 5.0f;
 							break;
 						case (int)ProjectileManager.Type.SALT_TORNADO_POIL_FINISH: 
-							poiseVal = (float)(poiseVal * 10.0f);
+							poiseVal = poiseVal * 10.0f;
 							break;
 						default:
 							break;
@@ -89,7 +89,7 @@ namespace ProjectTower.hit
 			
 			// Shield poise is doubled before scaling, so a shield value of 0.5 leaves the value
 			// unchanged.
-			poiseVal = (float)(poiseVal * (c.stats.GetShieldAdjustedPoise() * 2.0f));
+			poiseVal = poiseVal * (c.stats.GetShieldAdjustedPoise() * 2.0f);
 			
 			return poiseVal;
 		}

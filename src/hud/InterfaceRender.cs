@@ -504,11 +504,11 @@ namespace ProjectTower.hud
             if (goalPoint > point)
             {
                 float pointWidth = goalPoint;
-                float pointX = (float)(loc.X + point) - 4;
+                float pointX = (loc.X + point) - 4;
 
                 if (pointX < loc.X)
                 {
-                    pointWidth += pointX - (float)loc.X;
+                    pointWidth += pointX - loc.X;
                     pointX = loc.X;
                 }
 
@@ -602,7 +602,7 @@ namespace ProjectTower.hud
             if ( count > 1 || loot.sanctuaryConsumableCreed > 0 )
             {
                 ProjectTower.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(loc + new Vector2(34, 22) * scale * AdjacentScaleFactor, 0, scale * new Vector2(1.2f,0.8f), 0, 0, 0, 0, 0.65f * alpha);
-                Text.DrawScore((int)count, loc + new Vector2(38, 22) * scale * AdjacentScaleFactor, new Color(1f, 1f, 1f, alpha), scale, 2);
+                Text.DrawScore(count, loc + new Vector2(38, 22) * scale * AdjacentScaleFactor, new Color(1f, 1f, 1f, alpha), scale, 2);
             }
             if ( loot.sanctuaryConsumableCreed > 0 )
                 DrawCreed(loot.sanctuaryConsumableCreed, loc + new Vector2(-34, 22) * scale * AdjacentScaleFactor, 0.75f * scale, alpha);

@@ -252,7 +252,7 @@ namespace ProjectTower.map
                                 // edge.
                                 case 10:
                                     SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx) * 64f + 64, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0, 0.5f), 0, new Vector2(), new Vector2(1, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((float)(xx + 0.5f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0, 0.5f), 0, new Vector2(), new Vector2(32, 1) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 0.5f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0, 0.5f), 0, new Vector2(), new Vector2(32, 1) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
 
                                     break;
                                 case 11:
@@ -297,11 +297,11 @@ namespace ProjectTower.map
                                     break;
                                 case 12:
                                     SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(xx * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0.1f, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(64, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((float)(xx + 0.5f) * 64f), yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0.1f, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(1, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((xx + 0.5f) * 64f), yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0.1f, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(1, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
                                     break;
                                 case 13:
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(xx * 64f, (float)(yy + 1f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0.1f, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(64, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((float)(xx + 0.5f) * 64f), yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0.1f, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(1, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(xx * 64f, (yy + 1f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0.1f, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(64, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((xx + 0.5f) * 64f), yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0.1f, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(1, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
                                     break;
                                 case 15:
                                     // Type 15 fills the whole cell in dark green. Values that have
@@ -314,8 +314,8 @@ namespace ProjectTower.map
                                     // 5-wide vertical bar at its centre, forming a cross. The
                                     // vertical bar's left side starts at the centre, so the cross
                                     // sits slightly right of true centre.
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx) * 64f, (float)(yy + 0.5f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(64, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((float)(xx + 0.5f) * 64f), yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx) * 64f, (yy + 0.5f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(64, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((xx + 0.5f) * 64f), yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
                                     break;
                                 case 16:
                                     // Each line is 51.2 long, which is 0.8 of a cell width, and
@@ -323,32 +323,32 @@ namespace ProjectTower.map
                                     // rotation equals pi - 0.8, so the pair forms a symmetric V
                                     // opening downward. Case 17 mirrors this from the
                                     // bottom-centre, using -0.8 and pi + 0.8.
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((float)(xx + 0.5f) * 64f), (float)(yy) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 0.8f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((float)(xx + 0.5f) * 64f), (float)(yy) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 2.3415928f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((xx + 0.5f) * 64f), (float)(yy) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 0.8f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((xx + 0.5f) * 64f), (float)(yy) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 2.3415928f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
                                     break;
                                 case 17:
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((float)(xx + 0.5f) * 64f), (yy + 1) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), -0.8f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((float)(xx + 0.5f) * 64f), (yy + 1) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 3.9415927f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((xx + 0.5f) * 64f), (yy + 1) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), -0.8f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(((xx + 0.5f) * 64f), (yy + 1) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 3.9415927f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
                                     break;
                                 case 19:
                                     // Both lines start at the left edge, mid-height, at plus and
                                     // minus 0.35 radians, forming a wedge that opens to the right.
                                     // Case 18 starts from the right edge instead and uses pi minus
                                     // and plus 0.35, so its wedge opens to the left.
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(xx * 64f, ((float)(yy + 0.5f)) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 0.35f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(xx * 64f, ((float)(yy + 0.5f)) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), -0.35f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(xx * 64f, (yy + 0.5f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 0.35f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2(xx * 64f, (yy + 0.5f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), -0.35f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
                                     break;
                                 case 18:
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 1) * 64f, ((float)(yy + 0.5f)) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 2.7915928f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 1) * 64f, ((float)(yy + 0.5f)) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 3.4915926f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 1) * 64f, (yy + 0.5f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 2.7915928f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 1) * 64f, (yy + 0.5f) * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(0, 1, 0 , 0.5f), 3.4915926f, new Vector2(), new Vector2(51.2f, 6.4f) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
                                     break;
                                 case 4:
                                     // Draws three 5-wide vertical bars at 1/4, 1/2 and 3/4 of the
                                     // cell width. Each bar starts at its offset, so the bars lean
                                     // slightly to the right.
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((float)(xx + 0.25f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((float)(xx + 0.75f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
-                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((float)(xx + 0.5f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 0.25f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 0.75f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
+                                    SpriteTools.sprite.Draw(Game1.nullTex, ScrollManager.GetScreenLoc(new Vector2((xx + 0.5f) * 64f, yy * 64f * 0.5f), 0), new Rectangle(0, 0, 1, 1), new Color(1, 0, 1 , 0.5f), 0, new Vector2(), new Vector2(5, 32) * ScrollManager.cannedDepth[0], SpriteEffects.None, 1f);
 
                                     break;
                                 default:

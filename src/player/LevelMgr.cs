@@ -17,7 +17,7 @@ namespace ProjectTower.player
             for (int i = 2; i < saltToLevel.Length;i++)
             {
                 // Each step adds i*5+21, so entry 2 = 531 before rounding and entry 3 = 567.
-                saltToLevel[i] = saltToLevel[i - 1] + (i * 5 + (int)21);
+                saltToLevel[i] = saltToLevel[i - 1] + (i * 5 + 21);
             }
 
             for (int i = 1; i < saltToLevel.Length; i++)

@@ -205,7 +205,7 @@ namespace ProjectTower.player
 
 		public void GetElapsedTimeStr()
 		{
-			int seconds = (int)(elapsedTimeTicks / ((long)TimeSpan.TicksPerSecond));
+			int seconds = (int)(elapsedTimeTicks / TimeSpan.TicksPerSecond);
 			int minutes = seconds / 60;
 			seconds %= 60;
 			int hours = minutes / 60;

@@ -125,20 +125,20 @@ namespace ProjectTower.player {
             ind *= (float)Math.Sin(f * MathHelper.PiOver2);
 
 
-            texturesheet.Textures.tex[particles.ParticleManager.spritesTexIdx].Draw(loc + new Vector2(width / 2, (float)ind * -40 * scale), 0, new Vector2(3, 0.8f) * scale, 0, 0, 0, 0, alpha * 0.3f);
+            texturesheet.Textures.tex[particles.ParticleManager.spritesTexIdx].Draw(loc + new Vector2(width / 2, ind * -40 * scale), 0, new Vector2(3, 0.8f) * scale, 0, 0, 0, 0, alpha * 0.3f);
 
-            hud.InterfaceRender.DrawItem(loc + new Vector2(0, (float)ind * -40 * scale), this.p.pickup[p].invIdx > -1 ? this.p.playerInv.inventory[this.p.pickup[p].invIdx] : null, alpha, 0.45f * scale, this.p, character.CharMgr.GetPlayerCharacter(this.p), false, this.p.pickup[p].count);
+            hud.InterfaceRender.DrawItem(loc + new Vector2(0, ind * -40 * scale), this.p.pickup[p].invIdx > -1 ? this.p.playerInv.inventory[this.p.pickup[p].invIdx] : null, alpha, 0.45f * scale, this.p, character.CharMgr.GetPlayerCharacter(this.p), false, this.p.pickup[p].count);
 
-            hud.Text.DrawText(loot.titleStr, loc + new Vector2((Iflip ? -28 : 20) * scale, (float)ind * -40 * scale), new Color(1, 1, 1, alpha), 0.55f * scale, Iflip ? 2 : 0);
+            hud.Text.DrawText(loot.titleStr, loc + new Vector2((Iflip ? -28 : 20) * scale, ind * -40 * scale), new Color(1, 1, 1, alpha), 0.55f * scale, Iflip ? 2 : 0);
 
             // The highlight and sparkles peak at inFrame 0.5 and vanish at 0 and 1; the sprite
             // frames cycle through 41 to 49, offset by index.
             if (this.p.pickup[p].inFrame > 0) {
                 float ifAlpha = (float)Math.Sin(this.p.pickup[p].inFrame * MathHelper.Pi);
-                texturesheet.Textures.tex[particles.ParticleManager.spritesTexIdx].Draw(loc + new Vector2((Iflip ? -1 : 1) * width / 2, (float)ind * -40 * scale), 0, new Vector2(3, 0.8f) * scale, 0, 1, 1, 1, ifAlpha * 0.25f);
+                texturesheet.Textures.tex[particles.ParticleManager.spritesTexIdx].Draw(loc + new Vector2((Iflip ? -1 : 1) * width / 2, ind * -40 * scale), 0, new Vector2(3, 0.8f) * scale, 0, 1, 1, 1, ifAlpha * 0.25f);
                 for (int i = 0; i < 4; i++) {
                     // Odd and even sparkles spin in opposite directions.
-                    texturesheet.Textures.tex[particles.ParticleManager.spritesTexIdx].Draw(loc + new Vector2(width * (i / 4f) * (Iflip ? -1 : 1), (float)ind * -40 * scale), 41 + (p + i) % 9, new Vector2(1, 1) * scale, this.p.pickup[p].inFrame * (i % 2 - .5f), 1, 1, 1, ifAlpha * 0.35f);
+                    texturesheet.Textures.tex[particles.ParticleManager.spritesTexIdx].Draw(loc + new Vector2(width * (i / 4f) * (Iflip ? -1 : 1), ind * -40 * scale), 41 + (p + i) % 9, new Vector2(1, 1) * scale, this.p.pickup[p].inFrame * (i % 2 - .5f), 1, 1, 1, ifAlpha * 0.35f);
                 }
             }
         }

@@ -355,7 +355,7 @@ namespace ProjectTower.character.draw
 			if (monster.type != 5 && c.anim.animName != "slided" && c.anim.animName != "slidedstart")
 			{
 				lerper = (int)(lerper * (float)keyframe.duration) / (float)keyframe.duration;
-				if (keyframe.duration > 8) { lerper = (int)(lerper * (float)(keyframe.duration / 2f)) / (float)(keyframe.duration / 2f); }
+				if (keyframe.duration > 8) { lerper = (int)(lerper * (keyframe.duration / 2f)) / (keyframe.duration / 2f); }
 
 				//fix jankiness
 				if (c.script.chargeMode != 0)
@@ -1331,7 +1331,7 @@ namespace ProjectTower.character.draw
 								if (monster.type != 5 && c.anim.animName != "slided" && c.anim.animName != "slidedstart")
 								{
 									lerper = (int)(lerper * (float)keyframe.duration) / (float)keyframe.duration;
-									if (keyframe.duration > 8) { lerper = (int)(lerper * (float)(keyframe.duration / 2f)) / (float)(keyframe.duration / 2f); }
+									if (keyframe.duration > 8) { lerper = (int)(lerper * (keyframe.duration / 2f)) / (keyframe.duration / 2f); }
 								}
 
 								Vector2 eloc = part.location;
@@ -2598,7 +2598,7 @@ namespace ProjectTower.character.draw
 					{
 						texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(loc + new Vector2(0f, -60f) * gameScale,
 						41 + i, new Vector2(1f, 1f) * gameScale * 0.7f,
-						(float)(i - 1.5f) * ProjectTower.map.MapMgr.map.delta / 10f, 1f, 1f, 1f, 0.25f);
+						(i - 1.5f) * ProjectTower.map.MapMgr.map.delta / 10f, 1f, 1f, 1f, 0.25f);
 					}
 					return true;
 				}
@@ -2616,7 +2616,7 @@ namespace ProjectTower.character.draw
 								texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(loc + new Vector2(0f, -60f) * gameScale,
 								41 + i, new Vector2(1f, 1f) * gameScale * 0.7f, 
 
-								(float)(i - 1.5f) * ProjectTower.map.MapMgr.map.delta / 10f, 1f, 1f, 1f, 0.25f);
+								(i - 1.5f) * ProjectTower.map.MapMgr.map.delta / 10f, 1f, 1f, 1f, 0.25f);
 							}
 						}
 						return true;

@@ -437,7 +437,7 @@ namespace ProjectTower.character.draw {
                                     // The scaling is divided by 0.5 and by scale so that
                                     // CheckWeaponCharm, which multiplies by partScaling * scale,
                                     // ends up at the same scale.
-                                    CheckWeaponCharm(wType, 1, weaponSpecial, weaponFlags, (float)scale, useRotation, charmLocation, !flip, 1f, scaling / 0.5f / scale, allowSpecial);
+                                    CheckWeaponCharm(wType, 1, weaponSpecial, weaponFlags, scale, useRotation, charmLocation, !flip, 1f, scaling / 0.5f / scale, allowSpecial);
                                 }
                             }
                         }
@@ -547,7 +547,7 @@ namespace ProjectTower.character.draw {
                 float diff = (charmVec[0] - (charmVec[1])).Length();
                 float diff2 = (charmVec[1] - (charmVec[2])).Length();
                 float scaleAmount = 1f;
-                mTex.Draw(charmLocation, (int)drawCharmCell, scale * new Vector2(1f, 1f) * 0.35f, rotation, 1f, 1f, 1f, alpha * 0.6f);
+                mTex.Draw(charmLocation, drawCharmCell, scale * new Vector2(1f, 1f) * 0.35f, rotation, 1f, 1f, 1f, alpha * 0.6f);
 
                 float cAngle = Trig.GetAngle(charmVec[1], charmVec[0]) - MathHelper.PiOver2;
                 // A link shorter than 0.033 squashes the middle sprite in proportion. For example,
@@ -555,7 +555,7 @@ namespace ProjectTower.character.draw {
                 if (diff < 0.033f) {
                     scaleAmount = diff / 0.033f;
                 }
-                mTex.Draw(charmLocation, (int)drawCharmCell + 1, scale * new Vector2(1f, scaleAmount) * 0.4f, cAngle, 1, 1f, 1f, alpha * 0.8f);
+                mTex.Draw(charmLocation, drawCharmCell + 1, scale * new Vector2(1f, scaleAmount) * 0.4f, cAngle, 1, 1f, 1f, alpha * 0.8f);
 
                 // The lower piece hangs 25 * scale, shortened by the stretch, along the direction
                 // of the first rope segment.
@@ -570,7 +570,7 @@ namespace ProjectTower.character.draw {
                 scaleAmount = diff2 / 0.035f;
                 if (scaleAmount > 1.5f)
                     scaleAmount = 1.5f;
-                mTex.Draw(tVec, (int)drawCharmCell + 2, scale * new Vector2(1f, scaleAmount) * 0.5f, Trig.GetAngle(charmVec[2], charmVec[1]) - MathHelper.PiOver2, 1f, 1f, 1f, alpha * 0.7f);
+                mTex.Draw(tVec, drawCharmCell + 2, scale * new Vector2(1f, scaleAmount) * 0.5f, Trig.GetAngle(charmVec[2], charmVec[1]) - MathHelper.PiOver2, 1f, 1f, 1f, alpha * 0.7f);
                 {
                     if (charmGlow > -1)
                         DrawCharmGlow(tVec, charmLocation, charmGlow, scale);
@@ -846,7 +846,7 @@ namespace ProjectTower.character.draw {
                                 break;
                             case 13:
                                 if (wFlags == 10) { addOffset *= -7f; }
-                                else { addOffset *= (float) 4.6f; }
+                                else { addOffset *= 4.6f; }
                                 break;
                             default: break;
                         }

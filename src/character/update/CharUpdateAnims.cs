@@ -205,12 +205,12 @@ namespace ProjectTower.character.update {
                 else if (mDef.GetRunStart(c)) {
                     // Run-up speed grows with the frame key. Key 0 gives 0.2 and key 4 gives 0.7;
                     // key 7 or above reaches the clamp at 1.
-                    trajVal = (float)(c.anim.key / 8.0f) + 0.2f;
+                    trajVal = (c.anim.key / 8.0f) + 0.2f;
                 }
                 else if (mDef.GetRunEnd(c)) {
                     // Run-down speed shrinks with the frame key. Key 3 gives 0.7, and key 10 or
                     // above gives 0 after the clamp.
-                    trajVal = 1.0f - (float)(((float)c.anim.key) / 10.0f);
+                    trajVal = 1.0f - (((float)c.anim.key) / 10.0f);
                 }
                 else if (mDef.GetRun(c)) {
                     trajVal = 1f;
@@ -1130,7 +1130,7 @@ namespace ProjectTower.character.update {
                 c.keys.pendingKey = 0;
                 bool allowRoll = true;
                 if (c.equipment.active) {
-                    if ((int)c.stats.GetWeightClass() == 4) {
+                    if (c.stats.GetWeightClass() == 4) {
                         allowRoll = false;
                     }
                 }

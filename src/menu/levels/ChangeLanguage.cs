@@ -35,10 +35,10 @@ namespace ProjectTower.menu.levels
 			int h = (int)(168f * scale * hdFactor);
 			Rectangle r = new Rectangle((int)MapEdit.ScrollManager.screenSize.X / 2 - w / 2, (int)MapEdit.ScrollManager.screenSize.Y / 2 - h / 2, w, h);
 			InterfaceRender.DrawRect(r, alpha, 4);
-			Text.DrawText(title, new Vector2((float)r.Center.X, r.Y + 30f * scale * hdFactor), new Color(1.0f, 1.0f, 1.0f, (float)(alpha)), 0.55f * scale * hdFactor, 1);
+			Text.DrawText(title, new Vector2((float)r.Center.X, r.Y + 30f * scale * hdFactor), new Color(1.0f, 1.0f, 1.0f, alpha), 0.55f * scale * hdFactor, 1);
 			for (int i = 0; i < infos.Length; i++)
 			{
-				Text.DrawText(infos[i], new Vector2((float)r.Center.X, r.Y + (float)i * 24f * scale * hdFactor + 70f * scale * hdFactor), new Color(1.0f, 0.8f, 0.8f, (float)(alpha)), 0.55f * scale * hdFactor, 1, 460.0f * scale * hdFactor);
+				Text.DrawText(infos[i], new Vector2((float)r.Center.X, r.Y + (float)i * 24f * scale * hdFactor + 70f * scale * hdFactor), new Color(1.0f, 0.8f, 0.8f, alpha), 0.55f * scale * hdFactor, 1, 460.0f * scale * hdFactor);
 			}
 			int iy;
 			for (int xi = 0; xi < item.Length; xi++)

@@ -107,7 +107,7 @@ namespace ProjectTower.menu.levels
 			SpriteTools.End();
 			SpriteTools.BeginAdditive();
 			Texture2D tex = InterfaceRender.controlsTex[ConfigMgr.gamepadIcons];
-			SpriteTools.sprite.Draw(tex, centerVec, new Rectangle?(new Rectangle(0, 0, tex.Width, tex.Height)), new Color(1, 1, 1, (float)(alpha)), 0, new Vector2(tex.Width / 2f, tex.Height / 2f), scale * 0.8f, SpriteEffects.None, 1);
+			SpriteTools.sprite.Draw(tex, centerVec, new Rectangle?(new Rectangle(0, 0, tex.Width, tex.Height)), new Color(1, 1, 1, alpha), 0, new Vector2(tex.Width / 2f, tex.Height / 2f), scale * 0.8f, SpriteEffects.None, 1);
 			SpriteTools.End();
 			SpriteTools.BeginAlpha();
 			DrawKey(p, centerVec, infos[8], scale, -1, 0, new Vector2(), 250f);
@@ -141,7 +141,7 @@ namespace ProjectTower.menu.levels
 				int xalign = 1;
 				float xsel = sel + 0.5f;
 				Vector2 labelpos = new Vector2(dRect.Center.X, tempHy);
-				Text.DrawText(item[i].locked ? item[i].lockStr : item[i].str[item[i].selX], labelpos, new Color(xsel, xsel, xsel, (float)(at)), 0.45f * scale, xalign, p, 1);
+				Text.DrawText(item[i].locked ? item[i].lockStr : item[i].str[item[i].selX], labelpos, new Color(xsel, xsel, xsel, at), 0.45f * scale, xalign, p, 1);
 				InterfaceRender.DrawRect(new Rectangle((int)(labelpos.X - 242 * scale), (int)(labelpos.Y - 21f * scale), (int)(484f * scale), (int)(42f * scale)), sel * alpha, 1);
 			}
 		}

@@ -103,7 +103,7 @@ namespace ProjectTower.menu.levels
 				Vector2 strPos = new Vector2(nameWindow.X + nameWindow.Width*(((float)(1 + (i - 1)))/((float)(item.Length))), nameWindow.Y + 142*hdFactor);
 				Text.DrawText(item[i].str[0], strPos, new Color(1.0f, 1.0f, 1.0f, alpha * (0.5f + item[i].sel * 0.5f)), 0.55f*hdFactor, 1);
 
-				Rectangle choiceButton = new Rectangle((int)strPos.X - xSize / 2, (int)(strPos.Y - 18 * hdFactor), (int)(xSize), (int)(38 * hdFactor));
+				Rectangle choiceButton = new Rectangle((int)strPos.X - xSize / 2, (int)(strPos.Y - 18 * hdFactor), xSize, (int)(38 * hdFactor));
 
 				bool isMouseOver1 = false;
 

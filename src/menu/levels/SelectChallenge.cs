@@ -112,11 +112,11 @@ namespace ProjectTower.menu.levels
 					// all of that category's rows.
 					InterfaceRender.DrawRect(new Rectangle(listBox.X, listBox.Y + catTitlePixels + i * (int)itemDistance, labelWidth - (int)(2f * hdFactor), (int)(itemDistance * (float)p.challenge.category[cat].itemStr.Length)), alpha * 0.5f, 1);
 				}
-				Rectangle logoXBoxRect = new Rectangle((int)(listBox.X + (2f * hdFactor)), (int)(listBox.Y + (int)(2f * hdFactor) + catTitlePixels + i * (float)itemDistance), (int)(32f * hdFactor), (int)(32f * hdFactor));
+				Rectangle logoXBoxRect = new Rectangle((int)(listBox.X + (2f * hdFactor)), (int)(listBox.Y + (int)(2f * hdFactor) + catTitlePixels + i * itemDistance), (int)(32f * hdFactor), (int)(32f * hdFactor));
 				InterfaceRender.DrawRect(logoXBoxRect, alpha, 1);
 				if (p.challenge.category[cat].activeChallenge == catI)
 				{
-					SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, new Vector2((float)logoXBoxRect.Center.X, (float)logoXBoxRect.Center.Y), new Rectangle?(new Rectangle(128, 64, 32, 32)), new Color(1.0f, 1.0f, 1.0f, (float)(alpha)), 0.0f, new Vector2((float)(32.0/2.0), (float)(32.0/2.0)), 0.7f * hdFactor, SpriteEffects.None, 1);
+					SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, new Vector2((float)logoXBoxRect.Center.X, (float)logoXBoxRect.Center.Y), new Rectangle?(new Rectangle(128, 64, 32, 32)), new Color(1.0f, 1.0f, 1.0f, alpha), 0.0f, new Vector2((float)(32.0/2.0), (float)(32.0/2.0)), 0.7f * hdFactor, SpriteEffects.None, 1);
 				}
 				Rectangle labelRect = new Rectangle(listBox.X, listBox.Y + catTitlePixels + i * (int)itemDistance, labelWidth - (int)(2f * hdFactor), (int)itemDistance);
 				if (MouseMgr.IsMouseInRect(p, labelRect))
@@ -129,7 +129,7 @@ namespace ProjectTower.menu.levels
 					}
 					InterfaceRender.DrawRect(labelRect, alpha * 0.5f, 1);
 				}
-				Text.DrawText(item[i].str[0], new Vector2(listBox.X + 36f * hdFactor, (float)(listBox.Y + catTitlePixels + 17f * hdFactor + i * itemDistance)), new Color(1f, 1f, 1f, (float)(alpha * (item[i].sel * 0.5f + 0.5f))), 0.55f * hdFactor, 0, listBox.Width * 0.8f);
+				Text.DrawText(item[i].str[0], new Vector2(listBox.X + 36f * hdFactor, listBox.Y + catTitlePixels + 17f * hdFactor + i * itemDistance), new Color(1f, 1f, 1f, alpha * (item[i].sel * 0.5f + 0.5f)), 0.55f * hdFactor, 0, listBox.Width * 0.8f);
 				catI++;
 				if (catI >= p.challenge.category[cat].itemStr.Length)
 				{

@@ -84,13 +84,13 @@ namespace ProjectTower.menu.levels
 				{
 					InterfaceRender.DrawRect(new Rectangle(listBox.X, listBox.Y + catTitlePixels + i * (int)itemDistance, labelWidth - (int)(2f * hdFactor), (int)(itemDistance * (float)itemStr.Length)), alpha * 0.5f, 1);
 				}
-				Rectangle logoXBoxRect = new Rectangle((int)(listBox.X + (2f * hdFactor)), (int)(listBox.Y + (2f * hdFactor) + catTitlePixels + i * (float)itemDistance), (int)(32f * hdFactor), (int)(32f * hdFactor));
+				Rectangle logoXBoxRect = new Rectangle((int)(listBox.X + (2f * hdFactor)), (int)(listBox.Y + (2f * hdFactor) + catTitlePixels + i * itemDistance), (int)(32f * hdFactor), (int)(32f * hdFactor));
 				InterfaceRender.DrawRect(logoXBoxRect, alpha, 1);
 				// The checkmark goes on item 0 when enhanced and on item 1 otherwise, the same
 				// mapping Select uses.
 				if (p.isEnhanced && catI == 0 || !p.isEnhanced && catI == 1)
 				{
-					SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, new Vector2((float)logoXBoxRect.Center.X, (float)logoXBoxRect.Center.Y), new Rectangle?(new Rectangle(128, 64, 32, 32)), new Color(1.0f, 1.0f, 1.0f, (float)(alpha)), 0.0f, new Vector2((float)(32.0 / 2.0), (float)(32.0 / 2.0)), 0.7f * hdFactor, SpriteEffects.None, 1);
+					SpriteTools.sprite.Draw(InterfaceRender.interfaceTex, new Vector2((float)logoXBoxRect.Center.X, (float)logoXBoxRect.Center.Y), new Rectangle?(new Rectangle(128, 64, 32, 32)), new Color(1.0f, 1.0f, 1.0f, alpha), 0.0f, new Vector2((float)(32.0 / 2.0), (float)(32.0 / 2.0)), 0.7f * hdFactor, SpriteEffects.None, 1);
 				}
 				Rectangle labelRect = new Rectangle(listBox.X, listBox.Y + catTitlePixels + i * (int)itemDistance, labelWidth - (int)(2f * hdFactor), (int)itemDistance);
 				if (MouseMgr.IsMouseInRect(p, labelRect))
@@ -103,7 +103,7 @@ namespace ProjectTower.menu.levels
 					}
 					InterfaceRender.DrawRect(labelRect, alpha * 0.5f, 1);
 				}
-				Text.DrawText(item[i].str[0], new Vector2(listBox.X + 36f * hdFactor, (float)(listBox.Y + catTitlePixels + 17f * hdFactor + i * itemDistance)), new Color(1f, 1f, 1f, (float)(alpha * (item[i].sel * 0.5f + 0.5f))), 0.55f * hdFactor, 0, listBox.Width * 0.8f);
+				Text.DrawText(item[i].str[0], new Vector2(listBox.X + 36f * hdFactor, listBox.Y + catTitlePixels + 17f * hdFactor + i * itemDistance), new Color(1f, 1f, 1f, alpha * (item[i].sel * 0.5f + 0.5f)), 0.55f * hdFactor, 0, listBox.Width * 0.8f);
 				catI++;
 				if (catI >= itemStr.Length)
 				{
@@ -126,7 +126,7 @@ namespace ProjectTower.menu.levels
 				// text lines; e.g. with hdFactor 1 and scale 1, a gap is 12 px and a text line 24
 				// px.
 				int titleDiv = itemDescSB[i].ToString() == string.Empty ? (int)((float)size / 2f) : size;
-				Text.DrawText(itemDescSB[i], new Vector2(boardDescRect.X + 10f * hdFactor, (float)(boardDescRect.Y + 17f * hdFactor + i * scale * titleDiv)), new Color(1f, 1f, 1f, alpha * 95f + 0.5f), descScale, 0, boardDescRect.Width * 0.9f);
+				Text.DrawText(itemDescSB[i], new Vector2(boardDescRect.X + 10f * hdFactor, boardDescRect.Y + 17f * hdFactor + i * scale * titleDiv), new Color(1f, 1f, 1f, alpha * 95f + 0.5f), descScale, 0, boardDescRect.Width * 0.9f);
 			}
 			// A click outside both rows queues a cancel.
 			if (MouseMgr.IsClick(p) && !hit)

@@ -48,7 +48,7 @@ namespace ProjectTower.menu.levels
 
             int i = 0;
 
-            InterfaceRender.DrawRect(new Rectangle(rect.X, rect.Y + (int)(i), (int)(200 * hd), (int)(36 * hd)),
+            InterfaceRender.DrawRect(new Rectangle(rect.X, rect.Y + i, (int)(200 * hd), (int)(36 * hd)),
                 alpha * (0.5f + item[0].sel * 0.5f), 1);
 
             CreateCharacter cc = (CreateCharacter)p.menuMgr.menuLevel[3];

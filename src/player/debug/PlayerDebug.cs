@@ -145,7 +145,7 @@ namespace ProjectTower.player.debug {
                                 if (c2 < 0) { c2 = -c2; }
                                 c2 = 1 - c2;
                                 if (c2 < 0) { c2 = 0; }
-                                Text.DrawText(category[cat].item[i], ScrollManager.GetScreenLoc(c.loc + new Vector2((cat - selX) * 100 * hdFactor, i * yDist - (float)category[cat].selY * yDist), 0), new Color(c2, c2, c2, c1*alpha), (0.5f + c2 * 0.1f) * hdFactor, 1);
+                                Text.DrawText(category[cat].item[i], ScrollManager.GetScreenLoc(c.loc + new Vector2((cat - selX) * 100 * hdFactor, i * yDist - category[cat].selY * yDist), 0), new Color(c2, c2, c2, c1*alpha), (0.5f + c2 * 0.1f) * hdFactor, 1);
                             }
                         }
                     }

@@ -115,7 +115,7 @@ namespace ProjectTower.player.debug {
                 // A zero total would make the division give infinity or NaN rather than throw,
                 // since it is float division.
                 int total = LevelMgr.GetLevelSaltDifference(p.stats.level, p.stats.level + 1);
-                float value = (float) mDef.salt/(float) total;
+                float value = mDef.salt/(float) total;
                 // The cast to int truncates, so the logged percentage keeps one decimal and never
                 // rounds up.
                 value = (int) (value*1000f);

@@ -229,10 +229,10 @@ namespace ProjectTower.player.dialog
 
             // Priority is text, then options, then store script; a node with none of these closes
             // the dialog.
-            if (node.text[(int)Game1.language].text != null)
+            if (node.text[Game1.language].text != null)
             {
                 p.dialog.talkieFrame = 0f;
-                p.dialog.Activate(node.text[(int)Game1.language].text, npcIdx);
+                p.dialog.Activate(node.text[Game1.language].text, npcIdx);
                 return;
             }
 

@@ -1576,7 +1576,7 @@ public class RandomizerMgr
 	{
 		MonsterDef monsterDef = MonsterCatalog.catalog[c.monsterIdx];
 		// Attack is stored as a percentage and turned into a multiplier here, so 150 becomes 1.5.
-		float damage = (float)monsterDef.attack / 100f;
+		float damage = monsterDef.attack / 100f;
 		if (c.sanctuaryIdx > -1 && MapMgr.sanctuaryMgr.sanctuaries[c.sanctuaryIdx]?.desecrationFrame > 0f)
 		{
 			return damage;

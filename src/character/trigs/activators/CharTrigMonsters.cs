@@ -748,7 +748,7 @@ namespace ProjectTower.character.trigs.activators
                     {
                         // (face - 0.5) * 600 shifts the spawn area ±300 units by facing.
                         ParticleManager.AddAdditiveParticle(119, location + new Vector2((face-0.5f)*600, 0) + Rand.GetRandomVec2(-800, 800, -10, -100), new Vector2(),0,
-                            (float)MathHelper.PiOver2 + Rand.GetRandomFloat(-1, 1)*(float)1, 0, c.ID);
+                            MathHelper.PiOver2 + Rand.GetRandomFloat(-1, 1)*(float)1, 0, c.ID);
                     }
                     break;
                 case 158:

@@ -295,7 +295,7 @@ namespace ProjectTower.menu.levels.options {
 			Vector2 dStart = new Vector2((float)dRect.X, (float)dRect.Y);
 			float yInc = 40f * hdFactor;
 			float xInc = dStart.X + 40f * hdFactor;
-			float yInit = (float)(dRect.Top + 60f * hdFactor);
+			float yInit = dRect.Top + 60f * hdFactor;
 
 			float fontColor = 1f;
 			float fontScale = 0.55f * hdFactor;

@@ -48,7 +48,7 @@ namespace ProjectTower.particles.particles.debris
             if (p.frame > 0.25f)
                 alpha = alpha * (0.5f - p.frame) * 4f;
 
-            int offset = (int)(p.flags % 2) + 156;
+            int offset = (p.flags % 2) + 156;
 
             if (p.flags > 1)
                 texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc), offset, new Vector2(1f, 0.5f) * MapEdit.ScrollManager.cannedDepth[0] * (p.size * (1f + (1f - p.frame))), p.rotation, 1f, 1f, 1f, alpha); 

@@ -19,7 +19,7 @@ namespace ProjectTower.particles.particles.debris
             p.traj = traj;
             p.size = size;
             // Random starting spin; the rotation argument is ignored.
-            p.rotation = (float)(Rand.GetRandomFloat(0, (float)((float)(Math.PI * 2))));
+            p.rotation = Rand.GetRandomFloat(0, (float)(Math.PI * 2));
             p.flags = Rand.GetRandomInt(145,151);
             p.owner = owner;
 

@@ -350,12 +350,12 @@ namespace ProjectTower.particles.particles.magic
 
             if(p.frame <= 1 && (int)(p.frame *6) != (int)(queueFrame * 6))
             {
-                Vector2 warp = CharMgr.character[(int)p.owner].update.GetWarpVec(false);
+                Vector2 warp = CharMgr.character[p.owner].update.GetWarpVec(false);
                 // Only the step that starts at or above 1 may aim at the AI target; after that the
                 // markers use the warp vector.
-                if (queueFrame >= 1 && CharMgr.character[(int)p.owner].charAI.targetIdx > -1)
+                if (queueFrame >= 1 && CharMgr.character[p.owner].charAI.targetIdx > -1)
                 {
-                    Character target = CharMgr.character[CharMgr.character[(int)p.owner].charAI.targetIdx];
+                    Character target = CharMgr.character[CharMgr.character[p.owner].charAI.targetIdx];
                     if (target.hp > 0)
                         warp = target.loc;
                 }

@@ -497,9 +497,9 @@ namespace ProjectTower.particles.particles.magic
                     {
                         // Per-frame random length flickers the beam. A red outer stroke is drawn,
                         // then a thinner black inner stroke.
-                        Vector2 v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * (float)ProjectTower.Rand.GetRandomFloat(.6f, .8f);
+                        Vector2 v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * ProjectTower.Rand.GetRandomFloat(.6f, .8f);
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc),0, v, p.rotation,1f,0f,0f,1f);
-                        v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * (float)ProjectTower.Rand.GetRandomFloat(.2f, .4f);
+                        v = new Vector2(1f, .1f) * ScrollManager.cannedDepth[0] * ProjectTower.Rand.GetRandomFloat(.2f, .4f);
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(MapEdit.ScrollManager.GetScreenLoc(p.loc),0, v, p.rotation,0f,0f,0f,1f);
                     }
                     break;

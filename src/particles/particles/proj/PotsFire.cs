@@ -80,7 +80,7 @@ namespace ProjectTower.particles.particles.proj
                     {
                         // Three large flames at random angles. They spawn at the current location,
                         // unlike the burst, which uses oldLoc.
-                        ParticleManager.AddAdditiveParticle(42, p.loc, new Vector2(), 5, (float)(Rand.GetRandomFloat(0, (float)Math.PI * 2)), -1, -1);
+                        ParticleManager.AddAdditiveParticle(42, p.loc, new Vector2(), 5, Rand.GetRandomFloat(0, (float)Math.PI * 2), -1, -1);
                     }
                 }
 

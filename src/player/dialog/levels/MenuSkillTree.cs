@@ -127,7 +127,7 @@ namespace ProjectTower.player.dialog.levels
 
             // The description panel is placed just right of the tree window. In shared-screen
             // co-op it moves to the left side instead.
-            menuRect = new Rectangle((int)(wRect.Right), (int)(wRect.Y + 100 * scale), 260, 484 - 60);
+            menuRect = new Rectangle(wRect.Right, (int)(wRect.Y + 100 * scale), 260, 484 - 60);
             if (GameStateManager.coopPlayerIdx > -1 && !GameStateManager.splitScreenCoopMode)
                 menuRect.X = wRect.Left - (int)(menuRect.Width * scale);
 

@@ -778,12 +778,12 @@ namespace ProjectTower.player.dialog.levels
 
                                 // Finds the material whose type and flags match what this item
                                 // needs at its current level.
-                                for (int i = 0; i < LootEdit.loot.LootCatalog.category[(int)LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot.Length; i++)
+                                for (int i = 0; i < LootEdit.loot.LootCatalog.category[LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot.Length; i++)
                                 {
-                                    if (LootEdit.loot.LootCatalog.category[(int)LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot[i].type == mat && LootEdit.loot.LootCatalog.category[(int)LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot[i].flags == flags)
+                                    if (LootEdit.loot.LootCatalog.category[LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot[i].type == mat && LootEdit.loot.LootCatalog.category[LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot[i].flags == flags)
                                     {
                                         reqUpgradeLoot[0] = new InvLoot();
-                                        reqUpgradeLoot[0].InitFromName(LootEdit.loot.LootCatalog.category[(int)LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot[i].name);
+                                        reqUpgradeLoot[0].InitFromName(LootEdit.loot.LootCatalog.category[LootEdit.loot.LootCatalog.CATEGORY_MATERIAL].loot[i].name);
                                         break;
                                     }
                                 }
@@ -826,7 +826,7 @@ namespace ProjectTower.player.dialog.levels
 
                 if (c != null)
                 {
-                    Rectangle r = new Rectangle((int)(MapEdit.ScrollManager.screenSize.X / 2 + (alpha * 10)), (int)(MapEdit.ScrollManager.screenSize.Y / 2 - 200 * scale), (int)(520), (int)(370));
+                    Rectangle r = new Rectangle((int)(MapEdit.ScrollManager.screenSize.X / 2 + (alpha * 10)), (int)(MapEdit.ScrollManager.screenSize.Y / 2 - 200 * scale), 520, 370);
 
                     r = CoopAdjustRect(r, p, 0);
 
