@@ -79,8 +79,8 @@ namespace ProjectTower.storage
         }
 
         /// <summary>
-        /// These ids are stored in job and switched on in Process. Only 0 is checked in Init for a
-        /// player and equipment.
+        /// These ids are stored in job and switched on in Process. Only JOB_WRITE_CHAR_SAVE is
+        /// checked in Init for a player and equipment.
         /// </summary>
         public const int JOB_WRITE_CHAR_SAVE = 0;
         public const int JOB_WRITE_CONFIG  = 1;
@@ -125,7 +125,7 @@ namespace ProjectTower.storage
             {
                 this.storageCharEquipment = null;
             }
-            if (job == 0)
+            if (job == JOB_WRITE_CHAR_SAVE)
             {
                 // This is only logged, and the job is still created.
                 if (storagePlayer == null || storageCharEquipment == null)
@@ -298,27 +298,27 @@ namespace ProjectTower.storage
                 case JOB_WRITE_DELETE_CHAR:
                     {
                         // Delete keeps the slot file and only writes 0 as its first int.
-                        bool flag = job == JOB_WRITE_DELETE_CHAR;
+                        bool isDelete = job == JOB_WRITE_DELETE_CHAR;
                         GameStateManager.Saving();
                         if (!Directory.Exists(OSSaveDir))
                         {
                             Directory.CreateDirectory(OSSaveDir);
                         }
                         BinaryWriter binaryWriter = new BinaryWriter(File.Open(Path.Combine(OSSaveDir, CharSaveList.saveName[dataIdx]), FileMode.OpenOrCreate, FileAccess.Write));
-                        bool flag2 = File.Exists(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]));
+                        bool randExists = File.Exists(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]));
                         BinaryWriter binaryWriter2 = null;
                         // Delete jobs may carry no player, hence the null check. A randomizer file
                         // is created only when missing, and an existing one is never rewritten
                         // here.
-                        if (storagePlayer != null && storagePlayer.IsRandomized() && !flag2)
+                        if (storagePlayer != null && storagePlayer.IsRandomized() && !randExists)
                         {
                             binaryWriter2 = new BinaryWriter(File.Open(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]), FileMode.OpenOrCreate, FileAccess.Write));
                         }
-                        if (flag)
+                        if (isDelete)
                         {
                             binaryWriter.Write(0);
                             // Deleting a slot also removes its randomizer file.
-                            if (flag2)
+                            if (randExists)
                             {
                                 File.Delete(Path.Combine(OSSaveDir, CharSaveList.randName[dataIdx]));
                             }

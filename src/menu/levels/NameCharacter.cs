@@ -67,7 +67,7 @@ namespace ProjectTower.menu.levels
 				isMouseOver = true;
 				if (MouseMgr.isClick)
 				{
-					selected = 0;
+					selected = NAME;
 				}
 			}
 			InterfaceRender.DrawRect(textButton, alpha * (0.5f + item[0].sel * 0.5f) + ((isMouseOver)?(0.5f):(0)), 1);
@@ -79,7 +79,7 @@ namespace ProjectTower.menu.levels
 			Vector2 namePos = new Vector2(textField.X + 4.0f * hdFactor, textField.Y + textHeightOffset + 17 * hdFactor);
 			Text.DrawText(NameBuffer, namePos, new Color(1.0f, 1.0f, 1.0f, alpha*(item[0].sel * 0.5f + 0.5f)), 0.55f*hdFactor, 
 			0, 184*hdFactor, p, 0);
-			if (selected == 0)
+			if (selected == NAME)
 			{
 				// The underscore cursor is shown only while there is room for another character,
 				// both by count (16) and by drawn width.
@@ -103,7 +103,7 @@ namespace ProjectTower.menu.levels
 				Vector2 strPos = new Vector2(nameWindow.X + nameWindow.Width*(((float)(1 + (i - 1)))/((float)(item.Length))), nameWindow.Y + 142*hdFactor);
 				Text.DrawText(item[i].str[0], strPos, new Color(1.0f, 1.0f, 1.0f, alpha * (0.5f + item[i].sel * 0.5f)), 0.55f*hdFactor, 1);
 
-				Rectangle choiceButton = new Rectangle((int)strPos.X - xSize / 2, (int)(strPos.Y - 18 * hdFactor), (int)(xSize), (int)(38 * hdFactor));
+				Rectangle choiceButton = new Rectangle((int)strPos.X - xSize / 2, (int)(strPos.Y - 18 * hdFactor), xSize, (int)(38 * hdFactor));
 
 				bool isMouseOver1 = false;
 
