@@ -231,7 +231,6 @@ public class RandomizerMgr
 		int[] extraBossSegs = new int[3] { -1, -1, -1 };
 		int extraBossCount = 0;
 		Dictionary<string, Arena> arenas = new Dictionary<string, Arena>();
-		int inquisitorArena = -1;
 		MapEdit.map.Seg[] seg = MapMgr.map.layer[19].seg;
 		playerMapSegs = new SegModel[seg.Length];
 		monsterTiers.Clear();
@@ -322,10 +321,6 @@ public class RandomizerMgr
 				if (texture != "ruinghost" && texture != "deadjudge" && texture != "deadking" && texture != "monsterwitch")
 				{
 					arenas.Add(texture, new Arena(k, GetArenaSize(texture), texture));
-					if (texture == "inquisitor")
-					{
-						inquisitorArena = arenas.Count - 1;
-					}
 				}
 				else
 				{
