@@ -84,5 +84,47 @@ namespace ProjectTower.Tests
                 audio.Music.ambientFrame = ambient;
             }
         }
+
+        /// <summary>Keeps the volume of each play.</summary>
+        class RecordingWave : BankWave
+        {
+            public List<float> volumes = new List<float>();
+            internal override void Play(float volume, float pitch, float pan) { volumes.Add(volume); }
+        }
+
+        /// <summary>
+        /// A sound of two waves, read from a record in the bank's layout, plays each wave at the
+        /// sound's volume scaled once by the sfx setting: 0.8 at sfx 5 gives 0.4 for both.
+        /// </summary>
+        [Fact]
+        public void EveryWaveOfASoundPlaysAtTheSameVolume()
+        {
+            MemoryStream ms = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(ms);
+            w.Write("pair"); w.Write(2);
+            w.Write("a"); w.Write("waves");
+            w.Write("b"); w.Write("waves");
+            w.Write(0.8f); w.Write(0.0f); w.Write(0);
+            ms.Position = 0;
+            BankSound sound = new BankSound();
+            sound.Read(new BinaryReader(ms));
+
+            RecordingWave a = new RecordingWave { name = "a" }, b = new RecordingWave { name = "b" };
+            SoundManager sndMgr = new SoundManager();
+            sndMgr.waveBank = new[] { new MgrWaveBank { title = "waves", bankWave = new BankWave[] { a, b } } };
+
+            int sfx = config.ConfigMgr.sfx;
+            try
+            {
+                config.ConfigMgr.sfx = 5;
+                sound.Play(sndMgr);
+                Assert.Equal(0.4f, Assert.Single(a.volumes), 5);
+                Assert.Equal(0.4f, Assert.Single(b.volumes), 5);
+            }
+            finally
+            {
+                config.ConfigMgr.sfx = sfx;
+            }
+        }
     }
 }

@@ -104,11 +104,11 @@ namespace AudioEdit.sfx
                 SetIdx(sndMgr);
             if (wavIdx != null && wavBankIdx != null)
             {
+                playVolume *= (ProjectTower.config.ConfigMgr.sfx /10.0f);
                 for (int i = 0; i < wavIdx.Length; ++i)
                 {
                         if (wavBankIdx[i] > -1 && wavIdx[i] > -1)
                     {
-                        playVolume *= (ProjectTower.config.ConfigMgr.sfx /10.0f);
                         // The sound's own volume is multiplied by the caller's volume, which has
                         // already been scaled by sfx/10.
                         sndMgr.waveBank[wavBankIdx[i]].bankWave[wavIdx[i]].Play(volume*playVolume,pitch,playPan);
