@@ -15,8 +15,9 @@ namespace ProjectTower.gameservices.webService {
         /// </summary>
         public static string CallGameWebRequestAPI(string apiTarget, string method, WebVariable varObj = null) {
 
-            string adminUsername = "test";
-            string adminPassword = "test";
+            // The API account is read from the environment at run time, never kept in source.
+            string adminUsername = Environment.GetEnvironmentVariable("GAMEAPI_ADMIN_USERNAME");
+            string adminPassword = Environment.GetEnvironmentVariable("GAMEAPI_ADMIN_PASSWORD");
 
             try {
                 string url = "https://gameapi.example/api/";
