@@ -280,9 +280,9 @@ namespace ProjectTower.director
         internal static void StartWeaponGore(float val, float elemGore, int elemType, Vector2 origin, int weapType, int weapIdx, Texture2D tex)
         {
             SpriteTools.End();
-            weaponGoreEffect.Parameters["ImgTexture"].SetValue(noiseTex);
             if (weaponGoreEffect != null)
             {
+                weaponGoreEffect.Parameters["ImgTexture"].SetValue(noiseTex);
                 weaponGoreEffect.Parameters["val"].SetValue(val);
                 // tex must not be null, since its pixel size goes to the shader alongside the
                 // gradient distances.
