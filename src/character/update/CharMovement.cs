@@ -117,7 +117,7 @@ namespace ProjectTower.character.update
 					int col = CharCols.GetGroundCol(c);
 					c.loc.X += move.X;
 					// Arena clamp. Leaving the player's arena for open ground is refused. A
-					// non-boss non-player inside an arena is not allowed to step out of it. In
+					// non-boss non-player outside any arena is not allowed to step into it. In
 					// both cases only X is reverted.
 					if (pArenaIdx > -1)
 					{

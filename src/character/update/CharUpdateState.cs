@@ -234,7 +234,9 @@ namespace ProjectTower.character.update
             }
 
             // The arena checks run only while the main player's camera holds an arena. Non-boss
-            // monsters other than catalog 76 cannot hover out of an arena they were inside.
+            // monsters other than catalog 76 cannot hover into an active arena from outside, as
+            // walking monsters cannot step into the held one: prevArenaIdx is the arena at the
+            // new position and nextArenaIdx the one at the previous position.
             if (ProjectTower.player.PlayerMgr.GetMainPlayer().camMgr.latestArenaIdx > -1)
             {
                 if (c.monsterIdx != 76 && c.playerIdx == -1 && !(c.boss))
