@@ -417,7 +417,7 @@ namespace ProjectTower.hit
                     break;
                 case 117:
                     if(oDef != null && oDef.type == 9)
-                        bladeFac = GetBladeFactorValue(mDef, bladeFac);
+                        bladeFac = GetBladeFactorValue(oDef, bladeFac);
                     break;
             }
             return bladeFac;

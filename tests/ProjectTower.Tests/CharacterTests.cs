@@ -159,6 +159,38 @@ namespace ProjectTower.Tests
                 }
             }
         }
+        /// <summary>
+        /// A new Hunter's bolt takes its blade factor from the crossbow in his off hand: a crossbow
+        /// with special 4 closes half the gap to full damage.
+        /// </summary>
+        [Fact]
+        public void BoltTakesTheOffhandCrossbowsSpecial()
+        {
+            TestGame.NewHeroPlaying();
+            Player p = PlayerMgr.GetMainPlayer();
+            ProjectTower.menu.levels.CreateCharacter create = (ProjectTower.menu.levels.CreateCharacter)p.menuMgr.menuLevel[3];
+            int startingClass = create.startingClass;
+            create.startingClass = ClassCatalog.CLASS_HUNTER;
+            NewGameManager.NewGame(p);
+            create.startingClass = startingClass;
+            Character hero = CharMgr.character[p.charIdx];
+            Assert.True(hero.GetOffhandWeapon(out LootEdit.LootDef crossbow));
+            Assert.Equal(9, crossbow.type);
+            Particle bolt = new Particle { type = 117, owner = p.charIdx };
+            float plain = HitFunctions.GetBladeFac(bolt);
+            int special = crossbow.special;
+            try
+            {
+                crossbow.special = 4;
+                Assert.Equal(plain + (1f - plain) * 0.5f, HitFunctions.GetBladeFac(bolt), 4);
+            }
+            finally
+            {
+                crossbow.special = special;
+                TestGame.EndPlay();
+            }
+        }
+
             /// <summary>
         /// A new paladin (class 2) starts with "waterpot/5": the class's count suffix is split off,
         /// so the waterpot is found in the catalog and stacks five in the inventory.
