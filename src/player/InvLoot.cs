@@ -621,7 +621,7 @@ namespace ProjectTower.player
 					newRet += stats.GetCappedStat40(5, softcap) * lootDef.values[9] / (softcap * 0.8f);
 					break;
 				case 3:
-					newRet += stats.GetCappedStat40(5, softcap) * lootDef.values[2] / (softcap * 0.8f);
+					newRet += stats.GetCappedStat40(2, softcap) * lootDef.values[2] / (softcap * 0.8f);
 					break;
 			}
 			

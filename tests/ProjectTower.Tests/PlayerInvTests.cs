@@ -69,5 +69,40 @@ namespace ProjectTower.Tests
                 finally { TestGame.EndPlay(); }
             }
         }
+
+        /// <summary>
+        /// In enhanced mode the poison share of a poison-split weapon (flag 3) that weighs
+        /// vitality and not agility stays the same whatever the hero's agility.
+        /// </summary>
+        [Fact]
+        public void PoisonWeaponWithNoAgilityWeightIgnoresAgility()
+        {
+            TestGame.Start();
+            Player p = PlayerMgr.GetMainPlayer();
+            Assert.True(ProjectTower.config.GameModeMgr.IsGameEnhanced());
+            InvLoot sword = new InvLoot();
+            sword.InitFromName("sword");
+            LootEdit.LootDef[] loot = LootEdit.loot.LootCatalog.category[sword.category].loot;
+            LootEdit.LootDef plain = loot[sword.catalogIdx];
+            LootEdit.LootDef poison = new LootEdit.LootDef(plain);
+            poison.flags = 3;
+            poison.values = (float[])plain.values.Clone();
+            poison.values[2] = 0.5f;    // vitality weight
+            poison.values[3] = 0f;      // agility weight
+            int agility = p.stats.stat[5];
+            loot[sword.catalogIdx] = poison;
+            try
+            {
+                p.stats.stat[5] = 10;
+                float low = sword.GetScaledValue(9, p, p.stats, false, null);
+                p.stats.stat[5] = 30;
+                Assert.Equal(low, sword.GetScaledValue(9, p, p.stats, false, null));
+            }
+            finally
+            {
+                loot[sword.catalogIdx] = plain;
+                p.stats.stat[5] = agility;
+            }
+        }
     }
 }
