@@ -159,6 +159,7 @@ namespace ProjectTower.Tests
                 }
             }
         }
+
         /// <summary>
         /// A new Hunter's bolt takes its blade factor from the crossbow in his off hand: a crossbow
         /// with special 4 closes half the gap to full damage.
@@ -191,7 +192,7 @@ namespace ProjectTower.Tests
             }
         }
 
-            /// <summary>
+        /// <summary>
         /// A new paladin (class 2) starts with "waterpot/5": the class's count suffix is split off,
         /// so the waterpot is found in the catalog and stacks five in the inventory.
         /// </summary>
